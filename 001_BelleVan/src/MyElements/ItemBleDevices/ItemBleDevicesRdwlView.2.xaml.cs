@@ -1,0 +1,5 @@
+namespace BelleVan.MyElements.ItemBleDevices;
+
+public partial class ItemBleDevicesRdwlView : ItemBleDevicesBaseView, IItemBleLsView
+{
+}

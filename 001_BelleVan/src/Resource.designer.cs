@@ -1,0 +1,9 @@
+namespace BelleVan
+{
+	public class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant
+	{
+		public Resource() : base()
+		{
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using BelleVan.ViewModels.Classes;
+using JalroLio;
+using JalroLio.Devices;
+using JalroLio.DevicesParam;
+using PrineraConsts;
+
+namespace BelleVan.ViewModels.CarouselView
+{
+    /// <summary>
+    /// Главный класс для показа, конфигурации датчика серии PRINERA (MK)
+    /// </summary>
+    internal class ItemBleMainMKWL : ItemBleMain
+    {
+        internal ItemBleMainMKWL(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
+            : base(actions, TypePrefixFw.MK, individualSettings, deviceBle)
+        {
+        }
+
+        /// <summary>
+        /// Uses the level-zero password write when the old parameters flag it as pending. Falls
+        /// back to the normal write if that returns null or the flag is absent.
+        /// </summary>
+        internal override DeviceBaseParam ResetNullPassword(string newPassword, DeviceBaseParam oldDeviceBaseParam)
+        {
+            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)AngleBaseParameters.paramNumberZeroPass))
+            {
+                DeviceBaseParam writePasswordLevelZeroWithoutCheck = DeviceAngleBaseParam.WritePasswordLevelZeroWithoutCheck(newPassword);
+                if (writePasswordLevelZeroWithoutCheck != null)
+                {
+                    return writePasswordLevelZeroWithoutCheck;
+                }
+            }
+            return base.ResetNullPassword(newPassword, oldDeviceBaseParam);
+        }
+
+        /// <summary>
+        /// When the level-zero password is pending, it is written instead of only being checked.
+        /// </summary>
+        internal override DeviceBaseParam CheckPass(string passToWrite, DeviceBaseParam oldDeviceBaseParam)
+        {
+            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)AngleBaseParameters.paramNumberZeroPass))
+            {
+                return DeviceAngleBaseParam.OnlyWriteLevelZero(passToWrite);
+            }
+            return DeviceBaseParam.OnlyCheckPass(passToWrite);
+        }
+    }
+}

@@ -1,0 +1,52 @@
+namespace BelleVan.ViewModels.Cells.Receiver
+{
+    /// <summary>
+    /// Элемент в списке приемника (метка)
+    /// </summary>
+    public class ReceiverVisibleMarkerCellItem : ReceiverVisibleBaseCellItem
+    {
+        /// <summary>
+        /// Номер группы метки (для поиска, для добавления в приемник)
+        /// </summary>
+        public string Group { get; private set; }
+
+        /// <summary>
+        /// Copy constructor used by ChangeChecked, ChangeEnableChecked and GetCopy. Group is copied
+        /// together with the base fields.
+        /// </summary>
+        internal ReceiverVisibleMarkerCellItem(ReceiverVisibleMarkerCellItem cellItem)
+            : base(cellItem.Number, cellItem.SerialNumber, cellItem.IsEnableChecked, cellItem.IsChecked)
+        {
+            Group = cellItem.Group;
+        }
+
+        /// <summary>
+        /// Returns a changed copy instead of mutating this item, so the caller must replace the
+        /// item in its list.
+        /// </summary>
+        internal override ReceiverVisibleBaseCellItem ChangeChecked(bool isChecked)
+        {
+            return new ReceiverVisibleMarkerCellItem(this)
+            {
+                _isChecked = isChecked
+            };
+        }
+
+        /// <summary>
+        /// Same copy-and-replace rule as ChangeChecked. Only the enable flag differs from the
+        /// source.
+        /// </summary>
+        internal override ReceiverVisibleBaseCellItem ChangeEnableChecked(bool isEnableChecked)
+        {
+            return new ReceiverVisibleMarkerCellItem(this)
+            {
+                IsEnableChecked = isEnableChecked
+            };
+        }
+
+        internal override ReceiverVisibleBaseCellItem GetCopy()
+        {
+            return new ReceiverVisibleMarkerCellItem(this);
+        }
+    }
+}

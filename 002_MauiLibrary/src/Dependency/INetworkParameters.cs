@@ -1,0 +1,10 @@
+namespace MauiLibrary.Dependency
+{
+    public interface INetworkParameters
+    {
+        /// <summary>
+        /// Reports the current mobile carrier connection.
+        /// </summary>
+        CarrierOptions GetCarrierOptions();
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Diagnostics;
+using MauiLibraryNfc.TorroRen;
+
+namespace MauiLibraryNfc;
+
+public static class ExceptionExtension
+{
+    /// <summary>
+    /// Writes only the message to the trace output, not the stack trace the name suggests.
+    /// </summary>
+    public static void PrintStackTrace(this Exception exception)
+    {
+        Trace.WriteLine(exception.Message);
+    }
+}

@@ -1,0 +1,14 @@
+using Android.Nfc;
+using MauiLibraryNfc.TorroRen.Reader;
+using MauiLibraryNfc.Platforms.Android.TorroRen.Reader;
+
+namespace MauiLibraryNfc.Platforms.Android
+{
+    /// <summary>
+    /// Android tag wrapped in an Android reader interface for the shared device logic.
+    /// </summary>
+    class NfcDeviceDroid : NfcDeviceBase
+    {
+        internal NfcDeviceDroid(Tag tag) : base(AndroidReaderInterface.NewInstance(tag)) { }
+    }
+}

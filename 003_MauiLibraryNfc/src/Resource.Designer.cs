@@ -1,0 +1,4 @@
+namespace MauiLibraryNfc {
+    public class Resource : global::_Microsoft.Android.Resource.Designer.Resource {
+    }
+}

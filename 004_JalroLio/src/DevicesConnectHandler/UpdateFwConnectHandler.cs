@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using PrineraConsts.ClassesSender;
+using PrineraConsts.Interfaces;
+
+namespace JalroLio.DevicesConnectHandler
+{
+    /// <summary>
+    /// Firmware upload: a start command per target type, then pieces, each answered by one of six
+    /// reply codes.
+    /// </summary>
+    internal class UpdateFwConnectHandler(JalroLio.Events.ManagerConnectEvent managerConnectEvent, TaskScheduler uiTaskScheduler)
+        : BaseDevicesConnectHandler(managerConnectEvent, uiTaskScheduler), JalroLio.InterfacesConnectHandler.IUpdateFwConnectHandler
+    {
+        /// <summary>
+        /// The same field carries both start and piece requests. Replies are parsed with whichever
+        /// was set last.
+        /// </summary>
+        private ClassesSender.LoadFwToDevice? _lftdWriteParam;
+
+        protected override BaseSender Sender
+        {
+            get { return _lftdWriteParam as BaseSender; }
+        }
+
+        internal override void Reset()
+        {
+            base.Reset();
+
+            _lftdWriteParam = null;
+        }
+
+        #region ContractC2F
+
+        /// <summary>
+        /// Starts an upload with the TareManager_StartUpload operation, declaring the total length,
+        /// CRC and timeT.
+        /// </summary>
+        public void SendAlfaFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
+        {
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.TareManager_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+        }
+
+        /// <summary>
+        /// Same as SendAlfaFw but with the IndicatorWLAN_StartUpload operation.
+        /// </summary>
+        public void SendBetaFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
+        {
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+        }
+
+        /// <summary>
+        /// Sends one chunk at offsetStepFw. The caller chooses the operation, and the prefix lets
+        /// the request encode it for the connected firmware.
+        /// </summary>
+        public void SendPieceFw(PrineraConsts.TypeCmdOperationWithFw modeReadWrite, string fwVersion, int offsetStepFw, byte[] arrayFw)
+        {
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(
+                                modeReadWrite,
+                                fwVersion,
+                                offsetStepFw,
+                                arrayFw,
+                                this.PrefixFW);
+        }
+
+        /// <summary>
+        /// Same start form with the IndicatorLSWL_StartUpload operation.
+        /// </summary>
+        public void SendReleaseFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
+        {
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+        }
+        #endregion
+
+
+        /// <summary>
+        /// Six codes form three pairs sharing an operation type: 0x02/0x06, 0x03/0x07 and
+        /// 0x16/0x1A. Within each pair the first passes true and the second false to parseLoadFw.
+        /// </summary>
+        internal override bool ParseListAndCallEvents(byte cmdCode, List<byte> listBuff, int len, CancellationToken cancellationToken)
+        {
+            switch (cmdCode)
+            {
+                // Mapped to IndicatorLSWL_ReadoutExists with true. 0x06 uses the same type with
+                // false.
+                case 0x02:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_ReadoutExists, true);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+
+                // Mapped to IndicatorWLAN_ReadyWrite with true. 0x07 is its false counterpart.
+                case 0x03:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_ReadyWrite, true);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+
+                // Mapped to TareManager_Approve with true. 0x1A is its false counterpart.
+                case 0x16:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.TareManager_Approve, true);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+
+                // Same type as 0x02 but false. Swapping the flag between paired codes changes what
+                // the app is told.
+                case 0x06:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_ReadoutExists, false);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+
+                case 0x07:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_ReadyWrite, false);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+
+                // Same type as 0x16 but false.
+                case 0x1A:
+                    if (_lftdWriteParam != null)
+                    {
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.TareManager_Approve, false);
+
+                        Task.Factory.StartNew(
+                                () =>
+                                {
+                                    _managerConnectEvent.CallUpdateLoadFw(szW);
+                                }, cancellationToken, TaskCreationOptions.None, _uiTaskScheduler);
+                    }
+                    return true;
+            }
+            return false;
+        }
+    }
+}

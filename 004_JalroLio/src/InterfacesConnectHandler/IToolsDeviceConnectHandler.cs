@@ -1,0 +1,10 @@
+namespace JalroLio.InterfacesConnectHandler
+{
+    public interface IToolsDeviceConnectHandler
+    {
+        /// <summary>
+        /// Resets the connected device.
+        /// </summary>
+        void ResetDevice();
+    }
+}

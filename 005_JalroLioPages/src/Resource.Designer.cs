@@ -1,0 +1,5 @@
+namespace JalroLioPages;
+
+public class Resource : _Microsoft.Android.Resource.Designer.Resource
+{
+}

@@ -1,0 +1,14 @@
+namespace PrineraConsts;
+
+/// <summary>
+/// Prefixes run from 0 to 5. PRINERA is 0, so it is the default value.
+/// </summary>
+public enum TypePrefixFw
+{
+    PRINERA = 0,
+    LSWL = 1 , // LeakSystemWirelessLora
+    AGLS = 2 , // AgroMonitoring
+    AMWL = 3 , // AccelerationMonWirelessLora
+    MKWL = 4 , // MoveKitWirelessLora
+    RDWL = 5 , // RangeDepthWL
+}
