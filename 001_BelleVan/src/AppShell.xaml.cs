@@ -345,7 +345,7 @@ public partial class AppShell : Shell
 		{
 			switch (e.TypeCommnad)
 			{
-				case NfcTkwIlteration.ConfigMode:
+				case NfcTkwIlteration.WritePasswordMode:
 					//Сохранить пароль
 					_individualSettingsNfc.password = e.NfcDeviceParam.NewPassStr;
 					SettingsClass.SaveIndividualSensorSettings(_serialNameNfc, _individualSettingsNfc);
@@ -359,7 +359,7 @@ public partial class AppShell : Shell
 						_serialNameNfc));
 					}
 				break;
-				case NfcTkwIlteration.OperationMode:
+				case NfcTkwIlteration.WriteMode:
 					if (e.NfcDeviceParam.StateAirSensor == PrineraConsts.StatusWirelessSensor.config)
 					{
 						//Назначить на Ble соединение с сенсором

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Maui.Controls;
-using MauiLibrary.Tscommon;
 using PrineraConsts;
 
 namespace MauiLibraryNfc.CoreGaltevio;

@@ -74,10 +74,10 @@ namespace MauiLibraryNfc.TorroRen.SysFile.Registers
             set
             {
                 // This is a write-only property; read the state with IsLockCfgEnabled.
-                var field = GetRegisterField(ST25DVRegisterLockCfgCtrl.LOCK_CFG.ToString());
+                var @field = GetRegisterField(ST25DVRegisterLockCfgCtrl.LOCK_CFG.ToString());
                 int lValue = value ? 1 : 0;
                 // The value is set through the field, so the RFU bits keep their content.
-                field.Value = lValue;
+                @field.Value = lValue;
             }
         }
 

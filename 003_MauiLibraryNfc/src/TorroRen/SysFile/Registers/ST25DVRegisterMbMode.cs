@@ -69,9 +69,9 @@ namespace MauiLibraryNfc.TorroRen.SysFile.Registers
         {set
             {
                   // This is a write-only property; use IsMBModeEnabled to read the state.
-                  var field= GetRegisterField(ST25DVRegisterMBControl.MB_MODE.ToString());
+                  var @field= GetRegisterField(ST25DVRegisterMBControl.MB_MODE.ToString());
                   int lValue = value ? 1 : 0;
-                  field.Value= lValue;
+                  @field.Value= lValue;
             }
 
         }

@@ -1,0 +1,89 @@
+using Android.App;
+using Android.Content;
+using Android.Nfc;
+using MauiLibraryNfc.CoreGaltevio;
+using MauiLibraryNfc.Platforms.Android;
+using Microsoft.Extensions.DependencyInjection;
+using SimulatedNfcTag;
+
+namespace BelleVan.Tests.MauiLibraryNfc;
+
+/// <summary>
+/// The phone side for the NFC tests, started once: the main loop, a MAUI application whose
+/// dispatcher is the main loop's (the app's results reach the UI through it), an activity that
+/// forwards its intents and lifecycle to the NFC handler as the app's MainActivity does, and the
+/// app's NFC service initialised as AppShell does.
+/// </summary>
+public sealed class NfcPhone
+{
+    public ManagerNfcEvent Events { get; }
+
+    public NfcPhone()
+    {
+        AndroidHost.StartMainLoop();
+        ManagerNfcEvent? events = null;
+        AndroidHost.InvokeOnMainThreadAsync(() =>
+        {
+            new Microsoft.Maui.Controls.Application().Handler = new DispatcherHandler(Dispatcher.GetForCurrentThread()!);
+            AndroidHost.LaunchActivity(new NfcActivity());
+            events = NfcGaltevioService.Init(null);
+        }).Wait();
+        Events = events!;
+    }
+
+    /// <summary>
+    /// Runs an app call on the main thread, holds the tag to the phone, and returns the first
+    /// event of the given kind that follows.
+    /// </summary>
+    public async Task<T> Run<T>(Func<bool> appCall, SimulatedSt25dvTag tag,
+        Action<EventHandler<T>> subscribe, Action<EventHandler<T>> unsubscribe)
+    {
+        var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+        EventHandler<T> handler = (_, e) => result.TrySetResult(e);
+        subscribe(handler);
+        try
+        {
+            bool started = false;
+            await AndroidHost.InvokeOnMainThreadAsync(() => started = appCall());
+            Assert.True(started);
+            Assert.True(NfcAdapter.GetDefaultAdapter(null)!.TapTag(tag.CreateTag()));
+            return await result.Task.WaitAsync(TimeSpan.FromSeconds(20));
+        }
+        finally
+        {
+            unsubscribe(handler);
+        }
+    }
+
+    /// <summary>Gives the application the services MAUI's platform handler would: the dispatcher.</summary>
+    sealed class DispatcherHandler : IElementHandler
+    {
+        public DispatcherHandler(IDispatcher dispatcher) =>
+            MauiContext = new MauiContext(new ServiceCollection().AddSingleton(dispatcher).BuildServiceProvider());
+
+        public object? PlatformView => null;
+        public IElement? VirtualView { get; private set; }
+        public IMauiContext? MauiContext { get; private set; }
+        public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+        public void SetVirtualView(IElement view) => VirtualView = view;
+        public void UpdateValue(string property) { }
+        public void Invoke(string command, object? args = null) { }
+        public void DisconnectHandler() { }
+    }
+
+    /// <summary>What the app's MainActivity does for NFC.</summary>
+    sealed class NfcActivity : Activity
+    {
+        protected override void OnNewIntent(Intent? intent) => PlatformDroidNfc.OnNewIntent(intent!);
+
+        protected override void OnResume() => PlatformDroidNfc.OnResume();
+
+        protected override void OnPause() => PlatformDroidNfc.OnPause();
+    }
+}
+
+[CollectionDefinition(Name)]
+public sealed class NfcCollection : ICollectionFixture<NfcPhone>
+{
+    public const string Name = "NFC phone";
+}
