@@ -13,7 +13,7 @@ namespace SkiaSharp.Views.Maui.Controls
     public class SKCanvasView : View
     {
         /// <summary>What the last paint drew, or null before the view has a size.</summary>
-        public SKImage? Frame { get; private set; }
+        public SKImage? LastImage { get; private set; }
 
         /// <summary>Repaints now: OnPaintSurface on a new raster surface of Width x Height pixels (density 1).</summary>
         public void InvalidateSurface()
@@ -24,8 +24,8 @@ namespace SkiaSharp.Views.Maui.Controls
             var info = new SKImageInfo(width, height);
             using var surface = SKSurface.Create(info);
             OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
-            var old = Frame;
-            Frame = surface.Snapshot();
+            var old = LastImage;
+            LastImage = surface.Snapshot();
             old?.Dispose();
         }
 
