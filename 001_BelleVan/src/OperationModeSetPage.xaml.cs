@@ -108,9 +108,8 @@ namespace BelleVan
         private void WriteSettings()
         {
             _deviceLlsParam.StateAirSensor = _statusWirelessSensor;
-            // The configSensor4G address is excluded from the write, so that setting on the sensor
-            // is left untouched while the archive settings are written with the sensor password.
-            BluetoothService.WriteParam(_deviceBle, _deviceLlsParam.GetToWrite(writeSettingsArchive: true, byteNotWrite: new List<byte> { (byte)AdrCnfArch.configSensor4G },psw :_individualSensorSettings.password));
+            // Writes only the air mode, guarded by the sensor password.
+            BluetoothService.WriteParam(_deviceBle, DeviceBaseParam.OnlyWriteMode(_individualSensorSettings.password, _statusWirelessSensor));
             vwLoading.SetActivityIndicator(AGResources.StringSavingParameters,TypeActivityIndicator.Default);
             vwLoading.IsVisible = true;
         }

@@ -11,7 +11,7 @@ namespace PrineraConsts
     /// Write codes to send live in _bytesNeedUpdate, codes seen in the last parsed reply live in
     /// _bytesNeedUpdatePars.
     /// </summary>
-    public class DeviceBaseParam
+    public partial class DeviceBaseParam
     {
         protected List<byte> _bytesNeedUpdate = new List<byte>();
 
@@ -258,13 +258,14 @@ namespace PrineraConsts
 
         /// <summary>
         /// Takes the part after the first '-' as "major.minor", so "LSWL-3.12" gives 312; without a
-        /// '-' it parses from the start, and a missing dot or non-number throws.
+        /// '-' it parses from the start; a missing dot or non-number gives 0.
         /// </summary>
         static public int GetNumberFWFromStr(string strFW)
         {
             var end = strFW.IndexOf('-');
             var arr = strFW.Substring(end + 1).Split('.');
-            return (int.Parse(arr[0]) * 100) + int.Parse(arr[1]);
+            if (arr.Length < 2 || !int.TryParse(arr[0], out var major) || !int.TryParse(arr[1], out var minor)) return 0;
+            return (major * 100) + minor;
         }
 
         /// <summary>
@@ -320,7 +321,7 @@ namespace PrineraConsts
         /// Parses a reply into a new instance; like CheckPacket, an unknown code stops the walk and
         /// later fields are dropped.
         /// </summary>
-        public static DeviceBaseParam ParsParamBase(IList<byte> buff, int startOffset, int len, bool isConfigRequest)
+        public static DeviceBaseParam ParsParamBase(IList<byte> buff, int startOffset, int len, bool isConfigRequest = false)
         {
             var offset = startOffset;
             List<byte> bytesNeedUpdatePars = new List<byte>();
@@ -372,8 +373,6 @@ namespace PrineraConsts
                     var strFW = Encoding.UTF8.GetString(tmpArray, 0, idxNull).Trim('\0', ';', ' ');
 
                     prefixFW = GetPrefixFwFromStr(strFW);
-                    // Throws on text that GetNumberFWFromStr cannot parse, which aborts the whole
-                    // reply parse.
                     numberFW = GetNumberFWFromStr(strFW);
                     RawDataFw = tmpArray;
                     return true;

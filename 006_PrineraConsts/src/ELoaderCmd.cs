@@ -15,5 +15,15 @@ public enum ELoaderCmd
     lcWriteErr   = 0x87,
     lcVerifyErr  = 0x88,
     lcAddrSkip   = 0x89,
-    lcDevLocked  = 0x90 // Запись запрещена
+    lcDevLocked  = 0x90, // Запись запрещена
+    WriteFwErrBootType = 0x91, // firmware image does not fit the boot loader
+
+    // Results of checking a packet on the app side (NFC path); never sent by a device.
+    GetEepromGaltevio   = 0xA0,
+    CMD_INVALID         = 0xA1,
+    CMD_INVALID_CRC     = 0xA2,
+    CMD_INVALID_EEPROM  = 0xA3,
+    NOK_CRC             = 0xA4,
+    NOK_PREAMB_RESPONSE = 0xA5,
+    NOK_LEN             = 0xA6,
 }
