@@ -9,7 +9,7 @@ namespace JalroLioPages
     {
         /// <summary>
         /// Header row for the settings list; its label binds to ValueCell and is picked by
-        /// ConfigurationTemplateSelector for HEADER items.
+        /// ConfigurationTemplateSelector for HANDLE items.
         /// </summary>
         public ConfigurationHeaderCell()
         {

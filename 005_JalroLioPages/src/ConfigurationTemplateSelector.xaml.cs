@@ -4,7 +4,7 @@ using Microsoft.Maui.Controls.Xaml;
 namespace JalroLioPages
 {
     /// <summary>
-    /// Chooses the header cell for HEADER items and the value cell for every other item.
+    /// Chooses the header cell for HANDLE items and the value cell for every other item.
     /// </summary>
     public class ConfigurationTemplateSelector : DataTemplateSelector
     {
@@ -23,7 +23,7 @@ namespace JalroLioPages
         {
             if (item is ConfigurationCellItem configurationCell)
             {
-                if (configurationCell.configurationCellType == ConfigurationCellType.HEADER)
+                if (configurationCell.configurationCellType == ConfigurationCellType.HANDLE)
                 {
                     return ConfigurationHeaderCellTemplate;
                 }

@@ -64,6 +64,22 @@ public partial class EditEntryPage : BaseEntryEditPage
 
     public delegate bool ChangeEntryItem(string value);
 
+    /// <summary>
+    /// Set by Init: a ':' in the text is an error before changeEntryItem is asked; an empty entry
+    /// that changeEntryItem rejects shows its placeholder in red.
+    /// </summary>
+    bool _isColonError;
+    bool _canCheckEmpty;
+    Color? _placeholderColor;
+
+    /// <summary>
+    /// Short form: the entry alone, at most characters long (-1: no limit).
+    /// </summary>
+    public void Init(string tag, Keyboard keyboard, Color placeholderColor, string placeholder, string title, int characters = -1)
+    {
+        Init(tag, keyboard, placeholderColor, placeholder, title, string.Empty, string.Empty, string.Empty, false, characters);
+    }
+
     public void Init(
         string tag,
         Keyboard keyboard,
@@ -73,15 +89,17 @@ public partial class EditEntryPage : BaseEntryEditPage
         string[] linesLabelTop,
         string topValue,
         string[] linesLabelBottom,
-        bool isButtom,
-        int maxLength,
-        View? extView,
-        bool isFocusAppearing)
+        bool isButtom = false,
+        int maxLength = -1,
+        View? extView = null,
+        bool isFocusAppearing = false,
+        bool canCheckEmpty = false,
+        bool isColonError = false)
     {
         // Caption arrays are joined into single strings and handled by the string overload.
         string s1 = LinesToLine(linesLabelTop);
         string s2 = LinesToLine(linesLabelBottom);
-        Init(tag, keyboard, placeholderColor, placeholder, title, s1, topValue, s2, isButtom, maxLength, extView, isFocusAppearing);
+        Init(tag, keyboard, placeholderColor, placeholder, title, s1, topValue, s2, isButtom, maxLength, extView, isFocusAppearing, canCheckEmpty, isColonError);
     }
 
 
@@ -94,12 +112,17 @@ public partial class EditEntryPage : BaseEntryEditPage
          string labelTop,
          string topValue,
          string LabelBottom,
-         bool IsButtom,
-         int MaxLength,
-         View? extView,
-         bool IsFocusAppearing)
+         bool IsButtom = false,
+         int MaxLength = -1,
+         View? extView = null,
+         bool IsFocusAppearing = false,
+         bool canCheckEmpty = false,
+         bool isColonError = false)
     {
         this.Title = Title;
+        _canCheckEmpty = canCheckEmpty;
+        _isColonError = isColonError;
+        _placeholderColor = PlaceholderColor;
         this.IsFocusAppearing = IsFocusAppearing;
         this.behaviorMaxLength.MaxLength = MaxLength;
         // Tag is the initial text, checked below before any TextChanged event has fired.
@@ -110,18 +133,7 @@ public partial class EditEntryPage : BaseEntryEditPage
 
         // changeEntryItem must be assigned before Init, otherwise the initial text keeps its XAML
         // colour.
-        if (changeEntryItem != null)
-        {
-            //Если условие выполняется - ок, если нет - текст - красный
-            if (changeEntryItem(this.entry.Text))
-            {
-                entry.TextColor = Color.FromArgb("#FFFFFF");
-            }
-            else
-            {
-                entry.TextColor = Colors.Red;
-            }
-        }
+        CheckText(this.entry.Text);
 
         if (String.IsNullOrEmpty(labelTop))
         {
@@ -180,16 +192,19 @@ public partial class EditEntryPage : BaseEntryEditPage
 
     private void entry_TextChanged(object sender, TextChangedEventArgs e)
     {
+        CheckText(e.NewTextValue);
+    }
+
+    private void CheckText(string text)
+    {
         //Если условие выполняется - ок, если нет - текст - красный
         if (changeEntryItem != null)
         {
-            if (changeEntryItem(e.NewTextValue))
+            bool isOk = !(_isColonError && text != null && text.Contains(':')) && changeEntryItem(text);
+            entry.TextColor = isOk ? Color.FromArgb("#FFFFFF") : Colors.Red;
+            if (_canCheckEmpty)
             {
-                entry.TextColor = Color.FromArgb("#FFFFFF");
-            }
-            else
-            {
-                entry.TextColor = Colors.Red;
+                entry.PlaceholderColor = string.IsNullOrEmpty(text) && !isOk ? Colors.Red : _placeholderColor;
             }
         }
     }

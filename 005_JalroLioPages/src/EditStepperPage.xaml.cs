@@ -1,9 +1,6 @@
-using Android.Media;
-using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui.Devices;
 using JalroLioPages;
 using System.ComponentModel;
-using static MauiLibrary.TransactionPTK;
 
 namespace JalroLioPages;
 
@@ -75,14 +72,18 @@ public partial class EditStepperPage : BaseEntryEditPage
 	}
 
 
-	public void Init(int tag, string title, int min, int max, string[] linesCaptionBottom, bool isFocusAppearing)
+	public void Init(int tag, string title, int min, int max, string[] linesCaptionBottom, bool isFocusAppearing = false, bool showPlusMinus = false)
 	{
-		this.Init(tag, title, min, max,  LinesToLine(linesCaptionBottom), isFocusAppearing);
+		this.Init(tag, title, min, max,  LinesToLine(linesCaptionBottom), isFocusAppearing, showPlusMinus);
 	}
-	public void Init(int Tag, string Title, int min, int max,string captionBottom, bool IsFocusAppearing)
+	/// <summary>
+	/// showPlusMinus shows the stepper's minus and plus buttons beside the entry; without them the value is typed.
+	/// </summary>
+	public void Init(int Tag, string Title, int min, int max,string captionBottom = "", bool IsFocusAppearing = false, bool showPlusMinus = false)
 	{
 		base.Title = Title;
 		this.IsFocusAppearing = IsFocusAppearing;
+		stepper.IsVisible = showPlusMinus;
 		stepper.Minimum = min;
 		stepper.Maximum = max;
 		// Fields are set directly, not through SelectedQuantity, so Init reports no change and the
