@@ -1,0 +1,7 @@
+namespace JalroLio.ClassesSender
+{
+    public class ReloaderDeviceResult
+    {
+        public PrineraConsts.ELoaderCmd eLoaderCmd;
+    }
+}
