@@ -1,5 +1,0 @@
-namespace BelleVan.MyElements.ItemBleDevices;
-
-public partial class ItemBleDevicesRdwlView : ItemBleDevicesBaseView, IItemBleLsView
-{
-}
