@@ -18,7 +18,7 @@ public partial class AngleLevelZeroView : ContentView
         lCaptionLevelFirst1.Text = AGResources.StringAngleOfDeviation.ToUpper();
         lCaptionLevelFirst2.Text = AGResources.StringFromHorizontal.ToUpper();
 
-        angleControl.Init(TypePrefixFw.blTestFw);
+        angleControl.Init(TypePrefixFw.AMWL);
     }
 
     internal void UpdateValue(bool isConnect, DeviceAngleParam newparam)

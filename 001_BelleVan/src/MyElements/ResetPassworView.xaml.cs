@@ -13,12 +13,8 @@ using MauiLibraryNfc;
 using JalroLio;
 using PrineraConsts;
 using CommunityToolkit.Mvvm.Messaging;
-using BelleVan.MyClass;
 using CommunityToolkit.Mvvm.Messaging.Messages;
-using JalroLioPages.MyClass;
-using BelleVan.Consts.TKGlobal;
 using Microsoft.Extensions.Logging;
-using JalroLioPages.Pages.TklMan;
 using static PrineraConsts.PRINERAConfigConst;
 
 namespace BelleVan.MyElements;

@@ -4,6 +4,7 @@ using BelleVan.ViewModels.CarouselView;
 using BelleVan.ViewModels.Classes;
 using JalroLio;
 using JalroLio.DevicesParam;
+using StateAutotareEnum = JalroLio.DevicesParam.StateAutotareEnum;
 
 namespace BelleVan.MyElements.CarouselViews;
 
@@ -94,14 +95,14 @@ public partial class AutoCalibrationMain : ContentView, IACActionsViewMain
     {
         switch (stateAutotareEnum)
         {
-            case StateAutotareEnum.TareProgress:
+            case StateAutotareEnum.IN_PROGRESS:
                 bAutoCalibrationStart.ImageButton = "b_pause.png";
                 labelStart.Text = AGResources.StringPause.ToUpper(); 
                 AnimationNasos(false);
                 break;
             // The pump indicator pulses only while calibration is paused; in progress and every
             // other state it stays steady at full opacity.
-            case StateAutotareEnum.TarePause:
+            case StateAutotareEnum.MOVE_TO_ZERO:
                 bAutoCalibrationStart.ImageButton = "b_play.png";
                 labelStart.Text = AGResources.StringStart.ToUpper(); 
                 AnimationNasos(true);
@@ -146,7 +147,7 @@ public partial class AutoCalibrationMain : ContentView, IACActionsViewMain
     /// </summary>
     /// <param name="newparam">параметры для установки</param>
     /// <param name="autoTareParam">параметры в запросе</param>
-    public void SetNewParam(DevicesParam.DeviceLlsParam newparam, AutoTareParam autoTareParam)
+    public void SetNewParam(DeviceLlsParam newparam, AutoTareParam autoTareParam)
     {
         // Volume is the pulse count divided by (paramVZO × 0.02), shown to two decimals; e.g. 500
         // pulses with paramVZO 250 gives 500 / 5 = 100.00. When paramVZO is zero the float

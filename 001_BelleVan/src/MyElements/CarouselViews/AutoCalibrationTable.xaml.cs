@@ -9,7 +9,7 @@ public partial class AutoCalibrationTable : ContentView, IACActionsViewTable
     {
         InitializeComponent();
         // Overrides the XAML placeholder text with the localized upper-case string.
-        bActionsWithCalibration.TextButton = Resources.Strings.AGResources.StringProcessCalibration.ToUpper();
+        bActionsWithCalibration.TextButton = BelleVan.Resources.Strings.AGResources.StringProcessCalibration.ToUpper();
         bActionsWithCalibration.callback = new Action(() =>
         {
             _aCalibrationTable?.ActionsWithCalibration();

@@ -24,9 +24,9 @@ public partial class ItemBleDevicesMain : ContentView, IIBDActionsViewMain
 		InitializeComponent();
 
         buttonConfig.TextButton = AGResources.StringSettings.ToUpper();
-        // The placeholder panel here is the default PRINERA panel, since Undefined falls through to
+        // The placeholder panel here is the default PRINERA panel, since IUnknown falls through to
         // the default case.
-        ChangeView(TypePrefixFw.Undefined);
+        ChangeView(TypePrefixFw.IUnknown);
 
         buttonConfig.callback = () =>
 		{
@@ -48,35 +48,35 @@ public partial class ItemBleDevicesMain : ContentView, IIBDActionsViewMain
 
         switch (prefixFw)
         {
-            case TypePrefixFw.PRINERA_CO:
+            case TypePrefixFw.PRINERA:
                 _itemBleLsView = new ItemBleDevicesPrineraView()
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill,
                 };
                 break;
-            case TypePrefixFw.LSWL_L:
+            case TypePrefixFw.LSWL:
                 _itemBleLsView = new ItemBleDevicesLswlView()
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill
                 };
                 break;
-            case TypePrefixFw.AMWL_A:
+            case TypePrefixFw.AMWL:
                 _itemBleLsView = new ItemBleDevicesAmwlView()
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill
                 };
                 break;
-            case TypePrefixFw.MKWL_K:
+            case TypePrefixFw.MKWL:
                 _itemBleLsView = new ItemBleDevicesMkwlView()
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill
                 };
                 break;
-            case TypePrefixFw.RDWL_R:
+            case TypePrefixFw.RDWL:
                 _itemBleLsView = new ItemBleDevicesRdwlView()
                 {
                     HorizontalOptions = LayoutOptions.Fill,

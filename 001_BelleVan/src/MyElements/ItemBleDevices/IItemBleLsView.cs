@@ -1,5 +1,3 @@
-using Android.Content.Res;
-using Java.Util.Streams;
 using Microsoft.Maui.Controls;
 using JalroLio.Devices;
 using PrineraConsts;

@@ -67,7 +67,7 @@ public partial class ItemBleDevicesMkwlView : ItemBleDevicesBaseView, IItemBleLs
     public void SetDeviceVersion(IndividualSensorSettings individualSensorSettings) {
         // The angle controls are shown only when both the firmware check and the accelerometer
         // flag pass. A null DeviceFlags hides them.
-        if(individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.MKTX, 114)) {
+        if(individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.MKWL, 114)) {
             if(individualSensorSettings.DeviceFlags is { IsAccelerometer: true }) {
                 SetAngleView(true);
                 return;

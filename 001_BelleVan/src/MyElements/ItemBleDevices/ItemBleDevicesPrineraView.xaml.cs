@@ -1,12 +1,10 @@
 using BelleVan.Classes;
-using MauiLibrary.MVVMBase;
 using JalroLio;
 using JalroLio.DevicesParam;
 using BelleVan.Resources.Strings;
 using BelleVan.SKControls;
 using System;
-using static PrineraConsts;
-using MauiLibraryNfc.Devices;
+using PrineraConsts;
 
 namespace BelleVan.MyElements.ItemBleDevices;
 

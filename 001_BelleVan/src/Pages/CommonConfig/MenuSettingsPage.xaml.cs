@@ -44,10 +44,10 @@ public partial class MenuSettingsPage : BaseContentPage
 
         bEventLog.callback = new Action(() =>
         {
-            // The event log needs full firmware at level 152 or later, or any TDM firmware;
+            // The event log needs PRINERA firmware 152 or later, or any AGLS firmware;
             // otherwise an error alert is shown instead of navigating.
-            if ((_individualSensorSettings.CheckFW(TypePrefixFw.FullFw, 152)) ||
-                (_individualSensorSettings.CheckFW(TypePrefixFw.TDM, null)))
+            if ((_individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, 152)) ||
+                (_individualSensorSettings.CheckFW(TypePrefixFw.AGLS)))
             {
                 NavigationPushAsync<EventLogPage>();
             }

@@ -2,12 +2,10 @@ using BelleVan.Pages.ReceiverPages;
 using BelleVan.Resources.Strings;
 
 using MauiLibrary;
-using MauiLibrary.Events;
 
 using JalroLio;
 using JalroLio.Devices;
 using JalroLio.Events;
-using JalroLio.Pages;
 
 using PrineraConsts;
 
@@ -31,7 +29,7 @@ public partial class MenuSettingsRdwlPage : BaseContentPage
     };
 
     string begStr = AGResourcesTkrd.StringDeviceSettingsFor.ToUpper();
-    var lswl = DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.Leja);
+    var lswl = DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.LSWL);
     bListLswl.TextButton = $"{begStr} {lswl}";
     bListLswl.callback = () =>
     {
@@ -39,21 +37,21 @@ public partial class MenuSettingsRdwlPage : BaseContentPage
       {
         // _deviceBle and _individualSensorSettings are read when the button is tapped, not in the
         // constructor, so they reflect what Init set.
-        sender.Init(_deviceBle, _individualSensorSettings, TypePrefixFw.Leja);
+        sender.Init(_deviceBle, _individualSensorSettings, TypePrefixFw.LSWL);
       });
     };
-    var amwl = DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.AltikaMagicWirelessLifter);
+    var amwl = DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.AMWL);
     bListAmwl.TextButton = $"{begStr} {amwl}";
     bListAmwl.callback = () =>
     {
       NavigationPushAsync<ReceiverSensorsConfigurationPage>(sender =>
       {
-        sender.Init(_deviceBle, _individualSensorSettings, TypePrefixFw.AltikaMagicWirelessLifter);
+        sender.Init(_deviceBle, _individualSensorSettings, TypePrefixFw.AMWL);
       });
     };
     // Uses the same title format as the two sensor buttons, but opens the marker list page
     // instead.
-    bListMkwl.TextButton = $"{begStr} {DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MagicKeelWirelessLifter)}";
+    bListMkwl.TextButton = $"{begStr} {DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)}";
     bListMkwl.callback = () =>
     {
       NavigationPushAsync<ReceiverMarkersConfigurationPage>();

@@ -3,20 +3,11 @@ using JalroLio.Devices;
 using JalroLio;
 using BelleVan.Resources.Strings;
 using JalroLio.Events;
-using JalroLio.Frimware;
-using MauiLibrary.SensorClasses;
 using System;
-using static MauiLibrary.AUtils;
-using JalroLio.Tables;
 using Newtonsoft.Json;
-using static JalroLio.Tables.ACycleTable;
-using static JalroLio.TkScale;
 using Microsoft.Maui.Controls;
 using BelleVan.Pages.TareTable;
-using JalroLio.Interfaces;
 using Plugin.Maui.Audio;
-using static JalroLio.AdvanceSettings;
-using JalroLio.Logs;
 
 namespace BelleVan.Pages.CommonConfig;
 

@@ -16,7 +16,6 @@ using JalroLio;
 using BelleVan.Resources.Strings;
 using CommunityToolkit.Maui.Views;
 using JalroLio.ClassesSender;
-using static JalroLio.ClassesSender.ClassesSender;
 using JalroLio.Devices;
 
 namespace BelleVan.Pages.ReceiverPages

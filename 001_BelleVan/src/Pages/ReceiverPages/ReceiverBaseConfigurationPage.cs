@@ -1,4 +1,3 @@
-using BelleVan.Pages.MorePages;
 using JalroLio.InterfacesConnectHandler;
 using JalroLioPages;
 using System.Collections.ObjectModel;
@@ -33,7 +32,7 @@ public class ReceiverBaseConfigurationPage : BaseContentPage
 
     protected void ReadConfigAfterWrite()
     {
-        MauiLibrary.ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringSettingsHaveBeenSaved, Resources.Strings.AGResources.StringSavingParameters);
+        MauiLibrary.ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringSettingsHaveBeenSaved, BelleVan.Resources.Strings.AGResources.StringSavingParameters);
         JalroLio.BluetoothService.ReadConfig(_deviceBle);
     }
 

@@ -1,19 +1,17 @@
 using BelleVan.Resources.Strings;
-using BelleVan.Resources.Styles;
 using CommunityToolkit.Maui.Views;
 using MauiLibrary;
 using JalroLio;
 using JalroLioPages;
 using System.Collections.ObjectModel;
-using static JalroLio.ManagerPrineraComm;
-using static JalroLio.PrineraConsts;
+using PrineraConsts;
 
 namespace BelleVan.Pages.ReceiverPages;
 
 public class ReceiverListOfBasePage : BaseContentPage
 {
     protected int _maxCountInTable;
-    protected TypePrefixFw _typeAddSensor = TypePrefixFw.Tkm;
+    protected TypePrefixFw _typeAddSensor = TypePrefixFw.LSWL;
 
     public ObservableCollection<BaseItemInReceiver> listDevices { get; set; } = new ObservableCollection<BaseItemInReceiver>();
 
@@ -24,11 +22,11 @@ public class ReceiverListOfBasePage : BaseContentPage
     }
 
     /// <summary>
-    /// Only TkmIcV1 receivers allow 1000 entries; every other firmware type is limited to 8.
+    /// Only the marker table (MKWL) allows 1000 entries; every other type is limited to 8.
     /// </summary>
     internal static int GetMaxCountInTable(TypePrefixFw typePrefixFw)
     {
-        if (typePrefixFw == TypePrefixFw.TkmIcV1)
+        if (typePrefixFw == TypePrefixFw.MKWL)
             return 1000;
 
         return 8;

@@ -5,6 +5,8 @@ using JalroLio;
 using JalroLio.Devices;
 using JalroLioPages;
 using PrineraConsts;
+using res = BelleVan.Resources.Strings.AGResources;
+using resRD = BelleVan.Resources.Strings.AGResourcesTkrd;
 
 namespace BelleVan.Pages.ReceiverPages;
 
@@ -23,7 +25,7 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
     {
         InitializeComponent();
         listViewDevices.BindingContext = this;
-        _typeAddSensor = TypePrefixFw.Number4xxx;
+        _typeAddSensor = TypePrefixFw.MKWL;
         _maxCountInTable = GetMaxCountInTable(_typeAddSensor);
         
         Title = string.Format("{0} {1}", res.StringList, DeviceBaseParam.TypeDeviceFromPrefix(_typeAddSensor));

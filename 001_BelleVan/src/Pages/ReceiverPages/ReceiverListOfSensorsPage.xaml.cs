@@ -241,10 +241,10 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
         // The size limit depends on the sensor type and must be set before any add check runs.
         _maxCountInTable = GetMaxCountInTable(typeAddSensor);
 
-        // LineARDV sensors use the Lswl list and all other types use the Amwl list. The field
+        // LSWL sensors use the Lswl list and all other types use the Amwl list. The field
         // refers to the list inside the settings object, so changes made here are persisted by
         // SaveIndividualSensorSettings.
-        if (typeAddSensor == TypePrefixFw.LineARDV)
+        if (typeAddSensor == TypePrefixFw.LSWL)
         {
             _itemsInReceiver = individualSensorSettings.LswlItemsInReceiver!;
         }

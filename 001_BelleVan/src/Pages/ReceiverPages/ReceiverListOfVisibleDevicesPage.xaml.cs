@@ -21,7 +21,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
     private int _visibleDeviceInReceiverCounter;
     internal int[] ArraySerialNumbers => _arraySerialNumbers;
     public ObservableCollection<ReceiverVisibleBaseCellItem> listDevices { get; set; } = [];
-    private TypePrefixFw _typeAddSensor = TypePrefixFw.BNO_HUB;
+    private TypePrefixFw _typeAddSensor = TypePrefixFw.LSWL;
     private List<int> _listSelected = [];
     private List<DeviceItemInReceiver> _sensorsInReceiver = [];
     private List<MarkerItemInReceiver> _markersInReceiver = [];
@@ -89,7 +89,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
         //Подписка
         collection.CollectionChanged += DeviceList_CollectionChanged;
         string firstColumn, secondColumn, textAbMoveDeviceToList;
-        if (typeAddSensor == TypePrefixFw.ARRAY_MARKERS)
+        if (typeAddSensor == TypePrefixFw.MKWL)
         {
             firstColumn = AGResourcesTkrd.StringMarkerId;
             secondColumn = AGResourcesTkrd.StringGroupOfMarkers;
@@ -106,9 +106,9 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
             firstColumn = "S/N";
             secondColumn = string.Empty;
             textAbMoveDeviceToList = AGResourcesTkrd.StringMoveSensorsToList.ToUpper();
-            if (typeAddSensor == TypePrefixFw.SOLO_FEEDBACK)
+            if (typeAddSensor == TypePrefixFw.AMWL)
             {
-                // SOLO_FEEDBACK devices are kept in the Amwl table. All other sensor types use the
+                // AMWL devices are kept in the Amwl table. All other sensor types use the
                 // Lswl table.
                 _sensorsInReceiver = _individualSensorSettings.AmwlItemsInReceiver;
             }
@@ -196,7 +196,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
                 {
                     if (e.NewItems[i] is BaseDeviceBle baseDeviceBle)
                     {
-                        if (_typeAddSensor == TypePrefixFw.ARRAY_MARKERS)
+                        if (_typeAddSensor == TypePrefixFw.MKWL)
                         {
                             if (AddMarkerAndEventUpdateItemCell(baseDeviceBle))
                             {
@@ -425,7 +425,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
     /// </summary>
     private int GetCurrentCountInTable()
     {
-        if (_typeAddSensor == TypePrefixFw.ARRAY_MARKERS)
+        if (_typeAddSensor == TypePrefixFw.MKWL)
         {
             return _markersInReceiver.Count;
         }

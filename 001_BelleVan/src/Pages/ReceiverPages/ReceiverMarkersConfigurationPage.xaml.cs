@@ -23,7 +23,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
     private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.ItemCheckBoxesEditPage);
     private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.ItemStepperEditPage);
-    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWLPrefix)), string.Empty, 0, ConfigurationCellType.ItemEditPage);
+    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)), string.Empty, 0, ConfigurationCellType.ItemEditPage);
     private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.ItemEntryEditPage);
 
     public ReceiverMarkersConfigurationPage() : base()
@@ -67,7 +67,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
         listView.BindingContext = this;
 
-        this.Title = string.Format("{0} {1}", AGResourcesTkrd.StringDeviceSettingsFor, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWLPrefix));
+        this.Title = string.Format("{0} {1}", AGResourcesTkrd.StringDeviceSettingsFor, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL));
 
         _isConnect = false;
     }
@@ -385,7 +385,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                                 // read from the receiver table; the value is applied only when the
                                 // check passes, and returning false keeps the edit page open.
                                 var resultValidate = PrineraUtility.GetAddress485(_individualSensorSettings, true, _listAllDevices,
-                                    TypePrefixFw.MKWLPrefix, new FilterAddressParam((byte)newTag), new FilterAddressParam(_individualSensorSettings.ReceiverAddressMarkers), false, false);
+                                    TypePrefixFw.MKWL, new FilterAddressParam((byte)newTag), new FilterAddressParam(_individualSensorSettings.ReceiverAddressMarkers), false, false);
 
                                 if (resultValidate.Item1)
                                 {

@@ -18,26 +18,26 @@ namespace BelleVan.Pages.ReceiverPages;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfigurationPage
 {
-  TypePrefixFw _typeAddSensor = TypePrefixFw.SENSOR_LSWL;
+  TypePrefixFw _typeAddSensor = TypePrefixFw.LSWL;
 
   List<DeviceItemInReceiver> _witeItemsInReceiver = new();
   List<DeviceItemInReceiver> _itemsInReceiver = new();
 
-  ConfigurationCellItem _configurationCellList = new ConfigurationCellItem(Resources.Strings.AGResources.StringList, string.Empty, 0, ConfigurationCellType.LIST_OF_SENSORS);
+  ConfigurationCellItem _configurationCellList = new ConfigurationCellItem(BelleVan.Resources.Strings.AGResources.StringList, string.Empty, 0, ConfigurationCellType.LIST_OF_SENSORS);
 
   public ReceiverSensorsConfigurationPage()
 	{
 		InitializeComponent();
 
-    abWriteSettings.TextButton = Resources.Strings.AGResources.StringWriteSettings.ToUpper();
-    listConfigurationCellItem.Add(new ConfigurationCellItem(Resources.Strings.AGResources.StringGeneralSettings.ToUpper()));
+    abWriteSettings.TextButton = BelleVan.Resources.Strings.AGResources.StringWriteSettings.ToUpper();
+    listConfigurationCellItem.Add(new ConfigurationCellItem(BelleVan.Resources.Strings.AGResources.StringGeneralSettings.ToUpper()));
     listConfigurationCellItem.Add(_configurationCellList);
 
     listView.BindingContext = this;
 
     abWriteSettings.callback = () =>
     {
-      ManagerUserDialogs.GetConfirmConfig(Resources.Strings.AGResources.StringAreYouSure, Resources.Strings.AGResources.StringYes, Resources.Strings.AGResources.StringNo, isWrite =>
+      ManagerUserDialogs.GetConfirmConfig(BelleVan.Resources.Strings.AGResources.StringAreYouSure, BelleVan.Resources.Strings.AGResources.StringYes, BelleVan.Resources.Strings.AGResources.StringNo, isWrite =>
       {
         if (isWrite)
         {
@@ -50,7 +50,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
 
             _receiverConnectHandler?.WritePointTableReceiver(GetPieceToWrite(_witeItemsInReceiver));
 
-            vwLoading.SetActivityIndicator(Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.Wait);
+            vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.Wait);
             vwLoading.IsVisible = true;
             UpdateChildPageLoading(true);
           }
@@ -62,7 +62,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
 
             _receiverConnectHandler?.WriteClearTableReceiver();
 
-            vwLoading.SetActivityIndicator(Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.Wait);
+            vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.Wait);
             vwLoading.IsVisible = true;
             UpdateChildPageLoading(true);
           }
@@ -88,14 +88,14 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
     _typeAddSensor = typeAddSensor;
 
     string nameSensor = DeviceBaseParam.TypeDeviceFromPrefix(typeAddSensor);
-    Title = $"{Resources.Strings.AGResourcesTkrd.StringDeviceSettingsFor} {nameSensor}";
+    Title = $"{BelleVan.Resources.Strings.AGResourcesTkrd.StringDeviceSettingsFor} {nameSensor}";
 
     _receiverAllConnectHandler = BluetoothService.GetReceiverTablesAllConnectHandler(deviceBle);
 
-    var nameCell = $"{Resources.Strings.AGResources.StringList} {nameSensor}";
-    // Any type other than SENSOR_LSWL is handled as AMWL, using the AMWL handler and the AMWL list
+    var nameCell = $"{BelleVan.Resources.Strings.AGResources.StringList} {nameSensor}";
+    // Any type other than LSWL is handled as AMWL, using the AMWL handler and the AMWL list
     // from the settings.
-    if (typeAddSensor == TypePrefixFw.SENSOR_LSWL)
+    if (typeAddSensor == TypePrefixFw.LSWL)
     {
       _receiverConnectHandler = BluetoothService.GetReceiverTablesLswlConnectHandler(deviceBle);
       _itemsInReceiver = _individualSensorSettings.LswlItemsInReceiver;
@@ -109,7 +109,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
     _configurationCellList = ConfigurationCellItem.UpdateNameCell(listConfigurationCellItem, _configurationCellList, nameCell);
     _configurationCellList = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, _configurationCellList, _itemsInReceiver.Count.ToString());
 
-    vwLoading.SetActivityIndicator(Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.Wait);
+    vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.Wait);
     vwLoading.IsVisible = true;
     UpdateChildPageLoading(true);
 
@@ -233,14 +233,14 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
 
         string message = deviceItemsTable.eLoaderCmd.ToString();
         App.LoggingService.Error($"ReceiverSensorsConfigurationPage UpdateDeviceItemsTableInReceiver: {message}");
-        ManagerUserDialogs.UserDialogsInstanceAlert(message, Resources.Strings.AGResources.StringError);
+        ManagerUserDialogs.UserDialogsInstanceAlert(message, BelleVan.Resources.Strings.AGResources.StringError);
       }
     } else
     {
       vwLoading.IsVisible = false;
       UpdateChildPageLoading(false);
 
-      ManagerUserDialogs.UserDialogsInstanceAlert("null", Resources.Strings.AGResources.StringError);
+      ManagerUserDialogs.UserDialogsInstanceAlert("null", BelleVan.Resources.Strings.AGResources.StringError);
     }
   }
 
@@ -260,7 +260,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
         _receiverAllConnectHandler?.ReadCountTableReceiver();
 
         _isConnect = true;
-        vwLoading.SetActivityIndicator(Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.Wait);
+        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.Wait);
       }
     }
     else
@@ -270,7 +270,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
 
       vwLoading.IsVisible = true;
       UpdateChildPageLoading(true);
-      vwLoading.SetActivityIndicator(Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.Wait);
+      vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.Wait);
     }
   }
 
@@ -340,7 +340,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
       _configurationCellList = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, _configurationCellList, _itemsInReceiver.Count.ToString());
 
       App.LoggingService.Info($"CheckCurrentListInSettings delete: {listDelete.Count:d}");
-      ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResourcesTkrd.StringAddressCoincidence);
+      ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResourcesTkrd.StringAddressCoincidence);
     }
   }
 }

@@ -13,7 +13,6 @@ using JalroLio.Devices;
 using JalroLio.Events;
 using JalroLio.ClassesSender;
 using JalroLio.InterfacesConnectHandler;
-using JalroLio.InterfacesDevice;
 using BelleVan.Resources.Strings;
 using BelleVan.Classes;
 
@@ -533,8 +532,8 @@ public partial class ActionTareTablePage : BaseContentPage
     {
         // Reading is gated by the same firmware check as writing, and unsupported firmware gets an
         // error instead of a request.
-        if (_individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.TSVG, 152) ||
-            _individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.LATERA, PrineraConsts.TypePrefixFw.LLS))
+        if (_individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.PRINERA, 152) ||
+            _individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.AGLS, PrineraConsts.TypePrefixFw.LSWL))
         {
             vwLoading.SetActivityIndicator(AGResources.StringUpdate, TypeActivityIndicator.Waiting);
             vwLoading.IsVisible = true;
@@ -550,8 +549,8 @@ public partial class ActionTareTablePage : BaseContentPage
 
     void StartWriteToDevice()
     {
-        if (_individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.TSVG, 152) ||
-            _individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.LATERA, PrineraConsts.TypePrefixFw.LLS))
+        if (_individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.PRINERA, 152) ||
+            _individualSensorSettings.CheckFW(PrineraConsts.TypePrefixFw.AGLS, PrineraConsts.TypePrefixFw.LSWL))
         {
             // A write needs at least two points and at most MAX_COUNT_POINTS_TARE_TABLE_DEVICE. A
             // single point is rejected as an incorrect table.

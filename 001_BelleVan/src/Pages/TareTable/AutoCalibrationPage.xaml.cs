@@ -6,6 +6,7 @@ using MauiLibrary;
 using JalroLio;
 using JalroLio.Devices;
 using JalroLio.DevicesParam;
+using StateAutotareEnum = JalroLio.DevicesParam.StateAutotareEnum;
 using JalroLio.Events;
 using JalroLio.InterfacesConnectHandler;
 using System.Collections.ObjectModel;
@@ -97,43 +98,43 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
             BluetoothService.WriteParam(_deviceBle, deviceLlsParam.GetToWrite(true, deviceLlsParam.NeedUpdate, _individualSensorSettings.password));
 
             // Запуск индикатора загрузки
-            UpdateIndicator(true, Resources.Strings.AGResources.StringUpdate);
+            UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringUpdate);
 
             return;
         }
 
         DeviceLlsParam deviceLlsParam2 = new DeviceLlsParam();
 
-        // Both running states write processCalibration; when the sensor is still waiting for a
+        // Both running states write IN_PROGRESS; when the sensor is still waiting for a
         // stable gross value this forces calibration to proceed.
         switch (_paramAutoCalibrationPage.stateAutotareEnum)
         {
-            case StateAutotareEnum.waitingForStableGross:
-                deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.processCalibration);
+            case StateAutotareEnum.MOVE_TO_ZERO:
+                deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.IN_PROGRESS);
 
                 BluetoothService.WriteParam(_deviceBle, deviceLlsParam2.GetToWrite(true, deviceLlsParam2.NeedUpdate, _individualSensorSettings.password));
 
                 // Запуск индикатора загрузки
-                UpdateIndicator(true, Resources.Strings.AGResources.StringUpdate);
+                UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringUpdate);
 
                 break;
 
-            case StateAutotareEnum.processCalibration:
-                deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.processCalibration);
+            case StateAutotareEnum.IN_PROGRESS:
+                deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.IN_PROGRESS);
 
                 BluetoothService.WriteParam(_deviceBle, deviceLlsParam2.GetToWrite(true, deviceLlsParam2.NeedUpdate, _individualSensorSettings.password));
 
                 // Запуск индикатора загрузки
-                UpdateIndicator(true, Resources.Strings.AGResources.StringUpdate);
+                UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringUpdate);
 
                 break;
 
-            case StateAutotareEnum.disable:
-                ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringCalibrationHasntStopYet);
+            case StateAutotareEnum.NONE:
+                ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringCalibrationHasntStopYet);
                 break;
 
             default:
-                ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringCalibrationIsNotStopped);
+                ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringCalibrationIsNotStopped);
                 break;
         }
     }
@@ -145,12 +146,12 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
     {
         DeviceLlsParam deviceLlsParam = new DeviceLlsParam();
 
-        deviceLlsParam.SetOnlyStateAutotare(StateAutotareEnum.disable);
+        deviceLlsParam.SetOnlyStateAutotare(StateAutotareEnum.NONE);
 
         BluetoothService.WriteParam(_deviceBle, deviceLlsParam.GetToWrite(true, deviceLlsParam.NeedUpdate, _individualSensorSettings.password));
 
         // Запуск индикатора загрузки
-        UpdateIndicator(true, Resources.Strings.AGResources.StringUpdate);
+        UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringUpdate);
     }
 
     /// <summary>
@@ -160,9 +161,9 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
     {
         // Options cannot be changed while the sensor is waiting for a stable gross value or
         // calibrating, because the new values would not match the running process.
-        if (_paramAutoCalibrationPage != null && (_paramAutoCalibrationPage.stateAutotareEnum == StateAutotareEnum.processCalibration || _paramAutoCalibrationPage.stateAutotareEnum == StateAutotareEnum.waitingForStableGross))
+        if (_paramAutoCalibrationPage != null && (_paramAutoCalibrationPage.stateAutotareEnum == StateAutotareEnum.IN_PROGRESS || _paramAutoCalibrationPage.stateAutotareEnum == StateAutotareEnum.MOVE_TO_ZERO))
         {
-            ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringCalibrationRunning);
+            ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringCalibrationRunning);
             return;
         }
 
@@ -199,7 +200,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
             return;
         }
 
-        ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringTableNotReady);
+        ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringTableNotReady);
     }
 
     /// <summary>
@@ -233,7 +234,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
         // can ask it for tare points.
         _autoCalibrationConnectHandler = BluetoothService.GetAutoCalibrationConnectHandler(deviceBle);
 
-        UpdateIndicator(true, Resources.Strings.AGResources.StringUpdate);
+        UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringUpdate);
 
         ManagerConnectEvent? manager = BluetoothService.GetManagerConnectEvent(deviceBle);
 
@@ -282,7 +283,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
             {
                 UpdateIndicator(false, string.Empty);
 
-                ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringInvalidPassword, Resources.Strings.AGResources.StringError);
+                ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringInvalidPassword, BelleVan.Resources.Strings.AGResources.StringError);
             }
         }
     }
@@ -318,12 +319,12 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
                 _paramAutoCalibrationPage = null;
 
                 _aCalibrationMain.SetIsPump(false);
-                _aCalibrationMain.SetStateAutotare(StateAutotareEnum.disable);
+                _aCalibrationMain.SetStateAutotare(StateAutotareEnum.NONE);
             }
 
             _aCalibrationTable?.ClearTable();
 
-            UpdateIndicator(true, Resources.Strings.AGResources.StringConnectToPRINERA);
+            UpdateIndicator(true, BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA);
         }
     }
 
@@ -377,32 +378,32 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
 
                         switch (deviceLlsParam.stateAutotareEnum)
                         {
-                            case StateAutotareEnum.disable:
+                            case StateAutotareEnum.NONE:
 
                                 if (_paramAutoCalibrationPage.stateAutotareEnum != deviceLlsParam.stateAutotareEnum)
                                 {
                                     _paramAutoCalibrationPage.stateAutotareEnum = deviceLlsParam.stateAutotareEnum;
 
-                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.disable);
+                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.NONE);
                                 }
                                 break;
 
-                            case StateAutotareEnum.processCalibration:
+                            case StateAutotareEnum.IN_PROGRESS:
                                 if (_paramAutoCalibrationPage.stateAutotareEnum != deviceLlsParam.stateAutotareEnum)
                                 {
                                     _paramAutoCalibrationPage.stateAutotareEnum = deviceLlsParam.stateAutotareEnum;
 
-                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.processCalibration);
+                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.IN_PROGRESS);
                                 }
                                 break;
 
-                            case StateAutotareEnum.waitingForStableGross:
+                            case StateAutotareEnum.MOVE_TO_ZERO:
 
                                 if (_paramAutoCalibrationPage.stateAutotareEnum != deviceLlsParam.stateAutotareEnum)
                                 {
                                     _paramAutoCalibrationPage.stateAutotareEnum = deviceLlsParam.stateAutotareEnum;
 
-                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.waitingForStableGross);
+                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.MOVE_TO_ZERO);
                                 }
 
                                 break;
@@ -414,7 +415,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
                                 {
                                     _paramAutoCalibrationPage.stateAutotareEnum = deviceLlsParam.stateAutotareEnum;
 
-                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.autoTareCompleted);
+                                    _aCalibrationMain.SetStateAutotare(StateAutotareEnum.FIXED_VALUE_FULL_TANK);
                                 }
                                 break;
                         }
@@ -432,7 +433,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
 
                         BluetoothService.SetAutoCalibration(_deviceBle, false);
 
-                        _aCalibrationMain.SetStateAutotare(StateAutotareEnum.disable);
+                        _aCalibrationMain.SetStateAutotare(StateAutotareEnum.NONE);
                     }
                 }
 
@@ -483,14 +484,14 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
                 if (deviceLlsParam != null)
                 {
                     // Writing AutoTareComplete is the first step of a start with no calibration
-                    // running; once it succeeds, the state is moved to waitingForStableGross in a
+                    // running; once it succeeds, the state is moved to MOVE_TO_ZERO (waiting for a stable gross value) in a
                     // second write. The early return keeps the loading indicator visible until
                     // that second write reports back.
                     if (deviceLlsParam.NeedUpdateContains((byte)ParanKeys.AutoTareComplete))
                     {
                         DeviceLlsParam deviceLlsParam2 = new DeviceLlsParam();
 
-                        deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.waitingForStableGross);
+                        deviceLlsParam2.SetOnlyStateAutotare(StateAutotareEnum.MOVE_TO_ZERO);
                         BluetoothService.WriteParam(_deviceBle, deviceLlsParam2.GetToWrite(true, deviceLlsParam2.NeedUpdate, _individualSensorSettings.password));
                         return;
                     }
@@ -498,7 +499,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
                     {
                         switch (deviceLlsParam.stateAutotareEnum)
                         {
-                            case StateAutotareEnum.waitingForStableGross:
+                            case StateAutotareEnum.MOVE_TO_ZERO:
 
                                 if (_paramAutoCalibrationPage == null)
                                 {
@@ -518,7 +519,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
             {
                 // A failed write hides the indicator and leaves the local state unchanged.
                 UpdateIndicator(false, string.Empty);
-                ManagerUserDialogs.UserDialogsInstanceAlert(Resources.Strings.AGResources.StringAnErrorOccuredWhenSavingSettings, Resources.Strings.AGResources.StringSavingParameters);
+                ManagerUserDialogs.UserDialogsInstanceAlert(BelleVan.Resources.Strings.AGResources.StringAnErrorOccuredWhenSavingSettings, BelleVan.Resources.Strings.AGResources.StringSavingParameters);
             }
         }
     }

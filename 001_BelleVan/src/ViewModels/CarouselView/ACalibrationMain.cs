@@ -1,6 +1,7 @@
 using BelleVan.ViewModels.Classes;
 using JalroLio;
 using JalroLio.DevicesParam;
+using StateAutotareEnum = JalroLio.DevicesParam.StateAutotareEnum;
 
 namespace BelleVan.ViewModels.CarouselView
 {

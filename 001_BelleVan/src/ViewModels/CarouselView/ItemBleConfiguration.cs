@@ -24,19 +24,19 @@ namespace BelleVan.ViewModels.CarouselView
         {
             switch (prefixFw)
             {
-                case TypePrefixFw.AR_guaranteed:
+                case TypePrefixFw.AGLS:
                     LsItemBle = new AGLSItemBle();
                     break;
-                case TypePrefixFw.LS_surface:
+                case TypePrefixFw.LSWL:
                     LsItemBle = new LSWLItemBle();
                     break;
-                case TypePrefixFw.AM:
+                case TypePrefixFw.AMWL:
                     LsItemBle = new AMWLItemBle();
                     break;
-                case TypePrefixFw.MK:
+                case TypePrefixFw.MKWL:
                     LsItemBle = new MKWLItemBle();
                     break;
-                case TypePrefixFw.RD:
+                case TypePrefixFw.RDWL:
                     LsItemBle = new RDWLItemBle();
                     break;
                 default:

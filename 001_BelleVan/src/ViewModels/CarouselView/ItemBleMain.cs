@@ -108,15 +108,15 @@ namespace BelleVan.ViewModels.CarouselView
                 default:
                 case TypePrefixFw.PRINERA:
                     return new ItemBleMainPRINERA(actions, individualSettings, deviceBle);
-                case TypePrefixFw.RD:
+                case TypePrefixFw.RDWL:
                     return new ItemBleMainRDWL(actions, individualSettings, deviceBle);
-                case TypePrefixFw.MK:
+                case TypePrefixFw.MKWL:
                     return new ItemBleMainMKWL(actions, individualSettings, deviceBle);
-                case TypePrefixFw.LS_surface:
+                case TypePrefixFw.LSWL:
                     return new ItemBleMainLSWL(actions, individualSettings, deviceBle);
-                case TypePrefixFw.AM:
+                case TypePrefixFw.AMWL:
                     return new ItemBleMainAMWL(actions, individualSettings, deviceBle);
-                case TypePrefixFw.AR_guaranteed:
+                case TypePrefixFw.AGLS:
                     return new ItemBleMainAGLS(actions, individualSettings, deviceBle);
 
             }

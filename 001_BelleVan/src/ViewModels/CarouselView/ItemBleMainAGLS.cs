@@ -11,7 +11,7 @@ namespace BelleVan.ViewModels.CarouselView
     internal class ItemBleMainAGLS : ItemBleMain
     {
         internal ItemBleMainAGLS(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
-            : base(actions, TypePrefixFw.AR_guaranteed, individualSettings, deviceBle)
+            : base(actions, TypePrefixFw.AGLS, individualSettings, deviceBle)
         {
         }
     }

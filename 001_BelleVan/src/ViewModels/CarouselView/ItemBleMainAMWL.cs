@@ -12,7 +12,7 @@ namespace BelleVan.ViewModels.CarouselView
     internal class ItemBleMainAMWL : ItemBleMain
     {
         internal ItemBleMainAMWL(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
-            : base(actions, TypePrefixFw.AM, individualSettings, deviceBle)
+            : base(actions, TypePrefixFw.AMWL, individualSettings, deviceBle)
         {
         }
 

@@ -11,7 +11,7 @@ namespace BelleVan.ViewModels.CarouselView
     internal class ItemBleMainLSWL : ItemBleMain
     {
         internal ItemBleMainLSWL(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
-            : base(actions, TypePrefixFw.LS_surface, individualSettings, deviceBle)
+            : base(actions, TypePrefixFw.LSWL, individualSettings, deviceBle)
         {
         }
     }

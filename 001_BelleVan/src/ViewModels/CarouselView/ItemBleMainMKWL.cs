@@ -12,7 +12,7 @@ namespace BelleVan.ViewModels.CarouselView
     internal class ItemBleMainMKWL : ItemBleMain
     {
         internal ItemBleMainMKWL(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
-            : base(actions, TypePrefixFw.MK, individualSettings, deviceBle)
+            : base(actions, TypePrefixFw.MKWL, individualSettings, deviceBle)
         {
         }
 

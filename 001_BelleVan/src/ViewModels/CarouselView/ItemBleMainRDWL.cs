@@ -11,7 +11,7 @@ namespace BelleVan.ViewModels.CarouselView
     internal class ItemBleMainRDWL : ItemBleMain
     {
         internal ItemBleMainRDWL(IIBDActionsPage actions, IndividualSensorSettings individualSettings, BaseDeviceBle deviceBle)
-            : base(actions, TypePrefixFw.RD, individualSettings, deviceBle)
+            : base(actions, TypePrefixFw.RDWL, individualSettings, deviceBle)
         {
         }
     }

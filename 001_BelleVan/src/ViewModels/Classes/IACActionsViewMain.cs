@@ -1,5 +1,6 @@
 using JalroLio;
 using JalroLio.DevicesParam;
+using StateAutotareEnum = JalroLio.DevicesParam.StateAutotareEnum;
 
 namespace BelleVan.ViewModels.Classes
 {

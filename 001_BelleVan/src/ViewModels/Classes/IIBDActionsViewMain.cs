@@ -1,4 +1,3 @@
-using Java.Util.Streams;
 using SkiaSharp;
 using PrineraConsts;
 using static System.Net.WebRequestMethods;

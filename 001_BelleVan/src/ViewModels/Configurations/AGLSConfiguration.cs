@@ -1,6 +1,6 @@
 using BelleVan.Classes;
 using BelleVan.MyElements;
-using BelleVan.Resources;
+using Strings = BelleVan.Resources.Strings;
 using CommunityToolkit.Maui.Core;
 using JalroLio;
 using JalroLio.Devices;

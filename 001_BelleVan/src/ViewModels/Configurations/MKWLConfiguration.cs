@@ -49,7 +49,7 @@ namespace BelleVan.ViewModels.Configurations
 			// accelerometer and output cells only when the device reports an accelerometer. Older
 			// firmware gets only the legacy-mode cell. Update and ItemTapped repeat the same
 			// checks, so these three places must stay in sync.
-			if (individualSensorSettings.CheckFW(TypePrefixFw.LS, 114))
+			if (individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 114))
 			{
 				listConfigurationCellItem.Add(configurationCellAdvertisingBroadcastMode);
 
@@ -74,7 +74,7 @@ namespace BelleVan.ViewModels.Configurations
 			}
             // The PIN cell is shown only on firmware LS 118 and later, independently of the 114
             // branch.
-            if (individualSensorSettings.CheckFW(TypePrefixFw.LS, 118))
+            if (individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 118))
             {
                 listConfigurationCellItem.Add(new ConfigurationCell(AGResources.StringPRINERAMonitorSettings.ToUpper()));
                 listConfigurationCellItem.Add(configurationCellPin);
@@ -101,7 +101,7 @@ namespace BelleVan.ViewModels.Configurations
                 configurationCellDistributionInterval = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCellDistributionInterval, _deviceMarkerParam.SendIntervalToString());
                 configurationCellSignalPower = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCellSignalPower, _deviceMarkerParam.Power.ToString());
                 configurationCellGroupMarkers = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCellGroupMarkers, _deviceMarkerParam.GroupToString());
-                if (_individualSensorSettings.CheckFW(TypePrefixFw.LS, 114))
+                if (_individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 114))
                 {
                     configurationCellAdvertisingBroadcastMode = ConfigurationCell.UpdateValueCell(listConfigurationCellItem,
                         configurationCellAdvertisingBroadcastMode, 
@@ -119,7 +119,7 @@ namespace BelleVan.ViewModels.Configurations
                 {
                     configurationCellLegacyMode = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCellLegacyMode, _deviceMarkerParam.LegacyMode ? AGResources.StringYes : AGResources.StringNo);
                 }
-                if (_individualSensorSettings.CheckFW(TypePrefixFw.LS, 118))
+                if (_individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 118))
                 {
                     string str = _deviceMarkerParam.GetStringBtPin();
                     configurationCellPin = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCellPin, str.Length > 0 ? str : "----");
@@ -237,7 +237,7 @@ namespace BelleVan.ViewModels.Configurations
 					int MeasureMinValue; int MeasureMaxValue; string[] info;
 					// Firmware LS 114 and later accepts a 0..28800 range for the send interval.
 					// Older firmware allows only 1..20, with a single-line description.
-					if (_individualSensorSettings.CheckFW(TypePrefixFw.LS, 114))
+					if (_individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 114))
 					{
 						MeasureMinValue = 0; MeasureMaxValue = 28800; info = new string[]
                         {
@@ -435,7 +435,7 @@ namespace BelleVan.ViewModels.Configurations
 			return CreateItemTappedResult(listPage, entryPage, stepPage, subPage);
 		}
 		#endregion
-		internal override Classes.DeviceBaseParamForWrite Write()
+		internal override BelleVan.Classes.DeviceBaseParamForWrite Write()
         {
             if (_deviceMarkerParam != null)
             {
@@ -443,14 +443,14 @@ namespace BelleVan.ViewModels.Configurations
                 // lower one. Equal values are rejected, e.g. 90/90, as is 30/60. In that case an
                 // error message is returned instead of the parameters, so nothing is written.
                 if (_deviceMarkerParam.OutputMode == DeviceAngleOutputMode.InOutRange && _deviceMarkerParam.LevelUp <= _deviceMarkerParam.LevelDown) {
-                    return new Classes.DeviceBaseParamForWrite(string.Format("{0} {1}", AGResourcesTklb.StringIncorrectSettingsOutput, AGResourcesTkam.StringLowerThresholdMustNotExceedUpperThreshold));
+                    return new BelleVan.Classes.DeviceBaseParamForWrite(string.Format("{0} {1}", AGResourcesTklb.StringIncorrectSettingsOutput, AGResourcesTkam.StringLowerThresholdMustNotExceedUpperThreshold));
                 } else {
-                    return new Classes.DeviceBaseParamForWrite(_deviceMarkerParam);
+                    return new BelleVan.Classes.DeviceBaseParamForWrite(_deviceMarkerParam);
                 }
             }
 			// Without parameters loaded from the device there is nothing to write, so a
 			// message-only result is returned.
-			return new Classes.DeviceBaseParamForWrite("deviceMarkerParam NULL");
+			return new BelleVan.Classes.DeviceBaseParamForWrite("deviceMarkerParam NULL");
 		}
 
         #region OperationMode

@@ -1,12 +1,10 @@
 using System.Text;
 using BelleVan.Classes;
 using BelleVan.MyElements;
-using BelleVan.ViewModels.ObjectForMonitoring;
 using JalroLio;
 using JalroLio.Devices;
 using JalroLio.DevicesParam;
 using JalroLio.Events;
-using JalroLio.UART;
 using JalroLioPages;
 using PrineraConsts;
 
@@ -36,13 +34,13 @@ namespace BelleVan.ViewModels.Configurations
             listConfigurationCellItem.Add(new ConfigurationCellItem(Resources.Strings.AGResources.StringGeneralSettings.ToUpper()));
             // Firmware checks decide which cells exist for the life of this screen. Update and
             // Write test list membership or firmware again instead of assuming a cell is present.
-            if (individualSensorSettings.CheckFW(TypePrefixFw.prineraFw, CMD.READ_ADVERT_FLAG_V1_5_2))
+            if (individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, CMD.READ_ADVERT_FLAG_V1_5_2))
             {
                 listConfigurationCellItem.Add(configurationCellBtId);
             }
             listConfigurationCellItem.Add(configurationCellAddr);
             listConfigurationCellItem.Add(configurationCellBaudRate);
-            if (individualSensorSettings.CheckFW(TypePrefixFw.prineraFw, CMD.READ_MODE_AUTO_ISSUE_DATA_V1_5_0))
+            if (individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, CMD.READ_MODE_AUTO_ISSUE_DATA_V1_5_0))
             {
                 listConfigurationCellItem.Add(configurationCellAutomaticDataTransfer);
                 listConfigurationCellItem.Add(configurationCellAutoTransferInterval);
@@ -52,12 +50,12 @@ namespace BelleVan.ViewModels.Configurations
             listConfigurationCellItem.Add(configurationCellFormatIndications);
             // On firmware that has min/max levels, these two cells replace the older single range
             // cell. The else branch keeps the two sets from ever appearing together.
-            if (individualSensorSettings.CheckFW(TypePrefixFw.prineraFw, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5))
+            if (individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5))
             {
                 listConfigurationCellItem.Add(configurationCellMinLevel);
                 listConfigurationCellItem.Add(configurationCellMaxLevel);
             }
-            else if (individualSensorSettings.CheckFW(TypePrefixFw.prineraFw, CMD.READ_RANGE_OUT_V1_3_6))
+            else if (individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, CMD.READ_RANGE_OUT_V1_3_6))
             {
                 listConfigurationCellItem.Add(configurationCellRange);
             }
@@ -69,7 +67,7 @@ namespace BelleVan.ViewModels.Configurations
 
             // This uses the same firmware check as the min/max levels, so the monitor section and
             // the level cells always appear or disappear together.
-            if (individualSensorSettings.CheckFW(TypePrefixFw.prineraFw, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5))
+            if (individualSensorSettings.CheckFW(TypePrefixFw.PRINERA, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5))
             {
                 listConfigurationCellItem.Add(new ConfigurationCellItem(Resources.Strings.AGResources.StringPRINERAMonitorSettings.ToUpper()));
                 listConfigurationCellItem.Add(configurationCellPinEnabled);
@@ -153,7 +151,7 @@ namespace BelleVan.ViewModels.Configurations
                     NameCheck[] FormatModebus;
                     // Newer firmware uses the extended Modbus format table, while older firmware
                     // is offered only the basic list.
-                    if (_individualSensorSettings!.CheckFW(TypePrefixFw.prineraFw, CMD.WRITE_VISCOSITY_FILTR_V1_6_0))
+                    if (_individualSensorSettings!.CheckFW(TypePrefixFw.PRINERA, CMD.WRITE_VISCOSITY_FILTR_V1_6_0))
                     {
                         FormatModebus = g.ArrayFormatModbus_1_60;
                     }
@@ -723,7 +721,7 @@ namespace BelleVan.ViewModels.Configurations
                 {
                     return new DeviceBaseParamForWrite(Resources.Strings.AGResources.StringIncorretEmptyFullTankCalibration);
                 }
-                else if (_individualSensorSettings!.CheckFW(TypePrefixFw.prineraFw, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5) && deviceLlsParam.rangeOutEmpty == deviceLlsParam.rangeOutFull)
+                else if (_individualSensorSettings!.CheckFW(TypePrefixFw.PRINERA, CMD.READ_PINENABLE_MIN_MAX_LVL_WRITE_LOGS_BUZER_V1_5_5) && deviceLlsParam.rangeOutEmpty == deviceLlsParam.rangeOutFull)
                 {
                     return new DeviceBaseParamForWrite(Resources.Strings.AGResources.StringMaximumMinimumLevelsError);
                 }

@@ -322,14 +322,14 @@ namespace BelleVan.ViewModels.Configurations
         /// Returns the parameter object itself when available; otherwise a write item carrying an
         /// error text.
         /// </summary>
-        internal override Classes.DeviceBaseParamForWrite Write()
+        internal override BelleVan.Classes.DeviceBaseParamForWrite Write()
         {
             if (_deviceReceiverParam is not null)
             {
-                return new Classes.DeviceBaseParamForWrite((DeviceBaseParam)_deviceReceiverParam);
+                return new BelleVan.Classes.DeviceBaseParamForWrite((DeviceBaseParam)_deviceReceiverParam);
             }
 
-            return new Classes.DeviceBaseParamForWrite("deviceReceiverParam NULL");
+            return new BelleVan.Classes.DeviceBaseParamForWrite("deviceReceiverParam NULL");
         }
 
         /// <summary>

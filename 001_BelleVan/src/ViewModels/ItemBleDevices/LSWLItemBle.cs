@@ -36,7 +36,7 @@ class LSWLItemBle : LsItemBleBase
     /// </summary>
     internal LSWLItemBle()
     {
-        PrefixFw = TypePrefixFw.STANDARD;
+        PrefixFw = TypePrefixFw.LSWL;
         //Версия ПО
         listConfigurationCellItem.Add(configurationCellVrFw);
         listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));

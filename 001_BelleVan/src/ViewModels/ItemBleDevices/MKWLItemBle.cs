@@ -45,7 +45,7 @@ namespace BelleVan.ViewModels.ItemBleDevices
         /// </summary>
         internal MKWLItemBle()
         {
-            PrefixFw = TypePrefixFw.mkwl;
+            PrefixFw = TypePrefixFw.MKWL;
 
             listConfigurationCellItem.Add(configurationCellVrFw);                               //3
             listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));//2
@@ -100,7 +100,7 @@ namespace BelleVan.ViewModels.ItemBleDevices
                 // Firmware checked against 114 for the mkwl prefix decides two things together:
                 // whether accelerometer cells may appear at all and whether the advertising
                 // broadcast mode cell replaces the legacy mode cell.
-                if (individualSensorSettings.CheckFW(TypePrefixFw.mkwl, 114))//Прошивка та, которая поддерживает вкладку BLE и акселерометр
+                if (individualSensorSettings.CheckFW(TypePrefixFw.MKWL, 114))//Прошивка та, которая поддерживает вкладку BLE и акселерометр
                 {
                     DeviceFlagsBase? flags = individualSensorSettings.DeviceFlags;
 

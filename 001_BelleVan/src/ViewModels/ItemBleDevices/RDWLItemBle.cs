@@ -31,7 +31,7 @@ namespace BelleVan.ViewModels.ItemBleDevices
         /// </summary>
         internal RDWLItemBle()
         {
-            PrefixFw = TypePrefixFw.rdwl;
+            PrefixFw = TypePrefixFw.RDWL;
 
             listConfigurationCellItem.Add(configurationCellVrFw);
             listConfigurationCellItem.Add(new (string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
