@@ -147,7 +147,7 @@ internal class TareTableViewModel
 
     internal string UpdateLevelAdcFr()
     {
-        if (_typeValueTableTare == TypeValueTableTare.freq)
+        if (_typeValueTableTare == TypeValueTableTare.Frequency)
         {
             return OutFreq.ToString();
         }

@@ -48,7 +48,7 @@ namespace BelleVan.MyElements.ItemBleDevices
 					lTotalAmwlCount.Text = receverParam.TotalAmwlCount > 0 ? receverParam.TotalAmwlCount.ToString() : AGResources.StringNo;
 					switch (receverParam.MkwlSettings)
 					{
-						case ModeWorkReceiverWithMarkers.Any: lTotalMkwlCount.Text = AGResources.StringAny; break;
+						case ModeWorkReceiverWithMarkers.All: lTotalMkwlCount.Text = AGResources.StringAny; break;
 						// For example, a list of 5 markers reads "<List text> (5)".
 						case ModeWorkReceiverWithMarkers.List: lTotalMkwlCount.Text = string.Format("{0} ({1:d})", AGResources.StringList, receverParam.TotalMkwlCount); break;
 						// Any mode other than Any or List reads as "no".

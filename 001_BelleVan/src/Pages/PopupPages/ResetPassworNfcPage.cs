@@ -119,7 +119,7 @@ namespace BelleVan.Pages.PopupPages
         }
         private void ManagerNfcEvent_ResultResetPassword(object sender, PrineraConsts.ELoaderCmd e)
         {
-            if (e == PrineraConsts.ELoaderCmd.RCMD_OK)
+            if (e == PrineraConsts.ELoaderCmd.lcOk)
             {
                 // After a successful reset the stored password is replaced with the literal value,
                 // so later sessions for this serial use it from the saved settings.

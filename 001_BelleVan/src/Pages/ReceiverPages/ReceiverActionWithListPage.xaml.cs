@@ -176,9 +176,9 @@ namespace BelleVan.Pages.ReceiverPages
             DeviceItemsTableInReceiverResult resUp = e.DeviceItemsTableInReceiver;
             if (resUp != null)
             {
-                if (resUp.eLoaderCmd == TypeLoaderCmd.CMD_OK)
+                if (resUp.eLoaderCmd == PrineraConsts.ELoaderCmd.lcOk)
                 {
-                    if (resUp.TypeOperation == TypeOperationReceiverTable.ReadCount)
+                    if (resUp.TypeOperation == TypeOperationReceiverTable.ReadCountPoints)
                     {
                         // A new count restarts the block sequence from the beginning and drops any
                         // partly read list.
@@ -207,7 +207,7 @@ namespace BelleVan.Pages.ReceiverPages
                             ReadListSuccessfullyFromDevice();
                         }
                     }
-                    else if (resUp.TypeOperation == TypeOperationReceiverTable.ReadBlock)
+                    else if (resUp.TypeOperation == TypeOperationReceiverTable.ReadBlockPoints)
                     {
                         // A ReadBlock reply that arrives after a disconnect has cleared the array,
                         // or before any count was read, is ignored.

@@ -246,9 +246,9 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
         if (deviceItemsTableInReceiver != null)
         {
-            if (deviceItemsTableInReceiver.eLoaderCmd == ResultResponseLoader.DoneOk)
+            if (deviceItemsTableInReceiver.eLoaderCmd == ELoaderCmd.lcOk)
             {
-                if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadCount)
+                if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadCountAllPoints)
                 {
                     _listAllDevices.Clear();
                     // The list is cleared so a reconnect does not append to an older read. Points
@@ -268,7 +268,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                         UpdateChildPageLoading(false);
                     }
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadPoints)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadAllBlockPoints)
                 {
                     var arrayRead = deviceItemsTableInReceiver.Points;
                     // An empty reply ends the paged read even when fewer than the total count
@@ -300,13 +300,13 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                         UpdateChildPageLoading(false);
                     }
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ClearTable)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WriteClearPoints)
                 {
                     // Clearing the table is the last step of a write when the marker list is
                     // empty, so the configuration is read back right away.
                     ReadConfigAfterWrite();
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WritePoints)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WriteBlockPoints)
                 {
                     // Each WritePoints completion sends the next piece from the snapshot until it
                     // is empty; only then is the configuration read back, so the page refreshes
@@ -424,9 +424,9 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                             break;
 
                         case ConfigurationCellType.ItemEntryEditPage:
-                            // The hold time can be edited only in the Mkzl working mode; in other
+                            // The hold time can be edited only in the "any marker" (All) mode; in other
                             // modes only an alert is shown.
-                            if (_deviceReceiverParam.MkwlSettings == ModeWorkReceiverWithMarkers.Mkzl)
+                            if (_deviceReceiverParam.MkwlSettings == ModeWorkReceiverWithMarkers.All)
                             {
                                 editEntryPage = new();
                                 editEntryPage.changeEntryItem = (string newTag) =>

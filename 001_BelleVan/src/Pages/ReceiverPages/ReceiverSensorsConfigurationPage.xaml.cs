@@ -147,13 +147,13 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
     var deviceItemsTable = e.DeviceItemsTableInReceiver;
     if (deviceItemsTable != null)
     {
-      if (deviceItemsTable.eLoaderCmd == LoaderCmd.OK)
+      if (deviceItemsTable.eLoaderCmd == ELoaderCmd.lcOk)
       {
-        if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.EWrite)
+        if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.WriteClearPoints)
         {
           ReadConfigAfterWrite();
         }
-        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.EWritePiece)
+        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.WriteBlockPoints)
         {
           // Each completed piece write sends the next piece while items remain. It relies on
           // GetPieceToWrite taking items out of _witeItemsInReceiver, otherwise this would never
@@ -167,7 +167,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
             ReadConfigAfterWrite();
           }
         }
-        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.ERedCountPoints)
+        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.ReadCountAllPoints)
         {
           _listAllDevices.Clear();
           _totalCount = deviceItemsTable.CountPoints;
@@ -187,7 +187,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
             CheckCurrentListInSettings();
           }
         } 
-        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.ERedPointPiece)
+        else if (deviceItemsTable.TypeOperation == TypeOperationReceiverTable.ReadAllBlockPoints)
         {
           var listAllDevices = deviceItemsTable.Points;
           if (listAllDevices != null && listAllDevices.Length > 0)

@@ -213,9 +213,9 @@ public partial class ActionTareTablePage : BaseContentPage
         if (_isConnect)
         {
             TareTableDeviceResult tareTableDevice = e.TareTableDevice;
-            if (tareTableDevice.eLoaderCmd == TypeLoaderCmd.AgOK)
+            if (tareTableDevice.eLoaderCmd == PrineraConsts.ELoaderCmd.lcOk)
             {
-                if (tareTableDevice.TypeOperation == TypeOperationTareTableDevice.Count)
+                if (tareTableDevice.TypeOperation == TypeOperationTareTableDevice.ReadCountPoints)
                 {
                     // A Count reply starts the chunked read at point 0. The array is sized to the
                     // reported count before the first Read reply arrives, and each Read reply then
@@ -223,7 +223,7 @@ public partial class ActionTareTablePage : BaseContentPage
                     _tareTableConnectHandler?.ReadTareTableDevice(0);
                     readTareTable = new TarePoint[tareTableDevice.countPoint];
                 }
-                else if (tareTableDevice.TypeOperation == TypeOperationTareTableDevice.Read)
+                else if (tareTableDevice.TypeOperation == TypeOperationTareTableDevice.ReadBlockPoints)
                 {
                     // Each chunk is copied at the start position the device reports. Reading
                     // continues from the end of that chunk until the copied points reach the
@@ -478,7 +478,7 @@ public partial class ActionTareTablePage : BaseContentPage
                 // The value kind comes from the file name. Names containing "_frq" in any case are
                 // read as frequency, and all others as ADC, which matches the suffix that
                 // GetNameFile writes.
-                TypeValueTableTare typeValue = Path.GetFileName(fullFilePath).ToLower().Contains("_frq") ? TypeValueTableTare.Hz : TypeValueTableTare.Adc;
+                TypeValueTableTare typeValue = Path.GetFileName(fullFilePath).ToLower().Contains("_frq") ? TypeValueTableTare.Frequency : TypeValueTableTare.ADC;
                 // CRLF is normalised to LF before splitting, so files with either line ending give
                 // the same lines.
                 string[] lines = File.ReadAllText(fullFilePath).Replace(NEW_LINE, "\n").Split('\n');
@@ -496,7 +496,7 @@ public partial class ActionTareTablePage : BaseContentPage
                         // 0, whatever numbering the file itself used.
                         tarePoint.number = (byte)(array.Count);
                         tarePoint.litrs = float.Parse(items[0]);
-                        if (typeValue == TypeValueTableTare.Hz)
+                        if (typeValue == TypeValueTableTare.Frequency)
                         {
                             tarePoint.freq = ushort.Parse(items[1]);
                         }
@@ -525,7 +525,7 @@ public partial class ActionTareTablePage : BaseContentPage
         TypeValueTableTare type = writeTareTable[0].typeValueTableTare;
         // The name is the date in yyyy.MM.dd format, an underscore, the device name and the kind
         // suffix.
-        return DateTime.Now.ToString("yyyy.MM.dd") + "_" + _deviceBle.NameLLS + (type == TypeValueTableTare.Adc ? "_ADC.txt" : "_FRQ.txt");
+        return DateTime.Now.ToString("yyyy.MM.dd") + "_" + _deviceBle.NameLLS + (type == TypeValueTableTare.ADC ? "_ADC.txt" : "_FRQ.txt");
     }
 
     void StartReadFromDevice()

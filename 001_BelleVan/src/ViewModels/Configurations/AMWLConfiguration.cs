@@ -547,13 +547,13 @@ internal class AMWLConfiguration : LsConfigurationBase
         // reopened after a change shows the new state.
         configurationCellActiveStateOutput = new ConfigurationCellItem(configurationCellActiveStateOutput, AGResourcesTkam.StringActiveStateOutput, getActiveStateOutput().ToString());
         // With no mode selected, only the active state can be edited.
-        if (outputMode == DeviceAngleOutputMode.None)
+        if (outputMode == DeviceAngleOutputMode.NotUse)
         {
             listConfigurationCellItem.Add(configurationCellActiveStateOutput);
         }
 
         // The window and both hysteresis modes use two thresholds, each 0..180.
-        if (outputMode == DeviceAngleOutputMode.DipperWindow)
+        if (outputMode == DeviceAngleOutputMode.OutRange)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringOutRangeUpperThresholdDesc,
@@ -576,7 +576,7 @@ internal class AMWLConfiguration : LsConfigurationBase
             listConfigurationCellItem.Add(configurationCellActiveStateOutput);
         }
 
-        if (outputMode == DeviceAngleOutputMode.HysteresisС)
+        if (outputMode == DeviceAngleOutputMode.Hysteresis1)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringHysteresisUpperThresholdDesc,
@@ -599,7 +599,7 @@ internal class AMWLConfiguration : LsConfigurationBase
             listConfigurationCellItem.Add(configurationCellActiveStateOutput);
         }
 
-        if (outputMode == DeviceAngleOutputMode.HysteresisC1)
+        if (outputMode == DeviceAngleOutputMode.Hysteresis2)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringHysteresisUpperThresholdDesc,
@@ -623,7 +623,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
         // The periodic cycle uses one threshold, 0..180, plus on and off delays. A MaxLength of 5
         // fits the largest delay, 65535.
-        if (outputMode == DeviceAngleOutputMode.PeriodicCycle)
+        if (outputMode == DeviceAngleOutputMode.Dipper)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringThresholdDesc,
@@ -657,7 +657,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
         // Pulse mode has a single threshold and only the begin delay, which is labelled as a plain
         // delay.
-        if (outputMode == DeviceAngleOutputMode.Pulse)
+        if (outputMode == DeviceAngleOutputMode.Blade)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringThresholdDesc,
@@ -682,7 +682,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
         // In this mode the threshold row is labelled as a percentage. The stored value is checked
         // at save time against 0..999 by CheckDeviceAngleParam.
-        if (outputMode == DeviceAngleOutputMode.ConstantlyVibration)
+        if (outputMode == DeviceAngleOutputMode.Vibration)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringVibrationThresholdDesc,
@@ -706,7 +706,7 @@ internal class AMWLConfiguration : LsConfigurationBase
         }
 
         // Temperature thresholds are limited to -40..85.
-        if (outputMode == DeviceAngleOutputMode.Temperature)
+        if (outputMode == DeviceAngleOutputMode.Temper)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringUpperTemperatureThreshold,
@@ -731,7 +731,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
         // Roll and pitch thresholds are limited to 0..90. A MaxLength of 2 matches that limit, so
         // "90" fits and a minus sign would leave room for only one digit.
-        if (outputMode == DeviceAngleOutputMode.RollSensor)
+        if (outputMode == DeviceAngleOutputMode.Roll)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringRollThresholdDesc,
@@ -747,7 +747,7 @@ internal class AMWLConfiguration : LsConfigurationBase
             listConfigurationCellItem.Add(configurationCellActiveStateOutput);
         }
 
-        if (outputMode == DeviceAngleOutputMode.PitchSensor)
+        if (outputMode == DeviceAngleOutputMode.Tangage)
         {
             paramLevelUp.LabelBottom = new string[] {
                 AGResourcesTkam.StringTangageThresholdDesc,
@@ -935,9 +935,9 @@ internal class AMWLConfiguration : LsConfigurationBase
 
         switch (outputMode)
         {
-            case DeviceAngleOutputMode.DipperWindow:
-            case DeviceAngleOutputMode.HysteresisС:
-            case DeviceAngleOutputMode.HysteresisC1:
+            case DeviceAngleOutputMode.OutRange:
+            case DeviceAngleOutputMode.Hysteresis1:
+            case DeviceAngleOutputMode.Hysteresis2:
                 levelUp = GetLevelUp(numderOutput);
                 levelDown = GetLevelDown(numderOutput);
                 // Order is checked before range, so equal or inverted thresholds are always
@@ -956,7 +956,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 }
                 break;
 
-            case DeviceAngleOutputMode.PeriodicCycle:
+            case DeviceAngleOutputMode.Dipper:
                 levelUp = GetLevelUp(numderOutput);
                 delayBegin = GetDelayBegin(numderOutput);
                 delayEnd = GetDelayEnd(numderOutput);
@@ -967,7 +967,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 }
                 break;
 
-            case DeviceAngleOutputMode.Pulse:
+            case DeviceAngleOutputMode.Blade:
                 levelUp = GetLevelUp(numderOutput);
                 delayBegin = GetDelayBegin(numderOutput);
                 if (!ValidateLevel0to180(levelUp) || !ValidateDelay0to65535(delayBegin))
@@ -977,7 +977,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 }
                 break;
 
-            case DeviceAngleOutputMode.ConstantlyVibration:
+            case DeviceAngleOutputMode.Vibration:
                 levelUp = GetLevelUp(numderOutput);
                 delayBegin = GetDelayBegin(numderOutput);
                 // This mode allows a threshold of 0..999, unlike the 0..180 limit of the other
@@ -989,7 +989,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 }
                 break;
 
-            case DeviceAngleOutputMode.Temperature:
+            case DeviceAngleOutputMode.Temper:
                 levelUp = GetLevelUp(numderOutput);
                 levelDown = GetLevelDown(numderOutput);
                 // Same order rule as the angle modes. For example, up 30 and down -5 passes, while
@@ -1006,8 +1006,8 @@ internal class AMWLConfiguration : LsConfigurationBase
                 }
                 break;
 
-            case DeviceAngleOutputMode.RollSensor:
-            case DeviceAngleOutputMode.PitchSensor:
+            case DeviceAngleOutputMode.Roll:
+            case DeviceAngleOutputMode.Tangage:
                 levelUp = GetLevelUp(numderOutput);
                 if (!ValidateLevel0to90(levelUp))
                 {

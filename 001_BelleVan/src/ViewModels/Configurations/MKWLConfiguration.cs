@@ -442,7 +442,7 @@ namespace BelleVan.ViewModels.Configurations
                 // In InOutRange output mode the upper threshold must be strictly greater than the
                 // lower one. Equal values are rejected, e.g. 90/90, as is 30/60. In that case an
                 // error message is returned instead of the parameters, so nothing is written.
-                if (_deviceMarkerParam.OutputMode == DeviceAngleOutputMode.InOutRange && _deviceMarkerParam.LevelUp <= _deviceMarkerParam.LevelDown) {
+                if (_deviceMarkerParam.OutputMode == DeviceAngleOutputMode.OutRange && _deviceMarkerParam.LevelUp <= _deviceMarkerParam.LevelDown) {
                     return new BelleVan.Classes.DeviceBaseParamForWrite(string.Format("{0} {1}", AGResourcesTklb.StringIncorrectSettingsOutput, AGResourcesTkam.StringLowerThresholdMustNotExceedUpperThreshold));
                 } else {
                     return new BelleVan.Classes.DeviceBaseParamForWrite(_deviceMarkerParam);
@@ -593,7 +593,7 @@ namespace BelleVan.ViewModels.Configurations
 			// Directly mode shows only the active output state. Every other mode also shows the
 			// thresholds and the out-of-range interval, which are refreshed from the parameter
 			// here.
-			if (outputMode == DeviceAngleOutputMode.Directly)
+			if (outputMode == DeviceAngleOutputMode.NotUse)
 			{
 				listConfiguartion.Add(configurationCellActiveStateOutput);
 			}
