@@ -4,6 +4,8 @@ namespace JalroLioPages;
 
 public class ConfigurationCellItem
 {
+    /// <summary>bUpdate of a cell that writes no parameter.</summary>
+    public const byte EMPTY_PREFIX = 0;
     public byte bUpdate = 0;
     public ConfigurationCellType configurationCellType = ConfigurationCellType.HANDLE;
 

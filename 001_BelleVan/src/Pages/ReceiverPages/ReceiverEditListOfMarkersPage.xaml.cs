@@ -19,10 +19,10 @@ public partial class ReceiverEditListOfMarkersPage : BaseContentPage
     public ObservableCollection<ReceiverEditListCellItem> listDevices { get; set; } = new ObservableCollection<ReceiverEditListCellItem>();
 
     ConfigurationCellItem _configurationCellTimeActiveState = new ConfigurationCellItem(AGResourcesTkrd.StringTimeActiveState, 
-        "-", 0, ConfigurationCellType.ConfigTimeActiveState);
+        "-", 0, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
 
     ConfigurationCellItem _configurationCellActivatingOutput = new ConfigurationCellItem(AGResourcesTkrd.StringActiveOutput,
-        "-", 0, ConfigurationCellType.ConfigActivatingOutput);
+        "-", 0, ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL);
 
     private List<MarkerItemInReceiver> _editItems = new List<MarkerItemInReceiver>();
 
@@ -60,7 +60,7 @@ public partial class ReceiverEditListOfMarkersPage : BaseContentPage
 
                         switch (configurationCell.configurationCellType)
                         {
-                            case ConfigurationCellType.ConfigTimeActiveState:
+                            case ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL:
                                 eePage = new EditEntryPage();
                                 eePage.changeEntryItem = delegate (string newTag)
                                 {
@@ -89,7 +89,7 @@ public partial class ReceiverEditListOfMarkersPage : BaseContentPage
                                 eePage.Init(timeActive.ToString(), Microsoft.Maui.Keyboard.Numeric, cTextPlaceholderColor, string.Empty, 
                                     configurationCell.NameCell, null, string.Empty, additionalDescription);
                                 break;
-                            case ConfigurationCellType.ConfigActivatingOutput:
+                            case ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL:
                                 eCheckListPage = new EditCheckListPage();
                                 eCheckListPage.InitYesNo(activ, configurationCell.NameCell, AGResourcesTkrd.StringActiveOutputInfo);
                                 eCheckListPage.changeCheckItem = delegate (NameCheck nameCheck)

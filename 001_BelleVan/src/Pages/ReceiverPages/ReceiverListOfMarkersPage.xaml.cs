@@ -18,8 +18,8 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
     /// both this list and listDevices, which is the copy bound to the ListView.
     /// </summary>
     private List<MarkerItemInReceiver> _itemsInReceiver = [];
-    private ConfigurationCellItem _configurationCellTimeActiveState = new(resRD.StringTimeActiveState, "0", 0, ConfigurationCellType.CELL_MARKER_TIME_ACTIVE_STATE);
-    private ConfigurationCellItem _configurationCellActivatingOutput = new(resRD.StringActiveOutput, "0", 0, ConfigurationCellType.CELL_MARKER_ACTIVATING_OUTPUT);
+    private ConfigurationCellItem _configurationCellTimeActiveState = new(resRD.StringTimeActiveState, "0", 0, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
+    private ConfigurationCellItem _configurationCellActivatingOutput = new(resRD.StringActiveOutput, "0", 0, ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL);
     
     public ReceiverListOfMarkersPage()
     {
@@ -322,7 +322,7 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
                 
                 switch (configurationCell.configurationCellType)
                 {
-                    case ConfigurationCellType.CELL_MARKER_TIME_ACTIVE_STATE:
+                    case ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL:
                         {
                             editEntryPage = new EditEntryPage();
                             editEntryPage.changeEntryItem = newTag =>
@@ -357,7 +357,7 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
                         }
                         break;
                     
-                    case ConfigurationCellType.CELL_MARKER_ACTIVATING_OUTPUT:
+                    case ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL:
                         {
                             editCheckListPage = new EditCheckListPage();
                             editCheckListPage.InitYesNo(markerItemInReceiver.ActivatingOutput, configurationCell.NameCell, resRD.StringActiveOutputInfo);

@@ -17,13 +17,13 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
     private List<DeviceItemInReceiver> _listAllDevices;
 
     private ConfigurationCellItem _configurationCellCountAddr = new(AGResourcesTkrd.StringNumberOfAddresses,
-        "1", 0, ConfigurationCellType.NumberOfCellAddresses);
+        "1", 0, ConfigurationCellType.PARAM_RD_COUNT_ADDR_SENSOR);
 
     private ConfigurationCellItem _configurationCellAddr = new(AGResources.StringNetworkAddress, "0",
-        0, ConfigurationCellType.IntegerEntry);
+        0, ConfigurationCellType.PARAM_ADDRESS_LLS);
 
     private ConfigurationCellItem _configurationCellPin = new(AGResources.StringPIN, "0",
-        0, ConfigurationCellType.PinEntry);
+        0, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
 
     public ReceiverListOfSensorsPage()
@@ -301,7 +301,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                     BaseEditPage? newEditPage = null;
                     switch (configurationCell.configurationCellType)
                     {
-                        case ConfigurationCellType.IntegerEntry:
+                        case ConfigurationCellType.PARAM_ADDRESS_LLS:
                             {
                                 var editStepperPage = new EditStepperPage();
                                 newEditPage = editStepperPage;
@@ -333,7 +333,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                                 };
                                 break;
                             }
-                        case ConfigurationCellType.PinEntry:
+                        case ConfigurationCellType.PARAM_PIN_BT_PIN:
                             {
                                 var editEntryPage = new EditEntryPage();
                                 newEditPage = editEntryPage;
@@ -366,7 +366,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                                     string.Empty, false, 4, canCheckEmpty: true);
                                 break;
                             }
-                        case ConfigurationCellType.NumberOfCellAddresses:
+                        case ConfigurationCellType.PARAM_RD_COUNT_ADDR_SENSOR:
                             {
                                 var editStepperPage = new EditStepperPage();
                                 newEditPage = editStepperPage;

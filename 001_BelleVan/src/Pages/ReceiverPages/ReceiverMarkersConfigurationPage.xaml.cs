@@ -21,10 +21,10 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
     private List<MarkerItemInReceiver> _itemsInReceiver = new();
     private List<MarkerItemInReceiver> _witeItemsInReceiver = new();
 
-    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.ItemCheckBoxesEditPage);
-    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.ItemStepperEditPage);
-    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)), string.Empty, 0, ConfigurationCellType.ItemEditPage);
-    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.ItemEntryEditPage);
+    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.PARAM_RD_MKWL_SETTINGS);
+    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL);
+    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)), string.Empty, 0, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
+    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
 
     public ReceiverMarkersConfigurationPage() : base()
     {
@@ -370,7 +370,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
                     switch (configurationCell.configurationCellType)
                     {
-                        case ConfigurationCellType.ItemStepperEditPage:
+                        case ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL:
                             editStepperPage = new();
 
                             arrayInfo = [AGResourcesTkrd.StringAddressMarkersInfoLine0, AGResourcesTkrd.StringAddressMarkersInfoLine1];
@@ -404,13 +404,13 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
                             break;
 
-                        case ConfigurationCellType.ItemEditPage:
+                        case ConfigurationCellType.PARAM_RD_LIST_SENSORS:
                             var receiverListOfMarkersPage = new ReceiverListOfMarkersPage();
                             receiverListOfMarkersPage.Init(_deviceBle, _individualSensorSettings);
                             _childPage = receiverListOfMarkersPage;
                             break;
 
-                        case ConfigurationCellType.ItemCheckBoxesEditPage:
+                        case ConfigurationCellType.PARAM_RD_MKWL_SETTINGS:
                             editCheckListPage = new();
                             editCheckListPage.Init(PRINERAStringConst.ArrayModeMkwlSettings, (int)_deviceReceiverParam.MkwlSettings, configurationCell.NameCell, AGResourcesTkrd.StringWorkWithMarkersInfo);
                             editCheckListPage.changeCheckItem = (nameCheck) =>
@@ -423,7 +423,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                             };
                             break;
 
-                        case ConfigurationCellType.ItemEntryEditPage:
+                        case ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL:
                             // The hold time can be edited only in the "any marker" (All) mode; in other
                             // modes only an alert is shown.
                             if (_deviceReceiverParam.MkwlSettings == ModeWorkReceiverWithMarkers.All)

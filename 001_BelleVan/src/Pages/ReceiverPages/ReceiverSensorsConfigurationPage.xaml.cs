@@ -23,7 +23,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
   List<DeviceItemInReceiver> _witeItemsInReceiver = new();
   List<DeviceItemInReceiver> _itemsInReceiver = new();
 
-  ConfigurationCellItem _configurationCellList = new ConfigurationCellItem(BelleVan.Resources.Strings.AGResources.StringList, string.Empty, 0, ConfigurationCellType.LIST_OF_SENSORS);
+  ConfigurationCellItem _configurationCellList = new ConfigurationCellItem(BelleVan.Resources.Strings.AGResources.StringList, string.Empty, 0, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
 
   public ReceiverSensorsConfigurationPage()
 	{
@@ -281,7 +281,7 @@ public partial class ReceiverSensorsConfigurationPage : ReceiverBaseConfiguratio
 
     if (e.Item is ConfigurationCellItem configurationCell)
     {
-      if (configurationCell.configurationCellType == ConfigurationCellType.LIST_OF_SENSORS)
+      if (configurationCell.configurationCellType == ConfigurationCellType.PARAM_RD_LIST_SENSORS)
       {
         NavigationPushAsync<ReceiverListOfSensorsPage>(senderPage =>
         {

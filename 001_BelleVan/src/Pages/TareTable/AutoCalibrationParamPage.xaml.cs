@@ -18,20 +18,20 @@ public partial class AutoCalibrationParamPage : BaseContentPage
     /// Every row starts at "0" until Init copies the stored parameters into it.
     /// </summary>
     ConfigurationCellItem configurationCellCapacityTareTank = new ConfigurationCellItem(AGResources.StringVolumeCalibratedTank,
-        "0", 0, ConfigurationCellType.CapacityTareTank);
+        "0", 0, ConfigurationCellType.PARAM_AT_CAPACITY_TARE_TANK);
     ConfigurationCellItem configurationCellNumberCalibrationPoints = new ConfigurationCellItem(AGResources.StringNumberCalibrationPoints,
-        "0", 0, ConfigurationCellType.NumberCalibrationPoints);
+        "0", 0, ConfigurationCellType.PARAM_AT_NUMBER_CALIBRATION_POINTS);
     ConfigurationCellItem configurationCellAdmissibleDeviationAdc = new ConfigurationCellItem(AGResources.StringAcceptableDeviation,
-        "0", 0, ConfigurationCellType.AdmissibleDeviationAdc);
+        "0", 0, ConfigurationCellType.PARAM_AT_ADMISSIBLE_DEVIATION_ADC);
     ConfigurationCellItem configurationCellMeasurementPeriod = new ConfigurationCellItem(AGResources.StringPeriodFuelLevelMeasuring,
-        "0", 0, ConfigurationCellType.MeasurementPeriod);
+        "0", 0, ConfigurationCellType.PARAM_AT_MEASUREMENT_PERIOD);
     ConfigurationCellItem configurationCellVolumeTankPumping = new ConfigurationCellItem(AGResources.StringStorageTankVolume,
-        "0", 0, ConfigurationCellType.VolumeTankPumping);
+        "0", 0, ConfigurationCellType.PARAM_AT_VOLUME_TANK_PUMPING);
     ConfigurationCellItem configurationCellParamVZO = new ConfigurationCellItem(AGResources.StringFlowmeterSettings,
-        "0", 0, ConfigurationCellType.ParamVZO);
+        "0", 0, ConfigurationCellType.PARAM_AT_PARAM_VZO);
 
     ConfigurationCellItem configurationCellValuesForAutoSubstitution
-        = new ConfigurationCellItem(AGResources.StringSelectValueAutoFill, string.Empty, 0, ConfigurationCellType.ValuesForAutoSubstitution);
+        = new ConfigurationCellItem(AGResources.StringSelectValueAutoFill, string.Empty, 0, ConfigurationCellType.PARAM_MT_VALUES_FOR_AUTO_SUBSTITUTION);
 
     AutoTareParam autoTareParam = new AutoTareParam();
 
@@ -92,7 +92,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
 
             switch (configurationCell.configurationCellType)
             {
-                case ConfigurationCellType.CapacityTareTank:
+                case ConfigurationCellType.PARAM_AT_CAPACITY_TARE_TANK:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = (string newTag) =>
                     {
@@ -120,7 +120,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                         configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 5, null, true);
                     break;
 
-                case ConfigurationCellType.NumberCalibrationPoints:
+                case ConfigurationCellType.PARAM_AT_NUMBER_CALIBRATION_POINTS:
                     editStepperPage = new();
                     // The stepper limits the number of points to 1..50, so the callback needs no
                     // range check of its own. The same holds for the period (1..60) and the
@@ -135,7 +135,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                     };
                     break;
 
-                case ConfigurationCellType.MeasurementPeriod:
+                case ConfigurationCellType.PARAM_AT_MEASUREMENT_PERIOD:
                     editStepperPage = new();
                     editStepperPage.Init((int)autoTareParam.timeout, configurationCell.NameCell, 1, 60, string.Empty, showPlusMinus: true);
                     editStepperPage.changeStepperItem = (int newTag) =>
@@ -146,7 +146,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                     };
                     break;
 
-                case ConfigurationCellType.VolumeTankPumping:
+                case ConfigurationCellType.PARAM_AT_VOLUME_TANK_PUMPING:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = (string newTag) =>
                     {
@@ -174,7 +174,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                         configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 5, null, true);
                     break;
 
-                case ConfigurationCellType.ParamVZO:
+                case ConfigurationCellType.PARAM_AT_PARAM_VZO:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = (string newTag) =>
                     {
@@ -202,7 +202,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                         configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 6, null, true);
                     break;
 
-                case ConfigurationCellType.ValuesForAutoSubstitution:
+                case ConfigurationCellType.PARAM_MT_VALUES_FOR_AUTO_SUBSTITUTION:
                     editCheckListPage = new();
                     editCheckListPage.Init(JalroLio.PRINERAStringConst.ArrayValueTableTare, (int)autoTareParam.typeValueTableTare,
                         configurationCell.NameCell, string.Empty);
@@ -217,7 +217,7 @@ public partial class AutoCalibrationParamPage : BaseContentPage
                     };
                     break;
 
-                case ConfigurationCellType.AdmissibleDeviationAdc:
+                case ConfigurationCellType.PARAM_AT_ADMISSIBLE_DEVIATION_ADC:
                     editStepperPage = new();
                     editStepperPage.Init((int)autoTareParam.diviation, configurationCell.NameCell, 1, 20, string.Empty, showPlusMinus: true);
                     editStepperPage.changeStepperItem = (int newTag) =>

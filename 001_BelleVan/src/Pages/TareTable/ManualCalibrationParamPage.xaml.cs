@@ -17,11 +17,11 @@ namespace BelleVan.Pages.TareTable
     {
         public ObservableCollection<ConfigurationCellItem> listConfigurationCellItem {get; set;}
 
-        ConfigurationCellItem configurationCellAutosubstitution = new ConfigurationCellItem(AGResources.StringAutoFillValues, string.Empty, 0, ConfigurationCellType.checkYesNo);
-        ConfigurationCellItem configurationCellStepLiters = new ConfigurationCellItem(AGResources.StringCalibrationStep, string.Empty, 0, ConfigurationCellType.numeric);
-        ConfigurationCellItem configurationCellTimeFix = new ConfigurationCellItem(AGResources.StringDelayBeforeAutoFill, string.Empty, 0, ConfigurationCellType.time);
-        ConfigurationCellItem configurationCellValuesForAutoSubstitution = new ConfigurationCellItem(AGResources.StringSelectValueAutoFill, string.Empty, 0, ConfigurationCellType.checkСhoice);
-        ConfigurationCellItem configurationCellItemDeviation = new ConfigurationCellItem(AGResources.StringAcceptableDeviation, string.Empty, 0, ConfigurationCellType.deviation);
+        ConfigurationCellItem configurationCellAutosubstitution = new ConfigurationCellItem(AGResources.StringAutoFillValues, string.Empty, 0, ConfigurationCellType.PARAM_MT_AUTOSUBSTITUTION_TARE);
+        ConfigurationCellItem configurationCellStepLiters = new ConfigurationCellItem(AGResources.StringCalibrationStep, string.Empty, 0, ConfigurationCellType.PARAM_MT_STEP_TARE_LITERS);
+        ConfigurationCellItem configurationCellTimeFix = new ConfigurationCellItem(AGResources.StringDelayBeforeAutoFill, string.Empty, 0, ConfigurationCellType.PARAM_MT_TIME_FIX);
+        ConfigurationCellItem configurationCellValuesForAutoSubstitution = new ConfigurationCellItem(AGResources.StringSelectValueAutoFill, string.Empty, 0, ConfigurationCellType.PARAM_MT_VALUES_FOR_AUTO_SUBSTITUTION);
+        ConfigurationCellItem configurationCellItemDeviation = new ConfigurationCellItem(AGResources.StringAcceptableDeviation, string.Empty, 0, ConfigurationCellType.PARAM_MT_DEVIATION);
  
         ManualTareParam manualTareParam = new ManualTareParam();
 
@@ -82,7 +82,7 @@ namespace BelleVan.Pages.TareTable
                 EditStepperPage editStepperPage  = null;
                 switch (configurationCell.configurationCellType)
                 {
-                    case ConfigurationCellType.checkСhoice:
+                    case ConfigurationCellType.PARAM_MT_VALUES_FOR_AUTO_SUBSTITUTION:
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(
                                         PRINERAStringConst.ArrayValueTableTare, (int)manualTareParam.typeValueTableTare,                                        
@@ -102,7 +102,7 @@ namespace BelleVan.Pages.TareTable
                             return;
                         });
                         break;
-                    case ConfigurationCellType.checkYesNo:
+                    case ConfigurationCellType.PARAM_MT_AUTOSUBSTITUTION_TARE:
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.InitYesNo(manualTareParam.IsAutoSubstitution ,configurationCell.NameCell, string.Empty);
 
@@ -114,7 +114,7 @@ namespace BelleVan.Pages.TareTable
                             return;
                         });
                         break;
-                    case ConfigurationCellType.numeric:
+                    case ConfigurationCellType.PARAM_MT_STEP_TARE_LITERS:
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((string newTag) =>
                             {
@@ -145,7 +145,7 @@ namespace BelleVan.Pages.TareTable
                             // entry saves the same value again.
                             editEntryPage.Init(manualTareParam.StepTareLits.ToString(), Keyboard.Numeric, color,  string.Empty, configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 5, null, true);
                         break;
-                    case ConfigurationCellType.time:
+                    case ConfigurationCellType.PARAM_MT_TIME_FIX:
                         editStepperPage = new EditStepperPage();
                         // The delay is limited by the stepper to 0..60. Unlike the step entry, the
                         // callback does no range check of its own.
@@ -157,7 +157,7 @@ namespace BelleVan.Pages.TareTable
                             SettingsClass.SaveManualTareParam(manualTareParam);
                         });
                         break;
-                    case ConfigurationCellType.deviation:
+                    case ConfigurationCellType.PARAM_MT_DEVIATION:
                         editStepperPage = new EditStepperPage();
                         // The deviation range is 1..20, so zero deviation cannot be chosen here.
                         editStepperPage.Init(manualTareParam.deviation, configurationCell.NameCell, 1, 20, string.Empty);

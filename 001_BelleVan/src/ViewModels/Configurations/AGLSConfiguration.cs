@@ -24,27 +24,27 @@ namespace BelleVan.ViewModels.Configurations
         /// when they fire, so they act on whatever object Update stored last.
         /// </summary>
         DeviceLlsParam? deviceLlsParam;
-        ConfigurationCellItem configurationCellFullTank = new(Strings.AGResources.StringFullTank, "0", RegLS.FullTank, ConfigurationCellType.TableFullTank);
-        ConfigurationCellItem configurationCellEmptyTank = new(Strings.AGResources.StringEmptyTank, "0", RegLS.EmptyTank, ConfigurationCellType.TableEmptyTank);
-        ConfigurationCellItem configurationCellAddr = new(Strings.AGResources.StringNetworkAddress, "0", RegLS.Addr, ConfigurationCellType.Addr);
-        ConfigurationCellItem configurationCellBaudRate = new(Strings.AGResources.StringBaudRate, "0", RegLS.BaudModbus, ConfigurationCellType.BaudRate);
-        ConfigurationCellItem configurationCellProtocol = new(Strings.AGResources.StringFormatModbus, "0", RegLS.ProtocolSettings, ConfigurationCellType.Protocol);
-        ConfigurationCellItem configurationCellAveragingMethod = new(Strings.AGResources.StringAveragingMethod, "0", RegLS.TypeAveraging, ConfigurationCellType.TypeAveraging);
-        ConfigurationCellItem configurationCellIntervalAveraging = new(Strings.AGResources.StringAveragingInterval, "0", RegLS.AveragingTime, ConfigurationCellType.IntervalAveraging);
-        ConfigurationCellItem configurationCellFormatIndications = new(Strings.AGResources.StringReadingsFormat, "0", RegLS.OutFormat, ConfigurationCellType.FormatIndications);
-        ConfigurationCellItem configurationCellRange = new(Strings.AGResources.StringRange, "0", RegLS.RangeOut, ConfigurationCellType.Range);
-        ConfigurationCellItem configurationCellTypeOutputSignal = new(Strings.AGResources.StringOutputSignalType, "0", RegLS.OutFreqMode, ConfigurationCellType.TypeOutputSignal);
-        ConfigurationCellItem configurationCellFrequencyFullTank = new(Strings.AGResources.StringFullTankFrequency, "0", RegLS.FreqFullTank, ConfigurationCellType.FrequencyFullTank);
-        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Strings.AGResources.StringEmptyTankFrequency, "0", RegLS.FreqEmptyTank, ConfigurationCellType.FrequencyEmptyTank);
-        ConfigurationCellItem configurationCellPassword = new(Strings.AGResources.StringPassword, string.Empty, RegLS.Password, ConfigurationCellType.Password);
-        ConfigurationCellItem configurationCellBtId = new(Strings.AGResources.StringIdentifier, "-------", RegLS.StrBtId, ConfigurationCellType.StrBtId);
-        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Strings.AGResources.StringAutomaticDataTransfer, "0", RegLS.ModeAutoIssue, ConfigurationCellType.ModeAutoIssue);
-        ConfigurationCellItem configurationCellAutoTransferInterval = new(Strings.AGResources.StringAutoTransferInterval, "0", RegLS.ModeAutoIssue, ConfigurationCellType.IntervalAutoIssue);
-        ConfigurationCellItem configurationCellMinLevel = new(Strings.AGResources.StringMinLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.RangeOutEmpty);
-        ConfigurationCellItem configurationCellMaxLevel = new(Strings.AGResources.StringMaxLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.RangeOutFull);
-        ConfigurationCellItem configurationCellPinEnabled = new(Strings.AGResources.StringPINActivation, "0", RegLS.OldAdvertising, ConfigurationCellType.PinEnabled);
-        ConfigurationCellItem configurationCellAdFormat = new(Strings.AGResources.StringDataFormat, "0", RegLS.OldAdvertising, ConfigurationCellType.AdFormat);
-        ConfigurationCellItem configurationCellPin = new(Strings.AGResources.StringPIN, "0", RegLS.Pin, ConfigurationCellType.Pin);
+        ConfigurationCellItem configurationCellFullTank = new(Strings.AGResources.StringFullTank, "0", RegLS.FullTank, ConfigurationCellType.PARAM_FULL_TANK);
+        ConfigurationCellItem configurationCellEmptyTank = new(Strings.AGResources.StringEmptyTank, "0", RegLS.EmptyTank, ConfigurationCellType.PARAM_EMPTY_TANK);
+        ConfigurationCellItem configurationCellAddr = new(Strings.AGResources.StringNetworkAddress, "0", RegLS.Addr, ConfigurationCellType.PARAM_ADDRESS_LLS);
+        ConfigurationCellItem configurationCellBaudRate = new(Strings.AGResources.StringBaudRate, "0", RegLS.BaudModbus, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new(Strings.AGResources.StringFormatModbus, "0", RegLS.ProtocolSettings, ConfigurationCellType.PARAM_PROTOCOL);
+        ConfigurationCellItem configurationCellAveragingMethod = new(Strings.AGResources.StringAveragingMethod, "0", RegLS.TypeAveraging, ConfigurationCellType.PARAM_AVERAGING_TYPE);
+        ConfigurationCellItem configurationCellIntervalAveraging = new(Strings.AGResources.StringAveragingInterval, "0", RegLS.AveragingTime, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        ConfigurationCellItem configurationCellFormatIndications = new(Strings.AGResources.StringReadingsFormat, "0", RegLS.OutFormat, ConfigurationCellType.PARAM_OUT_FORMAT);
+        ConfigurationCellItem configurationCellRange = new(Strings.AGResources.StringRange, "0", RegLS.RangeOut, ConfigurationCellType.PARAM_RANGE_OUT);
+        ConfigurationCellItem configurationCellTypeOutputSignal = new(Strings.AGResources.StringOutputSignalType, "0", RegLS.OutFreqMode, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
+        ConfigurationCellItem configurationCellFrequencyFullTank = new(Strings.AGResources.StringFullTankFrequency, "0", RegLS.FreqFullTank, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
+        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Strings.AGResources.StringEmptyTankFrequency, "0", RegLS.FreqEmptyTank, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
+        ConfigurationCellItem configurationCellPassword = new(Strings.AGResources.StringPassword, string.Empty, RegLS.Password, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBtId = new(Strings.AGResources.StringIdentifier, "-------", RegLS.StrBtId, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Strings.AGResources.StringAutomaticDataTransfer, "0", RegLS.ModeAutoIssue, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
+        ConfigurationCellItem configurationCellAutoTransferInterval = new(Strings.AGResources.StringAutoTransferInterval, "0", RegLS.ModeAutoIssue, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
+        ConfigurationCellItem configurationCellMinLevel = new(Strings.AGResources.StringMinLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
+        ConfigurationCellItem configurationCellMaxLevel = new(Strings.AGResources.StringMaxLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
+        ConfigurationCellItem configurationCellPinEnabled = new(Strings.AGResources.StringPINActivation, "0", RegLS.OldAdvertising, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+        ConfigurationCellItem configurationCellAdFormat = new(Strings.AGResources.StringDataFormat, "0", RegLS.OldAdvertising, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
+        ConfigurationCellItem configurationCellPin = new(Strings.AGResources.StringPIN, "0", RegLS.Pin, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         internal AGLSConfiguration(IndividualSensorSettings individualSensorSettings) : base(individualSensorSettings)
         {
@@ -93,7 +93,7 @@ namespace BelleVan.ViewModels.Configurations
 
             switch (configurationCell.configurationCellType)
             {
-                case ConfigurationCellType.BaudRate:
+                case ConfigurationCellType.PARAM_BAUDRATE:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayBaudRate, (int)deviceLlsParam!.baudRate,
                         configurationCell.NameCell, string.Empty);
@@ -107,7 +107,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, deviceLlsParam.baudRate.ToString());
                     };
                     break;
-                case ConfigurationCellType.Protocol:
+                case ConfigurationCellType.PARAM_PROTOCOL:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayFormatModbus, deviceLlsParam!.protocol,
                         configurationCell.NameCell, string.Empty);
@@ -119,7 +119,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.TypeAveraging:
+                case ConfigurationCellType.PARAM_AVERAGING_TYPE:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayTypeAveraging, deviceLlsParam!.typeAveraging,
                         configurationCell.NameCell, string.Empty);
@@ -159,7 +159,7 @@ namespace BelleVan.ViewModels.Configurations
                             deviceLlsParam.AveragingTime.ToString());
                     };
                     break;
-                case ConfigurationCellType.FormatIndications:
+                case ConfigurationCellType.PARAM_OUT_FORMAT:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayFormatIndications, deviceLlsParam!.outFormat,
                         configurationCell.NameCell, string.Empty);
@@ -171,7 +171,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.Range:
+                case ConfigurationCellType.PARAM_RANGE_OUT:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayRange, deviceLlsParam!.rangeOut,
                         configurationCell.NameCell, string.Empty);
@@ -183,7 +183,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.TypeOutputSignal:
+                case ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayTypeOutputSignal, deviceLlsParam!.outFreqMode,
                         configurationCell.NameCell, string.Empty);
@@ -195,7 +195,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.FrequencyFullTank:
+                case ConfigurationCellType.PARAM_FREQ_FULL_TANK:
                     editEntryPage = new()
                     {
                         changeEntryItem = (newTag) =>
@@ -222,7 +222,7 @@ namespace BelleVan.ViewModels.Configurations
                         string.Empty, configurationCell.NameCell, string.Empty, string.Empty,
                         Strings.AGResources.StringFrequencyRange, false, 4);
                     break;
-                case ConfigurationCellType.FrequencyEmptyTank:
+                case ConfigurationCellType.PARAM_FREQ_EMPTY_TANK:
                     editEntryPage = new()
                     {
                         changeEntryItem = (newTag) =>
@@ -244,7 +244,7 @@ namespace BelleVan.ViewModels.Configurations
                         string.Empty, configurationCell.NameCell, string.Empty, string.Empty,
                         Strings.AGResources.StringFrequencyRange, false, 4);
                     break;
-                case ConfigurationCellType.TableFullTank:
+                case ConfigurationCellType.PARAM_FULL_TANK:
                     editEntryPage = new()
                     {
                         changeEntryItem = (newTag) =>
@@ -296,7 +296,7 @@ namespace BelleVan.ViewModels.Configurations
                         mceFull.UpdateFormConfig -= emptyFullTankViewFull.UpdateConnect;
                     };
                     break;
-                case ConfigurationCellType.TableEmptyTank:
+                case ConfigurationCellType.PARAM_EMPTY_TANK:
                     editEntryPage = new()
                     {
                         changeEntryItem = (newTag) =>
@@ -338,7 +338,7 @@ namespace BelleVan.ViewModels.Configurations
                         mceEmpty.UpdateFormConfig -= emptyFullTankViewEmpty.UpdateConnect;
                     };
                     break;
-                case ConfigurationCellType.Password:
+                case ConfigurationCellType.PARAM_PASS_BT:
                     editEntryPage = new()
                     {
                         changeEntryItem = (newTag) =>
@@ -374,7 +374,7 @@ namespace BelleVan.ViewModels.Configurations
                         Strings.AGResources.StringPassword, configurationCell.NameCell, string.Empty, string.Empty,
                         Strings.AGResources.StringPasswordDesc, false, 8);
                     break;
-                case ConfigurationCellType.Addr:
+                case ConfigurationCellType.PARAM_ADDRESS_LLS:
                     editStepperPage = new();
                     // The 1..254 bounds keep the byte cast below in range.
                     editStepperPage.Init((int)deviceLlsParam!.addr, configurationCell.NameCell, 1, 254,
@@ -387,7 +387,7 @@ namespace BelleVan.ViewModels.Configurations
                             configurationCell, deviceLlsParam.addr.ToString());
                     };
                     break;
-                case ConfigurationCellType.IntervalAveraging:
+                case ConfigurationCellType.PARAM_TIME_AVERAGING:
                     editStepperPage = new();
                     // The bounds follow the averaging type: 1..200 for type 0 and 10..99
                     // otherwise, the same range the averaging-type editor clamps to.
@@ -409,7 +409,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, deviceLlsParam.AveragingTime.ToString());
                     };
                     break;
-                case ConfigurationCellType.StrBtId:
+                case ConfigurationCellType.PARAM_BT_ID:
                     editEntryPage = new()
                     {
                         changeEntryItem = tag =>
@@ -454,7 +454,7 @@ namespace BelleVan.ViewModels.Configurations
                         Strings.AGResources.StringIdentifier, configurationCell.NameCell, string.Empty, string.Empty,
                         Strings.AGResources.StringDescIdentifier, false, 7);
                     break;
-                case ConfigurationCellType.ModeAutoIssue:
+                case ConfigurationCellType.PARAM_AUTO_ISSUE_MODE:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayModeAutoIssue, deviceLlsParam!.modeAutoIssue,
                         configurationCell.NameCell, string.Empty);
@@ -466,7 +466,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.IntervalAutoIssue:
+                case ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL:
                     editStepperPage = new();
                     // The value is stored without a cast, within the stepper's 1..120 bounds.
                     editStepperPage.Init(deviceLlsParam!.intervalIssue, configurationCell.NameCell, 1, 120,
@@ -479,7 +479,7 @@ namespace BelleVan.ViewModels.Configurations
                             listConfigurationCellItem, configurationCell, deviceLlsParam.intervalIssue.ToString());
                     };
                     break;
-                case ConfigurationCellType.RangeOutEmpty:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN:
                     editStepperPage = new();
                     // The 0..65535 bounds match the ushort cast below, so the cast cannot wrap.
                     editStepperPage.Init(deviceLlsParam!.rangeOutEmpty, configurationCell.NameCell, 0, 65535,
@@ -492,7 +492,7 @@ namespace BelleVan.ViewModels.Configurations
                             configurationCell, deviceLlsParam.rangeOutEmpty.ToString());
                     };
                     break;
-                case ConfigurationCellType.RangeOutFull:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX:
                     editStepperPage = new();
                     // Same 0..65535 bounds as the minimum level, matching the ushort cast.
                     editStepperPage.Init(deviceLlsParam!.rangeOutFull, configurationCell.NameCell, 0, 65535,
@@ -505,7 +505,7 @@ namespace BelleVan.ViewModels.Configurations
                             configurationCell, deviceLlsParam.rangeOutFull.ToString());
                     };
                     break;
-                case ConfigurationCellType.AdFormat:
+                case ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT:
                     editCheckListPage = new();
                     editCheckListPage.Init(PRINERAStringConst.ArrayFormatAdvertising,
                         Convert.ToInt32(deviceLlsParam!.oldAdvertising), configurationCell.NameCell, string.Empty);
@@ -519,7 +519,7 @@ namespace BelleVan.ViewModels.Configurations
                             configurationCell, nameCheck.Name);
                     };
                     break;
-                case ConfigurationCellType.Pin:
+                case ConfigurationCellType.PARAM_PIN_BT_PIN:
                     editEntryPage = new()
                     {
                         changeEntryItem = tag =>
@@ -547,7 +547,7 @@ namespace BelleVan.ViewModels.Configurations
                         Strings.AGResources.StringPIN, configurationCell.NameCell, string.Empty, string.Empty,
                         string.Empty, false, 4);
                     break;
-                case ConfigurationCellType.PinEnabled:
+                case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                     editCheckListPage = new();
                     editCheckListPage.InitYesNo(deviceLlsParam!.pinEnabled, configurationCell.NameCell, string.Empty);
                     editCheckListPage.changeCheckItem = (nameCheck) =>

@@ -32,24 +32,24 @@ internal class AMWLConfiguration : LsConfigurationBase
     /// The placeholder is seven dashes because the identifier is stored as a fixed 7-byte array.
     /// The same text is shown when the device reports an empty identifier.
     /// </summary>
-    ConfigurationCellItem configurationCellBtId = new(AGResources.StringIdentifier, "-------", 44, ConfigurationCellType.Entry);
-    ConfigurationCellItem configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.EntryDesc);
-    ConfigurationCellItem configurationCellPinEnabled = new(AGResources.StringPINActivation, "0", 48, ConfigurationCellType.CheckListYesNo);
-    ConfigurationCellItem configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.EntryPin);
-    ConfigurationCellItem configurationCellOutputMode1 = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.CheckListOutputMode);
-    ConfigurationCellItem configurationCellOutputMode2 = new(AGResourcesTkam.StringOperationMode, "0", 33, ConfigurationCellType.CheckListOutputMode2);
-    ConfigurationCellItem configurationCellSettingsOutputMode1 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.SubPageOperationMode1);
-    ConfigurationCellItem configurationCellSettingsOutputMode2 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.SubPageOperationMode2);
+    ConfigurationCellItem configurationCellBtId = new(AGResources.StringIdentifier, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
+    ConfigurationCellItem configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
+    ConfigurationCellItem configurationCellPinEnabled = new(AGResources.StringPINActivation, "0", 48, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+    ConfigurationCellItem configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.PARAM_PIN_BT_PIN);
+    ConfigurationCellItem configurationCellOutputMode1 = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+    ConfigurationCellItem configurationCellOutputMode2 = new(AGResourcesTkam.StringOperationMode, "0", 33, ConfigurationCellType.PARAM_OUTPUT_MODE_2);
+    ConfigurationCellItem configurationCellSettingsOutputMode1 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1);
+    ConfigurationCellItem configurationCellSettingsOutputMode2 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_2);
     /// <summary>
     /// The five cells from here down are shared by both outputs. OpenSettingsOutputMode rewrites
     /// their bUpdate codes and rebuilds them each time a sub-page opens, so the initial codes here
     /// are the Output1 codes.
     /// </summary>
-    ConfigurationCellItem configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.CheckListActiveStateOutput);
-    ConfigurationCellItem configurationCellOutRangeLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.EntryLevelUp);
-    ConfigurationCellItem configurationCellOutRangeLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.EntryLevelDown);
-    ConfigurationCellItem configurationCellDipperDelayBegin = new(AGResourcesTkam.StringPowerOnDelay, "0", 38, ConfigurationCellType.EntryDipperDelayBegin);
-    ConfigurationCellItem configurationCellDipperDelayEnd = new(AGResourcesTkam.StringPowerOffDelay, "0", 40, ConfigurationCellType.EntryDipperDelayEnd);
+    ConfigurationCellItem configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
+    ConfigurationCellItem configurationCellOutRangeLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
+    ConfigurationCellItem configurationCellOutRangeLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
+    ConfigurationCellItem configurationCellDipperDelayBegin = new(AGResourcesTkam.StringPowerOnDelay, "0", 38, ConfigurationCellType.PARAM_DIPPER_DELAY_BEGIN);
+    ConfigurationCellItem configurationCellDipperDelayEnd = new(AGResourcesTkam.StringPowerOffDelay, "0", 40, ConfigurationCellType.PARAM_DIPPER_DELAY_END);
 
     #endregion items
 
@@ -121,7 +121,7 @@ internal class AMWLConfiguration : LsConfigurationBase
         ConfigurationSubPage? configurationSubPage = null;
         switch (configurationCell.configurationCellType)
         {
-            case ConfigurationCellType.Entry:
+            case ConfigurationCellType.PARAM_BT_ID:
                 editEntryPage = new EditEntryPage();
                 editEntryPage.changeEntryItem =
                     (newTag) =>
@@ -164,7 +164,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 editEntryPage.Init(_deviceAngleParam!.GetStringBtId(), Keyboard.Text, cTextPlaceholderColor, AGResources.StringIdentifier, configurationCell.NameCell, string.Empty, string.Empty, AGResources.StringDescIdentifier, false, 7);
                 break;
 
-            case ConfigurationCellType.EntryDesc:
+            case ConfigurationCellType.PARAM_PASS_BT:
                 editEntryPage = new EditEntryPage();
                 editEntryPage.changeEntryItem =
                     (newTag) =>
@@ -198,7 +198,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 editEntryPage.Init(string.Empty, Keyboard.Text, cTextPlaceholderColor, AGResources.StringPassword, configurationCell.NameCell, string.Empty, string.Empty, AGResources.StringPasswordDesc, false, 8);
                 break;
 
-            case ConfigurationCellType.CheckListYesNo:
+            case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                 editCheckListPage = new EditCheckListPage();
                 editCheckListPage.InitYesNo(_deviceAngleParam!.pinEnabled, configurationCell.NameCell, string.Empty);
                 editCheckListPage.changeCheckItem =
@@ -212,7 +212,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                      };
                 break;
 
-            case ConfigurationCellType.EntryPin:
+            case ConfigurationCellType.PARAM_PIN_BT_PIN:
                 editEntryPage = new EditEntryPage();
                 editEntryPage.changeEntryItem =
                     (newTag) =>
@@ -238,7 +238,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 editEntryPage.Init(_deviceAngleParam!.GetStringBtPin(), Keyboard.Text, cTextPlaceholderColor, AGResources.StringPIN, configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 4);
                 break;
 
-            case ConfigurationCellType.CheckListOutputMode:
+            case ConfigurationCellType.PARAM_OUTPUT_MODE_1:
                 editCheckListPage = new EditCheckListPage();
                 int tag11 = (int)_deviceAngleParam!.OutputMode1;
                 editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, tag11, configurationCell.NameCell, string.Empty);
@@ -253,7 +253,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                      };
                 break;
 
-            case ConfigurationCellType.CheckListOutputMode2:
+            case ConfigurationCellType.PARAM_OUTPUT_MODE_2:
                 editCheckListPage = new EditCheckListPage();
                 int tag12 = (int)_deviceAngleParam!.OutputMode2;
                 editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, tag12, configurationCell.NameCell, string.Empty);
@@ -268,11 +268,11 @@ internal class AMWLConfiguration : LsConfigurationBase
 
             // The sub-page title is the current mode's display text. The sub-page rows depend on
             // the mode stored in the parameter at the moment of the tap.
-            case ConfigurationCellType.SubPageOperationMode1:
+            case ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1:
                 configurationSubPage = OpenSettingsOutputMode(configurationCellOutputMode1.ValueCell, cTextPlaceholderColor, _deviceAngleParam!.OutputMode1, NumderOutputSensor.Output1);
                 break;
 
-            case ConfigurationCellType.SubPageOperationMode2:
+            case ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_2:
                 configurationSubPage = OpenSettingsOutputMode(configurationCellOutputMode2.ValueCell, cTextPlaceholderColor, _deviceAngleParam!.OutputMode2, NumderOutputSensor.Output2);
                 break;
         }
@@ -419,7 +419,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                 EditEntryPage? editEntryPage = null;
                 switch (configurationCell.configurationCellType)
                 {
-                    case ConfigurationCellType.CheckListActiveStateOutput:
+                    case ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT:
                         editCheckListPage = new EditCheckListPage();
                         // The current state is read through the getter each time the editor opens,
                         // so it reflects edits made since the sub-page was built.
@@ -435,7 +435,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                             };
                         break;
 
-                    case ConfigurationCellType.EntryLevelUp:
+                    case ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP:
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem =
                              (newTag) =>
@@ -463,7 +463,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                         editEntryPage.Init(paramLevelUp.GetLevel, Keyboard.Numeric, cTextPlaceholderColor, string.Empty, configurationCell.NameCell, null!, string.Empty, paramLevelUp.LabelBottom, false, paramLevelUp.MaxLength);
                         break;
 
-                    case ConfigurationCellType.EntryLevelDown:
+                    case ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN:
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem =
                              (newTag) =>
@@ -484,7 +484,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                         editEntryPage.Init(paramLevelDown.GetLevel, Keyboard.Numeric, cTextPlaceholderColor, string.Empty, configurationCell.NameCell, null!, string.Empty, paramLevelDown.LabelBottom, false, paramLevelDown.MaxLength);
                         break;
 
-                    case ConfigurationCellType.EntryDipperDelayBegin:
+                    case ConfigurationCellType.PARAM_DIPPER_DELAY_BEGIN:
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem =
                             (newTag) =>
@@ -507,7 +507,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                         editEntryPage.Init(paramDelayBegin.GetDelay, Keyboard.Numeric, cTextPlaceholderColor, string.Empty, configurationCell.NameCell, null!, string.Empty, paramDelayBegin.LabelBottom, false, paramDelayBegin.MaxLength);
                         break;
 
-                    case ConfigurationCellType.EntryDipperDelayEnd:
+                    case ConfigurationCellType.PARAM_DIPPER_DELAY_END:
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem =
                             (newTag) =>

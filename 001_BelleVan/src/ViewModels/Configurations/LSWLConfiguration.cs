@@ -77,43 +77,43 @@ namespace BelleVan.ViewModels.Configurations
 
         ConfigurationCellItem configurationCellFullTank = new ConfigurationCellItem(AG.StringFullTank, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.FULL_TANK_OFFSET,
-                                                                ConfigurationCellType.EntryCellInt);
+                                                                ConfigurationCellType.PARAM_FULL_TANK);
 
         ConfigurationCellItem configurationCellEmptyTank = new ConfigurationCellItem(AG.StringEmptyTank, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.EMPTY_TANK_OFFSET,
-                                                                ConfigurationCellType.EntryCellInt2);
+                                                                ConfigurationCellType.PARAM_EMPTY_TANK);
 
         ConfigurationCellItem configurationCellBtId = new ConfigurationCellItem(AG.StringIdentifier, "-------",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.BTID_OFFSET,
-                                                                ConfigurationCellType.EntryCellBtId);
+                                                                ConfigurationCellType.PARAM_BT_ID);
 
         ConfigurationCellItem configurationCellIntervalAveraging = new ConfigurationCellItem(AG.StringAveragingInterval, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.AVERAGING_OFFSET,
-                                                                ConfigurationCellType.StepperCellInt);
+                                                                ConfigurationCellType.PARAM_TIME_AVERAGING);
 
         ConfigurationCellItem configurationCellMinLevel = new ConfigurationCellItem(AG.StringMinLevel, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.RANGE_OFFSET,
-                                                                ConfigurationCellType.StepperCellUint);
+                                                                ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
 
         ConfigurationCellItem configurationCellMaxLevel = new ConfigurationCellItem(AG.StringMaxLevel, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.RANGE_OFFSET,
-                                                                ConfigurationCellType.StepperCellUint2);
+                                                                ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
 
         ConfigurationCellItem configurationCellPinEnabled = new ConfigurationCellItem(AG.StringPINActivation, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.PIN_ENABLED_OFFSET,
-                                                                ConfigurationCellType.CheckCellList);
+                                                                ConfigurationCellType.PARAM_PIN_BT_ENABLED);
 
         ConfigurationCellItem configurationCellPin = new ConfigurationCellItem(AG.StringPIN, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.PIN_OFFSET,
-                                                                ConfigurationCellType.EntryCellPin);
+                                                                ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         ConfigurationCellItem configurationAccActivate = new ConfigurationCellItem(AG.StringAccActivate, "0",
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.ACC_ACTIVATE_OFFSET,
-                                                                ConfigurationCellType.CheckCellList2);
+                                                                ConfigurationCellType.PARAM_ACC_ACTIVATE);
 
         ConfigurationCellItem configurationCellPassword = new ConfigurationCellItem(AG.StringPassword, string.Empty,
                                                                 (byte)DeviceLlsParam.IndexLLSParameters.PASSWORD_OFFSET,
-                                                                ConfigurationCellType.EntryCallPassword);
+                                                                ConfigurationCellType.PARAM_PASS_BT);
 
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace BelleVan.ViewModels.Configurations
 
             switch (configurationCell.configurationCellType)
             {
-                case ConfigurationCellType.EntryCellInt:
+                case ConfigurationCellType.PARAM_FULL_TANK:
                     editEntryPage = new EditEntryPage();
 
                     editEntryPage.changeEntryItem = delegate (string newTag)
@@ -222,7 +222,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.EntryCellInt2:
+                case ConfigurationCellType.PARAM_EMPTY_TANK:
                     editEntryPage = new EditEntryPage();
 
                     editEntryPage.changeEntryItem = delegate (string newTag)
@@ -278,7 +278,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.EntryCellBtId:
+                case ConfigurationCellType.PARAM_BT_ID:
                     editEntryPage = new EditEntryPage();
 
                     editEntryPage.changeEntryItem = delegate (string newTag)
@@ -330,7 +330,7 @@ namespace BelleVan.ViewModels.Configurations
                         AG.StringIdentifier, configurationCell.NameCell, String.Empty, String.Empty, AG.StringDescIdentifier, false, 7, isColonError:true);
                     break;
 
-                case ConfigurationCellType.StepperCellInt:
+                case ConfigurationCellType.PARAM_TIME_AVERAGING:
                     editStepperPage = new EditStepperPage();
 
                     // Averaging type 0 allows 1 to 200 with a description; any other type limits
@@ -356,7 +356,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.StepperCellUint:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN:
                     editStepperPage = new EditStepperPage();
 
                     // Min and max levels share the same parameter offset and are both limited to
@@ -373,7 +373,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.StepperCellUint2:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX:
                     editStepperPage = new EditStepperPage();
 
                     editStepperPage.Init(deviceLlsParam.rangeOutFull, configurationCell.NameCell, 0, 65535);
@@ -388,7 +388,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.EntryCellPin:
+                case ConfigurationCellType.PARAM_PIN_BT_PIN:
                     editEntryPage = new EditEntryPage();
 
                     editEntryPage.changeEntryItem = delegate (string newTag)
@@ -420,7 +420,7 @@ namespace BelleVan.ViewModels.Configurations
                         AG.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, 4, isColonError: true);
                     break;
 
-                case ConfigurationCellType.CheckCellList:
+                case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                     editCheckListPage = new EditCheckListPage();
 
                     editCheckListPage.InitYesNo(deviceLlsParam.pinEnabled, configurationCell.NameCell, string.Empty);
@@ -435,7 +435,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     break;
 
-                case ConfigurationCellType.EntryCallPassword:
+                case ConfigurationCellType.PARAM_PASS_BT:
                     editEntryPage = new EditEntryPage();
 
                     editEntryPage.changeEntryItem = delegate (string newTag)
@@ -471,7 +471,7 @@ namespace BelleVan.ViewModels.Configurations
                     editEntryPage.Init(string.Empty, Keyboard.Text, colorPlaceHolderText,
                         AG.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, AG.StringPasswordDesc, false, 8, isColonError: true);
                     break;
-                case ConfigurationCellType.CheckCellList2:
+                case ConfigurationCellType.PARAM_ACC_ACTIVATE:
                     editCheckListPage = new EditCheckListPage();
 
                     editCheckListPage.InitYesNo(deviceLlsParam.AccActivate, configurationCell.NameCell, AG.StringAccActivateComment);

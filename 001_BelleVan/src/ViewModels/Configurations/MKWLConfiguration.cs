@@ -15,26 +15,26 @@ namespace BelleVan.ViewModels.Configurations
     {        
 		private DeviceMarkerParam _deviceMarkerParam;   
 
-		private ConfigurationCell configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.Tag);
-        private ConfigurationCell configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.Password);
-        private ConfigurationCell configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", 54, ConfigurationCellType.StepSendInterval);
-        private ConfigurationCell configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", 60, ConfigurationCellType.ListSignalPwr);
-        private ConfigurationCell configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, 59, ConfigurationCellType.StepGroupMarkers);
-        private ConfigurationCell configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, 62, ConfigurationCellType.List);
-        private ConfigurationCell configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 58, ConfigurationCellType.ListYesNo);
-        private ConfigurationCell configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 63, ConfigurationCellType.StepSendIntervalMove);
-        private ConfigurationCell configurationCellIntervalAveraging = new(AGResources.StringAveragingInterval, "0", 5, ConfigurationCellType.StepIndicatorCorrectionInterval);
-        private ConfigurationCell configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.ListOutputMode);
-        private ConfigurationCell configurationCellSettingsOutputMode = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.OperationModeSettings);
-        private ConfigurationCell configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", 61, ConfigurationCellType.ListAdvertisingBroadcastMode);
-        private ConfigurationCell configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.ListActiveStateOutput);
-        private ConfigurationCell configurationCellLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.EntryLevelUpMkam);
-        private ConfigurationCell configurationCellLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.EntryLevelDownMkam);
-        private ConfigurationCell configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 64, ConfigurationCellType.StepSendIntervalOutRange);
-        private ConfigurationCell configurationCellInputCoordinates = new(AGResourcesTklb.StringInputCoordinates, string.Empty, 0, ConfigurationCellType.InputCoordinates);
-        private ConfigurationCell configurationCellLat = new(AGResourcesTklb.StringLatitude, "0", 65, ConfigurationCellType.EntryLat);
-        private ConfigurationCell configurationCellLng = new(AGResourcesTklb.StringLongitude, "0", 66, ConfigurationCellType.EntryLng);
-		private ConfigurationCell configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.PinCode);
+		private ConfigurationCell configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
+        private ConfigurationCell configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
+        private ConfigurationCell configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", 54, ConfigurationCellType.PARAM_SEND_INTERVAL);
+        private ConfigurationCell configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", 60, ConfigurationCellType.PARAM_POWER);
+        private ConfigurationCell configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, 59, ConfigurationCellType.PARAM_GROUP);
+        private ConfigurationCell configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, 62, ConfigurationCellType.PARAM_LEGACY_COMPATIBILITY_MODE);
+        private ConfigurationCell configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 58, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
+        private ConfigurationCell configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 63, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
+        private ConfigurationCell configurationCellIntervalAveraging = new(AGResources.StringAveragingInterval, "0", 5, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        private ConfigurationCell configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+        private ConfigurationCell configurationCellSettingsOutputMode = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1);
+        private ConfigurationCell configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", 61, ConfigurationCellType.PARAM_ADV_FORMAT);
+        private ConfigurationCell configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
+        private ConfigurationCell configurationCellLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
+        private ConfigurationCell configurationCellLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
+        private ConfigurationCell configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 64, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
+        private ConfigurationCell configurationCellInputCoordinates = new(AGResourcesTklb.StringInputCoordinates, string.Empty, 0, ConfigurationCellType.PARAM_MARKER_INPUT_COORDINATES);
+        private ConfigurationCell configurationCellLat = new(AGResourcesTklb.StringLatitude, "0", 65, ConfigurationCellType.PARAM_LAT);
+        private ConfigurationCell configurationCellLng = new(AGResourcesTklb.StringLongitude, "0", 66, ConfigurationCellType.PARAM_LNG);
+		private ConfigurationCell configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         internal MKWLConfiguration(IndividualSensorSettings individualSensorSettings) : base(individualSensorSettings)
         {
@@ -137,7 +137,7 @@ namespace BelleVan.ViewModels.Configurations
 			ConfigurationSubPage subPage = null;
 			switch (configurationCell.configurationCellType)
 			{
-				case ConfigurationCellType.Tag:
+				case ConfigurationCellType.PARAM_BT_ID:
 					entryPage = new EditEntryPage();
 					entryPage.changeEntryItem = delegate (string newTag)
 					{
@@ -189,7 +189,7 @@ namespace BelleVan.ViewModels.Configurations
 						null,
 						true);
 					break;
-				case ConfigurationCellType.Password:
+				case ConfigurationCellType.PARAM_PASS_BT:
 					//пароль
 					entryPage = new EditEntryPage();
 					entryPage.changeEntryItem = delegate (string newTag)
@@ -231,7 +231,7 @@ namespace BelleVan.ViewModels.Configurations
 						null,
 						true);
 					break;
-				case ConfigurationCellType.StepSendInterval:
+				case ConfigurationCellType.PARAM_SEND_INTERVAL:
 					//шаг интервал отправки					
 					stepPage = new EditStepperPage();
 					int MeasureMinValue; int MeasureMaxValue; string[] info;
@@ -262,7 +262,7 @@ namespace BelleVan.ViewModels.Configurations
 					};
 					
 					break;
-				case ConfigurationCellType.ListSignalPwr:
+				case ConfigurationCellType.PARAM_POWER:
 					//выбор мощности сигнала
 					listPage = new EditCheckListPage();
 					listPage.Init(PRINERAStringConst.ArraySignalStrength, _deviceMarkerParam.Power, configurationCell.NameCell, AGResourcesTklb.StringSelectSignalStrength);
@@ -273,7 +273,7 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellSignalPower = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.Power.ToString());
 					};
 					break;
-				case ConfigurationCellType.StepGroupMarkers:
+				case ConfigurationCellType.PARAM_GROUP:
 					//шаг - Группа маркеров
 					stepPage = new EditStepperPage();
 					string[] infoGroupMarkers = new string[]
@@ -293,7 +293,7 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellGroupMarkers = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.GroupToString());
 					};
 					break;
-				case ConfigurationCellType.List:
+				case ConfigurationCellType.PARAM_LEGACY_COMPATIBILITY_MODE:
 					//выбор Работа с JALVONOR GSM
 					listPage = new EditCheckListPage();
 					listPage.InitYesNo(_deviceMarkerParam.LegacyMode, configurationCell.NameCell, AGResourcesTklb.StringWorkingWithJalvonorGsmDsc);
@@ -304,7 +304,7 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellLegacyMode = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.LegacyMode ? AGResources.StringYes : AGResources.StringNo);
 					};
 					break;
-				case ConfigurationCellType.ListYesNo:
+				case ConfigurationCellType.PARAM_TURN_ACCELEROMETER:
 					//выбор Включить акселерометр					
 					listPage = new EditCheckListPage();
 					listPage.InitYesNo(_deviceMarkerParam.TurnAccelerometer, configurationCell.NameCell, string.Empty);
@@ -315,7 +315,7 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellTurnAccelerometer = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.TurnAccelerometer ? AGResources.StringYes : AGResources.StringNo);
 					};
 					break;
-				case ConfigurationCellType.StepSendIntervalMove:
+				case ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE:
 					//шаг Интервал отправки в движении
 					stepPage = new EditStepperPage();
 					string[] infoSendInergal3600 = new string[]
@@ -335,7 +335,7 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellSendIntervalMove = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.SendIntervalMoveToString());
 					};
 					break;
-				case ConfigurationCellType.StepIndicatorCorrectionInterval:
+				case ConfigurationCellType.PARAM_TIME_AVERAGING:
                     //шаг Интервал усреднения
                     stepPage = new EditStepperPage();
                     string[] infoAveraging = new string[]
@@ -353,7 +353,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellIntervalAveraging = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, _deviceMarkerParam.AveragingTimeToString());
                     };
                     break;
-				case ConfigurationCellType.ListOutputMode:
+				case ConfigurationCellType.PARAM_OUTPUT_MODE_1:
                     //выбор Задействованный выход					
 					listPage = new EditCheckListPage();
 					listPage.Init(PRINERAStringConst.ArrayOutputsModeMkwl, (int)_deviceMarkerParam.OutputMode, configurationCell.NameCell, string.Empty);
@@ -366,15 +366,15 @@ namespace BelleVan.ViewModels.Configurations
 						configurationCellOutputMode = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);						
 					};
 					break;
-				case ConfigurationCellType.OperationModeSettings:
+				case ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1:
 					//страница с Настройки выхода выполнена как субстраница
 					subPage = OpenSettingsOutputMode(configurationCellOutputMode.ValueCell, cTextPlaceholderColor, _deviceMarkerParam.OutputMode);
 					break;
-				case ConfigurationCellType.InputCoordinates:
+				case ConfigurationCellType.PARAM_MARKER_INPUT_COORDINATES:
 					//страница ввода координат точки на карте
 					subPage = OpenMarkerInputCoordinates(configurationCellInputCoordinates.NameCell, cTextPlaceholderColor);
 					break;
-                case ConfigurationCellType.ListAdvertisingBroadcastMode:
+                case ConfigurationCellType.PARAM_ADV_FORMAT:
                     //выбор Режима работы сенсора   
                     listPage = new EditCheckListPage();
                     string[] infoAdvertisingBroadcastMode = new string[]
@@ -396,7 +396,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellAdvertisingBroadcastMode = ConfigurationCell.UpdateValueCell(listConfigurationCellItem, configurationCell, PRINERAStringConst.SearchByTag(PRINERAStringConst.ArrayMkwlAdvertisingBroadcastMode, (int)_deviceMarkerParam.AdvertisingBroadcastMode));
                     };
                     break;
-                case ConfigurationCellType.PinCode:
+                case ConfigurationCellType.PARAM_PIN_BT_PIN:
                     // пин код
                     entryPage = new EditEntryPage();
                     entryPage.changeEntryItem = delegate (string newTag)
@@ -464,7 +464,7 @@ namespace BelleVan.ViewModels.Configurations
                 EditStepperPage stepPage = null;
                 switch (cell.configurationCellType)
                 {
-					case ConfigurationCellType.ListActiveStateOutput:
+					case ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT:
 						//выбор Активное состояние выхода
 						listPage = new EditCheckListPage();
 						listPage.Init(PRINERAStringConst.ArrayActiveStateOutput, _deviceMarkerParam.ActiveStateOutput, cell.NameCell, string.Empty);
@@ -475,7 +475,7 @@ namespace BelleVan.ViewModels.Configurations
 							configurationCellActiveStateOutput = subPage.UpdateValueCell(cell, nameCheck.Tag.ToString());
 						};
 						break;
-					case ConfigurationCellType.EntryLevelUpMkam:
+					case ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP:
 						//выбор Верхний порог						
 						entryAnglePage = new EditEntryPage();
 						entryAnglePage.changeEntryItem = delegate (string newTag)
@@ -515,7 +515,7 @@ namespace BelleVan.ViewModels.Configurations
 							false,
 							3);
 						break;
-					case ConfigurationCellType.EntryLevelDownMkam:
+					case ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN:
 						//выбор Нижний порог
 						entryAnglePage = new EditEntryPage();
 						entryAnglePage.changeEntryItem = delegate (string newTag)
@@ -551,7 +551,7 @@ namespace BelleVan.ViewModels.Configurations
                             false,
                             3);
                         break;
-					case ConfigurationCellType.StepSendIntervalOutRange:
+					case ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE:
 						//выбор Интервал отправки за пределами диапазона					
 						stepPage = new EditStepperPage();
 						string[] infoSendIntergal3600 = new string[]
@@ -629,7 +629,7 @@ namespace BelleVan.ViewModels.Configurations
 				EditEntryPage entryCorePage = null;
 				switch (cell.configurationCellType)
 				{
-					case ConfigurationCellType.EntryLat:
+					case ConfigurationCellType.PARAM_LAT:
 						//ввод координат точки
 						entryCorePage = new EditEntryPage();
 						entryCorePage.changeEntryItem = delegate (string newTag)
@@ -673,7 +673,7 @@ namespace BelleVan.ViewModels.Configurations
 							false,
 							11);
 						break;
-					case ConfigurationCellType.EntryLng:
+					case ConfigurationCellType.PARAM_LNG:
 						//ввод долготы точки
 						entryCorePage = new EditEntryPage();
 						entryCorePage.changeEntryItem = delegate (string newTag)

@@ -79,41 +79,41 @@ namespace BelleVan.ViewModels.Configurations
             listConfigurationCellItem.Add(configurationCellPassword);
         }
 
-        ConfigurationCellItem configurationCellFullTank = new(Resources.Strings.AGResources.StringFullTank, "0", POS.FULL_TANK, ConfigurationCellType.calibrationFullTank);
-        ConfigurationCellItem configurationCellEmptyTank = new(Resources.Strings.AGResources.StringEmptyTank, "0", POS.EMPTY_TANK, ConfigurationCellType.calibrationEmptyTank);
-        ConfigurationCellItem configurationCellAddr = new(Resources.Strings.AGResources.StringNetworkAddress, "0", POS.ADDR, ConfigurationCellType.addr);
-        ConfigurationCellItem configurationCellBaudRate = new(Resources.Strings.AGResources.StringBaudRate, "0", POS.BAUD_RATE, ConfigurationCellType.baudrate);
-        ConfigurationCellItem configurationCellProtocol = new(Resources.Strings.AGResources.StringFormatModbus, "0", POS.PROTOCOL, ConfigurationCellType.protocol);
+        ConfigurationCellItem configurationCellFullTank = new(Resources.Strings.AGResources.StringFullTank, "0", POS.FULL_TANK, ConfigurationCellType.PARAM_FULL_TANK);
+        ConfigurationCellItem configurationCellEmptyTank = new(Resources.Strings.AGResources.StringEmptyTank, "0", POS.EMPTY_TANK, ConfigurationCellType.PARAM_EMPTY_TANK);
+        ConfigurationCellItem configurationCellAddr = new(Resources.Strings.AGResources.StringNetworkAddress, "0", POS.ADDR, ConfigurationCellType.PARAM_ADDRESS_LLS);
+        ConfigurationCellItem configurationCellBaudRate = new(Resources.Strings.AGResources.StringBaudRate, "0", POS.BAUD_RATE, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new(Resources.Strings.AGResources.StringFormatModbus, "0", POS.PROTOCOL, ConfigurationCellType.PARAM_PROTOCOL);
         /// <summary>
         /// This field is built but not added in the constructor. Update inserts it only when the
         /// device's averaging type is non-zero.
         /// </summary>
-        ConfigurationCellItem configurationCellAveragingMethod = new(Resources.Strings.AGResources.StringAveragingMethod, "0", POS.TYPE_AVERAGING, ConfigurationCellType.averagingMethod);
-        ConfigurationCellItem configurationCellIntervalAveraging = new(Resources.Strings.AGResources.StringAveragingInterval, "0", POS.INTERVAL_AVERAGING, ConfigurationCellType.intervalAveraging);
-        ConfigurationCellItem configurationCellFormatIndications = new(Resources.Strings.AGResources.StringReadingsFormat, "0", POS.FORMAT_INDICATIONS, ConfigurationCellType.formatIndications);
-        ConfigurationCellItem configurationCellRange = new(Resources.Strings.AGResources.StringRange, "0", POS.RANGE, ConfigurationCellType.range);
-        ConfigurationCellItem configurationCellTypeOutputSignal = new(Resources.Strings.AGResources.StringOutputSignalType, "0", POS.TYPE_OUTPUT_SIGNAL, ConfigurationCellType.typeOutputSignal);
-        ConfigurationCellItem configurationCellFrequencyFullTank = new(Resources.Strings.AGResources.StringFullTankFrequency, "0", POS.FOF, ConfigurationCellType.frequencyFullTank);
-        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Resources.Strings.AGResources.StringEmptyTankFrequency, "0", POS.EOF, ConfigurationCellType.frequencyEmptyTank);
-        ConfigurationCellItem configurationCellPassword = new(Resources.Strings.AGResources.StringPassword, String.Empty, POS.PASSWORD, ConfigurationCellType.password);
-        ConfigurationCellItem configurationCellBtId = new(Resources.Strings.AGResources.StringIdentifier, "-------", POS.BT_ID, ConfigurationCellType.btId);
-        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Resources.Strings.AGResources.StringAutomaticDataTransfer, "0", POS.AVTO_ISSUE, ConfigurationCellType.automaticDataTransfer);
+        ConfigurationCellItem configurationCellAveragingMethod = new(Resources.Strings.AGResources.StringAveragingMethod, "0", POS.TYPE_AVERAGING, ConfigurationCellType.PARAM_AVERAGING_TYPE);
+        ConfigurationCellItem configurationCellIntervalAveraging = new(Resources.Strings.AGResources.StringAveragingInterval, "0", POS.INTERVAL_AVERAGING, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        ConfigurationCellItem configurationCellFormatIndications = new(Resources.Strings.AGResources.StringReadingsFormat, "0", POS.FORMAT_INDICATIONS, ConfigurationCellType.PARAM_OUT_FORMAT);
+        ConfigurationCellItem configurationCellRange = new(Resources.Strings.AGResources.StringRange, "0", POS.RANGE, ConfigurationCellType.PARAM_RANGE_OUT);
+        ConfigurationCellItem configurationCellTypeOutputSignal = new(Resources.Strings.AGResources.StringOutputSignalType, "0", POS.TYPE_OUTPUT_SIGNAL, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
+        ConfigurationCellItem configurationCellFrequencyFullTank = new(Resources.Strings.AGResources.StringFullTankFrequency, "0", POS.FOF, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
+        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Resources.Strings.AGResources.StringEmptyTankFrequency, "0", POS.EOF, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
+        ConfigurationCellItem configurationCellPassword = new(Resources.Strings.AGResources.StringPassword, String.Empty, POS.PASSWORD, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBtId = new(Resources.Strings.AGResources.StringIdentifier, "-------", POS.BT_ID, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Resources.Strings.AGResources.StringAutomaticDataTransfer, "0", POS.AVTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
         /// <summary>
         /// Shares its position value with the automatic data transfer cell above it.
         /// </summary>
-        ConfigurationCellItem configurationCellAutoTransferInterval = new(Resources.Strings.AGResources.StringAutoTransferInterval, "0", POS.AVTO_ISSUE, ConfigurationCellType.autoTransferInterval);
+        ConfigurationCellItem configurationCellAutoTransferInterval = new(Resources.Strings.AGResources.StringAutoTransferInterval, "0", POS.AVTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
 
         /// <summary>
         /// The min and max level cells share the same numeric position value.
         /// </summary>
-        ConfigurationCellItem configurationCellMinLevel = new(Resources.Strings.AGResources.StringMinLevel, "0", 46, ConfigurationCellType.minLevel);
-        ConfigurationCellItem configurationCellMaxLevel = new(Resources.Strings.AGResources.StringMaxLevel, "0", 46, ConfigurationCellType.maxLevel);
+        ConfigurationCellItem configurationCellMinLevel = new(Resources.Strings.AGResources.StringMinLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
+        ConfigurationCellItem configurationCellMaxLevel = new(Resources.Strings.AGResources.StringMaxLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
         /// <summary>
         /// The PIN activation and data format cells share POS.OLD_ADVERTISING.
         /// </summary>
-        ConfigurationCellItem configurationCellPinEnabled = new(Resources.Strings.AGResources.StringPINActivation, "0", POS.OLD_ADVERTISING, ConfigurationCellType.pinEnabled);
-        ConfigurationCellItem configurationCellAdFormat = new(Resources.Strings.AGResources.StringDataFormat, "0", POS.OLD_ADVERTISING, ConfigurationCellType.adFormat);
-        ConfigurationCellItem configurationCellPin = new(Resources.Strings.AGResources.StringPIN, "0", POS.PIN, ConfigurationCellType.pin);
+        ConfigurationCellItem configurationCellPinEnabled = new(Resources.Strings.AGResources.StringPINActivation, "0", POS.OLD_ADVERTISING, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+        ConfigurationCellItem configurationCellAdFormat = new(Resources.Strings.AGResources.StringDataFormat, "0", POS.OLD_ADVERTISING, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
+        ConfigurationCellItem configurationCellPin = new(Resources.Strings.AGResources.StringPIN, "0", POS.PIN, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         /// <summary>
         /// Builds the editor page for the tapped cell and wires its callback. The callback marks
@@ -129,7 +129,7 @@ namespace BelleVan.ViewModels.Configurations
 
             switch (configurationCell.configurationCellType)
             {
-                case ConfigurationCellType.baudrate:
+                case ConfigurationCellType.PARAM_BAUDRATE:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayBaudRate, (int)deviceLlsParam!.baudRate, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -145,7 +145,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellBaudRate = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, deviceLlsParam.baudRate.ToString());
                     });
                     break;
-                case ConfigurationCellType.protocol:
+                case ConfigurationCellType.PARAM_PROTOCOL:
                     editCheckListPage = new();
 
                     NameCheck[] FormatModebus;
@@ -169,7 +169,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellProtocol = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.averagingMethod:
+                case ConfigurationCellType.PARAM_AVERAGING_TYPE:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayTypeAveraging, (int)deviceLlsParam!.typeAveraging, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -207,7 +207,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellIntervalAveraging = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellIntervalAveraging, deviceLlsParam.AveragingTime.ToString());
                     });
                     break;
-                case ConfigurationCellType.formatIndications:
+                case ConfigurationCellType.PARAM_OUT_FORMAT:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayFormatIndications, (int)deviceLlsParam!.outFormat, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -218,7 +218,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellFormatIndications = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.range:
+                case ConfigurationCellType.PARAM_RANGE_OUT:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayRange, (int)deviceLlsParam!.rangeOut, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -229,7 +229,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellRange = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.typeOutputSignal:
+                case ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayTypeOutputSignal, deviceLlsParam!.outFreqMode, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -240,7 +240,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellTypeOutputSignal = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.frequencyFullTank:
+                case ConfigurationCellType.PARAM_FREQ_FULL_TANK:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -264,7 +264,7 @@ namespace BelleVan.ViewModels.Configurations
 
                     editEntryPage.Init(deviceLlsParam!.freqFullTank.ToString(), Keyboard.Numeric, TextHint, String.Empty, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringFrequencyRange, false, 4, null, true);
                     break;
-                case ConfigurationCellType.frequencyEmptyTank:
+                case ConfigurationCellType.PARAM_FREQ_EMPTY_TANK:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -283,7 +283,7 @@ namespace BelleVan.ViewModels.Configurations
 
                     editEntryPage.Init(deviceLlsParam!.freqEmptyTank.ToString(), Keyboard.Numeric, TextHint, String.Empty, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringFrequencyRange, false, 4, null, true);
                     break;
-                case ConfigurationCellType.calibrationFullTank:
+                case ConfigurationCellType.PARAM_FULL_TANK:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -333,7 +333,7 @@ namespace BelleVan.ViewModels.Configurations
                         mceF.UpdateFormConfig -= emptyFullTankViewF.UpdateConnect;
                     };
                     break;
-                case ConfigurationCellType.calibrationEmptyTank:
+                case ConfigurationCellType.PARAM_EMPTY_TANK:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -374,7 +374,7 @@ namespace BelleVan.ViewModels.Configurations
                         mce.UpdateFormConfig -= emptyFullTankView.UpdateConnect;
                     };
                     break;
-                case ConfigurationCellType.password:
+                case ConfigurationCellType.PARAM_PASS_BT:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -411,7 +411,7 @@ namespace BelleVan.ViewModels.Configurations
                     // The editor starts empty because the current password is never shown.
                     editEntryPage.Init(String.Empty, Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringPasswordDesc, false, 8, null, true);
                     break;
-                case ConfigurationCellType.addr:
+                case ConfigurationCellType.PARAM_ADDRESS_LLS:
                     editStepperPage = new();
                     editStepperPage.Init(deviceLlsParam!.addr, configurationCell.NameCell, PRINERAConfigConst.AdressMin, PRINERAConfigConst.AdressMax, Resources.Strings.AGResources.StringDescNetworkAddress);
 
@@ -425,7 +425,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellAddr = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, deviceLlsParam.addr.ToString());
                     });
                     break;
-                case ConfigurationCellType.intervalAveraging:
+                case ConfigurationCellType.PARAM_TIME_AVERAGING:
                     editStepperPage = new();
                     // The stepper limits depend on the averaging type: discrete limits for type 0,
                     // continuous limits otherwise. The caption and the clamping in the
@@ -447,7 +447,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellIntervalAveraging = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, deviceLlsParam.AveragingTime.ToString());
                     });
                     break;
-                case ConfigurationCellType.btId:
+                case ConfigurationCellType.PARAM_BT_ID:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -483,7 +483,7 @@ namespace BelleVan.ViewModels.Configurations
 
                     editEntryPage.Init(deviceLlsParam!.GetStringBtId(), Keyboard.Text, TextHint, Resources.Strings.AGResources.StringIdentifier, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringDescIdentifier, false, 7, null, true);
                     break;
-                case ConfigurationCellType.automaticDataTransfer:
+                case ConfigurationCellType.PARAM_AUTO_ISSUE_MODE:
                     editCheckListPage = new();
                     editCheckListPage.Init(g.ArrayModeAutoIssue, (int)deviceLlsParam!.modeAutoIssue, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>
@@ -494,7 +494,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellAutomaticDataTransfer = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.autoTransferInterval:
+                case ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL:
                     editStepperPage = new();
                     editStepperPage.Init(deviceLlsParam!.intervalIssue, configurationCell.NameCell, PRINERAConfigConst.AutoIssueMin, PRINERAConfigConst.AutoIssueMax, Resources.Strings.AGResources.StringDescAutoTransferInverval);
 
@@ -507,7 +507,7 @@ namespace BelleVan.ViewModels.Configurations
                     });
                     break;
 
-                case ConfigurationCellType.minLevel:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN:
                     editStepperPage = new();
                     editStepperPage.Init(deviceLlsParam!.rangeOutEmpty, configurationCell.NameCell, PRINERAConfigConst.RangeMin, PRINERAConfigConst.RangeMax);
 
@@ -519,7 +519,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellMinLevel = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, deviceLlsParam.rangeOutEmpty.ToString());
                     });
                     break;
-                case ConfigurationCellType.maxLevel:
+                case ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX:
                     editStepperPage = new();
                     editStepperPage.Init(deviceLlsParam!.rangeOutFull, configurationCell.NameCell, PRINERAConfigConst.RangeMin, PRINERAConfigConst.RangeMax);
 
@@ -531,7 +531,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellMaxLevel = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, deviceLlsParam.rangeOutFull.ToString());
                     });
                     break;
-                case ConfigurationCellType.adFormat:
+                case ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT:
                     editCheckListPage = new();
                     // The boolean is stored as index 0 or 1 in the advertising format list, and
                     // the selected tag is turned back into a bool.
@@ -544,7 +544,7 @@ namespace BelleVan.ViewModels.Configurations
                         configurationCellAdFormat = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCell, nameCheck.Name);
                     });
                     break;
-                case ConfigurationCellType.pin:
+                case ConfigurationCellType.PARAM_PIN_BT_PIN:
                     editEntryPage = new();
                     editEntryPage.changeEntryItem = new EditEntryPage.ChangeEntryItem((newTag) =>
                     {
@@ -568,7 +568,7 @@ namespace BelleVan.ViewModels.Configurations
 
                     editEntryPage.Init(deviceLlsParam!.GetStringBtPin(), Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, 4, null, true);
                     break;
-                case ConfigurationCellType.pinEnabled:
+                case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                     editCheckListPage = new();
                     editCheckListPage.InitYesNo(deviceLlsParam!.pinEnabled, configurationCell.NameCell, String.Empty);
                     editCheckListPage.changeCheckItem = new EditCheckListPage.ChangeCheckItem((nameCheck) =>

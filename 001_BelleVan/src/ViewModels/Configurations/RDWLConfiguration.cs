@@ -24,18 +24,18 @@ namespace BelleVan.ViewModels.Configurations
         /// </summary>
         DeviceReceiverParam? _deviceReceiverParam;
 
-        ConfigurationCellItem configurationCellBtId = new ConfigurationCellItem(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.BTN_ID);
-        ConfigurationCellItem configurationCellPassword = new ConfigurationCellItem(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.BTN_PASSWORD);
-        ConfigurationCellItem configurationCellBaudRate = new ConfigurationCellItem(AGResources.StringBaudRate, "0", 2, ConfigurationCellType.BTN_LIST_BAUD_RATE);
-        ConfigurationCellItem configurationCellProtocol = new ConfigurationCellItem(AGResources.StringFormatModbus, "0", 1, ConfigurationCellType.BTN_LIST_PROTOCOL);
+        ConfigurationCellItem configurationCellBtId = new ConfigurationCellItem(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellPassword = new ConfigurationCellItem(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBaudRate = new ConfigurationCellItem(AGResources.StringBaudRate, "0", 2, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new ConfigurationCellItem(AGResources.StringFormatModbus, "0", 1, ConfigurationCellType.PARAM_PROTOCOL);
 
-        ConfigurationCellItem _configurationCellLed = new ConfigurationCellItem(AGResourcesTkrd.StringIndication, AGResources.StringNo, 56, ConfigurationCellType.BTN_LIST_INDICATION_LED);
-        ConfigurationCellItem _configurationCellActiveStateLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 66, ConfigurationCellType.BTN_LIST_ACTIVE_STATE_LOGIC_IN);
-        ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, 66, ConfigurationCellType.BTN_LIST_TYPE_DEVICE_LOGIC_IN);
-        ConfigurationCellItem _configurationCellLedStat0 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat1, AGResources.StringNo, 56, ConfigurationCellType.BTN_SUB_LIST_INDICATION_LED_STAT_0);
-        ConfigurationCellItem _configurationCellLedStat1 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat2, AGResources.StringNo, 56, ConfigurationCellType.BTN_SUB_LIST_INDICATION_LED_STAT_1);
-        ConfigurationCellItem _configurationCellActiveStateLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 68, ConfigurationCellType.BTN_LIST_ACTIVE_STATE_LOGIC_OUT);
-        ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, 68, ConfigurationCellType.BTN_LIST_TYPE_DEVICE_LOGIC_OUT);
+        ConfigurationCellItem _configurationCellLed = new ConfigurationCellItem(AGResourcesTkrd.StringIndication, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED);
+        ConfigurationCellItem _configurationCellActiveStateLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 66, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_IN);
+        ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, 66, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_IN);
+        ConfigurationCellItem _configurationCellLedStat0 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat1, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED_STAT0);
+        ConfigurationCellItem _configurationCellLedStat1 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat2, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED_STAT1);
+        ConfigurationCellItem _configurationCellActiveStateLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 68, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_OUT);
+        ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, 68, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_OUT);
 
         /// <summary>
         /// Rows are added in display order: section headers built with a single title, then the
@@ -107,7 +107,7 @@ namespace BelleVan.ViewModels.Configurations
 
             switch (configurationCell.configurationCellType)
             {
-                case ConfigurationCellType.BTN_ID:
+                case ConfigurationCellType.PARAM_BT_ID:
                     {
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem = (newTag) =>
@@ -159,7 +159,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_PASSWORD:
+                case ConfigurationCellType.PARAM_PASS_BT:
                     {
                         editEntryPage = new EditEntryPage();
                         editEntryPage.changeEntryItem = (newTag) =>
@@ -202,7 +202,7 @@ namespace BelleVan.ViewModels.Configurations
 
                 // The current baud rate value itself serves as the preselected tag, so
                 // ArrayBaudRate tags must be the actual rates.
-                case ConfigurationCellType.BTN_LIST_BAUD_RATE:
+                case ConfigurationCellType.PARAM_BAUDRATE:
                     {
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(PRINERAStringConst.ArrayBaudRate,
@@ -218,7 +218,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_LIST_PROTOCOL:
+                case ConfigurationCellType.PARAM_PROTOCOL:
                     {
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(PRINERAStringConst.ArrayFormatModbus,
@@ -235,7 +235,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_LIST_INDICATION_LED:
+                case ConfigurationCellType.PARAM_RD_LED:
                     {
                         configurationSubPage = OpenLedSettings(configurationCell.NameCell);
                         break;
@@ -243,7 +243,7 @@ namespace BelleVan.ViewModels.Configurations
 
                 // The boolean active level maps to list index 0 or 1 through Convert.ToInt32, and
                 // the cell text uses the same 0/1 form through BoolToIntString.
-                case ConfigurationCellType.BTN_LIST_ACTIVE_STATE_LOGIC_IN:
+                case ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_IN:
                     {
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(PRINERAStringConst.ArrayActiveStateOutput,
@@ -259,7 +259,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_LIST_TYPE_DEVICE_LOGIC_IN:
+                case ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_IN:
                     {
                         editCheckListPage = new EditCheckListPage();
                         string[] strDesc = {  AGResourcesTkrd.StringTypeDeviceLogicInDescLine0, AGResourcesTkrd.StringTypeDeviceLogicInDescLine1};
@@ -277,7 +277,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_LIST_ACTIVE_STATE_LOGIC_OUT:
+                case ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_OUT:
                     {
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(PRINERAStringConst.ArrayActiveStateOutput,
@@ -293,7 +293,7 @@ namespace BelleVan.ViewModels.Configurations
                         break;
                     }
 
-                case ConfigurationCellType.BTN_LIST_TYPE_DEVICE_LOGIC_OUT:
+                case ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_OUT:
                     {
                         editCheckListPage = new EditCheckListPage();
                         editCheckListPage.Init(
@@ -343,7 +343,7 @@ namespace BelleVan.ViewModels.Configurations
             configurationSubPage.ItemTapped = (configurationCell) =>
             {
                 EditCheckListPage? editCheckListPage = null;
-                if (configurationCell.configurationCellType == ConfigurationCellType.BTN_SUB_LIST_INDICATION_LED_STAT_0)
+                if (configurationCell.configurationCellType == ConfigurationCellType.PARAM_RD_LED_STAT0)
                 {
                     editCheckListPage = new EditCheckListPage();
                     editCheckListPage.InitYesNo(
@@ -357,7 +357,7 @@ namespace BelleVan.ViewModels.Configurations
                         _configurationCellLed = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, _configurationCellLed, GetValueLedStat());
                     };
                 }
-                else if (configurationCell.configurationCellType == ConfigurationCellType.BTN_SUB_LIST_INDICATION_LED_STAT_1)
+                else if (configurationCell.configurationCellType == ConfigurationCellType.PARAM_RD_LED_STAT1)
                 {
                     editCheckListPage = new EditCheckListPage();
                     editCheckListPage.InitYesNo(

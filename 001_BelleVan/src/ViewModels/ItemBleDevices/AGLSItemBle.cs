@@ -17,63 +17,63 @@ class AGLSItemBle : LsItemBleBase
     /// the cell to keep, so every call reassigns the field.
     /// </summary>
     private ConfigurationCellItem configurationCellVrFw =
-        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.Identifier);
+        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.PARAM_VR_FW);
 
     private ConfigurationCellItem configurationCellAddr =
-        new(AGResources.StringNetworkAddress, "0", 0, ConfigurationCellType.NetAddr);
+        new(AGResources.StringNetworkAddress, "0", 0, ConfigurationCellType.PARAM_ADDRESS_LLS);
 
     private ConfigurationCellItem configurationCellBaudRate =
-        new(AGResources.StringBaudRate, "0", 0, ConfigurationCellType.BaudRate);
+        new(AGResources.StringBaudRate, "0", 0, ConfigurationCellType.PARAM_BAUDRATE);
 
     private ConfigurationCellItem configurationCellIntervalAveraging =
-        new(AGResources.StringAveragingInterval, "0", 0, ConfigurationCellType.TimeInterval);
+        new(AGResources.StringAveragingInterval, "0", 0, ConfigurationCellType.PARAM_TIME_AVERAGING);
 
     private ConfigurationCellItem configurationCellProtocol =
-        new(AGResources.StringFormatModbus, "0", 0, ConfigurationCellType.Protocol);
+        new(AGResources.StringFormatModbus, "0", 0, ConfigurationCellType.PARAM_PROTOCOL);
 
     private ConfigurationCellItem configurationCellFullTank =
-        new(AGResources.StringFullTank, "0", 0, ConfigurationCellType.FullTank);
+        new(AGResources.StringFullTank, "0", 0, ConfigurationCellType.PARAM_FULL_TANK);
 
     private ConfigurationCellItem configurationCellEmptyTank =
-        new(AGResources.StringEmptyTank, "0", 0, ConfigurationCellType.EmptyTank);
+        new(AGResources.StringEmptyTank, "0", 0, ConfigurationCellType.PARAM_EMPTY_TANK);
 
     private ConfigurationCellItem configurationCellFormatIndications =
-        new(AGResources.StringReadingsFormat, "0", 0, ConfigurationCellType.FormatIndications);
+        new(AGResources.StringReadingsFormat, "0", 0, ConfigurationCellType.PARAM_OUT_FORMAT);
 
     private ConfigurationCellItem configurationCellTypeOutputSignal =
-        new(AGResources.StringOutputSignalType, "0", 0, ConfigurationCellType.TypeOutputSignal);
+        new(AGResources.StringOutputSignalType, "0", 0, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
 
     private ConfigurationCellItem configurationCellFrequencyFullTank =
-        new(AGResources.StringFullTankFrequency, "0", 0, ConfigurationCellType.FrequencyFullTank);
+        new(AGResources.StringFullTankFrequency, "0", 0, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
 
     private ConfigurationCellItem configurationCellFrequencyEmptyTank =
-        new(AGResources.StringEmptyTankFrequency, "0", 0, ConfigurationCellType.FrequencyEmptyTank);
+        new(AGResources.StringEmptyTankFrequency, "0", 0, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
 
     /// <summary>
     /// The dashes are shown until a sensor is read, and again whenever the sensor reports an empty
     /// identifier.
     /// </summary>
     private ConfigurationCellItem configurationCellBtId =
-        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.BtId);
+        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.PARAM_BT_ID);
 
     private ConfigurationCellItem configurationCellAutomaticDataTransfer =
-        new(AGResources.StringAutomaticDataTransfer, "0", 0, ConfigurationCellType.ModeAutoIssue);
+        new(AGResources.StringAutomaticDataTransfer, "0", 0, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
 
     private ConfigurationCellItem configurationCellAutoTransferInterval =
-        new(AGResources.StringAutoTransferInterval, "0", 0, ConfigurationCellType.AutoTransferInterval);
+        new(AGResources.StringAutoTransferInterval, "0", 0, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
 
     /// <summary>
     /// This blank spacer always travels with the auto-transfer row: both are inserted together
     /// after the baud rate and sit just above it.
     /// </summary>
     private ConfigurationCellItem configurationCellAutoTransferSpace =
-        new(string.Empty, string.Empty, 0, ConfigurationCellType.CellEmpty);
+        new(string.Empty, string.Empty, 0, ConfigurationCellType.PARAM_AUTO_ISSUE_SPACE);
 
     private ConfigurationCellItem configurationCellMinLevel =
-        new(AGResources.StringMinLevel, "0", 0, ConfigurationCellType.RangeOutEmpty);
+        new(AGResources.StringMinLevel, "0", 0, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
     
     private ConfigurationCellItem configurationCellMaxLevel =
-        new(AGResources.StringMaxLevel, "0", 0, ConfigurationCellType.RangeOutFull);
+        new(AGResources.StringMaxLevel, "0", 0, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
 
     /// <summary>
     /// Builds the row order shown on screen. Init inserts rows relative to the baud rate and
@@ -86,14 +86,14 @@ class AGLSItemBle : LsItemBleBase
         listConfigurationCellItem.Add(configurationCellVrFw);
         // Line cells are separators with no value; they are created inline because nothing looks
         // them up later.
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Индентификатор датчика
         listConfigurationCellItem.Add(configurationCellBtId);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Калибровочные Параметры
         listConfigurationCellItem.Add(configurationCellFullTank);
         listConfigurationCellItem.Add(configurationCellEmptyTank);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Адрес сети
         listConfigurationCellItem.Add(configurationCellAddr);
         //Скорость BaudRate
@@ -102,19 +102,19 @@ class AGLSItemBle : LsItemBleBase
         listConfigurationCellItem.Add(configurationCellAutoTransferSpace);
         listConfigurationCellItem.Add(configurationCellAutomaticDataTransfer);
         listConfigurationCellItem.Add(configurationCellAutoTransferInterval);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Интервал усреднения измерений уровня
         listConfigurationCellItem.Add(configurationCellIntervalAveraging);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Диапазон выходного сигнала
         listConfigurationCellItem.Add(configurationCellMinLevel);
         listConfigurationCellItem.Add(configurationCellMaxLevel);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Формат индикации
         listConfigurationCellItem.Add(configurationCellFormatIndications);
         //Формат Протокола
         listConfigurationCellItem.Add(configurationCellProtocol);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Тип выходного сигнала
         listConfigurationCellItem.Add(configurationCellTypeOutputSignal);
         //Частота выходного сигнала

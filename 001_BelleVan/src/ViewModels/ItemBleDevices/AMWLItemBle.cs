@@ -12,16 +12,16 @@ namespace BelleVan.ViewModels.ItemBleDevices;
 class AMWLItemBle : LsItemBleBase
 {
     private ConfigurationCellItem configurationCellVrFw =
-        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.Identifier);
+        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.PARAM_VR_FW);
 
     private ConfigurationCellItem configurationCellBtId =
-        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.BtId);
+        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.PARAM_BT_ID);
 
     private ConfigurationCellItem configurationCellOutputMode1 =
-        new(AGResourcesTkam.StringOutputMode1, "0", 0, ConfigurationCellType.OutputMode1);
+        new(AGResourcesTkam.StringOutputMode1, "0", 0, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
 
     private ConfigurationCellItem configurationCellOutputMode2 =
-        new(AGResourcesTkam.StringOutputMode2, "0", 0, ConfigurationCellType.OutputMode2);
+        new(AGResourcesTkam.StringOutputMode2, "0", 0, ConfigurationCellType.PARAM_OUTPUT_MODE_2);
 
     /// <summary>
     /// Tilt sensor rows: firmware, identifier and the two output modes.
@@ -31,10 +31,10 @@ class AMWLItemBle : LsItemBleBase
         PrefixFw = TypePrefixFw.AMWL;
         //Версия ПО
         listConfigurationCellItem.Add(configurationCellVrFw);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Индентификатор датчика
         listConfigurationCellItem.Add(configurationCellBtId);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Режим вывода
         listConfigurationCellItem.Add(configurationCellOutputMode1);
         listConfigurationCellItem.Add(configurationCellOutputMode2);

@@ -12,23 +12,23 @@ namespace BelleVan.ViewModels.ItemBleDevices;
 class LSWLItemBle : LsItemBleBase
 {
     private ConfigurationCellItem configurationCellVrFw =
-        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.Identifier);
+        new(AGResources.StringFirmwareVersion, "0", 0, ConfigurationCellType.PARAM_VR_FW);
 
     private ConfigurationCellItem configurationCellBtId =
-        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.BtId);
+        new(AGResources.StringIdentifier, "-------", 0, ConfigurationCellType.PARAM_BT_ID);
 
     private ConfigurationCellItem configurationCellFullTank =
-        new(AGResources.StringFullTank, "0", 0, ConfigurationCellType.FullTank);
+        new(AGResources.StringFullTank, "0", 0, ConfigurationCellType.PARAM_FULL_TANK);
     private ConfigurationCellItem configurationCellEmptyTank =
-        new(AGResources.StringEmptyTank, "0", 0, ConfigurationCellType.EmptyTank);
+        new(AGResources.StringEmptyTank, "0", 0, ConfigurationCellType.PARAM_EMPTY_TANK);
 
     private ConfigurationCellItem configurationCellIntervalAveraging =
-        new(AGResources.StringAveragingInterval, "0", 0, ConfigurationCellType.TimeInterval);
+        new(AGResources.StringAveragingInterval, "0", 0, ConfigurationCellType.PARAM_TIME_AVERAGING);
 
     private ConfigurationCellItem configurationCellMinLevel =
-        new(AGResources.StringMinLevel, "0", 0, ConfigurationCellType.RangeOutEmpty);
+        new(AGResources.StringMinLevel, "0", 0, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
     private ConfigurationCellItem configurationCellMaxLevel =
-        new(AGResources.StringMaxLevel, "0", 0, ConfigurationCellType.RangeOutFull);
+        new(AGResources.StringMaxLevel, "0", 0, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
 
     /// <summary>
     /// Same layout as the level sensor above, without the network, protocol, output-signal and
@@ -39,17 +39,17 @@ class LSWLItemBle : LsItemBleBase
         PrefixFw = TypePrefixFw.LSWL;
         //Версия ПО
         listConfigurationCellItem.Add(configurationCellVrFw);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Индентификатор датчика
         listConfigurationCellItem.Add(configurationCellBtId);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Калибровочные Параметры
         listConfigurationCellItem.Add(configurationCellFullTank);
         listConfigurationCellItem.Add(configurationCellEmptyTank);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Интервал усреднения измерений уровня
         listConfigurationCellItem.Add(configurationCellIntervalAveraging);
-        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.Line));
+        listConfigurationCellItem.Add(new ConfigurationCellItem(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
         //Диапазон выходного сигнала
         listConfigurationCellItem.Add(configurationCellMinLevel);
         listConfigurationCellItem.Add(configurationCellMaxLevel);

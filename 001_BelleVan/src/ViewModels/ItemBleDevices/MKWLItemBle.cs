@@ -17,27 +17,27 @@ namespace BelleVan.ViewModels.ItemBleDevices
         /// Cell fields are reassigned from UpdateValueCell's return value, so each refresh must
         /// store the result back or later inserts and removals target a stale instance.
         /// </summary>
-        private ConfigurationCellItem configurationCellVrFw = new(AGResources.StringFirmwareVersion, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.onlyShow);
-        private ConfigurationCellItem configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.entry);
-        private ConfigurationCellItem configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pickIntInterval);
-        private ConfigurationCellItem configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.stepper_0_15dB);
-        private ConfigurationCellItem configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pickWithoutGroup);
-        private ConfigurationCellItem configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.switchCellCharLv8);
-        private ConfigurationCellItem configurationCellAveragingTime = new(AGResources.StringAveragingInterval, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pick500_10000Step500);
+        private ConfigurationCellItem configurationCellVrFw = new(AGResources.StringFirmwareVersion, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_VR_FW);
+        private ConfigurationCellItem configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_BT_ID);
+        private ConfigurationCellItem configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_SEND_INTERVAL);
+        private ConfigurationCellItem configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_POWER);
+        private ConfigurationCellItem configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_GROUP);
+        private ConfigurationCellItem configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_LEGACY_COMPATIBILITY_MODE);
+        private ConfigurationCellItem configurationCellAveragingTime = new(AGResources.StringAveragingInterval, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_TIME_AVERAGING);
 
         /// <summary>
         /// These cells carry a numeric prefix, unlike the others, which use the empty prefix.
         /// </summary>
-        private ConfigurationCellItem configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 0X3A, ConfigurationCellType.switchCellCharLv8Plus72);
-        private ConfigurationCellItem configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 0x20, ConfigurationCellType.pickOutputModeMkwl);
-        private ConfigurationCellItem configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 0X3F, ConfigurationCellType.stepper_1_15_sec_char4009);
-        private ConfigurationCellItem configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 0x40, ConfigurationCellType.stepper_0_15_min);
+        private ConfigurationCellItem configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 0X3A, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
+        private ConfigurationCellItem configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 0x20, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+        private ConfigurationCellItem configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 0X3F, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
+        private ConfigurationCellItem configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 0x40, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
 
         /// <summary>
         /// This cell is not added in the constructor; Init inserts it only for firmware that
         /// supports it.
         /// </summary>
-        private ConfigurationCellItem configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pickerAdvertisingBroadcastMode);
+        private ConfigurationCellItem configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_ADV_FORMAT);
 
         /// <summary>
         /// The list order here sets the display order. Init and SetAngleView later remove cells and
@@ -48,16 +48,16 @@ namespace BelleVan.ViewModels.ItemBleDevices
             PrefixFw = TypePrefixFw.MKWL;
 
             listConfigurationCellItem.Add(configurationCellVrFw);                               //3
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));//2
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));//2
             listConfigurationCellItem.Add(configurationCellBtId);                               //17
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));//2
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));//2
 
             listConfigurationCellItem.Add(configurationCellDistributionInterval);               //27
             listConfigurationCellItem.Add(configurationCellSignalPower);                        //41
             listConfigurationCellItem.Add(configurationCellGroupMarkers);                       //42
             listConfigurationCellItem.Add(configurationCellLegacyMode);                         //43
 
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
             listConfigurationCellItem.Add(configurationCellTurnAccelerometer);                  //44
             listConfigurationCellItem.Add(configurationCellAveragingTime);                      //10
             listConfigurationCellItem.Add(configurationCellSendIntervalMove);                   //45

@@ -14,16 +14,16 @@ namespace BelleVan.ViewModels.ItemBleDevices
     /// </summary>
     internal class RDWLItemBle : LsItemBleBase
     {
-        private ConfigurationCellItem configurationCellVrFw = new(AGResources.StringFirmwareVersion, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.onlyShow);
-        private ConfigurationCellItem configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.entry);
-        private ConfigurationCellItem configurationCellBaudRate = new(AGResources.StringBaudRate, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.picker);
-        private ConfigurationCellItem configurationCellProtocol = new(AGResources.StringFormatModbus, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pickerFormatModbus);
+        private ConfigurationCellItem configurationCellVrFw = new(AGResources.StringFirmwareVersion, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_VR_FW);
+        private ConfigurationCellItem configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_BT_ID);
+        private ConfigurationCellItem configurationCellBaudRate = new(AGResources.StringBaudRate, "0", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_BAUDRATE);
+        private ConfigurationCellItem configurationCellProtocol = new(AGResources.StringFormatModbus, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_PROTOCOL);
 
-        private ConfigurationCellItem _configurationCellActiveStateLogicIn = new(AGResourcesTkrd.StringActiveInputState, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.picker_01);
-        private ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.pickerAlarmExCloseToOpenInput);
+        private ConfigurationCellItem _configurationCellActiveStateLogicIn = new(AGResourcesTkrd.StringActiveInputState, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_IN);
+        private ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_IN);
 
-        private ConfigurationCellItem _configurationCellActiveStateLogicOut = new(AGResourcesTkrd.StringActiveOutputState, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.picker_01Output);
-        private ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.picker_OutputControlRD);
+        private ConfigurationCellItem _configurationCellActiveStateLogicOut = new(AGResourcesTkrd.StringActiveOutputState, "-", ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_OUT);
+        private ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, ConfigurationCellItem.EMPTY_PREFIX, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_OUT);
 
         /// <summary>
         /// Dividers split the list into groups: firmware, name, baud rate, protocol, input pair and
@@ -34,19 +34,19 @@ namespace BelleVan.ViewModels.ItemBleDevices
             PrefixFw = TypePrefixFw.RDWL;
 
             listConfigurationCellItem.Add(configurationCellVrFw);
-            listConfigurationCellItem.Add(new (string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new (string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
             listConfigurationCellItem.Add(configurationCellBtId);
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
 
             listConfigurationCellItem.Add(configurationCellBaudRate);
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
             listConfigurationCellItem.Add(configurationCellProtocol);
 
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
             listConfigurationCellItem.Add(_configurationCellTypeDeviceLogicIn);
             listConfigurationCellItem.Add(_configurationCellActiveStateLogicIn);
 
-            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.groupDevider));
+            listConfigurationCellItem.Add(new(string.Empty, string.Empty, 0, ConfigurationCellType.SPACE));
             listConfigurationCellItem.Add(_configurationCellTypeDeviceLogicOut);
             listConfigurationCellItem.Add(_configurationCellActiveStateLogicOut);
         }
