@@ -5,6 +5,8 @@ using JalroLio;
 using JalroLio.Devices;
 using JalroLioPages;
 using PrineraConsts;
+using res = BelleVan.Resources.Strings.AGResources;
+using resRD = BelleVan.Resources.Strings.AGResourcesTkrd;
 
 namespace BelleVan.Pages.ReceiverPages;
 
@@ -16,14 +18,14 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
     /// both this list and listDevices, which is the copy bound to the ListView.
     /// </summary>
     private List<MarkerItemInReceiver> _itemsInReceiver = [];
-    private ConfigurationCellItem _configurationCellTimeActiveState = new(resRD.StringTimeActiveState, "0", 0, ConfigurationCellType.CELL_MARKER_TIME_ACTIVE_STATE);
-    private ConfigurationCellItem _configurationCellActivatingOutput = new(resRD.StringActiveOutput, "0", 0, ConfigurationCellType.CELL_MARKER_ACTIVATING_OUTPUT);
+    private ConfigurationCellItem _configurationCellTimeActiveState = new(resRD.StringTimeActiveState, "0", 0, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
+    private ConfigurationCellItem _configurationCellActivatingOutput = new(resRD.StringActiveOutput, "0", 0, ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL);
     
     public ReceiverListOfMarkersPage()
     {
         InitializeComponent();
         listViewDevices.BindingContext = this;
-        _typeAddSensor = TypePrefixFw.Number4xxx;
+        _typeAddSensor = TypePrefixFw.MKWL;
         _maxCountInTable = GetMaxCountInTable(_typeAddSensor);
         
         Title = string.Format("{0} {1}", res.StringList, DeviceBaseParam.TypeDeviceFromPrefix(_typeAddSensor));
@@ -320,7 +322,7 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
                 
                 switch (configurationCell.configurationCellType)
                 {
-                    case ConfigurationCellType.CELL_MARKER_TIME_ACTIVE_STATE:
+                    case ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL:
                         {
                             editEntryPage = new EditEntryPage();
                             editEntryPage.changeEntryItem = newTag =>
@@ -355,7 +357,7 @@ public partial class ReceiverListOfMarkersPage : ReceiverListOfBasePage
                         }
                         break;
                     
-                    case ConfigurationCellType.CELL_MARKER_ACTIVATING_OUTPUT:
+                    case ConfigurationCellType.PARAM_RD_ACTIVATING_OUTPUT_MKWL:
                         {
                             editCheckListPage = new EditCheckListPage();
                             editCheckListPage.InitYesNo(markerItemInReceiver.ActivatingOutput, configurationCell.NameCell, resRD.StringActiveOutputInfo);

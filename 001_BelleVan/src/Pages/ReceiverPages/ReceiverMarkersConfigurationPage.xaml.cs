@@ -21,10 +21,10 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
     private List<MarkerItemInReceiver> _itemsInReceiver = new();
     private List<MarkerItemInReceiver> _witeItemsInReceiver = new();
 
-    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.ItemCheckBoxesEditPage);
-    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.ItemStepperEditPage);
-    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWLPrefix)), string.Empty, 0, ConfigurationCellType.ItemEditPage);
-    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.ItemEntryEditPage);
+    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.PARAM_RD_MKWL_SETTINGS);
+    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL);
+    private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)), string.Empty, 0, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
+    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
 
     public ReceiverMarkersConfigurationPage() : base()
     {
@@ -67,7 +67,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
         listView.BindingContext = this;
 
-        this.Title = string.Format("{0} {1}", AGResourcesTkrd.StringDeviceSettingsFor, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWLPrefix));
+        this.Title = string.Format("{0} {1}", AGResourcesTkrd.StringDeviceSettingsFor, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL));
 
         _isConnect = false;
     }
@@ -246,9 +246,9 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
         if (deviceItemsTableInReceiver != null)
         {
-            if (deviceItemsTableInReceiver.eLoaderCmd == ResultResponseLoader.DoneOk)
+            if (deviceItemsTableInReceiver.eLoaderCmd == ELoaderCmd.lcOk)
             {
-                if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadCount)
+                if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadCountAllPoints)
                 {
                     _listAllDevices.Clear();
                     // The list is cleared so a reconnect does not append to an older read. Points
@@ -268,7 +268,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                         UpdateChildPageLoading(false);
                     }
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadPoints)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ReadAllBlockPoints)
                 {
                     var arrayRead = deviceItemsTableInReceiver.Points;
                     // An empty reply ends the paged read even when fewer than the total count
@@ -300,13 +300,13 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                         UpdateChildPageLoading(false);
                     }
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.ClearTable)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WriteClearPoints)
                 {
                     // Clearing the table is the last step of a write when the marker list is
                     // empty, so the configuration is read back right away.
                     ReadConfigAfterWrite();
                 }
-                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WritePoints)
+                else if (deviceItemsTableInReceiver.TypeOperation == TypeOperationReceiverTable.WriteBlockPoints)
                 {
                     // Each WritePoints completion sends the next piece from the snapshot until it
                     // is empty; only then is the configuration read back, so the page refreshes
@@ -370,7 +370,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
                     switch (configurationCell.configurationCellType)
                     {
-                        case ConfigurationCellType.ItemStepperEditPage:
+                        case ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL:
                             editStepperPage = new();
 
                             arrayInfo = [AGResourcesTkrd.StringAddressMarkersInfoLine0, AGResourcesTkrd.StringAddressMarkersInfoLine1];
@@ -385,7 +385,7 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                                 // read from the receiver table; the value is applied only when the
                                 // check passes, and returning false keeps the edit page open.
                                 var resultValidate = PrineraUtility.GetAddress485(_individualSensorSettings, true, _listAllDevices,
-                                    TypePrefixFw.MKWLPrefix, new FilterAddressParam((byte)newTag), new FilterAddressParam(_individualSensorSettings.ReceiverAddressMarkers), false, false);
+                                    TypePrefixFw.MKWL, new FilterAddressParam((byte)newTag), new FilterAddressParam(_individualSensorSettings.ReceiverAddressMarkers), false, false);
 
                                 if (resultValidate.Item1)
                                 {
@@ -404,13 +404,13 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
                             break;
 
-                        case ConfigurationCellType.ItemEditPage:
+                        case ConfigurationCellType.PARAM_RD_LIST_SENSORS:
                             var receiverListOfMarkersPage = new ReceiverListOfMarkersPage();
                             receiverListOfMarkersPage.Init(_deviceBle, _individualSensorSettings);
                             _childPage = receiverListOfMarkersPage;
                             break;
 
-                        case ConfigurationCellType.ItemCheckBoxesEditPage:
+                        case ConfigurationCellType.PARAM_RD_MKWL_SETTINGS:
                             editCheckListPage = new();
                             editCheckListPage.Init(PRINERAStringConst.ArrayModeMkwlSettings, (int)_deviceReceiverParam.MkwlSettings, configurationCell.NameCell, AGResourcesTkrd.StringWorkWithMarkersInfo);
                             editCheckListPage.changeCheckItem = (nameCheck) =>
@@ -423,10 +423,10 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
                             };
                             break;
 
-                        case ConfigurationCellType.ItemEntryEditPage:
-                            // The hold time can be edited only in the Mkzl working mode; in other
+                        case ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL:
+                            // The hold time can be edited only in the "any marker" (All) mode; in other
                             // modes only an alert is shown.
-                            if (_deviceReceiverParam.MkwlSettings == ModeWorkReceiverWithMarkers.Mkzl)
+                            if (_deviceReceiverParam.MkwlSettings == ModeWorkReceiverWithMarkers.All)
                             {
                                 editEntryPage = new();
                                 editEntryPage.changeEntryItem = (string newTag) =>
