@@ -283,14 +283,14 @@ public sealed class SimulatedSt25dvTag
     }
 
     /// <summary>
-    /// The phone reads the host's message from pointer; a length byte of 0 reads to the end.
-    /// Once its last byte is read the mailbox is free again.
+    /// The phone reads the host's message from pointer; pointer 0 with length byte 0 reads the
+    /// whole message. Once its last byte is read the mailbox is free again.
     /// </summary>
     byte[] ReadMessage(byte pointer, byte lengthMinus1)
     {
         if ((_mbCtrlDyn & MB_EN) == 0 || _messageLength == 0)
             return Error(ERR_NO_INFORMATION);
-        int length = lengthMinus1 == 0 ? _messageLength - pointer : lengthMinus1 + 1;
+        int length = pointer == 0 && lengthMinus1 == 0 ? _messageLength : lengthMinus1 + 1;
         if (pointer + length > _messageLength)
             return Error(ERR_BLOCK_NOT_AVAILABLE);
         var data = _mailbox.AsSpan(pointer, length).ToArray();

@@ -500,7 +500,7 @@ internal class NfcGaltevioHandler
     {
         bool returnResult = true;
         ELoaderCmd eLoaderCmd = CheckPacket(data, out int len);
-        if (eLoaderCmd == ELoaderCmd.OK)
+        if (eLoaderCmd == ELoaderCmd.lcOk)
         {
             DeviceBaseParam? dlpParsed;
             byte cmd = data[3];
@@ -612,7 +612,7 @@ internal class NfcGaltevioHandler
                     {
                         if (data[len - 1] == PRINERAConfigConst.CRC_1wire(data, 0, len - 1))
                         {
-                            return ELoaderCmd.OK;
+                            return ELoaderCmd.lcOk;
                         }
                         return ELoaderCmd.NOK_CRC;
                     }
@@ -640,7 +640,7 @@ internal class NfcGaltevioHandler
     private ResultReadPacket ReadPacket(byte[] data, byte cmd)
     {
         ELoaderCmd eLoaderCmd = CheckPacket(data, out int len);
-        if (eLoaderCmd == ELoaderCmd.OK && (data[3] == cmd))
+        if (eLoaderCmd == ELoaderCmd.lcOk && (data[3] == cmd))
         {
             return new ResultReadPacket(
                     eLoaderCmd,

@@ -141,7 +141,7 @@ public class NfcGaltevioServiceTests
         var status = await _phone.Run<ELoaderCmd>(() => NfcGaltevioService.ResetPassword(code), tag,
             h => _phone.Events.ResultResetPassword += h, h => _phone.Events.ResultResetPassword -= h);
 
-        Assert.NotEqual(ELoaderCmd.RCMD_OK, status);
+        Assert.NotEqual(ELoaderCmd.lcOk, status);
         Assert.Equal(code, Assert.Single(sensor.ResetCodes));
         Assert.Equal("secret12", sensor.Password);
     }
