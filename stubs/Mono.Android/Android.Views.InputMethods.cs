@@ -1,0 +1,6 @@
+// Stand-in for Mono.Android's Android.Views.InputMethods.
+namespace Android.Views.InputMethods;
+
+public class InputMethodManager : Java.Lang.Object
+{
+}

@@ -1,0 +1,77 @@
+// Stand-in for MAUI's Android-only members: MauiApplication, MauiAppCompatActivity, Platform.CurrentActivity/WaitForActivityAsync, Color.ToAndroid().
+using Android.App;
+using Android.OS;
+using Android.Runtime;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Hosting;
+using Microsoft.Maui.Dispatching;
+
+namespace Microsoft.Maui
+{
+    /// <summary>The Android application that builds the MAUI app in OnCreate.</summary>
+    public abstract class MauiApplication : Android.App.Application, IPlatformApplication
+    {
+        protected MauiApplication(IntPtr handle, JniHandleOwnership ownership) : base(handle, ownership) { }
+
+        public static MauiApplication Current { get; private set; } = null!;
+
+        protected abstract MauiApp CreateMauiApp();
+
+        public IServiceProvider Services { get; protected set; } = null!;
+
+        public IApplication Application { get; protected set; } = null!;
+
+        public override void OnCreate()
+        {
+            Current = this;
+            IPlatformApplication.Current = this;
+            var mauiApp = CreateMauiApp();
+            Services = mauiApp.Services;
+            Application = Services.GetRequiredService<IApplication>();
+            base.OnCreate();
+        }
+    }
+
+    /// <summary>The activity that shows the MAUI app's window.</summary>
+    public class MauiAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
+    {
+        /// <summary>The MAUI window this activity shows.</summary>
+        public IWindow? MauiWindow { get; private set; }
+
+        protected override void OnCreate(Bundle? savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            var platformApp = IPlatformApplication.Current ?? throw new InvalidOperationException("No MauiApplication was created.");
+            var context = new MauiContext(platformApp.Services);
+            MauiWindow = platformApp.Application.CreateWindow(new ActivationState(context));
+        }
+    }
+}
+
+namespace Microsoft.Maui.ApplicationModel
+{
+    public static class PlatformAndroidExtensions
+    {
+        extension(Platform)
+        {
+            /// <summary>The activity in front, or null when none runs.</summary>
+            public static Activity? CurrentActivity => AndroidHost.CurrentActivity;
+
+            /// <summary>Ends when an activity runs (at once if one does).</summary>
+            public static Task<Activity> WaitForActivityAsync(CancellationToken cancelToken = default) =>
+                AndroidHost.WaitForActivityAsync(cancelToken);
+        }
+    }
+}
+
+namespace Microsoft.Maui.Controls.Compatibility.Platform.Android
+{
+    public static class ColorExtensions
+    {
+        public static global::Android.Graphics.Color ToAndroid(this Microsoft.Maui.Graphics.Color self)
+        {
+            self.ToRgba(out var r, out var g, out var b, out var a);
+            return new global::Android.Graphics.Color((byte)r, (byte)g, (byte)b, (byte)a);
+        }
+    }
+}
