@@ -62,13 +62,13 @@ namespace BelleVan
             if (_childPage != null)
             {
                 _childPage.Dispose();
-                LogUtility.NavigationLogging(_childPage.GetType().Name, this, ChangeUiActionType.Clear);
+                LogUtility.NavigationLogging(_childPage.GetType().Name, this, ChangeUiActionType.ClearChild);
                 _childPage = null;
             }
             if (_childEditPage != null)
             {
                 _childEditPage.Dispose();
-                LogUtility.NavigationLogging(_childEditPage.GetType().Name, this, ChangeUiActionType.Clear);
+                LogUtility.NavigationLogging(_childEditPage.GetType().Name, this, ChangeUiActionType.ClearChild);
                 _childEditPage = null;
             }
         }

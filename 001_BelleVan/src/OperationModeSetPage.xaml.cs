@@ -100,7 +100,7 @@ namespace BelleVan
             }
             else
             {
-                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.Default);
+                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
                 vwLoading.IsVisible = true;
             }
         }
@@ -110,7 +110,7 @@ namespace BelleVan
             _deviceLlsParam.StateAirSensor = _statusWirelessSensor;
             // Writes only the air mode, guarded by the sensor password.
             BluetoothService.WriteParam(_deviceBle, DeviceBaseParam.OnlyWriteMode(_individualSensorSettings.password, _statusWirelessSensor));
-            vwLoading.SetActivityIndicator(AGResources.StringSavingParameters,TypeActivityIndicator.Default);
+            vwLoading.SetActivityIndicator(AGResources.StringSavingParameters,TypeActivityIndicator.CLASSIC);
             vwLoading.IsVisible = true;
         }
 

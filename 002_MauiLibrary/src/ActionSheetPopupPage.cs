@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using CommunityToolkit.Maui.Views;
-using MauiLibrary.Controlsv2;
 
 namespace MauiLibrary;
 

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls.Compatibility;
-using MauiLibrary.Controls;
 
 namespace MauiLibrary;
 
@@ -32,7 +31,7 @@ public class AgActivityIndicator : RelativeLayout
 	/// <summary>
 	/// This variable defines the inner Grid that will be used to contain ActivityIndicator, Label and PrgressBar.
 	/// </summary>
-	private Grid _gFrame;
+	private Microsoft.Maui.Controls.Grid _gFrame;
 
 	/// <summary>
 	/// This constructor defines the elements that will be part of an Activity Indicator.

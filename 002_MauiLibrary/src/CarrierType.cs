@@ -22,7 +22,11 @@ namespace MauiLibrary
         Url,
     }
 
-    public enum TypeActivityIndicator { CLASSIC, BLE }
+    /// <summary>
+    /// Kind of loading symbol; only BLE differs (the rotating image), every other kind shows the
+    /// platform spinner.
+    /// </summary>
+    public enum TypeActivityIndicator { CLASSIC, BLE, Wait, Waiting, Loading, Info, WriteSettings, DataBalance, Side, Text, small, StatusClose, Connecting, Onlow }
 
     /// <summary>
     /// Tells subscribers which volume key raised the event.

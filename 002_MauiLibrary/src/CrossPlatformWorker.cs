@@ -31,7 +31,7 @@ namespace MauiLibrary
 
         public static ICheckMainThread CurrentCheckMainThread { get { return new DroidCheckMainThread(); } }
 
-        public static IDeviceInfo CurrentDeviceInfo { get { return new DroidDeviceInfo(); } }
+        public static Dependency.IDeviceInfo CurrentDeviceInfo { get { return new DroidDeviceInfo(); } }
 
         public static IManagerKeyboardService CurrentManagerKeyboardService { get { return new DroidManagerKeyboardService(); } }
     }

@@ -88,7 +88,7 @@ public class PulseActivityIndicator : ContentView
         if (_isRunning)
         {
             _isRunning = false;
-            AbortAnimation(ANIM_KEY);
+            this.AbortAnimation(ANIM_KEY);
             // Aborting leaves the image at whatever scale the last tick set, so it is reset to
             // full size.
             _image.Scale = 1.0;

@@ -98,7 +98,7 @@ public class RotationActivityIndicator : ContentView
         if (_isRunning)
         {
             _isRunning = false;
-            AbortAnimation(ANIM_KEY);
+            this.AbortAnimation(ANIM_KEY);
             // Rotation is not reset here, so a stopped ring keeps its last angle.
             _image.Scale = 0.4;
         }

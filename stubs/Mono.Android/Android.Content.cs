@@ -13,6 +13,7 @@ public abstract class Context : Java.Lang.Object
     public const string WindowService = "window";
     public const string InputMethodService = "input_method";
     public const string NfcService = "nfc";
+    public const string TelephonyService = "phone";
 
     static readonly ContentResolver _contentResolver = new();
     static readonly PackageManager _packageManager = new();

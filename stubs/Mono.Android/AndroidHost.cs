@@ -154,6 +154,7 @@ public static class AndroidHost
                     Context.PowerService => new PowerManager(),
                     Context.WindowService => new Views.WindowManager(),
                     Context.InputMethodService => new Views.InputMethods.InputMethodManager(),
+                    Context.TelephonyService => new Telephony.TelephonyManager(),
                     _ => null,
                 };
                 if (service == null)

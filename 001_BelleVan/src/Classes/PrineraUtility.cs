@@ -23,7 +23,7 @@ namespace BelleVan.Classes
         #endregion
 
         #region BLE
-        internal const TypeActivityIndicator TYPE_ACTIVITY_BLE = TypeActivityIndicator.Ble;
+        internal const TypeActivityIndicator TYPE_ACTIVITY_BLE = TypeActivityIndicator.BLE;
         #endregion
 
         #region разное

@@ -45,11 +45,11 @@ namespace MauiLibrary.Logs
         /// <summary>
         /// LogUtility chooses "from", "to", "on" or "on parent" wording based on these values.
         /// </summary>
-        Push, Pop, OpenPopup, ClosePopup, ChangeToggled, ButtonClicked, HardwareButtonClicked, ClearChild
+        Push, Pop, OpenPopup, ClosePopup, ChangeToggled, ButtonClicked, HardwareButtonClicked, ClearChild, UI_EntryCompleted
     }
 
     public enum LogCommentType
     {
-        Error, Info
+        Error, Info, ConnectedBle
     }
 }

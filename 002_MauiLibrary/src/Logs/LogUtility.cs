@@ -51,6 +51,7 @@ namespace MauiLibrary.Logs
                         break;
                     case ChangeUiActionType.ButtonClicked:
                     case ChangeUiActionType.HardwareButtonClicked:
+                    case ChangeUiActionType.UI_EntryCompleted:
                         loggingfunc($"{navigationType} {firstElement} on {secondElement.GetType().Name}{comment}");
                         Console.WriteLine($"{navigationType} {firstElement} on {secondElement.GetType().Name}{comment}");
                         break;

@@ -92,7 +92,7 @@ public partial class MenuSettingsPage : BaseContentPage
         {
             // While the link is down, the overlay covers the buttons with a reconnecting message
             // until a connected event hides it.
-            vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.Default);
+            vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
             vwLoading.IsVisible = true;
         }
     }

@@ -129,7 +129,7 @@ public partial class ReceiverEditListOfMarkersPage : BaseContentPage
                                             markerItem.ActivatingOutput = activ;
                                         }
 
-                                        LogUtility.NavigationLogging("abConfigMarkers", this, ChangeUiActionType.UI_ButtonTap, $"count: {_editItems.Count:d}");
+                                        LogUtility.NavigationLogging("abConfigMarkers", this, ChangeUiActionType.ButtonClicked, $"count: {_editItems.Count:d}");
 
                                         SettingsClass.SaveIndividualSensorSettings(_deviceBle.NameLLS, _individualSensorSettings);
                                         senderSubPage.Navigation.PopAsync();
@@ -187,7 +187,7 @@ public partial class ReceiverEditListOfMarkersPage : BaseContentPage
                                 listDevices[i] = editCheckItem;
                             }
 
-                            LogUtility.NavigationLogging("abDeleteMarkers", this, ChangeUiActionType.UI_ButtonTap, $"count: {_editItems.Count:d}");
+                            LogUtility.NavigationLogging("abDeleteMarkers", this, ChangeUiActionType.ButtonClicked, $"count: {_editItems.Count:d}");
 
                             SettingsClass.SaveIndividualSensorSettings(_deviceBle.NameLLS, _individualSensorSettings);
                             // Selection is cleared after saving because the selected items no

@@ -36,7 +36,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
         listViewDevices.BindingContext = this;
         abMoveDeviceToList.callback = () =>
         {
-            LogUtility.NavigationLogging(nameof(abMoveDeviceToList), this, ChangeUiActionType.Tap,
+            LogUtility.NavigationLogging(nameof(abMoveDeviceToList), this, ChangeUiActionType.ButtonClicked,
                 $"devices count {_listSelected.Count:d}");
             // An empty selection keeps the page open and asks the user to pick objects.
             if (_listSelected.Count > 0)
@@ -235,7 +235,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
     private void CbSelectAll_CheckedChanged(object? sender, CheckedChangedEventArgs e)
     {
         bool isChecked = e.Value;
-        LogUtility.NavigationLogging(nameof(CbSelectAll_CheckedChanged), this, ChangeUiActionType.Check,
+        LogUtility.NavigationLogging(nameof(CbSelectAll_CheckedChanged), this, ChangeUiActionType.ChangeToggled,
                $"IsChecked: {isChecked.ToString()}");
         for (int i = 0; i < listDevices.Count; i++)
         {
@@ -369,7 +369,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
             // ignored.
             if (sender is ReceiverVisibleBaseCellItem cellItem && e is CheckedBaseCellItem.PropertyCheckedChangedEventArgs data)
             {
-                LogUtility.NavigationLogging(nameof(UpdateItemCell), this, ChangeUiActionType.Check,
+                LogUtility.NavigationLogging(nameof(UpdateItemCell), this, ChangeUiActionType.ChangeToggled,
                     $"{cellItem.ToString()}-{data.IsChecked.ToString()}-{_listSelected.Count:d}");
                 if (data.IsChecked)
                 {
@@ -406,7 +406,7 @@ public partial class ReceiverListOfVisibleDevicesPage : BaseContentPage
         catch(Exception ex)
         {
             string message = ex.Message;
-            LogUtility.NavigationLogging(nameof(UpdateItemCell), this, ChangeUiActionType.Check,
+            LogUtility.NavigationLogging(nameof(UpdateItemCell), this, ChangeUiActionType.ChangeToggled,
                     message);
             ManagerUserDialogs.UserDialogsInstanceAlert(message, AGResources.StringError);
         }

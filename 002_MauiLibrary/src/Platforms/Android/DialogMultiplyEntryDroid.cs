@@ -28,7 +28,7 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
     {
         if (activity != null)
         {
-            View view = LayoutInflater.From(activity)?.Inflate(Resource.Layout.multiplyEntryDialog, null);
+            global::Android.Views.View view = LayoutInflater.From(activity)?.Inflate(Resource.Layout.multiplyEntryDialog, null);
             EditText editText = view?.FindViewById(Resource.Id.dialog_edit_text_0) as EditText;
             EditText editText2 = view?.FindViewById(Resource.Id.dialog_edit_text_1) as EditText;
             TextView textView = view?.FindViewById(Resource.Id.dialog_message0_tv) as TextView;
@@ -67,7 +67,7 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
                         // closing.
                         _adMultiplyEntry = null;
                         // Cancel reports false, an empty string and index 0.
-                        onOk?.Invoke(new DialogMultiplyEntryResult(result: false, string.Empty, 0));
+                        onOk?.Invoke(new DialogMultiplyEntryResult(isOk: false, string.Empty, 0));
                     })
                     ?.SetPositiveButton(param.OkText, delegate (object sender, DialogClickEventArgs e)
                     {
@@ -78,9 +78,9 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
                             // The first enabled field wins. If both are empty, both are enabled
                             // and field 0 is returned with empty text. If the user typed only in
                             // field 1, field 0 is disabled and field 1's text is returned.
-                            if (((View)editText3).Enabled)
+                            if (((global::Android.Views.View)editText3).Enabled)
                             {
-                                onOk?.Invoke(new DialogMultiplyEntryResult(result: true, editText3.Text, j));
+                                onOk?.Invoke(new DialogMultiplyEntryResult(isOk: true, editText3.Text, j));
                                 break;
                             }
                         }
@@ -121,7 +121,7 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
 		}
 	}
 
-	private void OnEditTextChanged(object sender, TextChangedEventArgs e)
+	private void OnEditTextChanged(object sender, global::Android.Text.TextChangedEventArgs e)
 	{
 		EditText editText = sender as EditText;
 		if (editText != null && _editTextElements != null)
@@ -134,7 +134,7 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
 				EditText editText2 = _editTextElements[i];
 				if (editText != editText2)
 				{
-					((View)editText2).Enabled = enabled;
+					((global::Android.Views.View)editText2).Enabled = enabled;
 				}
 			}
 		}

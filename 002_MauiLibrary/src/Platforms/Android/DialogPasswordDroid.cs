@@ -59,7 +59,7 @@ namespace MauiLibrary.Platforms.Android
                     };
                 }
 
-                if (view.FindViewById(Resource.Id.dialog_buttonforgotpassword) is Button dialogButtonForgotPassword)
+                if (view.FindViewById(Resource.Id.dialog_buttonforgotpassword) is global::Android.Widget.Button dialogButtonForgotPassword)
                 {
                     var titleForgotPassword = param.ForgotPassword;
                     // The button is hidden unless it has both a caption and a handler.

@@ -13,7 +13,7 @@ namespace MauiLibrary.Platforms.Android
         /// </summary>
         public static void SetColorsAlertDialog(this global::Android.App.AlertDialog alertDialog, Context context)
         {
-            var color = new Color(ContextCompat.GetColor(context, Resource.Color.colorAccent));
+            var color = new global::Android.Graphics.Color(ContextCompat.GetColor(context, Resource.Color.colorAccent));
             (alertDialog.GetButton((int)DialogButtonType.Positive) as TextView)?.SetTextColor(color);
             (alertDialog.GetButton((int)DialogButtonType.Negative) as TextView)?.SetTextColor(color);
         }

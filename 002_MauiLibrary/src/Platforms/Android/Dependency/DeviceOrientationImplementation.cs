@@ -4,6 +4,7 @@ using Android.Content.Res;
 using Android.Runtime;
 using Android.Views;
 using Microsoft.Maui.Controls;
+using CommunityToolkit.Mvvm.Messaging;
 using MauiLibrary.DeviceOrientation;
 
 namespace MauiLibrary.Platforms.Android.Dependency
@@ -22,7 +23,7 @@ namespace MauiLibrary.Platforms.Android.Dependency
         {
             bool newIsLandscape = newConfig.Orientation == Orientation.Landscape;
 
-            MessagingCenter.Send(new DeviceOrientationChangeMessage
+            WeakReferenceMessenger.Default.Send(new DeviceOrientationChangeMessage
             {
                 Orientation = newIsLandscape ? DeviceOrientations.Landscape : DeviceOrientations.Portrait
             }, DeviceOrientationChangeMessage.MessageId);

@@ -13,7 +13,7 @@ namespace MauiLibrary.Platforms.Android.Dependency
         {
             var looper = Looper.MainLooper;
 
-            return looper is not null && looper.Thread == Thread.CurrentThread();
+            return looper is not null && looper.Thread == Java.Lang.Thread.CurrentThread();
         }
     }
 }

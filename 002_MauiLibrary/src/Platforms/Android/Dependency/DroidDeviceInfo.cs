@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace MauiLibrary.Platforms.Android.Dependency
 {
-    class DroidDeviceInfo : IDeviceInfo
+    class DroidDeviceInfo : MauiLibrary.Dependency.IDeviceInfo
     {
         public string GetDeviceID()
         {

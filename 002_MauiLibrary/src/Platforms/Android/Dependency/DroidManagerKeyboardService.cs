@@ -47,7 +47,7 @@ namespace MauiLibrary.Platforms.Android.Dependency
             var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
             if (activity != null)
             {
-                Rect r = new Rect();
+                global::Android.Graphics.Rect r = new global::Android.Graphics.Rect();
                 var view = activity.Window.DecorView;
                 view.GetWindowVisibleDisplayFrame(r);
 
