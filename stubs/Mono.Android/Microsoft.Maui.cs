@@ -27,8 +27,34 @@ namespace Microsoft.Maui
             IPlatformApplication.Current = this;
             var mauiApp = CreateMauiApp();
             Services = mauiApp.Services;
+            // Resolved here, on the main thread, so that the app's dispatcher is the main loop's.
+            Services.GetService<IDispatcher>();
             Application = Services.GetRequiredService<IApplication>();
+            // Gives the application its MAUI context, through which elements find the dispatcher.
+            Application.Handler = new ApplicationHandler(new MauiContext(Services));
             base.OnCreate();
+        }
+
+        /// <summary>The application's handler; there is no platform view to map onto.</summary>
+        sealed class ApplicationHandler : IElementHandler
+        {
+            public ApplicationHandler(IMauiContext mauiContext) => MauiContext = mauiContext;
+
+            public object? PlatformView => null;
+
+            public IElement? VirtualView { get; private set; }
+
+            public IMauiContext? MauiContext { get; private set; }
+
+            public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+
+            public void SetVirtualView(IElement view) => VirtualView = view;
+
+            public void UpdateValue(string property) { }
+
+            public void Invoke(string command, object? args = null) { }
+
+            public void DisconnectHandler() => VirtualView = null;
         }
     }
 
