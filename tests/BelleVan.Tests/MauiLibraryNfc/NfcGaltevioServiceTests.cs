@@ -8,8 +8,8 @@ namespace BelleVan.Tests.MauiLibraryNfc;
 /// The app's NFC jobs (AppShell's and ResetPassworNfcPage's calls) against a simulated ST25DV tag
 /// with a sensor behind its mailbox.
 /// </summary>
-[Collection(NfcCollection.Name)]
-public class NfcGaltevioServiceTests
+[Collection("Android host")]
+public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
 {
     readonly NfcPhone _phone;
     static byte _nextUid;

@@ -9,10 +9,10 @@ using SimulatedNfcTag;
 namespace BelleVan.Tests.MauiLibraryNfc;
 
 /// <summary>
-/// The phone side for the NFC tests, started once: the main loop, a MAUI application whose
-/// dispatcher is the main loop's (the app's results reach the UI through it), an activity that
-/// forwards its intents and lifecycle to the NFC handler as the app's MainActivity does, and the
-/// app's NFC service initialised as AppShell does.
+/// The phone side for the NFC tests: the main loop, a MAUI application whose dispatcher is the
+/// main loop's (the app's results reach the UI through it), an activity in front that forwards its
+/// intents and lifecycle to the NFC handler as the app's MainActivity does, and the app's NFC
+/// service initialised once, as AppShell does.
 /// </summary>
 public sealed class NfcPhone
 {
@@ -24,8 +24,8 @@ public sealed class NfcPhone
         ManagerNfcEvent? events = null;
         AndroidHost.InvokeOnMainThreadAsync(() =>
         {
-            new Microsoft.Maui.Controls.Application().Handler = new DispatcherHandler(Dispatcher.GetForCurrentThread()!);
-            AndroidHost.LaunchActivity(new NfcActivity());
+            var app = Microsoft.Maui.Controls.Application.Current ??= new Microsoft.Maui.Controls.Application();
+            app.Handler ??= new DispatcherHandler(Dispatcher.GetForCurrentThread()!);
             events = NfcGaltevioService.Init(null);
         }).Wait();
         Events = events!;
@@ -44,7 +44,12 @@ public sealed class NfcPhone
         try
         {
             bool started = false;
-            await AndroidHost.InvokeOnMainThreadAsync(() => started = appCall());
+            await AndroidHost.InvokeOnMainThreadAsync(() =>
+            {
+                if (AndroidHost.CurrentActivity is not NfcActivity)
+                    AndroidHost.LaunchActivity(new NfcActivity());
+                started = appCall();
+            });
             Assert.True(started);
             Assert.True(NfcAdapter.GetDefaultAdapter(null)!.TapTag(tag.CreateTag()));
             return await result.Task.WaitAsync(TimeSpan.FromSeconds(20));
@@ -80,10 +85,4 @@ public sealed class NfcPhone
 
         protected override void OnPause() => PlatformDroidNfc.OnPause();
     }
-}
-
-[CollectionDefinition(Name)]
-public sealed class NfcCollection : ICollectionFixture<NfcPhone>
-{
-    public const string Name = "NFC phone";
 }
