@@ -15,11 +15,13 @@ internal abstract class STType5MultiAreaTag
     protected byte[] mUid;
     protected Iso15693Command mIso15693Command;
     protected Iso15693CustomCommand mIso15693CustomCommand;
-    protected SysFileType5Extended mSysFile;
+    protected SysFileType5 mSysFile;
     protected Type5MemoryCommand mType5Command;
 
     /// <summary>
-    /// Reads the system information (cached per UID by NfcCacheManager) to learn the block size.
+    /// Reads the system information (cached per UID by NfcCacheManager) to learn the block size:
+    /// Extended Get System Info, or Get System Info from a tag that refuses it (an ST25DV of 256
+    /// bytes).
     /// </summary>
     protected STType5MultiAreaTag(RFReaderInterface readerInterface, byte[] uid)
     {
@@ -33,7 +35,17 @@ internal abstract class STType5MultiAreaTag
         mIso15693Command = new Iso15693Command(readerInterface, mUid);
         mIso15693CustomCommand = new Iso15693CustomCommand(readerInterface, mUid);
         mSysFile = new SysFileType5Extended(mIso15693Command);
-        mType5Command = new Type5MemoryCommand(readerInterface, mUid, mSysFile.BlockSizeInBytes);
+        int blockSize;
+        try
+        {
+            blockSize = mSysFile.BlockSizeInBytes;
+        }
+        catch (STException)
+        {
+            mSysFile = new SysFileType5(mIso15693Command);
+            blockSize = mSysFile.BlockSizeInBytes;
+        }
+        mType5Command = new Type5MemoryCommand(readerInterface, mUid, blockSize);
     }
 
     public byte[] Uid => mUid;
