@@ -68,9 +68,6 @@ public sealed class SimulatedSt25dvTag
     /// </summary>
     public Func<byte[], byte[]?>? Host { get; set; }
 
-    /// <summary>Frames answered so far, as Android sent them.</summary>
-    public int FrameCount { get; private set; }
-
     /// <summary>The tag as Android hands it to the app: NfcV, UID least significant byte first.</summary>
     public Tag CreateTag()
     {
@@ -80,12 +77,6 @@ public sealed class SimulatedSt25dvTag
     }
 
     #region I2C side (the host)
-    /// <summary>MB_CTRL_Dyn as the host sees it.</summary>
-    public byte MailboxControl
-    {
-        get { lock (_lock) return _mbCtrlDyn; }
-    }
-
     /// <summary>The host switches the mailbox on or off; off empties it.</summary>
     public void SetMailboxEnabled(bool enabled)
     {
@@ -115,7 +106,6 @@ public sealed class SimulatedSt25dvTag
         byte[]? hostMessage = null;
         lock (_lock)
         {
-            FrameCount++;
             response = Answer(frame, ref hostMessage);
         }
         if (hostMessage != null)
