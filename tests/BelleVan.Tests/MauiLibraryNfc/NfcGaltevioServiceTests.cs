@@ -1,3 +1,7 @@
+using Android.App;
+using Android.Content;
+using Android.Nfc;
+using Android.Widget;
 using MauiLibraryNfc.CoreGaltevio;
 using PrineraConsts;
 using SimulatedNfcTag;
@@ -158,5 +162,20 @@ public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
 
         Assert.False(error.IsSuccess);
         Assert.False(string.IsNullOrEmpty(error.MessageError));
+    }
+
+    [Fact]
+    public async Task CancellingTheListeningDialogStopsListening()
+    {
+        await _phone.Start(NfcGaltevioService.Start);
+        var dialog = AlertDialog.Showing!;
+        var prompt = (TextView)dialog.View!.FindViewById(global::MauiLibraryNfc.Resource.Id.dialog_textview)!;
+        Assert.Equal("Please put your device near the mobile", prompt.Text);
+        Assert.Equal("Cancel", dialog.ButtonText(DialogButtonType.Negative));
+
+        await AndroidHost.InvokeOnMainThreadAsync(() => dialog.Press(DialogButtonType.Negative));
+
+        Assert.False(dialog.IsShowing);
+        Assert.False(NfcAdapter.GetDefaultAdapter(null)!.TapTag(NewTag().CreateTag()));
     }
 }

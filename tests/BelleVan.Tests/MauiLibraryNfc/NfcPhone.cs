@@ -43,14 +43,7 @@ public sealed class NfcPhone
         subscribe(handler);
         try
         {
-            bool started = false;
-            await AndroidHost.InvokeOnMainThreadAsync(() =>
-            {
-                if (AndroidHost.CurrentActivity is not NfcActivity)
-                    AndroidHost.LaunchActivity(new NfcActivity());
-                started = appCall();
-            });
-            Assert.True(started);
+            await Start(appCall);
             Assert.True(NfcAdapter.GetDefaultAdapter(null)!.TapTag(tag.CreateTag()));
             return await result.Task.WaitAsync(TimeSpan.FromSeconds(20));
         }
@@ -74,6 +67,21 @@ public sealed class NfcPhone
         public void UpdateValue(string property) { }
         public void Invoke(string command, object? args = null) { }
         public void DisconnectHandler() { }
+    }
+
+    /// <summary>
+    /// Runs an app call that starts listening on the main thread, with the activity in front.
+    /// </summary>
+    public async Task Start(Func<bool> appCall)
+    {
+        bool started = false;
+        await AndroidHost.InvokeOnMainThreadAsync(() =>
+        {
+            if (AndroidHost.CurrentActivity is not NfcActivity)
+                AndroidHost.LaunchActivity(new NfcActivity());
+            started = appCall();
+        });
+        Assert.True(started);
     }
 
     /// <summary>What the app's MainActivity does for NFC.</summary>
