@@ -302,10 +302,10 @@ namespace JalroLio
                         {
                             switch (devLlsParam.prefixFW)
                             {
-                                case TypePrefixFw.AGR_TLC:
+                                case TypePrefixFw.AGLS:
                                     _lsRequest = new AGLSRequest(devLlsParam.numberFW, _isDebugModeSensor);
                                     break;
-                                case TypePrefixFw.BLE:
+                                case TypePrefixFw.LSWL:
                                     _lsRequest = new LSWLRequest(devLlsParam.numberFW, _isDebugModeSensor);
                                     break;
                                 case TypePrefixFw.AMWL:
@@ -541,8 +541,8 @@ namespace JalroLio
         }
         /// <summary>
         /// Drops any old connection and old notification handlers, connects, finds the four
-        /// characteristics and subscribes to RX and ready. Exceptions become IsError results; other
-        /// failures set only strError.
+        /// characteristics and subscribes to RX and ready. Exceptions and failures become IsError
+        /// results with strError.
         /// </summary>
         private async Task<ResultConnectToDevice> ConnectToDevice(IDevice connectedDevice, CancellationToken cancellationToken)
         {
@@ -612,19 +612,19 @@ namespace JalroLio
                         }
                         else
                         {
-                            resultConnectToDevice.IsError = false;
+                            resultConnectToDevice.IsError = true;
                             resultConnectToDevice.strError = "Не смог запустить StartUpdatesAsync";
                         }
                     }
                     else
                     {
-                        resultConnectToDevice.IsError = false;
+                        resultConnectToDevice.IsError = true;
                         resultConnectToDevice.strError = "Не все компаненты найдены";
                     }
                 }
                 else
                 {
-                    resultConnectToDevice.IsError = false;
+                    resultConnectToDevice.IsError = true;
                     resultConnectToDevice.strError = "Подключиться не удалось";
                 }
 

@@ -9,7 +9,6 @@ using JalroLio.Platforms;
 using JalroLio.Devices;
 using JalroLio.InterfacesConnectHandler;
 using System.Collections.Generic;
-using JalroLio.Exceptions;
 using JalroLio.Events;
 
 namespace JalroLio

@@ -1,5 +1,5 @@
 using PrineraConsts;
-using static PrineraConsts.PRINERAStringConst;
+using static JalroLio.PRINERAStringConst;
 
 namespace JalroLio;
 

@@ -1,5 +1,5 @@
 using PrineraConsts;
-using static PrineraConsts.PRINERAStringConst;
+using static JalroLio.PRINERAStringConst;
 using static PrineraConsts.PRINERAConfigConst;
 
 namespace JalroLio;
@@ -74,7 +74,7 @@ public class MarkerItemInReceiver : BaseItemInReceiver
 		Status = 0;
 		ActivatingOutput = activatingOutput;
 		// Any number without the expected serial prefix is treated as a group.
-		IsGroup = TypePrefixFromSerial(serialNumberOrGroup) != TypePrefixFw.PrineraVibrMetal;
+		IsGroup = TypePrefixFromSerial(serialNumberOrGroup) != TypePrefixFw.MKWL;
 		Init(number, serialNumberOrGroup, pollingTime, Status);
 	}
 
@@ -128,7 +128,7 @@ public class MarkerItemInReceiver : BaseItemInReceiver
 		if (stringFields.Length == 3)
 		{
 			int serNumberOrGroup = int.Parse(stringFields[0]);
-			if (TypePrefixFromSerial(serNumberOrGroup) != TypePrefixFw.PrineraVibrMetal &&
+			if (TypePrefixFromSerial(serNumberOrGroup) != TypePrefixFw.MKWL &&
 				(serNumberOrGroup < 1 || serNumberOrGroup > 25))
 				throw new ArgumentException(Resources.Strings.AGResources.StringInvalidSerialNumberOrGroup);
 

@@ -57,17 +57,16 @@ namespace JalroLio
             };
 
         /// <summary>
-        /// The second entry's name comes from the ReceiverSensors prefix while its tag is the
-        /// WirelessTag value, so the text and the stored value are derived from different prefixes.
+        /// The second entry is the markers, tagged with the receiver's logic-input device type.
         /// </summary>
         public static NameCheck[] ArrayTypeDeviceLogicInRd = new NameCheck[2] {
             new NameCheck(Resources.Strings.AGResources.StringNo, true,0),
-            new NameCheck(DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.ReceiverSensors), false, (int)TypePrefixFw.WirelessTag)
+            new NameCheck(DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL), false, (int)TypeDeviceReceiverLogicIn.MKWL)
         };
 
         public static NameCheck[] ArrayTypeDeviceLogicOutRd = new NameCheck[2] {
             new NameCheck(Resources.Strings.AGResources.StringNo, true,0),
-            new NameCheck(DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.ReceiverSensors), false, (int)TypePrefixFw.WirelessTag)
+            new NameCheck(DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL), false, (int)TypeDeviceReceiverLogicIn.MKWL)
         };
 
         public static NameCheck[] ArrayActiveStateOutput = new NameCheck[2] { // Active state of the output signal
@@ -227,14 +226,14 @@ namespace JalroLio
 		};
 
         /// <summary>
-        /// Tags come from TypePrefixFw, so they follow whatever values that enum defines.
+        /// Tags are the indexes of the device lists: all, fuel level, tilt angle, markers, receivers.
         /// </summary>
         public static NameCheck[] ArrayTypeDevices = new NameCheck[5] {
-                new NameCheck(Resources.Strings.AGResources.StringAllDevices, true, (int)TypePrefixFw.AnyDevices),
-                new NameCheck(Resources.Strings.AGResources.StringFuelLevelSensors, false, (int)TypePrefixFw.FuelLevelSensors),
-                new NameCheck(Resources.Strings.AGResources.StringTiltAngleSensors, false, (int)TypePrefixFw.TiltAngleSensors),
-                new NameCheck(Resources.Strings.AGResources.StringWirelessTag, false, (int)TypePrefixFw.WirelessTag),
-                new NameCheck(Resources.Strings.AGResources.StringReceivers, false, (int)TypePrefixFw.ReceiverSensors)
+                new NameCheck(Resources.Strings.AGResources.StringAllDevices, true, 0),
+                new NameCheck(Resources.Strings.AGResources.StringFuelLevelSensors, false, 1),
+                new NameCheck(Resources.Strings.AGResources.StringTiltAngleSensors, false, 2),
+                new NameCheck(Resources.Strings.AGResources.StringWirelessTag, false, 3),
+                new NameCheck(Resources.Strings.AGResources.StringReceivers, false, 4)
             };
 
         /// <summary>

@@ -8,7 +8,6 @@ using Microsoft.Maui.Controls;
 using static Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.Application;
 using Plugin.BLE.Abstractions.EventArgs;
 using Microsoft.Maui.Controls.PlatformConfiguration;
-using Java.Net;
 using System.Net.Sockets;
 using Microsoft.Maui.Storage;
 using static Microsoft.Maui.ApplicationModel.Permissions;
@@ -40,7 +39,8 @@ namespace JalroLio
         /// </summary>
         NOT_SUPPORT = 4
     }
-    public enum StateAutotareEnum
+    // Named apart from DevicesParam.StateAutotareEnum, the state a sensor reports.
+    public enum StateAutotareModeEnum
     {
         STATE_AUTOTARE_OFF = 0,
         STATE_AUTOTARE_ON = 1,
@@ -64,6 +64,16 @@ namespace JalroLio
         Off = 0,
         List = 1,
         All = 2
+    }
+
+    /// <summary>
+    /// Mode byte of the automatic data output (tags of ArrayModeAutoIssue).
+    /// </summary>
+    public enum ModeAutoIssue : byte
+    {
+        Off = 0,
+        Hex = 1,
+        Ascii = 2
     }
 
     public enum MarkerAdvertisingBroadcastMode : int

@@ -127,9 +127,8 @@ internal class TareTableDevice : BaseSender
                 for (uint idx = startPoint; idx < startPoint + countPoint; idx++)
                 {
                     TarePoint tarePoint = arrayPoint[idx];
-                    // For LSWL, the point at the end of the whole array gets bit 0x80. The |= also
-                    // writes that bit into the stored point, so it is still set on later calls.
-                    buff[offset++] = (!IsLswl || idx != (uint)(arrayPoint.Length - 1)) ? tarePoint.number : (tarePoint.number |= MASK_LAST_IDX_TARE_TABLE);
+                    // For LSWL, the point at the end of the whole array is sent with bit 0x80.
+                    buff[offset++] = (!IsLswl || idx != (uint)(arrayPoint.Length - 1)) ? tarePoint.number : (byte)(tarePoint.number | MASK_LAST_IDX_TARE_TABLE);
                     // Liters are sent in hundredths and the fraction is cut off, so 12.345 becomes
                     // 1234.
                     uint liters = (uint)(tarePoint.litrs * LITERS_TO_UINT);
@@ -158,13 +157,13 @@ internal class TareTableDevice : BaseSender
             eLoaderCmd = (ELoaderCmd)buff[offset]
         };
 
-        if (result.eLoaderCmd == ELoaderCmd.Accepted)
+        if (result.eLoaderCmd == ELoaderCmd.lcOk)
         {
             // 248 (0xF8) is the code sent for both read requests. Any other mode is treated as a
             // write reply.
             if (modeReadWrite == 248)
             {
-                if (len <= 10) /* Данные на  чтение количества точек в тарировочной таблице */
+                if (_typeOperation == TypeOperationTareTableDevice.ReadCountPoints) /* Данные на  чтение количества точек в тарировочной таблице */
                 {
                     result.TypeOperation = TypeOperationTareTableDevice.ReadCountPoints;
                     result.typeApproximation = buff[offset + 1];

@@ -20,7 +20,7 @@ namespace JalroLio.DeviceFlags
         /// </summary>
         public static DeviceFlagsBase? GetDeviceFlags(PrineraConsts.TypePrefixFw prefixFW, uint devFlags)
         {
-            if (prefixFW == PrineraConsts.TypePrefixFw.FwMarker)
+            if (prefixFW == PrineraConsts.TypePrefixFw.MKWL)
             {
                 DeviceFlagsMarker dfw = new DeviceFlagsMarker(devFlags);
                 return dfw;

@@ -46,9 +46,9 @@ namespace JalroLio.DevicesConnectHandler
 
         public void ReadLogsDevice(uint startPoint)
         {
-            // The flag tells the request whether the connected firmware prefix is FwAlfaAml, so
+            // The flag tells the request whether the connected firmware prefix is LSWL, so
             // the same start point can be encoded differently per firmware.
-            _ldWriteParam = new ClassesSender.LogsDevice(startPoint, this.PrefixFW == PrineraConsts.TypePrefixFw.FwAlfaAml);
+            _ldWriteParam = new ClassesSender.LogsDevice(startPoint, this.PrefixFW == PrineraConsts.TypePrefixFw.LSWL);
         }
         #endregion
 

@@ -47,11 +47,11 @@ namespace JalroLio.DevicesConnectHandler
 
         /// <summary>
         /// The write carries the password and a slice described by startPoint and countPoint. It is
-        /// encoded differently when the firmware prefix is FwAlfaAml.
+        /// encoded differently when the firmware prefix is LSWL.
         /// </summary>
         public void WriteTareTableDevice(string currentPass, TarePoint[] arrayPoint, uint startPoint, uint countPoint)
         {
-            _ttdWriteParam = new ClassesSender.TareTableDevice(currentPass, arrayPoint, startPoint, countPoint, this.PrefixFW == PrineraConsts.TypePrefixFw.FwAlfaAml);
+            _ttdWriteParam = new ClassesSender.TareTableDevice(currentPass, arrayPoint, startPoint, countPoint, this.PrefixFW == PrineraConsts.TypePrefixFw.LSWL);
         }
         #endregion
 

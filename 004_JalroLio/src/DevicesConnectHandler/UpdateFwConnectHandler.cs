@@ -33,20 +33,20 @@ namespace JalroLio.DevicesConnectHandler
         #region ContractC2F
 
         /// <summary>
-        /// Starts an upload with the TareManager_StartUpload operation, declaring the total length,
+        /// Starts an upload with the InfoAlfaFw operation, declaring the total length,
         /// CRC and timeT.
         /// </summary>
         public void SendAlfaFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
         {
-            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.TareManager_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw, fwVersion, lenghtFw, crcFw, timeT);
         }
 
         /// <summary>
-        /// Same as SendAlfaFw but with the IndicatorWLAN_StartUpload operation.
+        /// Same as SendAlfaFw but with the InfoBetaFw operation.
         /// </summary>
         public void SendBetaFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
         {
-            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw, fwVersion, lenghtFw, crcFw, timeT);
         }
 
         /// <summary>
@@ -64,11 +64,11 @@ namespace JalroLio.DevicesConnectHandler
         }
 
         /// <summary>
-        /// Same start form with the IndicatorLSWL_StartUpload operation.
+        /// Same start form with the InfoReleaseFw operation.
         /// </summary>
         public void SendReleaseFw(string fwVersion, int lenghtFw, uint crcFw, uint timeT)
         {
-            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_StartUpload, fwVersion, lenghtFw, crcFw, timeT);
+            _lftdWriteParam = new ClassesSender.LoadFwToDevice(PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw, fwVersion, lenghtFw, crcFw, timeT);
         }
         #endregion
 
@@ -81,12 +81,12 @@ namespace JalroLio.DevicesConnectHandler
         {
             switch (cmdCode)
             {
-                // Mapped to IndicatorLSWL_ReadoutExists with true. 0x06 uses the same type with
+                // Mapped to InfoReleaseFw with true. 0x06 uses the same type with
                 // false.
                 case 0x02:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_ReadoutExists, true);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw, true);
 
                         Task.Factory.StartNew(
                                 () =>
@@ -96,11 +96,11 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Mapped to IndicatorWLAN_ReadyWrite with true. 0x07 is its false counterpart.
+                // Mapped to InfoBetaFw with true. 0x07 is its false counterpart.
                 case 0x03:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_ReadyWrite, true);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw, true);
 
                         Task.Factory.StartNew(
                                 () =>
@@ -110,11 +110,11 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Mapped to TareManager_Approve with true. 0x1A is its false counterpart.
+                // Mapped to InfoAlfaFw with true. 0x1A is its false counterpart.
                 case 0x16:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.TareManager_Approve, true);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw, true);
 
                         Task.Factory.StartNew(
                                 () =>
@@ -129,7 +129,7 @@ namespace JalroLio.DevicesConnectHandler
                 case 0x06:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorLSWL_ReadoutExists, false);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw, false);
 
                         Task.Factory.StartNew(
                                 () =>
@@ -142,7 +142,7 @@ namespace JalroLio.DevicesConnectHandler
                 case 0x07:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.IndicatorWLAN_ReadyWrite, false);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw, false);
 
                         Task.Factory.StartNew(
                                 () =>
@@ -156,7 +156,7 @@ namespace JalroLio.DevicesConnectHandler
                 case 0x1A:
                     if (_lftdWriteParam != null)
                     {
-                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.TareManager_Approve, false);
+                        var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw, false);
 
                         Task.Factory.StartNew(
                                 () =>

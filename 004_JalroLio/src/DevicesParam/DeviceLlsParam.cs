@@ -32,6 +32,22 @@ namespace JalroLio.DevicesParam
     /// </summary>
     public class DeviceLlsParam : DeviceBaseParam
     {
+        /// <summary>
+        /// Codes of the wireless sensor's settings cells: each is the code of the field it writes.
+        /// </summary>
+        public enum IndexLLSParameters : byte
+        {
+            FULL_TANK_OFFSET = Consts.CMD_RD_WR_FULLTANK,
+            EMPTY_TANK_OFFSET = Consts.CMD_RD_WR_EMPTY,
+            AVERAGING_OFFSET = Consts.CMD_RD_WR_AVERAGE_TIME,
+            RANGE_OFFSET = Consts.CMD_RD_WR_RANGE_MA,
+            ACC_ACTIVATE_OFFSET = Consts.CMD_RD_WR_BM_ACTIVATE,
+            PASSWORD_OFFSET = EParamCommonWrite.GetSetPass,
+            BTID_OFFSET = EParamCommonWrite.GetSetBtId,
+            PIN_OFFSET = EParamCommonWrite.GetSetPin,
+            PIN_ENABLED_OFFSET = EParamCommonWrite.OptionPRINERAMonitor,
+        }
+
         // Параметры автоадаптивного алгоритма
         private AutoTareParam autoTareParam;
 

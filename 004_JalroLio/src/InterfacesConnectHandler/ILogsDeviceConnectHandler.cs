@@ -6,7 +6,7 @@ namespace JalroLio.InterfacesConnectHandler
         /// <summary>
         /// Reads a block of logs starting at the given index.
         /// </summary>
-        void ReadLogsDevice(uint startPoint);
+        void ReadLogsDevice(uint startPoint = 0);
         /// <summary>
         /// Clearing the logs needs the current password and the device number.
         /// </summary>

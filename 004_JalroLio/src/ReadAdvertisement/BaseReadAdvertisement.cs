@@ -154,19 +154,19 @@ namespace JalroLio.ReadAdvertisement
                     if (subTypeAdvertisementLswl == SubTypeAdvertisementLswl.ANGLE)
                         return ExtReadAdvertisement.InitAdvertisementRecords(common, dNamePin);
 
-                    if (subTypeAdvertisementLswl == SubTypeAdvertisementLswl.NONE)
+                    if (subTypeAdvertisementLswl == SubTypeAdvertisementLswl.LEVEL)
                         return NewReadAdvertisement.InitAdvertisementRecords(common, dNamePin);
                     
                 }
                 else if (typeStart == TypeStartAdvertisement.a)
                 {
-                    if (common.Info.GetSubTypeAdvertisementAmwl() == SubTypeAdvertisementAmwl.NONE)
+                    if (common.Info.GetSubTypeAdvertisementAmwl() == SubTypeAdvertisementAmwl.ANGLE)
                         return AnglReadAdvertisement.InitAdvertisementRecords(common, dNamePin);
 
                 }
                 else if (typeStart == TypeStartAdvertisement.r)
                 {
-                    if (common.Info.GetSubTypeAdvertisementRdwl() == SubTypeAdvertisementRdwl.NONE)
+                    if (common.Info.GetSubTypeAdvertisementRdwl() == SubTypeAdvertisementRdwl.RECEIVER)
                         return ReceiverReadAdvertisement.InitAdvertisementRecords(common, dNamePin);
 
                 }
@@ -178,7 +178,7 @@ namespace JalroLio.ReadAdvertisement
                 {
                     SubTypeAdvertisementMkwl subTypeAdvertisementMkwl = common.Info.GetSubTypeAdvertisementMkwl();
 
-                    if (subTypeAdvertisementMkwl == SubTypeAdvertisementMkwl.NONE)
+                    if (subTypeAdvertisementMkwl == SubTypeAdvertisementMkwl.MARKER)
                         return New2MarkerReadAdvertisement.InitAdvertisementRecords(common, dNamePin);
 
                     if (subTypeAdvertisementMkwl == SubTypeAdvertisementMkwl.COORDINATES)

@@ -26,7 +26,7 @@ namespace JalroLio.ReadAdvertisement
 
             // The packet is only accepted when it has more than 10 bytes, byte 6 is 0x74, and the
             // serial's prefix is Marker; otherwise the result is null.
-            if (advertisementData.Length > 10 && advertisementData[6] == 0x74 && PrineraConsts.PRINERAConfigConst.TypePrefixFromSerial(serialNumberLLS) == PrineraConsts.TypePrefixFw.Marker)
+            if (advertisementData.Length > 10 && advertisementData[6] == 0x74 && PrineraConsts.PRINERAConfigConst.TypePrefixFromSerial(serialNumberLLS) == PrineraConsts.TypePrefixFw.MKWL)
             {
                 sbyte temperature = (sbyte)advertisementData[2];
                 byte group = advertisementData[3];

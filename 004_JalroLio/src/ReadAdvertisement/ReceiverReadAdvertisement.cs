@@ -19,7 +19,7 @@ namespace JalroLio.ReadAdvertisement
         /// </summary>
         internal static ReceiverReadAdvertisement InitAdvertisementRecords(CommonReadAdvertisement common, Dictionary<string, GOSTAlgorithm> dNamePin)
         {
-            if (PrineraConsts.PRINERAConfigConst.TypePrefixFromSerial(common.SerialNumberLLS) == PrineraConsts.TypePrefixFw.Receiver)
+            if (PrineraConsts.PRINERAConfigConst.TypePrefixFromSerial(common.SerialNumberLLS) == PrineraConsts.TypePrefixFw.RDWL)
             {
                 byte[] advertisementData = common.AdvertisementData;
                 string nameLLS = common.NameLLS;
