@@ -46,6 +46,8 @@ namespace Plugin.BLE.Abstractions.Contracts
         Guid Id { get; }
         string Name { get; }
         int Rssi { get; }
+        /// <summary>Whether the last advertisement accepts connections.</summary>
+        bool IsConnectable { get; }
         DeviceState State { get; }
         IReadOnlyList<AdvertisementRecord> AdvertisementRecords { get; }
         Task<IService> GetServiceAsync(Guid id, CancellationToken cancellationToken = default);

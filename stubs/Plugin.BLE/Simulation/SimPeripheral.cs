@@ -13,6 +13,7 @@ namespace Plugin.BLE.Simulation
         public Guid Id { get; } = id;
         public string Name { get; set; } = name;
         public int Rssi { get; set; } = -60;
+        public bool IsConnectable { get; set; } = true;
 
         /// <summary>What the peripheral advertises from its next advertisement on; the app sees the records of the last one.</summary>
         public IReadOnlyList<AdvertisementRecord> AdvertisementRecords { get; set; } = Array.Empty<AdvertisementRecord>();
