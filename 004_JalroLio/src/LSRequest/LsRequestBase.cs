@@ -105,7 +105,7 @@ namespace JalroLio.LSRequest
             Consts.CMD_RD_WR_EMPTY, Consts.CMD_RD_WR_TYPE_AVERAGING, Consts.CMD_RD_WR_AVERAGE_TIME, Consts.CMD_RD_WR_OUT_FORMAT,
             Consts.CMD_RD_WR_OUT_FREQ_MODE, Consts.CMD_RD_WR_RANGE_OUT, Consts.CMD_RD_WR_FLOAT_FULLTANK, Consts.CMD_RD_WR_FLOAT_EMPTY,
             Consts.CMD_RD_WR_AUTO_TARE_PARAMS, Consts.CMD_RD_WR_AUTO_TARE_START, Consts.CMD_RD_WR_AUTO_ISSUE, Consts.CMD_RD_WR_RANGE_MA,
-            Consts.CMD_RD_STAT_COMP, Consts.CMD_RD_STAT_POWER_BT,
+            Consts.CMD_RD_STAT_COMP, Consts.CMD_RD_STAT_POWER_BT, Consts.CMD_RD_FREQ,
         ];
 
         protected override byte[] MeasuringCodes()
@@ -142,7 +142,7 @@ namespace JalroLio.LSRequest
         [
             Consts.CMD_RD_WR_FULLTANK, Consts.CMD_RD_WR_EMPTY, Consts.CMD_RD_WR_TYPE_AVERAGING, Consts.CMD_RD_WR_AVERAGE_TIME,
             Consts.CMD_RD_WR_RANGE_MA, Consts.CMD_RD_WR_AS_SEND_INTERVAL, Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL,
-            Consts.CMD_RD_WR_BM_ACTIVATE, Consts.CMD_RD_WR_AUTO_TARE_PARAMS, Consts.CMD_RD_WR_AUTO_TARE_START,
+            Consts.CMD_RD_WR_BM_ACTIVATE, Consts.CMD_RD_WR_AUTO_TARE_PARAMS, Consts.CMD_RD_WR_AUTO_TARE_START, Consts.CMD_RD_FREQ,
         ];
     }
 
