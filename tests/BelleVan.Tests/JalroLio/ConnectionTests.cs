@@ -56,4 +56,20 @@ public class ConnectionTests
         Assert.Equal((prefix, numberFW), (param.prefixFW, param.numberFW));
         Assert.Equal(sensor.Serial, (int)param.serial);
     }
+
+    [Fact]
+    public async Task Connect_DeviceWithoutTheCharacteristics_ReportedAsError()
+    {
+        Radio.Reset();
+        var peripheral = new SimPeripheral(Guid.NewGuid(), "tX");
+        peripheral.AddService(SimSensor.ServiceId).AddCharacteristic(SimSensor.TxId, true, false);
+        Radio.Place(peripheral);
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        var error = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        using var handler = new BluetoothConnectHandler(CrossBluetoothLE.Current.Adapter, new DeviceLls(peripheral, null), null,
+            (_, message) => error.TrySetResult(message), false);
+
+        Assert.StartsWith("Ble error connect", await error.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+    }
 }
