@@ -58,6 +58,36 @@ public abstract class LlsSensor : SimSensor
         }
     }
 
+    /// <summary>PRINERA-range serials use the new advert: all 8 payload bytes may be encrypted.</summary>
+    private bool IsNewAdvert => PRINERAConfigConst.TypePrefixFromSerial(Serial) == TypePrefixFw.PRINERA;
+
+    /// <summary>
+    /// [0..1] level, [2..3] battery mV (new advert) or error (4 bits) and frequency (12 bits),
+    /// [4] temperature, [5..6] tank volume, [7] percent / 0.4.
+    /// </summary>
+    protected override byte[] AdvertPayload()
+    {
+        int second = IsNewAdvert ? GetInt(Consts.CMD_RD_VOLTAGE) : GetInt(Consts.CMD_RD_OUT_FREQ) & 0x0FFF;
+        return U16(Level).Concat(U16(second))
+            .Append((byte)GetInt((byte)EParamCommonRespons.Temperature))
+            .Concat(U16(TankVolume)).Append(PercentStep).ToArray();
+    }
+
+    /// <summary>The old advert encrypts only record bytes 10..12 and their CRC (seed 0x54), as the first 4 bytes of a block.</summary>
+    protected override void Encrypt(byte[] record, string pin)
+    {
+        if (IsNewAdvert)
+        {
+            base.Encrypt(record, pin);
+            return;
+        }
+        byte[] block = new byte[8];
+        Array.Copy(record, 10, block, 0, 3);
+        block[3] = PRINERAConfigConst.CRC_1wire(0x54, block, 0, 3);
+        GostGamma.Apply(pin, block, 0, 8);
+        Array.Copy(block, 0, record, 10, 4);
+    }
+
     protected override byte[] Answer(byte cmd, byte[] data)
     {
         switch (cmd)
@@ -115,46 +145,20 @@ public abstract class LlsSensor : SimSensor
     }
 }
 
-/// <summary>PRINERA/AGLS sensor (serial in the PRINERA range): the whole advert payload is encrypted.</summary>
+/// <summary>PRINERA/AGLS sensor (serials 10xxxxxx PRINERA, 11xxxxxx AGLS).</summary>
 public class PrineraSensor : LlsSensor
 {
-    public PrineraSensor(string name, int serial, string version = "AGLS-1.10", string pin = null, int level = 1000)
+    public PrineraSensor(string name, int serial, string version = "PRINERA-6.10", string pin = null, int level = 1000)
         : base(name, serial, version, pin, level)
     {
     }
-
-    /// <summary>[0..1] level, [2..3] battery mV, [4] temperature, [5..6] tank volume, [7] percent / 0.4.</summary>
-    protected override byte[] AdvertPayload()
-    {
-        return U16(Level).Concat(U16(GetInt(Consts.CMD_RD_VOLTAGE)))
-            .Append((byte)GetInt((byte)EParamCommonRespons.Temperature))
-            .Concat(U16(TankVolume)).Append(PercentStep).ToArray();
-    }
 }
 
-/// <summary>LSWL sensor: level and frequency in the clear, only tank volume and percent encrypted.</summary>
+/// <summary>LSWL sensor (serials 12xxxxxx).</summary>
 public class LswlSensor : LlsSensor
 {
     public LswlSensor(string name, int serial, string version = "LSWL-3.12", string pin = null, int level = 1000)
         : base(name, serial, version, pin, level)
     {
-    }
-
-    /// <summary>[0..1] level, [2..3] error (4 bits) and frequency (12 bits), [4] temperature, [5..6] tank volume, [7] percent / 0.4.</summary>
-    protected override byte[] AdvertPayload()
-    {
-        return U16(Level).Concat(U16(GetInt(Consts.CMD_RD_OUT_FREQ) & 0x0FFF))
-            .Append((byte)GetInt((byte)EParamCommonRespons.Temperature))
-            .Concat(U16(TankVolume)).Append(PercentStep).ToArray();
-    }
-
-    /// <summary>Record bytes 10..12 and their CRC (seed 0x54) in byte 13 are encrypted as the first 4 bytes of a block.</summary>
-    protected override void Encrypt(byte[] record, string pin)
-    {
-        byte[] block = new byte[8];
-        Array.Copy(record, 10, block, 0, 3);
-        block[3] = PRINERAConfigConst.CRC_1wire(0x54, block, 0, 3);
-        GostGamma.Apply(pin, block, 0, 8);
-        Array.Copy(block, 0, record, 10, 4);
     }
 }
