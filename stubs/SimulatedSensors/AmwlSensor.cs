@@ -19,6 +19,7 @@ public class AmwlSensor : SimSensor
         Set(33, new byte[] { 0 });
         for (byte code = 34; code <= 41; code++)
             Set(code, U16(0));
+        Set((byte)ETypeGosPassword.LEVEL_ZERO, new byte[] { 0 });
     }
 
     /// <summary>[0] roll, [1] pitch, [2..3] battery mV, [4] temperature, [5] angle, [6] vibration.</summary>

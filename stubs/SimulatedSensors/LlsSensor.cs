@@ -32,6 +32,12 @@ public abstract class LlsSensor : SimSensor
         Set(Consts.CMD_RD_WR_OUT_FORMAT, new byte[] { 0 });
         Set(Consts.CMD_RD_WR_RANGE_MA, U16(2000).Concat(U16(400)).ToArray());
         Set(Consts.CMD_RD_WR_BM_ACTIVATE, new byte[] { 0 });
+        Set(Consts.CMD_RD_WR_OUT_FREQ_MODE, new byte[] { 0 });
+        Set(Consts.CMD_RD_WR_RANGE_OUT, new byte[] { 0 });
+        Set(Consts.CMD_RD_WR_AS_SEND_INTERVAL, U16(60));
+        Set(Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL, U16(10));
+        Set(Consts.CMD_RD_WR_AUTO_TARE_START, new byte[4]);
+        Set(Consts.CMD_RD_WR_ERR, U32(0));
         Set(Consts.CMD_RD_FREQ, U32((uint)(500 + level)));
         Set(Consts.CMD_RD_OUT_FREQ, U16(500 + level));
         Set(Consts.CMD_RD_VOLTAGE, U16(3600));

@@ -15,6 +15,16 @@ public class MkwlSensor : SimSensor
         Set(TKMKConfigConst.PARAM_POWER, new byte[] { 0 });
         Set(TKMKConfigConst.PARAM_SEND_INTERVAL_MOVE, U16(10));
         Set(TKMKConfigConst.PARAM_SEND_INTERVAL_OUT_RANGE, U16(60));
+        Set(DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL, U16(30));
+        Set(TKMKConfigConst.PARAM_ADV_FORMAT, new byte[] { 0 });
+        Set(TKMKConfigConst.PARAM_LEGACY_COMPATIBILITY_MODE, new byte[] { 0 });
+        Set(DeviceBaseParam.deviceMarkerParam.AVERAGING_TIME, U16(5));
+        Set(DeviceBaseParam.deviceMarkerParam.OUT_MODE, new byte[] { 0 });
+        Set(DeviceBaseParam.deviceMarkerParam.LEVEL_UP, U16(0));
+        Set(DeviceBaseParam.deviceMarkerParam.LEVEL_DOWN, U16(0));
+        Set(DeviceBaseParam.deviceMarkerParam.PARAM_PITCH16, U16(0));
+        Set(TKMKConfigConst.PARAM_LAT, BitConverter.GetBytes(0.0));
+        Set(TKMKConfigConst.PARAM_LNG, BitConverter.GetBytes(0.0));
     }
 
     protected override ushort ServiceShortUuid => 0x0004;
