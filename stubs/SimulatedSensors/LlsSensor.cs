@@ -154,7 +154,7 @@ public abstract class LlsSensor : SimSensor
 /// <summary>PRINERA/AGLS sensor (serials 10xxxxxx PRINERA, 11xxxxxx AGLS).</summary>
 public class PrineraSensor : LlsSensor
 {
-    public PrineraSensor(string name, int serial, string version = "PRINERA-6.10", string pin = null, int level = 1000)
+    public PrineraSensor(string name, int serial, string version = "AGLS-1.10", string pin = null, int level = 1000)
         : base(name, serial, version, pin, level)
     {
     }

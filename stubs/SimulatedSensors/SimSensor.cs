@@ -188,8 +188,9 @@ public abstract class SimSensor
             payload = Answer(cmd, data);
         if (payload != null)
             Send(cmd, payload);
+        // The reply goes out before the restart drops the link.
         if (cmd == CMD_RELOAD && payload[0] == OK)
-            Restart();
+            Task.Delay(300).ContinueWith(_ => Restart());
     }
 
     /// <summary>Reply: [len 2][0x92][type = cmd][payload][CRC], sent as RX_READY 1, RX chunks, RX_READY 0.</summary>
