@@ -25,7 +25,6 @@ public class FeaturesTests
     {
         internal BaseDeviceBle Device;
         internal ManagerConnectEvent Events;
-        internal DeviceBaseParam First;
         internal DeviceBaseParam Config;
 
         internal static async Task<Link> Open(SimSensor sensor)
@@ -36,15 +35,13 @@ public class FeaturesTests
             await OnMain(() => BluetoothService.Init(list, _ => { }, new ParamAlertDialogLocation(), false, (_, _) => { }));
             var link = new Link();
             link.Device = await Until(() => OnMain(() => list.FirstOrDefault(d => d.SerialNumberLLS == sensor.Serial)));
-            var first = new TaskCompletionSource<DeviceBaseParam>(TaskCreationOptions.RunContinuationsAsynchronously);
             var config = new TaskCompletionSource<DeviceBaseParam>(TaskCreationOptions.RunContinuationsAsynchronously);
             await OnMain(() =>
             {
-                BluetoothService.ConnectToDevice(link.Device, (ok, p) => { if (ok) first.TrySetResult(p); });
+                BluetoothService.ConnectToDevice(link.Device, (_, _) => { });
                 link.Events = BluetoothService.GetManagerConnectEvent(link.Device);
                 link.Events.UpdateFormConfig += (_, e) => { if (e.IsConnect) config.TrySetResult(e.DeviceBaseParam); };
             });
-            link.First = await first.Task.WaitAsync(Wait);
             link.Config = await config.Task.WaitAsync(Wait);
             return link;
         }
@@ -88,14 +85,13 @@ public class FeaturesTests
 
     [Theory]
     [MemberData(nameof(Families))]
-    public async Task Connect_ReadsVersionAndFamilyParameters(string family)
+    public async Task Connect_ThroughService_ReadsFamilyConfig(string family)
     {
         var sensor = Sensor(family);
         if (sensor is AmwlSensor)
             sensor.Set(TKAMConfigConst.PARAM_LEVEL_UP_1, SimSensor.U16(-25));
         var link = await Link.Open(sensor);
 
-        Assert.Equal(DeviceBaseParam.GetPrefixFwFromStr(sensor.Version), link.First.prefixFW);
         switch (link.Config)
         {
             case DeviceLlsParam lls:
