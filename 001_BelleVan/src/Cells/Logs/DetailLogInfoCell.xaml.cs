@@ -1,7 +1,5 @@
 #pragma warning disable
 namespace BelleVan.Cells.Logs;
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Cells\\Logs\\DetailLogInfoCell.xaml")]
-[global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 public partial class DetailLogInfoCell : global::Microsoft.Maui.Controls.ViewCell
 {
     /// <summary>

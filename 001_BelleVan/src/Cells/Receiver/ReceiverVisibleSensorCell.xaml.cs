@@ -1,7 +1,5 @@
 #pragma warning disable
 namespace BelleVan.Cells.Receiver;
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Cells\\Receiver\\ReceiverVisibleSensorCell.xaml")]
-[global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 public partial class ReceiverVisibleSensorCell : global::Microsoft.Maui.Controls.ViewCell
 {
     /// <summary>

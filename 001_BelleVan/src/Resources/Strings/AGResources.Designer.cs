@@ -1878,5 +1878,47 @@ namespace BelleVan.Resources.Strings {
                 return ResourceManager.GetString("StringYes", resourceCulture);
             }
         }
+        
+        internal static string StringFiltering {
+            get {
+                return ResourceManager.GetString("StringFiltering", resourceCulture);
+            }
+        }
+        
+        internal static string StringInfoWrite {
+            get {
+                return ResourceManager.GetString("StringInfoWrite", resourceCulture);
+            }
+        }
+        
+        internal static string StringListFail {
+            get {
+                return ResourceManager.GetString("StringListFail", resourceCulture);
+            }
+        }
+        
+        internal static string StringPasswordNotMatch {
+            get {
+                return ResourceManager.GetString("StringPasswordNotMatch", resourceCulture);
+            }
+        }
+        
+        internal static string StringRecordingComplete {
+            get {
+                return ResourceManager.GetString("StringRecordingComplete", resourceCulture);
+            }
+        }
+        
+        internal static string StringPrineraToDevice {
+            get {
+                return ResourceManager.GetString("StringPrineraToDevice", resourceCulture);
+            }
+        }
+        
+        internal static string StringTransmissionSettings {
+            get {
+                return ResourceManager.GetString("StringTransmissionSettings", resourceCulture);
+            }
+        }
     }
 }

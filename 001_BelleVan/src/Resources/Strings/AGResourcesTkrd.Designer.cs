@@ -550,5 +550,95 @@ namespace BelleVan.Resources.Strings {
                 return ResourceManager.GetString("StringWrongTypeOfDevice", resourceCulture);
             }
         }
+        
+        internal static string StringCurrentLimit {
+            get {
+                return ResourceManager.GetString("StringCurrentLimit", resourceCulture);
+            }
+        }
+        
+        internal static string StringDeviceProbesSensorsAdding {
+            get {
+                return ResourceManager.GetString("StringDeviceProbesSensorsAdding", resourceCulture);
+            }
+        }
+        
+        internal static string StringDeviceReflash {
+            get {
+                return ResourceManager.GetString("StringDeviceReflash", resourceCulture);
+            }
+        }
+        
+        internal static string StringDiscoveryTitle {
+            get {
+                return ResourceManager.GetString("StringDiscoveryTitle", resourceCulture);
+            }
+        }
+        
+        internal static string StringFactorySettings {
+            get {
+                return ResourceManager.GetString("StringFactorySettings", resourceCulture);
+            }
+        }
+        
+        internal static string StringGroup {
+            get {
+                return ResourceManager.GetString("StringGroup", resourceCulture);
+            }
+        }
+        
+        internal static string StringIntervalAddressing {
+            get {
+                return ResourceManager.GetString("StringIntervalAddressing", resourceCulture);
+            }
+        }
+        
+        internal static string StringLoadingDangerousLevels {
+            get {
+                return ResourceManager.GetString("StringLoadingDangerousLevels", resourceCulture);
+            }
+        }
+        
+        internal static string StringOrderNumber {
+            get {
+                return ResourceManager.GetString("StringOrderNumber", resourceCulture);
+            }
+        }
+        
+        internal static string StringPassword {
+            get {
+                return ResourceManager.GetString("StringPassword", resourceCulture);
+            }
+        }
+        
+        internal static string StringRequiresReflashing {
+            get {
+                return ResourceManager.GetString("StringRequiresReflashing", resourceCulture);
+            }
+        }
+        
+        internal static string StringDevice {
+            get {
+                return ResourceManager.GetString("StringDevice", resourceCulture);
+            }
+        }
+        
+        internal static string StringTimePublication {
+            get {
+                return ResourceManager.GetString("StringTimePublication", resourceCulture);
+            }
+        }
+        
+        internal static string StringPrineraNodeNotFound {
+            get {
+                return ResourceManager.GetString("StringPrineraNodeNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string StringUpperManagementDevice {
+            get {
+                return ResourceManager.GetString("StringUpperManagementDevice", resourceCulture);
+            }
+        }
     }
 }
