@@ -107,7 +107,7 @@ public partial class AppShell : Shell
 				{
 					//Блокирует кнопку NFC
 					MainMenuItems[0] = new MainMenuItem(imageSourceNfc, AGResources.StringSensorActivationNfc.ToUpper(),
-					isEnable: false, nfcDisable, commandNfc);
+					enable: false, nfcDisable, commandNfc);
 
 					// прячет выезжающее меню
 					Shell.Current.FlyoutIsPresented = false;
@@ -116,7 +116,7 @@ public partial class AppShell : Shell
 				{
 					//Разблокирует кнопку NFC
 					MainMenuItems[0] = new MainMenuItem(imageSourceNfc, AGResources.StringSensorActivationNfc.ToUpper(),
-					isEnable: true, textColor, commandNfc);
+					enable: true, textColor, commandNfc);
 				}
 			});
 
@@ -133,7 +133,7 @@ public partial class AppShell : Shell
 			else
 			{
 				MainMenuItems[0] = new MainMenuItem(imageSourceNfc, AGResources.StringSensorActivationNfc.ToUpper(),
-					isEnable: false, nfcDisable, commandNfc);
+					enable: false, nfcDisable, commandNfc);
 			}
 		}
 	}
@@ -345,22 +345,22 @@ public partial class AppShell : Shell
 		{
 			switch (e.TypeCommnad)
 			{
-				case NfcTkwIlteration.ConfigMode:
+				case NfcTkwIlteration.WritePasswordMode:
 					//Сохранить пароль
 					_individualSettingsNfc.password = e.NfcDeviceParam.NewPassStr;
 					SettingsClass.SaveIndividualSensorSettings(_serialNameNfc, _individualSettingsNfc);
 
 					// After a mode write, the Bluetooth connection is requested only when the
 					// sensor's state is config.
-					if (e.NfcDeviceParam.StateAirSensor == PrineraConsts.StatusWirelessSensor.config)
+					if (e.NfcDeviceParam.StateAirSensor == PrineraConsts.StatusWirelessSensor.DstConfigure)
 					{
 						//Назначить на Ble соединение с сенсором
 						WeakReferenceMessenger.Default.Send(new MessageSuccessConfigureNfc(
 						_serialNameNfc));
 					}
 				break;
-				case NfcTkwIlteration.OperationMode:
-					if (e.NfcDeviceParam.StateAirSensor == PrineraConsts.StatusWirelessSensor.config)
+				case NfcTkwIlteration.WriteMode:
+					if (e.NfcDeviceParam.StateAirSensor == PrineraConsts.StatusWirelessSensor.DstConfigure)
 					{
 						//Назначить на Ble соединение с сенсором
 						WeakReferenceMessenger.Default.Send(new MessageSuccessConfigureNfc(
@@ -398,7 +398,7 @@ public partial class AppShell : Shell
 			// A sensor in the notset state is assumed to carry the default password, which is
 			// saved locally before the user picks a new one and the sensor is moved to config
 			// mode.
-			if (e.State == PrineraConsts.StatusWirelessSensor.notset)
+			if (e.State == PrineraConsts.StatusWirelessSensor.DstDeactivate)
 			{
 				//Записать пароль по умолчанию
 				_individualSettingsNfc.password = "testtest";
@@ -436,12 +436,12 @@ public partial class AppShell : Shell
 						}
 
 						//Переход в режим конфигурации с паролем
-						NfcGaltevioService.WritePasswordMode(str_password, PrineraConsts.StatusWirelessSensor.config);
+						NfcGaltevioService.WritePasswordMode(str_password, PrineraConsts.StatusWirelessSensor.DstConfigure);
 					}
 				}), null, ChangeShowPassword
 				);
 			}
-			else if(e.State == PrineraConsts.StatusWirelessSensor.operation)
+			else if(e.State == PrineraConsts.StatusWirelessSensor.DstWork)
 			{
 				// When CheckingOptimizedNFC is true and the sensor is connectable, the user is
 				// offered a Bluetooth connection and no mode menu is shown.
@@ -466,7 +466,7 @@ public partial class AppShell : Shell
 						new ActionSheetOption(AGResources.StringPutSensorConfigurationMode, new Action(() =>
 							{
 								NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-								PrineraConsts.StatusWirelessSensor.config);
+								PrineraConsts.StatusWirelessSensor.DstConfigure);
 							}))
 					};
 
@@ -482,13 +482,13 @@ public partial class AppShell : Shell
 						new ActionSheetOption(AGResources.StringPutSensorConfigurationMode, new Action(() =>
 							{
 								NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-								PrineraConsts.StatusWirelessSensor.config);
+								PrineraConsts.StatusWirelessSensor.DstConfigure);
 							})),
 
 						new ActionSheetOption(AGResources.StringPutSensorStorageMode, new Action(() =>
 							{
 								NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-								PrineraConsts.StatusWirelessSensor.storage);
+								PrineraConsts.StatusWirelessSensor.DstOff);
 							}))
 					};
 
@@ -498,7 +498,7 @@ public partial class AppShell : Shell
 					PopupExtensions.ShowPopupAsync<ActionSheetPopupPage>(this, popupPage);
 				}
 			}
-			else if (e.State == PrineraConsts.StatusWirelessSensor.storage)
+			else if (e.State == PrineraConsts.StatusWirelessSensor.DstOff)
 			{
 				if (e.CheckingOptimizedNFC())
 				{
@@ -519,13 +519,13 @@ public partial class AppShell : Shell
 					new ActionSheetOption(AGResources.StringPutSensorOperationMode, new Action(() =>
 						{
 							NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-							PrineraConsts.StatusWirelessSensor.operation);
+							PrineraConsts.StatusWirelessSensor.DstWork);
 						})),
 
 					new ActionSheetOption(AGResources.StringPutSensorConfigurationMode, new Action(() =>
 						{
 							NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-							PrineraConsts.StatusWirelessSensor.config);
+							PrineraConsts.StatusWirelessSensor.DstConfigure);
 						}))
 				};
 
@@ -534,7 +534,7 @@ public partial class AppShell : Shell
 
 				PopupExtensions.ShowPopupAsync<ActionSheetPopupPage>(this, popupPage);
 			}
-			else if (e.State == PrineraConsts.StatusWirelessSensor.config)
+			else if (e.State == PrineraConsts.StatusWirelessSensor.DstConfigure)
 			{
 				if (e.CheckingOptimizedNFC())
 				{
@@ -555,13 +555,13 @@ public partial class AppShell : Shell
 					new ActionSheetOption(AGResources.StringPutSensorOperationMode, new Action(() =>
 						{
 							NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-							PrineraConsts.StatusWirelessSensor.operation);
+							PrineraConsts.StatusWirelessSensor.DstWork);
 						})),
 
 					new ActionSheetOption(AGResources.StringPutSensorStorageMode, new Action(() =>
 						{
 							NfcGaltevioService.WriteMode(_individualSettingsNfc.password,
-							PrineraConsts.StatusWirelessSensor.storage);
+							PrineraConsts.StatusWirelessSensor.DstOff);
 						}))
 				};
 

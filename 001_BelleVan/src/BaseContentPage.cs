@@ -62,13 +62,13 @@ namespace BelleVan
             if (_childPage != null)
             {
                 _childPage.Dispose();
-                LogUtility.NavigationLogging(_childPage.GetType().Name, this, ChangeUiActionType.Clear);
+                LogUtility.NavigationLogging(_childPage.GetType().Name, this, ChangeUiActionType.ClearChild);
                 _childPage = null;
             }
             if (_childEditPage != null)
             {
                 _childEditPage.Dispose();
-                LogUtility.NavigationLogging(_childEditPage.GetType().Name, this, ChangeUiActionType.Clear);
+                LogUtility.NavigationLogging(_childEditPage.GetType().Name, this, ChangeUiActionType.ClearChild);
                 _childEditPage = null;
             }
         }
@@ -106,7 +106,7 @@ namespace BelleVan
                         {
                             IBaseBlePage page = contentPage as IBaseBlePage;
                             // Pages that are not IBaseBlePage log a null sensor name.
-                            LogUtility.NavigationLogging(contentPage.GetType().Name, this, ChangeUiActionType.Push, page?.DeviceBlePage.NameLLS, LogCommentType.ConnectedBle);
+                            LogUtility.NavigationLogging(contentPage.GetType().Name, this, ChangeUiActionType.Push, page?.DeviceBlePage.NameLLS, LogCommentType.Info);
                         }
                     },
                     TaskScheduler.FromCurrentSynchronizationContext()
@@ -118,7 +118,7 @@ namespace BelleVan
         /// Does nothing while a child page is still held, which stops double taps from pushing two
         /// pages; with no init callback the child gets this page's device and settings.
         /// </summary>
-        protected void NavigationPushAsync<T>(Action<T>? init) where T : BaseContentPage, new()
+        protected void NavigationPushAsync<T>(Action<T>? init = null) where T : BaseContentPage, new()
         {
             if (_childPage == null)
             {

@@ -7,10 +7,10 @@ using MauiLibrary;
 using JalroLio;
 using JalroLio.ClassesSender;
 using JalroLio.Devices;
-using JalroLio.DisposeControll;
 using JalroLio.Events;
 using JalroLio.InterfacesConnectHandler;
 using NLog;
+using PrineraConsts;
 using System.Collections.ObjectModel;
 
 namespace BelleVan;
@@ -136,15 +136,15 @@ public partial class EventLogPage : BaseContentPage
         if (_isConnect)
         {
             var logsDevice = e.LogsDevice;
-            if (logsDevice.eLoaderCmd == (ELoaderCmd)ELoaderCmdEXT.ELOADER_CMD_FIRMWARE_VERSION_EXT)
+            if (logsDevice.eLoaderCmd == ELoaderCmd.lcOk)
             {
-                if (logsDevice.TypeOperation == TypeOperationLogsDevice.readCountPoint)
+                if (logsDevice.TypeOperation == TypeOperationLogsDevice.ReadCountLogs)
                 {
                     // The first batch is requested before the list is cleared; this works because
                     // the reply is handled in a later event.
                     if (logsDevice.countPoint > 0)
                     {
-                        _logsDeviceConnectHandler?.ReadLogsDevice();
+                        _logsDeviceConnectHandler?.ReadLogsDevice(0);
                         fullCount = logsDevice.countPoint;
                         logList.Clear();
                     }
@@ -156,7 +156,7 @@ public partial class EventLogPage : BaseContentPage
                         vwLoading.IsVisible = false;
                     }
                 }
-                else if (logsDevice.TypeOperation == TypeOperationLogsDevice.read)
+                else if (logsDevice.TypeOperation == TypeOperationLogsDevice.ReadBlockLogs)
                 {
                     var listLogs = logsDevice.arrayLogsDeviceItem;
                     // Start index of the next batch, e.g. start 0 with 20 entries gives 20, read

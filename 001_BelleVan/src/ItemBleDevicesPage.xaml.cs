@@ -55,7 +55,7 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
 
         carouselView.BindingContext = this;
 
-        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.Loading);
+        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
     }
 
     /// <summary>
@@ -188,7 +188,7 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
                 App.LoggingService.Info($"ItemBle Connect-False: {_deviceBle.NameLLS}");
             }
 
-            vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.Loading);
+            vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
             vwLoading.IsVisible = true;
         }
     }
@@ -201,19 +201,19 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
     {
         if (_childPage is null)
         {
-            if (_individualSensorSettings.CheckFW(TypePrefixFw.ILSWL))
+            if (_individualSensorSettings.CheckFW(TypePrefixFw.LSWL))
             {
                 _childPage = new MenuSettingsLswlPage();
             }
-            else if (_individualSensorSettings.CheckFW(TypePrefixFw.IAMWL))
+            else if (_individualSensorSettings.CheckFW(TypePrefixFw.AMWL))
             {
                 _childPage = new MenuSettingsAmwlPage();
             }
-            else if (_individualSensorSettings.CheckFW(TypePrefixFw.IMKWL))
+            else if (_individualSensorSettings.CheckFW(TypePrefixFw.MKWL))
             {
                 _childPage = new MenuSettingsMkwlPage();
             }
-            else if (_individualSensorSettings.CheckFW(TypePrefixFw.IRDWL))
+            else if (_individualSensorSettings.CheckFW(TypePrefixFw.RDWL))
             {
                 _childPage = new MenuSettingsRdwlPage();
             }
@@ -228,13 +228,13 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
 
     private void UpdateIndicatorVisible()
     {
-        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.Loading);
+        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringUpdate, TypeActivityIndicator.CLASSIC);
         vwLoading.IsVisible = true;
     }
 
     public void SavingIndicatorVisible()
     {
-        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.Loading);
+        vwLoading.SetActivityIndicator(BelleVan.Resources.Strings.AGResources.StringSavingParameters, TypeActivityIndicator.CLASSIC);
         vwLoading.IsVisible = true;
     }
 
@@ -267,7 +267,7 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
                     {
                         if (Ok)
                         {
-                            ResultCheckPasswordParam resultCheckPasswordParam = PrineraUtility.CheckValidPasswordParam(str_password, _deviceBle.SerialNumber8Digit);
+                            ResultCheckPasswordParam resultCheckPasswordParam = PrineraUtility.CheckValidPasswordParam(str_password, _deviceBle.SerialNumber);
                             if (resultCheckPasswordParam.IsOk)
                             {
                                 SavingIndicatorVisible();

@@ -3,6 +3,7 @@ using BelleVan.Resources.Strings;
 using CommunityToolkit.Maui;
 using Microsoft.Maui.Controls.Compatibility.Hosting;
 using Microsoft.Maui.Hosting;
+using Microsoft.Extensions.Logging;
 using MauiCustomRenderers;
 using JalroLioPages;
 using NLog.Extensions.Logging;

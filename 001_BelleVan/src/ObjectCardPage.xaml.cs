@@ -19,10 +19,10 @@ namespace BelleVan
         /// The four cells start with empty values and are shown before Init runs, so the list never
         /// appears blank while the saved settings load.
         /// </summary>
-        ConfigurationCellItem configurationCellVehicleModel = new ConfigurationCellItem(AGResources.StringVehicleModel, string.Empty, (byte)0, ConfigurationCellType.VehicleModel);
-        ConfigurationCellItem configurationCellVehicleNumber = new ConfigurationCellItem(AGResources.StringVehicleNumber, string.Empty, (byte)0, ConfigurationCellType.VehicleNumber);
-        ConfigurationCellItem configurationCellTank = new ConfigurationCellItem(AGResources.StringTank, string.Empty, (byte)0, ConfigurationCellType.Tank);
-        ConfigurationCellItem configurationCellComments = new ConfigurationCellItem(AGResources.StringComments, string.Empty, (byte)0, ConfigurationCellType.Comments);
+        ConfigurationCellItem configurationCellVehicleModel = new ConfigurationCellItem(AGResources.StringVehicleModel, string.Empty, (byte)0, ConfigurationCellType.PARAM_OC_VEHICLE_MODEL);
+        ConfigurationCellItem configurationCellVehicleNumber = new ConfigurationCellItem(AGResources.StringVehicleNumber, string.Empty, (byte)0, ConfigurationCellType.PARAM_OC_VEHICLE_NUMBER);
+        ConfigurationCellItem configurationCellTank = new ConfigurationCellItem(AGResources.StringTank, string.Empty, (byte)0, ConfigurationCellType.PARAM_OC_TANK);
+        ConfigurationCellItem configurationCellComments = new ConfigurationCellItem(AGResources.StringComments, string.Empty, (byte)0, ConfigurationCellType.PARAM_OC_COMMENTS);
 
         /// <summary>
         /// The cell order added here is the order the rows appear in the list.
@@ -81,7 +81,7 @@ namespace BelleVan
 
                 switch (configurationCell.configurationCellType)
                 {
-                    case ConfigurationCellType.VehicleModel:
+                    case ConfigurationCellType.PARAM_OC_VEHICLE_MODEL:
 
                         editEntry = new EditEntryPage();
                         editEntry.changeEntryItem = (newTag) =>
@@ -108,7 +108,7 @@ namespace BelleVan
 
                         break;
 
-                    case ConfigurationCellType.VehicleNumber:
+                    case ConfigurationCellType.PARAM_OC_VEHICLE_NUMBER:
 
                         editEntry = new EditEntryPage();
                         editEntry.changeEntryItem = (newTag) =>
@@ -127,7 +127,7 @@ namespace BelleVan
 
                         break;
 
-                    case ConfigurationCellType.Tank:
+                    case ConfigurationCellType.PARAM_OC_TANK:
 
                         editEntry = new EditEntryPage();
                         editEntry.changeEntryItem = (newTag) =>
@@ -145,7 +145,7 @@ namespace BelleVan
                         NavigationPushAsync(editEntry);
                         break;
 
-                    case ConfigurationCellType.Comments:
+                    case ConfigurationCellType.PARAM_OC_COMMENTS:
 
                         editEntry = new EditEntryPage();
                         editEntry.changeEntryItem = (newTag) =>

@@ -17,7 +17,7 @@ namespace BelleVan
         /// Starts as work to match rbWorkMode being checked in the XAML; the tap handler keeps the
         /// two in step.
         /// </summary>
-        private StatusWirelessSensor _statusWirelessSensor = StatusWirelessSensor.work;
+        private StatusWirelessSensor _statusWirelessSensor = StatusWirelessSensor.DstWork;
         DeviceLlsParam _deviceLlsParam = new DeviceLlsParam();
 
         public OperationModeSetPage()
@@ -27,7 +27,7 @@ namespace BelleVan
             abWriteSettings.TextButton = AGResources.StringWriteSettings.ToUpper();
             abWriteSettings.callback = () =>
             {
-                if (_statusWirelessSensor == StatusWirelessSensor.work)
+                if (_statusWirelessSensor == StatusWirelessSensor.DstWork)
                 {
                     // The write starts only after the user confirms; cancelling leaves the sensor
                     // unchanged.
@@ -39,7 +39,7 @@ namespace BelleVan
                         }
                     });
                 }
-                else if (_statusWirelessSensor == StatusWirelessSensor.storage)
+                else if (_statusWirelessSensor == StatusWirelessSensor.DstOff)
                 {
                     ManagerUserDialogs.GetConfirmConfig(AGResources.StringPutSensorStorageMode, AGResources.StringAfterClickingOk, AGResources.StringOK, AGResources.StringCancel, (isOk) =>
                     {
@@ -100,7 +100,7 @@ namespace BelleVan
             }
             else
             {
-                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.Default);
+                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
                 vwLoading.IsVisible = true;
             }
         }
@@ -110,7 +110,7 @@ namespace BelleVan
             _deviceLlsParam.StateAirSensor = _statusWirelessSensor;
             // Writes only the air mode, guarded by the sensor password.
             BluetoothService.WriteParam(_deviceBle, DeviceBaseParam.OnlyWriteMode(_individualSensorSettings.password, _statusWirelessSensor));
-            vwLoading.SetActivityIndicator(AGResources.StringSavingParameters,TypeActivityIndicator.Default);
+            vwLoading.SetActivityIndicator(AGResources.StringSavingParameters,TypeActivityIndicator.CLASSIC);
             vwLoading.IsVisible = true;
         }
 
@@ -146,11 +146,11 @@ namespace BelleVan
 
                 if (radioButton == rbWorkMode)
                 {
-                    _statusWirelessSensor = StatusWirelessSensor.work;
+                    _statusWirelessSensor = StatusWirelessSensor.DstWork;
                 }
                 else
                 {
-                    _statusWirelessSensor = StatusWirelessSensor.storage;
+                    _statusWirelessSensor = StatusWirelessSensor.DstOff;
                 }
             }
         }

@@ -52,8 +52,9 @@ namespace BelleVan
             }
         }
 
-        private void UpdateGetHash(object? sender, byte[] hash)
+        private void UpdateGetHash(object? sender, UpdateGetHashEventArgs e)
         {
+            byte[] hash = e.Hash;
             if (hash != null)
             {
                 // CurrentHash raises no change notification: the binding context is set again.
@@ -67,8 +68,9 @@ namespace BelleVan
             }
         }
 
-        private void ResultResetPassword(object? sender, PrineraConsts.ELoaderCmd e)
+        private void ResultResetPassword(object? sender, ResultResetPasswordEventArgs args)
         {
+            PrineraConsts.ELoaderCmd e = args.ELoaderCmd;
             if (e == PrineraConsts.ELoaderCmd.lcOk)
             {
                 _individualSensorSettings.password = "testtest";

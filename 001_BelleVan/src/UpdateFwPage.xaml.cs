@@ -205,7 +205,7 @@ public partial class UpdateFwPage : BaseContentPage
             if (!_isResetDevice)
             {
                 App.LoggingService.Error("[UpdateFwPage] There was a connection break");
-                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.Info);
+                vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
                 vwLoading.IsVisible = true;
                 if (_manualLoading)
                 {
@@ -232,7 +232,7 @@ public partial class UpdateFwPage : BaseContentPage
         {
             LoadFwToDeviceResult loadFwToDeviceResult = e.LoadFwResult;
             ELoaderCmd eLoaderCmd = loadFwToDeviceResult.ELoaderCmd;
-            if (eLoaderCmd == ELoaderCmd.WriteFwOk)
+            if (eLoaderCmd == ELoaderCmd.lcOk)
             {
                 // The offset and read/write mode come back from the sensor. The next piece is
                 // always built from what the sensor confirmed, which is also what makes resuming
@@ -286,6 +286,7 @@ public partial class UpdateFwPage : BaseContentPage
 
                 _releaseFw = resultCheckAllFw?.ReleaseFw;
                 _betaFw = resultCheckAllFw?.BetaFw;
+                _alfaFw = resultCheckAllFw?.AlfaFw;
 
                 if (_releaseFw != null)
                 {
@@ -544,7 +545,7 @@ public partial class UpdateFwPage : BaseContentPage
         // as a post-install version check rather than a lost connection.
         if (offsetStepFw >= array.Length)
         {
-            vwLoading.SetActivityIndicator(AGResources.StringFirmwareInstallationComplete, TypeActivityIndicator.Info);
+            vwLoading.SetActivityIndicator(AGResources.StringFirmwareInstallationComplete, TypeActivityIndicator.CLASSIC);
             _toolsDeviceConnectHandler?.ResetDevice();
             _isResetDevice = true;
             var time = _timeLoadFw?.ElapsedMilliseconds ?? 0;

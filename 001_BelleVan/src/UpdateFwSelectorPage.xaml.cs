@@ -54,7 +54,7 @@ public partial class UpdateFwSelectorPage : BaseContentPage
         }
         else
         {
-            vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.small);
+            vwLoading.SetActivityIndicator(AGResources.StringConnectToPRINERA, TypeActivityIndicator.CLASSIC);
             vwLoading.IsVisible = true;
         }
     }

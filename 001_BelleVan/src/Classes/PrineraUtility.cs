@@ -19,11 +19,11 @@ namespace BelleVan.Classes
         /// <summary>
         /// Подсоединение к AMG или другого низкоуровневого устройства
         /// </summary>
-        internal const TypeActivityIndicator TYPE_ACTIVITY_DWL = TypeActivityIndicator.Onlow;
+        internal const TypeActivityIndicator TYPE_ACTIVITY_DWL = TypeActivityIndicator.CLASSIC;
         #endregion
 
         #region BLE
-        internal const TypeActivityIndicator TYPE_ACTIVITY_BLE = TypeActivityIndicator.Ble;
+        internal const TypeActivityIndicator TYPE_ACTIVITY_BLE = TypeActivityIndicator.BLE;
         #endregion
 
         #region разное
@@ -100,7 +100,7 @@ namespace BelleVan.Classes
 
             // Hub LSWL modules are skipped only when adding an LSL sensor without addAll; the AMWL
             // block below does the same for MRL.
-            if (addAll || typeAddSensor != PrineraConsts.TypePrefixFw.LSL)
+            if (addAll || typeAddSensor != PrineraConsts.TypePrefixFw.LSWL)
                 for (int i = 0; i < individualSensorSettings.LswlItemsInReceiver.Count; i++)
                 {
                     DeviceItemInReceiver item = individualSensorSettings.LswlItemsInReceiver[i];
@@ -112,7 +112,7 @@ namespace BelleVan.Classes
                         if (addExtendedAddr || item.FormatLlsExtended) { listAddr.Add((byte)(item.Address + 1)); }
                     }
                 }
-            if (addAll || typeAddSensor != PrineraConsts.TypePrefixFw.MRL)
+            if (addAll || typeAddSensor != PrineraConsts.TypePrefixFw.AMWL)
                 for (int i = 0; i < individualSensorSettings.AmwlItemsInReceiver.Count; i++)
                 {
                     DeviceItemInReceiver item = individualSensorSettings.AmwlItemsInReceiver[i];

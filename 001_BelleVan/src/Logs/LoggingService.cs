@@ -23,9 +23,10 @@ namespace BelleVan.Logs
         {
             var fileTarget = new FileTarget("logfile")
             {
-                // Evaluated on each write: the files folder is known only once the platform is up.
-                FileName = Layout.FromMethod(_ => Path.Combine(LogsDirectory(), LOG_FILE)),
-                ArchiveFileName = Layout.FromMethod(_ => Path.Combine(LogsDirectory(), ARCHIVES_DIR, "tklstlogs.csv")),
+                // Evaluated on each write: the files folder is known only once the platform is up,
+                // and until then the file name is empty and NLog drops the entry.
+                FileName = Layout.FromMethod(_ => LogsPath(LOG_FILE)),
+                ArchiveFileName = Layout.FromMethod(_ => LogsPath(Path.Combine(ARCHIVES_DIR, LOG_FILE))),
                 ArchiveAboveSize = 1024 * 1024,
                 MaxArchiveFiles = 10,
                 Layout = new CsvLayout
@@ -49,12 +50,13 @@ namespace BelleVan.Logs
         }
 
         /// <summary>
-        /// The folder "logs" next to the app's files folder.
+        /// A path in the folder "logs" next to the app's files folder; empty while there is none.
         /// </summary>
-        internal static string LogsDirectory()
+        internal static string LogsPath(string relativePath)
         {
             string files = CrossPlatformWorker.CurrentManagerFileSystem.LocalStoragePath;
-            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(files).TrimEnd(Path.DirectorySeparatorChar)) ?? files, "logs");
+            if (string.IsNullOrEmpty(files)) { return string.Empty; }
+            return Path.Combine(Path.GetDirectoryName(files.TrimEnd(Path.DirectorySeparatorChar)) ?? files, "logs", relativePath);
         }
 
         public void Info(string message) => _logger.Info(message);

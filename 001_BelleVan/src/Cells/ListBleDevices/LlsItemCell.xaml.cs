@@ -27,11 +27,11 @@ namespace BelleVan.Cells.ListBleDevices
                 if (device.Error == 0)
                 {
                     image.Source = Application.Current.Resources["PrineraOk"] as ImageSource;
-                    if (device.LevelStabilization != JalroLio.StatusStabilization.NO_CHECK)
+                    if (device.LevelStabilization != JalroLio.StatusStabilization.NOT_SUPPORT)
                     {
-                        // The ERROR status shows the "Stabilization" resource, and every other
+                        // The YES status shows the "Stabilization" resource, and every other
                         // checked status shows "NoStabilization".
-                        if (device.LevelStabilization == JalroLio.StatusStabilization.ERROR)
+                        if (device.LevelStabilization == JalroLio.StatusStabilization.YES)
                         {
                             imageStabilization.Source = Application.Current.Resources["Stabilization"] as ImageSource;
                         }

@@ -24,9 +24,9 @@ public partial class LlsItemLswlCell : ViewCell
             if (devicells.Error == 0)
             {
                 image.Source = (ImageSource)Application.Current.Resources["LswlOk"];
-                if (devicells.LevelStabilization != JalroLio.StatusStabilization.NotSupported)
+                if (devicells.LevelStabilization != JalroLio.StatusStabilization.NOT_SUPPORT)
                 {
-                    if (devicells.LevelStabilization == JalroLio.StatusStabilization.Stabilization)
+                    if (devicells.LevelStabilization == JalroLio.StatusStabilization.YES)
                     {
                         imageStabilization.Source = (ImageSource)Application.Current.Resources["Stabilization"];
                     }

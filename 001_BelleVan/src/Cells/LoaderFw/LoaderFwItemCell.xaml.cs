@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 
 using PrineraConsts;
-using JalroLio.Class.Managers.LoaderBoot;
 
 
 using Microsoft.Maui.Controls;

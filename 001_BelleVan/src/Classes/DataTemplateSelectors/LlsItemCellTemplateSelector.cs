@@ -37,10 +37,10 @@ public class LlsItemCellTemplateSelector : DataTemplateSelector
 		return item is BaseDeviceBle bdb
 			? bdb.TypeDeviceBle switch
 			{
-				PrineraConsts.TypePrefixFw.Vlhtg => DtLlsItemLswlCell,
-				PrineraConsts.TypePrefixFw.AngleMeter => DtAngleItemCell,
-				PrineraConsts.TypePrefixFw.Marker => DtMarkerItemCell,
-				PrineraConsts.TypePrefixFw.Receiver => DtReceiverItemCell,
+				PrineraConsts.TypePrefixFw.LSWL => DtLlsItemLswlCell,
+				PrineraConsts.TypePrefixFw.AMWL => DtAngleItemCell,
+				PrineraConsts.TypePrefixFw.MKWL => DtMarkerItemCell,
+				PrineraConsts.TypePrefixFw.RDWL => DtReceiverItemCell,
 				_ => DtLlsItemCell
 			}
 			: DtLlsItemCell;
