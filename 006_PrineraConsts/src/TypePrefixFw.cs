@@ -1,7 +1,7 @@
 namespace PrineraConsts;
 
 /// <summary>
-/// Prefixes run from 0 to 5. PRINERA is 0, so it is the default value.
+/// Prefixes run from 0 to 5 (IUnknown aside). PRINERA is 0, so it is the default value.
 /// </summary>
 public enum TypePrefixFw
 {
@@ -11,4 +11,5 @@ public enum TypePrefixFw
     AMWL = 3 , // AccelerationMonWirelessLora
     MKWL = 4 , // MoveKitWirelessLora
     RDWL = 5 , // RangeDepthWL
+    IUnknown = 0xFF, // not known yet: no version read from the device
 }

@@ -3,6 +3,7 @@ using MauiLibrary.Logs;
 using NLog;
 using NLog.Config;
 using NLog.Layouts;
+using Layout = NLog.Layouts.Layout;
 using NLog.Targets;
 
 namespace BelleVan.Logs
