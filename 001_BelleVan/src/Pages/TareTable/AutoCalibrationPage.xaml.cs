@@ -10,6 +10,7 @@ using StateAutotareEnum = JalroLio.DevicesParam.StateAutotareEnum;
 using JalroLio.Events;
 using JalroLio.InterfacesConnectHandler;
 using System.Collections.ObjectModel;
+using PrineraConsts;
 
 namespace BelleVan.Pages.TareTable;
 
@@ -483,11 +484,11 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
 
                 if (deviceLlsParam != null)
                 {
-                    // Writing AutoTareComplete is the first step of a start with no calibration
+                    // Writing the auto-tare parameters is the first step of a start with no calibration
                     // running; once it succeeds, the state is moved to MOVE_TO_ZERO (waiting for a stable gross value) in a
                     // second write. The early return keeps the loading indicator visible until
                     // that second write reports back.
-                    if (deviceLlsParam.NeedUpdateContains((byte)ParanKeys.AutoTareComplete))
+                    if (deviceLlsParam.NeedUpdateContains(Consts.CMD_RD_WR_AUTO_TARE_PARAMS))
                     {
                         DeviceLlsParam deviceLlsParam2 = new DeviceLlsParam();
 
@@ -495,7 +496,7 @@ public partial class AutoCalibrationPage : BaseContentPage, IACActionsPage
                         BluetoothService.WriteParam(_deviceBle, deviceLlsParam2.GetToWrite(true, deviceLlsParam2.NeedUpdate, _individualSensorSettings.password));
                         return;
                     }
-                    else if (deviceLlsParam.NeedUpdateContains((byte)ParanKeys.AutoTareEnable))
+                    else if (deviceLlsParam.NeedUpdateContains(Consts.CMD_RD_WR_AUTO_TARE_START))
                     {
                         switch (deviceLlsParam.stateAutotareEnum)
                         {

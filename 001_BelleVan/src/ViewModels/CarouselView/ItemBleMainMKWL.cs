@@ -22,7 +22,7 @@ namespace BelleVan.ViewModels.CarouselView
         /// </summary>
         internal override DeviceBaseParam ResetNullPassword(string newPassword, DeviceBaseParam oldDeviceBaseParam)
         {
-            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)AngleBaseParameters.paramNumberZeroPass))
+            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)ETypeGosPassword.LEVEL_ZERO))
             {
                 DeviceBaseParam writePasswordLevelZeroWithoutCheck = DeviceAngleBaseParam.WritePasswordLevelZeroWithoutCheck(newPassword);
                 if (writePasswordLevelZeroWithoutCheck != null)
@@ -38,7 +38,7 @@ namespace BelleVan.ViewModels.CarouselView
         /// </summary>
         internal override DeviceBaseParam CheckPass(string passToWrite, DeviceBaseParam oldDeviceBaseParam)
         {
-            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)AngleBaseParameters.paramNumberZeroPass))
+            if (oldDeviceBaseParam is DeviceAngleBaseParam deviceAngleParam && deviceAngleParam.NeedUpdateContains((byte)ETypeGosPassword.LEVEL_ZERO))
             {
                 return DeviceAngleBaseParam.OnlyWriteLevelZero(passToWrite);
             }

@@ -24,27 +24,27 @@ namespace BelleVan.ViewModels.Configurations
         /// when they fire, so they act on whatever object Update stored last.
         /// </summary>
         DeviceLlsParam? deviceLlsParam;
-        ConfigurationCellItem configurationCellFullTank = new(Strings.AGResources.StringFullTank, "0", RegLS.FullTank, ConfigurationCellType.PARAM_FULL_TANK);
-        ConfigurationCellItem configurationCellEmptyTank = new(Strings.AGResources.StringEmptyTank, "0", RegLS.EmptyTank, ConfigurationCellType.PARAM_EMPTY_TANK);
-        ConfigurationCellItem configurationCellAddr = new(Strings.AGResources.StringNetworkAddress, "0", RegLS.Addr, ConfigurationCellType.PARAM_ADDRESS_LLS);
-        ConfigurationCellItem configurationCellBaudRate = new(Strings.AGResources.StringBaudRate, "0", RegLS.BaudModbus, ConfigurationCellType.PARAM_BAUDRATE);
-        ConfigurationCellItem configurationCellProtocol = new(Strings.AGResources.StringFormatModbus, "0", RegLS.ProtocolSettings, ConfigurationCellType.PARAM_PROTOCOL);
-        ConfigurationCellItem configurationCellAveragingMethod = new(Strings.AGResources.StringAveragingMethod, "0", RegLS.TypeAveraging, ConfigurationCellType.PARAM_AVERAGING_TYPE);
-        ConfigurationCellItem configurationCellIntervalAveraging = new(Strings.AGResources.StringAveragingInterval, "0", RegLS.AveragingTime, ConfigurationCellType.PARAM_TIME_AVERAGING);
-        ConfigurationCellItem configurationCellFormatIndications = new(Strings.AGResources.StringReadingsFormat, "0", RegLS.OutFormat, ConfigurationCellType.PARAM_OUT_FORMAT);
-        ConfigurationCellItem configurationCellRange = new(Strings.AGResources.StringRange, "0", RegLS.RangeOut, ConfigurationCellType.PARAM_RANGE_OUT);
-        ConfigurationCellItem configurationCellTypeOutputSignal = new(Strings.AGResources.StringOutputSignalType, "0", RegLS.OutFreqMode, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
-        ConfigurationCellItem configurationCellFrequencyFullTank = new(Strings.AGResources.StringFullTankFrequency, "0", RegLS.FreqFullTank, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
-        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Strings.AGResources.StringEmptyTankFrequency, "0", RegLS.FreqEmptyTank, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
-        ConfigurationCellItem configurationCellPassword = new(Strings.AGResources.StringPassword, string.Empty, RegLS.Password, ConfigurationCellType.PARAM_PASS_BT);
-        ConfigurationCellItem configurationCellBtId = new(Strings.AGResources.StringIdentifier, "-------", RegLS.StrBtId, ConfigurationCellType.PARAM_BT_ID);
-        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Strings.AGResources.StringAutomaticDataTransfer, "0", RegLS.ModeAutoIssue, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
-        ConfigurationCellItem configurationCellAutoTransferInterval = new(Strings.AGResources.StringAutoTransferInterval, "0", RegLS.ModeAutoIssue, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
-        ConfigurationCellItem configurationCellMinLevel = new(Strings.AGResources.StringMinLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
-        ConfigurationCellItem configurationCellMaxLevel = new(Strings.AGResources.StringMaxLevel, "0", RegLS.RangeOutEmpty, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
-        ConfigurationCellItem configurationCellPinEnabled = new(Strings.AGResources.StringPINActivation, "0", RegLS.OldAdvertising, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
-        ConfigurationCellItem configurationCellAdFormat = new(Strings.AGResources.StringDataFormat, "0", RegLS.OldAdvertising, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
-        ConfigurationCellItem configurationCellPin = new(Strings.AGResources.StringPIN, "0", RegLS.Pin, ConfigurationCellType.PARAM_PIN_BT_PIN);
+        ConfigurationCellItem configurationCellFullTank = new(Strings.AGResources.StringFullTank, "0", Consts.CMD_RD_WR_FULLTANK, ConfigurationCellType.PARAM_FULL_TANK);
+        ConfigurationCellItem configurationCellEmptyTank = new(Strings.AGResources.StringEmptyTank, "0", Consts.CMD_RD_WR_EMPTY, ConfigurationCellType.PARAM_EMPTY_TANK);
+        ConfigurationCellItem configurationCellAddr = new(Strings.AGResources.StringNetworkAddress, "0", Consts.CMD_RD_WR_ADDR, ConfigurationCellType.PARAM_ADDRESS_LLS);
+        ConfigurationCellItem configurationCellBaudRate = new(Strings.AGResources.StringBaudRate, "0", Consts.CMD_RD_WR_SPEED_BYTE, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new(Strings.AGResources.StringFormatModbus, "0", Consts.CMD_RD_WR_PROTOCOL, ConfigurationCellType.PARAM_PROTOCOL);
+        ConfigurationCellItem configurationCellAveragingMethod = new(Strings.AGResources.StringAveragingMethod, "0", Consts.CMD_RD_WR_TYPE_AVERAGING, ConfigurationCellType.PARAM_AVERAGING_TYPE);
+        ConfigurationCellItem configurationCellIntervalAveraging = new(Strings.AGResources.StringAveragingInterval, "0", Consts.CMD_RD_WR_AVERAGE_TIME, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        ConfigurationCellItem configurationCellFormatIndications = new(Strings.AGResources.StringReadingsFormat, "0", Consts.CMD_RD_WR_OUT_FORMAT, ConfigurationCellType.PARAM_OUT_FORMAT);
+        ConfigurationCellItem configurationCellRange = new(Strings.AGResources.StringRange, "0", Consts.CMD_RD_WR_RANGE_OUT, ConfigurationCellType.PARAM_RANGE_OUT);
+        ConfigurationCellItem configurationCellTypeOutputSignal = new(Strings.AGResources.StringOutputSignalType, "0", Consts.CMD_RD_WR_OUT_FREQ_MODE, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
+        ConfigurationCellItem configurationCellFrequencyFullTank = new(Strings.AGResources.StringFullTankFrequency, "0", Consts.CMD_RD_WR_FLOAT_FULLTANK, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
+        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Strings.AGResources.StringEmptyTankFrequency, "0", Consts.CMD_RD_WR_FLOAT_EMPTY, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
+        ConfigurationCellItem configurationCellPassword = new(Strings.AGResources.StringPassword, string.Empty, (byte)EParamCommonWrite.GetSetPass, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBtId = new(Strings.AGResources.StringIdentifier, "-------", (byte)EParamCommonWrite.GetSetBtId, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Strings.AGResources.StringAutomaticDataTransfer, "0", Consts.CMD_RD_WR_AUTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
+        ConfigurationCellItem configurationCellAutoTransferInterval = new(Strings.AGResources.StringAutoTransferInterval, "0", Consts.CMD_RD_WR_AUTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
+        ConfigurationCellItem configurationCellMinLevel = new(Strings.AGResources.StringMinLevel, "0", Consts.CMD_RD_WR_RANGE_MA, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
+        ConfigurationCellItem configurationCellMaxLevel = new(Strings.AGResources.StringMaxLevel, "0", Consts.CMD_RD_WR_RANGE_MA, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
+        ConfigurationCellItem configurationCellPinEnabled = new(Strings.AGResources.StringPINActivation, "0", (byte)EParamCommonWrite.OptionPRINERAMonitor, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+        ConfigurationCellItem configurationCellAdFormat = new(Strings.AGResources.StringDataFormat, "0", (byte)EParamCommonWrite.OptionPRINERAMonitor, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
+        ConfigurationCellItem configurationCellPin = new(Strings.AGResources.StringPIN, "0", (byte)EParamCommonWrite.GetSetPin, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         internal AGLSConfiguration(IndividualSensorSettings individualSensorSettings) : base(individualSensorSettings)
         {

@@ -79,29 +79,29 @@ namespace BelleVan.ViewModels.Configurations
             listConfigurationCellItem.Add(configurationCellPassword);
         }
 
-        ConfigurationCellItem configurationCellFullTank = new(Resources.Strings.AGResources.StringFullTank, "0", POS.FULL_TANK, ConfigurationCellType.PARAM_FULL_TANK);
-        ConfigurationCellItem configurationCellEmptyTank = new(Resources.Strings.AGResources.StringEmptyTank, "0", POS.EMPTY_TANK, ConfigurationCellType.PARAM_EMPTY_TANK);
-        ConfigurationCellItem configurationCellAddr = new(Resources.Strings.AGResources.StringNetworkAddress, "0", POS.ADDR, ConfigurationCellType.PARAM_ADDRESS_LLS);
-        ConfigurationCellItem configurationCellBaudRate = new(Resources.Strings.AGResources.StringBaudRate, "0", POS.BAUD_RATE, ConfigurationCellType.PARAM_BAUDRATE);
-        ConfigurationCellItem configurationCellProtocol = new(Resources.Strings.AGResources.StringFormatModbus, "0", POS.PROTOCOL, ConfigurationCellType.PARAM_PROTOCOL);
+        ConfigurationCellItem configurationCellFullTank = new(Resources.Strings.AGResources.StringFullTank, "0", Consts.CMD_RD_WR_FULLTANK, ConfigurationCellType.PARAM_FULL_TANK);
+        ConfigurationCellItem configurationCellEmptyTank = new(Resources.Strings.AGResources.StringEmptyTank, "0", Consts.CMD_RD_WR_EMPTY, ConfigurationCellType.PARAM_EMPTY_TANK);
+        ConfigurationCellItem configurationCellAddr = new(Resources.Strings.AGResources.StringNetworkAddress, "0", Consts.CMD_RD_WR_ADDR, ConfigurationCellType.PARAM_ADDRESS_LLS);
+        ConfigurationCellItem configurationCellBaudRate = new(Resources.Strings.AGResources.StringBaudRate, "0", Consts.CMD_RD_WR_SPEED_BYTE, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new(Resources.Strings.AGResources.StringFormatModbus, "0", Consts.CMD_RD_WR_PROTOCOL, ConfigurationCellType.PARAM_PROTOCOL);
         /// <summary>
         /// This field is built but not added in the constructor. Update inserts it only when the
         /// device's averaging type is non-zero.
         /// </summary>
-        ConfigurationCellItem configurationCellAveragingMethod = new(Resources.Strings.AGResources.StringAveragingMethod, "0", POS.TYPE_AVERAGING, ConfigurationCellType.PARAM_AVERAGING_TYPE);
-        ConfigurationCellItem configurationCellIntervalAveraging = new(Resources.Strings.AGResources.StringAveragingInterval, "0", POS.INTERVAL_AVERAGING, ConfigurationCellType.PARAM_TIME_AVERAGING);
-        ConfigurationCellItem configurationCellFormatIndications = new(Resources.Strings.AGResources.StringReadingsFormat, "0", POS.FORMAT_INDICATIONS, ConfigurationCellType.PARAM_OUT_FORMAT);
-        ConfigurationCellItem configurationCellRange = new(Resources.Strings.AGResources.StringRange, "0", POS.RANGE, ConfigurationCellType.PARAM_RANGE_OUT);
-        ConfigurationCellItem configurationCellTypeOutputSignal = new(Resources.Strings.AGResources.StringOutputSignalType, "0", POS.TYPE_OUTPUT_SIGNAL, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
-        ConfigurationCellItem configurationCellFrequencyFullTank = new(Resources.Strings.AGResources.StringFullTankFrequency, "0", POS.FOF, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
-        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Resources.Strings.AGResources.StringEmptyTankFrequency, "0", POS.EOF, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
-        ConfigurationCellItem configurationCellPassword = new(Resources.Strings.AGResources.StringPassword, String.Empty, POS.PASSWORD, ConfigurationCellType.PARAM_PASS_BT);
-        ConfigurationCellItem configurationCellBtId = new(Resources.Strings.AGResources.StringIdentifier, "-------", POS.BT_ID, ConfigurationCellType.PARAM_BT_ID);
-        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Resources.Strings.AGResources.StringAutomaticDataTransfer, "0", POS.AVTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
+        ConfigurationCellItem configurationCellAveragingMethod = new(Resources.Strings.AGResources.StringAveragingMethod, "0", Consts.CMD_RD_WR_TYPE_AVERAGING, ConfigurationCellType.PARAM_AVERAGING_TYPE);
+        ConfigurationCellItem configurationCellIntervalAveraging = new(Resources.Strings.AGResources.StringAveragingInterval, "0", Consts.CMD_RD_WR_AVERAGE_TIME, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        ConfigurationCellItem configurationCellFormatIndications = new(Resources.Strings.AGResources.StringReadingsFormat, "0", Consts.CMD_RD_WR_OUT_FORMAT, ConfigurationCellType.PARAM_OUT_FORMAT);
+        ConfigurationCellItem configurationCellRange = new(Resources.Strings.AGResources.StringRange, "0", Consts.CMD_RD_WR_RANGE_OUT, ConfigurationCellType.PARAM_RANGE_OUT);
+        ConfigurationCellItem configurationCellTypeOutputSignal = new(Resources.Strings.AGResources.StringOutputSignalType, "0", Consts.CMD_RD_WR_OUT_FREQ_MODE, ConfigurationCellType.PARAM_TYPE_OUT_FREQ_MODE);
+        ConfigurationCellItem configurationCellFrequencyFullTank = new(Resources.Strings.AGResources.StringFullTankFrequency, "0", Consts.CMD_RD_WR_FLOAT_FULLTANK, ConfigurationCellType.PARAM_FREQ_FULL_TANK);
+        ConfigurationCellItem configurationCellFrequencyEmptyTank = new(Resources.Strings.AGResources.StringEmptyTankFrequency, "0", Consts.CMD_RD_WR_FLOAT_EMPTY, ConfigurationCellType.PARAM_FREQ_EMPTY_TANK);
+        ConfigurationCellItem configurationCellPassword = new(Resources.Strings.AGResources.StringPassword, String.Empty, (byte)EParamCommonWrite.GetSetPass, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBtId = new(Resources.Strings.AGResources.StringIdentifier, "-------", (byte)EParamCommonWrite.GetSetBtId, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellAutomaticDataTransfer = new(Resources.Strings.AGResources.StringAutomaticDataTransfer, "0", Consts.CMD_RD_WR_AUTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_MODE);
         /// <summary>
         /// Shares its position value with the automatic data transfer cell above it.
         /// </summary>
-        ConfigurationCellItem configurationCellAutoTransferInterval = new(Resources.Strings.AGResources.StringAutoTransferInterval, "0", POS.AVTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
+        ConfigurationCellItem configurationCellAutoTransferInterval = new(Resources.Strings.AGResources.StringAutoTransferInterval, "0", Consts.CMD_RD_WR_AUTO_ISSUE, ConfigurationCellType.PARAM_AUTO_ISSUE_INTERVAL);
 
         /// <summary>
         /// The min and max level cells share the same numeric position value.
@@ -109,11 +109,11 @@ namespace BelleVan.ViewModels.Configurations
         ConfigurationCellItem configurationCellMinLevel = new(Resources.Strings.AGResources.StringMinLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
         ConfigurationCellItem configurationCellMaxLevel = new(Resources.Strings.AGResources.StringMaxLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
         /// <summary>
-        /// The PIN activation and data format cells share POS.OLD_ADVERTISING.
+        /// The PIN activation and data format cells share (byte)EParamCommonWrite.OptionPRINERAMonitor.
         /// </summary>
-        ConfigurationCellItem configurationCellPinEnabled = new(Resources.Strings.AGResources.StringPINActivation, "0", POS.OLD_ADVERTISING, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
-        ConfigurationCellItem configurationCellAdFormat = new(Resources.Strings.AGResources.StringDataFormat, "0", POS.OLD_ADVERTISING, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
-        ConfigurationCellItem configurationCellPin = new(Resources.Strings.AGResources.StringPIN, "0", POS.PIN, ConfigurationCellType.PARAM_PIN_BT_PIN);
+        ConfigurationCellItem configurationCellPinEnabled = new(Resources.Strings.AGResources.StringPINActivation, "0", (byte)EParamCommonWrite.OptionPRINERAMonitor, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+        ConfigurationCellItem configurationCellAdFormat = new(Resources.Strings.AGResources.StringDataFormat, "0", (byte)EParamCommonWrite.OptionPRINERAMonitor, ConfigurationCellType.PARAM_PIN_BT_DATA_FORMAT);
+        ConfigurationCellItem configurationCellPin = new(Resources.Strings.AGResources.StringPIN, "0", (byte)EParamCommonWrite.GetSetPin, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         /// <summary>
         /// Builds the editor page for the tapped cell and wires its callback. The callback marks
