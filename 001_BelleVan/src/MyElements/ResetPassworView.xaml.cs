@@ -22,20 +22,20 @@ namespace BelleVan.MyElements;
 public partial class ResetPassworView : ContentView
 {
     /// <summary>
-    /// The command properties are OneWayToSource, so the view publishes its commands outward
-    /// through the binding rather than reading them from a view model.
+    /// The properties are OneWay: the view takes its commands and the current hash from the
+    /// binding context (the hosting page).
     /// </summary>
     public static readonly BindableProperty GetHashProperty =
-        BindableProperty.Create(nameof(GetHash), typeof(Command), typeof(ResetPassworView), null, BindingMode.OneWayToSource,
+        BindableProperty.Create(nameof(GetHash), typeof(Command), typeof(ResetPassworView), null, BindingMode.OneWay,
         propertyChanged: OnGetHashChanged);
 
     private IBasePlatformPrinera iBasePlatformPrinera = DependencyService.Get<IBasePlatformPrinera>();
     public static readonly BindableProperty ResetPasswordProperty =
-        BindableProperty.Create(nameof(ResetPassword), typeof(Command<ResetPasswordArgs>), typeof(ResetPassworView), null, BindingMode.OneWayToSource,
+        BindableProperty.Create(nameof(ResetPassword), typeof(Command<ResetPasswordArgs>), typeof(ResetPassworView), null, BindingMode.OneWay,
         propertyChanged: OnResetPasswordChanged);
 
     public static readonly BindableProperty CurrentHashProperty =
-        BindableProperty.Create(nameof(CurrentHash), typeof(IEnumerable<byte>), typeof(ResetPassworView), null, BindingMode.OneWayToSource,
+        BindableProperty.Create(nameof(CurrentHash), typeof(IEnumerable<byte>), typeof(ResetPassworView), null, BindingMode.OneWay,
         propertyChanged: OnCurrentHashChanged);
 
     private static void OnGetHashChanged(BindableObject bindable, object oldValue, object newValue)

@@ -618,7 +618,7 @@ namespace BelleVan.Pages.ReceiverPages
                             if (result.ListFiles != null && result.ListFiles.Count > 0)
                             {
                                 var selectPopupList = new SelectPopupList<DataFile>(AGResourcesTkrd.StringListTables, Colors.Black,
-                                    result.ListFiles, nameof(DataFile.Name), AGResources.StringCancel);
+                                    result.ListFiles, nameof(DataFile.Name), AGResources.StringCancel, null);
 
                                 selectPopupList.resultItemSelect = (result) =>
                                 {
@@ -626,16 +626,13 @@ namespace BelleVan.Pages.ReceiverPages
                                         .ContinueWith(resF =>
                                         {
                                             var resultF = resF.Result;
-                                            // This continuation has no scheduler argument, unlike
-                                            // the others in this class, which pass a UI-context
-                                            // scheduler.
                                             PickActionDialog(resultF);
 
                                             if (resultF.IsError)
                                             {
                                                 App.LoggingService.Error($"LoadTablesFromFile: {resultF.Message}");
                                             }
-                                        });
+                                        }, taskScheduler);
                                 };
 
                                 this.ShowPopupAsync(selectPopupList);

@@ -137,7 +137,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                             // all known devices.
                             if (PrineraUtility.GetAddress485(_individualSensorSettings!, true, _listAllDevices,
                                     _typeAddSensor, new FilterAddressParam(item.Address),
-                                    address2: null, false, item.FormatLlsExtended).Item1)
+                                    excludeAddrParam: null, false, item.FormatLlsExtended).Item1)
                             {
                                 return true;
                             }
@@ -197,7 +197,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                         if (CheckMaxCountInTable())
                         {
                             int tempSn = page.ArraySerialNumbers[i];
-                            if (AddElemntToTable(tempSn.ToString(), tempSn))
+                            if (AddElemntToTable(tempSn.ToString("d8"), tempSn))
                             {
                                 isAddElement = true;
                             }
@@ -386,7 +386,7 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                                         var resultGetAddress = PrineraUtility.GetAddress485(_individualSensorSettings!,
                                             true, _listAllDevices, _typeAddSensor,
                                             new FilterAddressParam((byte)(deviceItemInReceiver.Address + 1)),
-                                            address2: null, false, false);
+                                            excludeAddrParam: null, false, false);
                                         if (resultGetAddress.Item1)
                                         {
                                             _configurationCellCountAddr =
@@ -466,15 +466,15 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
     private bool AddElemntToTable(string serialNumber, int serialNumberDigit)
     {
         var resultGetAddress = PrineraUtility.GetAddress485(_individualSensorSettings!, true, _listAllDevices,
-            _typeAddSensor, address1: null, address2: null, canUsedAddr1: true, canUsedAddr2: true);
+            _typeAddSensor, editAddrParam: null, excludeAddrParam: null, addExtendedAddr: true, checkExtendedAddr: true);
 
         if (!resultGetAddress.Item1)
         {
             // The second lookup, with both usage flags false, runs only when the first lookup
             // finds no address. The sensor is added only if one of the two lookups succeeds.
             resultGetAddress = PrineraUtility.GetAddress485(_individualSensorSettings!, true,
-                _listAllDevices, _typeAddSensor, address1: null, address2: null, canUsedAddr1: false,
-                canUsedAddr2: false);
+                _listAllDevices, _typeAddSensor, editAddrParam: null, excludeAddrParam: null, addExtendedAddr: false,
+                checkExtendedAddr: false);
         }
 
         if (resultGetAddress.Item1)

@@ -74,7 +74,7 @@ public partial class ActionTareTablePage : BaseContentPage
                             {
                                 // For e-mail the table is always zipped first, and the zip path is
                                 // passed as the message argument.
-                                if (!XamarinUtility.SendEmail(promptResult.Text, AGResources.StringCalibrationTable, resultTareSave.Message))
+                                if (!XamarinUtility.SendEmail(promptResult.Text, AGResources.StringCalibrationTable, resultTareSave.Message, string.Empty))
                                 {
                                     ManagerUserDialogs.UserDialogsInstanceAlert(AGResources.StringNotSupported);
                                     App.LoggingService.Error("SendEmail: " + AGResources.StringNotSupported);

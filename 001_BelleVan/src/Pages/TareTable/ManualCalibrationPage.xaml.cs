@@ -52,7 +52,7 @@ public partial class ManualCalibrationPage : BaseContentPage
                 _tareTableViewModel.Init(page.readTareTable, true);
             }
         }
-        ClearChildPage();
+        base.OnAppearing(); // clears the child page too
 
         manualTareParam = Classes.SettingsClass.GetManualTareParam();
         if (_tareTableViewModel.Init(manualTareParam.typeValueTableTare))

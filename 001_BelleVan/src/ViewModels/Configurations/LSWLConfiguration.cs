@@ -53,7 +53,7 @@ namespace BelleVan.ViewModels.Configurations
         /// Returns the first non-null page in argument order; callers create only one, so the order
         /// only matters if several are passed.
         /// </summary>
-        protected BaseEditPage CreateItemTappedResult(EditCheckListPage editCheckListPage, EditEntryPage editEntryPage, EditStepperPage editStepperPage, ConfigurationSubPage configurationSubPage)
+        protected BaseEditPage CreateItemTappedResult(EditCheckListPage editCheckListPage, EditEntryPage editEntryPage, EditStepperPage editStepperPage, ConfigurationSubPage configurationSubPage = null)
         {
             if (editCheckListPage != null) return editCheckListPage;
 

@@ -54,10 +54,10 @@ class AMWLItemBle : LsItemBleBase
 
             // Both output modes use the same lookup table, so they share one set of labels.
             configurationCellOutputMode1 = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellOutputMode1,
-               PRINERAStringConst.SearchByTag(PRINERAStringConst.ArrayOutputsModeAmwl, d.OutputMode1));
+               PRINERAStringConst.SearchByTag(PRINERAStringConst.ArrayOutputsModeAmwl, (int)d.OutputMode1));
 
             configurationCellOutputMode2 = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellOutputMode2,
-               PRINERAStringConst.SearchByTag(PRINERAStringConst.ArrayOutputsModeAmwl, d.OutputMode2));
+               PRINERAStringConst.SearchByTag(PRINERAStringConst.ArrayOutputsModeAmwl, (int)d.OutputMode2));
         }
     }
 }

@@ -1,3 +1,5 @@
+using JalroLio.Devices;
+
 namespace BelleVan.ViewModels.Cells.Receiver
 {
     /// <summary>
@@ -9,6 +11,15 @@ namespace BelleVan.ViewModels.Cells.Receiver
         /// Номер группы метки (для поиска, для добавления в приемник)
         /// </summary>
         public string Group { get; private set; }
+
+        /// <summary>
+        /// Number is the 7-digit marker ID; SerialNumber keeps the numeric serial used for matching.
+        /// </summary>
+        internal ReceiverVisibleMarkerCellItem(DeviceMarker deviceMarker, bool enableChecked, bool isChecked = false)
+            : base($"{deviceMarker.MarkerID:d7}", deviceMarker.SerialNumberLLS, enableChecked, isChecked)
+        {
+            Group = deviceMarker.Group.ToString();
+        }
 
         /// <summary>
         /// Copy constructor used by ChangeChecked, ChangeEnableChecked and GetCopy. Group is copied

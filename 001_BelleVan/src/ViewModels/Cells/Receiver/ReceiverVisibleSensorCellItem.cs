@@ -11,7 +11,7 @@ namespace BelleVan.ViewModels.Cells.Receiver
         /// Number takes the 8-digit serial text, while SerialNumber keeps the numeric LLS serial
         /// used for matching.
         /// </summary>
-        internal ReceiverVisibleSensorCellItem(BaseDeviceBle baseDeviceBle, bool enableChecked, bool isChecked)
+        internal ReceiverVisibleSensorCellItem(BaseDeviceBle baseDeviceBle, bool enableChecked, bool isChecked = false)
             : base(baseDeviceBle.SerialNumber8Digit, baseDeviceBle.SerialNumberLLS, enableChecked, isChecked)
         {
         }
