@@ -20,7 +20,7 @@ namespace BelleVan.MyElements.ItemBleDevices
 			// Other device types leave the serial number label unchanged.
 			if (deviceBle is DeviceReceiver recever)
 			{
-				tReceiverSN.Text = recever.SerialNumber8Digit;
+				tReceiverSN.Text = recever.SerialNumber;
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace BelleVan.ViewModels.Cells.Receiver
         /// used for matching.
         /// </summary>
         internal ReceiverVisibleSensorCellItem(BaseDeviceBle baseDeviceBle, bool enableChecked, bool isChecked = false)
-            : base(baseDeviceBle.SerialNumber8Digit, baseDeviceBle.SerialNumberLLS, enableChecked, isChecked)
+            : base(baseDeviceBle.SerialNumber, baseDeviceBle.SerialNumberLLS, enableChecked, isChecked)
         {
         }
 
