@@ -21,7 +21,10 @@ public class ListViewExtended : ListView
     public event EventHandler StartDeceleration;
     public event EventHandler EndDeceleration;
 
-    public ListViewExtended()
+    public ListViewExtended() : this(ListViewCachingStrategy.RetainElement) { }
+
+    /// <summary>XAML passes the caching strategy as x:Arguments.</summary>
+    public ListViewExtended(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
     {
         // A row tapped while selection is off is reported (ItemTapped) but stays unselected.
         ItemSelected += (sender, e) =>
