@@ -31,12 +31,15 @@ public class EventLogTests
 
     private static async Task<string[]> DetailRows(LogsDeviceItem item)
     {
-        AndroidFiles.FilesDir();
         string[] rows = null!;
         await AndroidHost.InvokeOnMainThreadAsync(() =>
         {
-            if (Microsoft.Maui.Controls.Application.Current is not global::BelleVan.App)
-                _ = new global::BelleVan.App();
+            // The popup takes these from the app's resources (App.xaml).
+            var app = Microsoft.Maui.Controls.Application.Current ??= new Microsoft.Maui.Controls.Application();
+            app.Resources["ButtonFontSize"] = 16d;
+            app.Resources["TextColor"] = Colors.White;
+            app.Resources["BarBackgroundColor"] = Colors.Black;
+            app.Resources["Roboto_Condensed"] = "RobotoCondensed";
             var device = new DeviceLls(new SimPeripheral(Guid.NewGuid(), "LSWL"), null);
             var popup = new DetailLogInfoPage(new ObservableCollection<LogsDeviceItem> { item }, item, device);
             rows = popup.listLogsDeviceItemParams.Select(p => p.strDescription).ToArray();
