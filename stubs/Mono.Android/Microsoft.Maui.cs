@@ -23,6 +23,8 @@ namespace Microsoft.Maui
 
         public override void OnCreate()
         {
+            // MAUI registers the platform's named font sizes at start on Android.
+            Controls.DependencyService.Register<Controls.Internals.IFontNamedSizeService, Controls.FontNamedSizeService>();
             Current = this;
             IPlatformApplication.Current = this;
             var mauiApp = CreateMauiApp();
@@ -87,6 +89,25 @@ namespace Microsoft.Maui.ApplicationModel
             public static Task<Activity> WaitForActivityAsync(CancellationToken cancelToken = default) =>
                 AndroidHost.WaitForActivityAsync(cancelToken);
         }
+    }
+}
+
+namespace Microsoft.Maui.Controls
+{
+    /// <summary>Android's sizes (sp) of the named font sizes (FontSize="Large" and the like).</summary>
+    public class FontNamedSizeService : Internals.IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10,
+            NamedSize.Medium => 17,
+            NamedSize.Large => 22,
+            NamedSize.Header => 96,
+            NamedSize.Title => 20,
+            NamedSize.Subtitle => 16,
+            NamedSize.Caption => 12,
+            _ => 14,
+        };
     }
 }
 

@@ -14,16 +14,8 @@ public class EditPagesTests
         var app = Application.Current ?? new Application();
         app.Resources["Roboto_Condensed"] = "RobotoCondensed";
         app.Resources["LabelMediumFontSize"] = 16d;
-        // FontSize="Large" asks the platform for its named sizes; the Android host stand-in provides them when it runs.
-        if (DependencyService.Get<IFontNamedSizeService>() == null)
-        {
-            DependencyService.Register<IFontNamedSizeService, NamedSizes>();
-        }
-    }
-
-    private class NamedSizes : IFontNamedSizeService
-    {
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size == NamedSize.Large ? 22 : 14;
+        // FontSize="Large" asks the platform for its named sizes, as the app's start registers them.
+        DependencyService.Register<IFontNamedSizeService, FontNamedSizeService>();
     }
 
     private static T Find<T>(Element page, string name) where T : Element
