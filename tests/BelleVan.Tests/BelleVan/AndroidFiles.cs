@@ -19,7 +19,7 @@ internal static class AndroidFiles
                 AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
                 AndroidHost.LaunchActivity(new Activity());
             }
-            return MauiLibrary.CrossPlatformWorker.CurrentManagerFileSystem.LocalStoragePath;
+            return global::MauiLibrary.CrossPlatformWorker.CurrentManagerFileSystem.LocalStoragePath;
         }
     }
 }

@@ -5,9 +5,11 @@ using Android.Views;
 using Android.Widget;
 using MauiLibrary;
 using AndroidView = Android.Views.View;
-using Resource = MauiLibrary.Resource;
 
 namespace BelleVan.Tests.MauiLibrary;
+
+// Inside the namespace: BelleVan.Resource (the app's) would hide an alias declared above it.
+using Resource = global::MauiLibrary.Resource;
 
 // The Android password and two-entry dialogs of ManagerUserDialogs, on the Android stand-in's
 // inflated layouts, pressed as a user would.
