@@ -24,13 +24,11 @@ public class StartTests
         new SensorSpec("RDWL", "RCV1", 14000007).Create(),
     ];
 
-    private static void StartWithSensorsInRange()
+    private static void StartApp()
     {
         if (AndroidHost.CurrentActivity == null)
             AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
         Radio.BluetoothOn = true;
-        foreach (var sensor in Sensors)
-            sensor.Place();
         AndroidPhone.Start();
     }
 
@@ -57,7 +55,9 @@ public class StartTests
             screen.Rows.Any(r => r.StartsWith(row.sensor + " ") && r.Contains(row.values));
         try
         {
-            StartWithSensorsInRange();
+            StartApp();
+            foreach (var sensor in Sensors)
+                sensor.Place();
 
             var screen = AndroidPhone.WaitForScreen(s => expected.All(row => Shows(s, row)), Timeout);
 
@@ -75,7 +75,9 @@ public class StartTests
     {
         try
         {
-            StartWithSensorsInRange();
+            // No sensor in range: the stand-in raises Bluetooth's state change off the main
+            // thread, and the app clears its list there, which must not meet a scan result.
+            StartApp();
             Radio.BluetoothOn = false;
 
             var screen = AndroidPhone.WaitForScreen(s => s.Texts.Contains(AGResources.StringBluetoothDisabled1.ToUpper()), Timeout);
