@@ -38,9 +38,12 @@ public sealed class SimulatedNfcSensor
     bool? _connectable;
 
     /// <param name="connectable">Reported in the record by firmware that tells it; null for firmware that does not.</param>
-    public SimulatedNfcSensor(SimulatedSt25dvTag tag, uint serial, string firmware, StatusWirelessSensor mode, bool? connectable = null)
+    /// <param name="password">The password set earlier; null while none is set.</param>
+    public SimulatedNfcSensor(SimulatedSt25dvTag tag, uint serial, string firmware, StatusWirelessSensor mode, bool? connectable = null,
+        string? password = null)
     {
         _tag = tag;
+        Password = password;
         Serial = serial;
         Firmware = firmware;
         _mode = mode;

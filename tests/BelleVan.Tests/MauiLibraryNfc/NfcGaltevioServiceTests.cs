@@ -10,7 +10,8 @@ namespace BelleVan.Tests.MauiLibraryNfc;
 
 /// <summary>
 /// The app's NFC jobs (AppShell's and ResetPassworNfcPage's calls) against a simulated ST25DV tag
-/// with a sensor behind its mailbox.
+/// with a sensor behind its mailbox. The running app's AppShell hears the same results, so each
+/// write follows a read of the tag, as in the app.
 /// </summary>
 [Collection("Android host")]
 public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
@@ -85,6 +86,7 @@ public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
     {
         var tag = NewTag();
         var sensor = new SimulatedNfcSensor(tag, 12012675, "LSWL-3.12", StatusWirelessSensor.DstDeactivate);
+        await ReadEeprom(tag);
         await ResultWriteConfig(() => NfcGaltevioService.WritePasswordMode("secret12", StatusWirelessSensor.DstConfigure), tag);
         var checks = new List<NfcGaltevioArgs>();
         EventHandler<NfcGaltevioArgs> onCheck = (_, e) => checks.Add(e);
@@ -110,6 +112,7 @@ public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
     {
         var tag = NewTag();
         var sensor = new SimulatedNfcSensor(tag, 12012676, "LSWL-3.12", StatusWirelessSensor.DstDeactivate);
+        await ReadEeprom(tag);
         await ResultWriteConfig(() => NfcGaltevioService.WritePasswordMode("secret12", StatusWirelessSensor.DstConfigure), tag);
 
         var check = await _phone.Run<NfcGaltevioArgs>(
@@ -139,6 +142,7 @@ public class NfcGaltevioServiceTests : IClassFixture<NfcPhone>
     {
         var tag = NewTag();
         var sensor = new SimulatedNfcSensor(tag, 12012678, "LSWL-3.12", StatusWirelessSensor.DstDeactivate);
+        await ReadEeprom(tag);
         await ResultWriteConfig(() => NfcGaltevioService.WritePasswordMode("secret12", StatusWirelessSensor.DstConfigure), tag);
         var code = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
 

@@ -1,18 +1,15 @@
 using Android.App;
-using Android.Content;
 using Android.Nfc;
+using BelleVan.Host;
 using MauiLibraryNfc.CoreGaltevio;
-using MauiLibraryNfc.Platforms.Android;
-using Microsoft.Extensions.DependencyInjection;
 using SimulatedNfcTag;
 
 namespace BelleVan.Tests.MauiLibraryNfc;
 
 /// <summary>
-/// The phone side for the NFC tests: the main loop, a MAUI application whose dispatcher is the
-/// main loop's (the app's results reach the UI through it), an activity in front that forwards its
-/// intents and lifecycle to the NFC handler as the app's MainActivity does, and the app's NFC
-/// service initialised once, as AppShell does.
+/// The phone side for the NFC tests: the app started as host/ starts it (its AppShell initialises
+/// the NFC service, once per process, and reacts to the results as it does for a user) with its
+/// MainActivity in front, which hands the tapped tags and its lifecycle to the NFC handler.
 /// </summary>
 public sealed class NfcPhone
 {
@@ -20,15 +17,10 @@ public sealed class NfcPhone
 
     public NfcPhone()
     {
-        AndroidHost.StartMainLoop();
-        ManagerNfcEvent? events = null;
-        AndroidHost.InvokeOnMainThreadAsync(() =>
-        {
-            var app = Microsoft.Maui.Controls.Application.Current ??= new Microsoft.Maui.Controls.Application();
-            app.Handler ??= new DispatcherHandler(Dispatcher.GetForCurrentThread()!);
-            events = NfcGaltevioService.Init(null);
-        }).Wait();
-        Events = events!;
+        if (AndroidHost.CurrentActivity == null)
+            AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
+        AndroidPhone.Start();
+        Events = NfcGaltevioService.GetManagerEvent();
     }
 
     /// <summary>
@@ -53,44 +45,16 @@ public sealed class NfcPhone
         }
     }
 
-    /// <summary>Gives the application the services MAUI's platform handler would: the dispatcher.</summary>
-    sealed class DispatcherHandler : IElementHandler
-    {
-        public DispatcherHandler(IDispatcher dispatcher) =>
-            MauiContext = new MauiContext(new ServiceCollection().AddSingleton(dispatcher).BuildServiceProvider());
-
-        public object? PlatformView => null;
-        public IElement? VirtualView { get; private set; }
-        public IMauiContext? MauiContext { get; private set; }
-        public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
-        public void SetVirtualView(IElement view) => VirtualView = view;
-        public void UpdateValue(string property) { }
-        public void Invoke(string command, object? args = null) { }
-        public void DisconnectHandler() { }
-    }
-
     /// <summary>
-    /// Runs an app call that starts listening on the main thread, with the activity in front.
+    /// Runs an app call that starts listening on the main thread.
     /// </summary>
     public async Task Start(Func<bool> appCall)
     {
         bool started = false;
         await AndroidHost.InvokeOnMainThreadAsync(() =>
         {
-            if (AndroidHost.CurrentActivity is not NfcActivity)
-                AndroidHost.LaunchActivity(new NfcActivity());
             started = appCall();
         });
         Assert.True(started);
-    }
-
-    /// <summary>What the app's MainActivity does for NFC.</summary>
-    sealed class NfcActivity : Activity
-    {
-        protected override void OnNewIntent(Intent? intent) => PlatformDroidNfc.OnNewIntent(intent!);
-
-        protected override void OnResume() => PlatformDroidNfc.OnResume();
-
-        protected override void OnPause() => PlatformDroidNfc.OnPause();
     }
 }
