@@ -202,6 +202,35 @@ public class NfcTests
         }
     }
 
+    [Fact]
+    public void AConfiguredSensorThatCanConnectIsOfferedTheConnection()
+    {
+        const int serial = 12012817;
+        var name = PRINERAConfigConst.NameDeviceFromSerial(serial);
+        var shell = StartApp();
+        var tag = NewTag();
+        new SimulatedNfcSensor(tag, serial, "LSWL-3.12", StatusWirelessSensor.DstConfigure, connectable: true, password: "secret12");
+        var ble = new SensorSpec("LSWL", "NFC817", serial).Create();
+        try
+        {
+            TapNfcItem(shell);
+            Hold(shell, tag);
+
+            var confirm = WaitFor(() => UserDialogs.Current<ConfirmConfig>() is { } c && c.Title == name ? c : null, "the connect question");
+            Assert.Equal(AGResources.StringDeviceIsActivatedConnect, confirm.Message);
+            Main(() => UserDialogs.Answer(confirm, true));
+
+            ble.Place();
+            var page = WaitFor(() => AndroidPhone.CurrentPage as ItemBleDevicesPage, "the sensor's page");
+            Assert.Equal(name, Main(() => page.Title));
+        }
+        finally
+        {
+            Radio.Remove(ble.Peripheral);
+            Home();
+        }
+    }
+
     /// <summary>An activated sensor in operation mode: the app offers its modes and writes the one picked.</summary>
     static ActionSheetPopupPage PickStorageMode(AppShell shell, SimulatedSt25dvTag tag, string name)
     {
@@ -256,6 +285,32 @@ public class NfcTests
 
             WaitFor(() => sensor.Mode == StatusWirelessSensor.DstOff, "the sensor in storage mode");
             WaitFor(() => SavedPassword(name) == "secret12", "the right password saved");
+        }
+        finally
+        {
+            Home();
+        }
+    }
+
+    [Fact]
+    public void ASensorStillOnTheDefaultPasswordIsGivenANewOneWithTheMode()
+    {
+        const int serial = 12012816;
+        var name = PRINERAConfigConst.NameDeviceFromSerial(serial);
+        var shell = StartApp();
+        var tag = NewTag();
+        var sensor = new SimulatedNfcSensor(tag, serial, "LSWL-3.12", StatusWirelessSensor.DstWork);
+        try
+        {
+            PickStorageMode(shell, tag, name);
+
+            var prompt = WaitForDialog(AGResources.StringChangePassword);
+            Assert.Equal(StatusWirelessSensor.DstWork, sensor.Mode);
+            TypePassword(prompt, "newpass2");
+            Hold(shell, tag);
+
+            WaitFor(() => SavedPassword(name) == "newpass2", "the new password saved");
+            Assert.Equal(("newpass2", StatusWirelessSensor.DstOff), (sensor.Password, sensor.Mode));
         }
         finally
         {

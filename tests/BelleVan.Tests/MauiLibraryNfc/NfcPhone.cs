@@ -11,7 +11,7 @@ namespace BelleVan.Tests.MauiLibraryNfc;
 /// the NFC service, once per process, and reacts to the results as it does for a user) with its
 /// MainActivity in front, which hands the tapped tags and its lifecycle to the NFC handler.
 /// </summary>
-public sealed class NfcPhone
+public sealed class NfcPhone : IDisposable
 {
     public ManagerNfcEvent Events { get; }
 
@@ -57,4 +57,14 @@ public sealed class NfcPhone
         });
         Assert.True(started);
     }
+
+    /// <summary>Closes what the app showed for the tests' tags.</summary>
+    public void Dispose() => AndroidHost.InvokeOnMainThreadAsync(() =>
+    {
+        foreach (var dialog in AlertDialog.ShownDialogs.Where(d => d.IsShowing))
+            dialog.Cancel();
+        foreach (var popup in CommunityToolkit.Maui.Views.Popup.Open)
+            popup.Close();
+        Acr.UserDialogs.UserDialogs.Reset();
+    }).Wait();
 }
