@@ -110,8 +110,14 @@ public class NfcTests
     /// <summary>Closes what a test left open and goes back to the home list.</summary>
     static void Home() => Main(() =>
     {
+        // Cancel on the listening dialog also stops the listening.
         foreach (var dialog in AlertDialog.ShownDialogs.Where(d => d.IsShowing))
-            dialog.Cancel();
+        {
+            if (dialog.ButtonText(DialogButtonType.Negative) != null)
+                dialog.Press(DialogButtonType.Negative);
+            else
+                dialog.Cancel();
+        }
         foreach (var popup in Popup.Open)
             popup.Close();
         UserDialogs.Reset();

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Nfc;
 using BelleVan.Host;
 using MauiLibraryNfc.CoreGaltevio;
@@ -61,8 +62,14 @@ public sealed class NfcPhone : IDisposable
     /// <summary>Closes what the app showed for the tests' tags.</summary>
     public void Dispose() => AndroidHost.InvokeOnMainThreadAsync(() =>
     {
+        // Cancel on the listening dialog also stops the listening.
         foreach (var dialog in AlertDialog.ShownDialogs.Where(d => d.IsShowing))
-            dialog.Cancel();
+        {
+            if (dialog.ButtonText(DialogButtonType.Negative) != null)
+                dialog.Press(DialogButtonType.Negative);
+            else
+                dialog.Cancel();
+        }
         foreach (var popup in CommunityToolkit.Maui.Views.Popup.Open)
             popup.Close();
         Acr.UserDialogs.UserDialogs.Reset();
