@@ -26,7 +26,7 @@ namespace BelleVan.Classes
         /// </summary>
         internal async Task<Stream> GetAngleImage(TypePrefixFw prefixFw)
         {
-            return await Open($"angle_{prefixFw.ToString().ToLowerInvariant()}.png") ?? await Open("angle.png");
+            return await Open($"angle_{prefixFw.ToString().ToLowerInvariant()}.png").ConfigureAwait(false) ?? await Open("angle.png").ConfigureAwait(false);
         }
 
         private static Task<Stream> Open(string name)
