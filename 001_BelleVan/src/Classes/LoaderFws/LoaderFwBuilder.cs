@@ -32,9 +32,9 @@ namespace BelleVan.Classes.LoaderFws
         }
 
         /// <summary>
-        /// The newest stored beta image of the device's prefix, and the newest of its other images
-        /// as the release; the device's own number does not matter, so an image can be installed
-        /// again.
+        /// The newest stored image of the device's prefix as the release (the store keeps no beta
+        /// images unless one is typed Beta); the device's own number does not matter, so an image
+        /// can be installed again.
         /// </summary>
         internal async Task<ResultCheckAllHddFw> CheckFw(PrineraConsts.TypePrefixFw prefixFw, int numberFw, CancellationToken token)
         {

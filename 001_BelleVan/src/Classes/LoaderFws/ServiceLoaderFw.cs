@@ -5,8 +5,9 @@ namespace BelleVan.Classes.LoaderFws
 {
     /// <summary>
     /// Keeps the phone's firmware store in step with the firmware server: Init reads the store,
-    /// Start downloads the images the server has and the store lacks and deletes the stored ones
-    /// the server no longer lists. Events are raised on the UI context that called Init or Start.
+    /// Start downloads the release and check images the server has and the store lacks (beta and
+    /// alpha images are only installed straight from the server) and deletes the stored ones the
+    /// server no longer lists. Events are raised on the UI context that called Init or Start.
     /// </summary>
     internal class ServiceLoaderFw
     {
@@ -109,7 +110,9 @@ namespace BelleVan.Classes.LoaderFws
                 return result;
             }
 
-            foreach (var item in serverList.Where(i => !i.ResultCheckFw.IsError))
+            var wanted = serverList.Where(i => !i.ResultCheckFw.IsError
+                && i.Command != TypeComand.CmdLoadBetaFw && i.Command != TypeComand.CmdLoadAlfaFw).ToList();
+            foreach (var item in wanted)
             {
                 if (result.List.Any(stored => stored.Equals(item))) { continue; }
 
@@ -132,7 +135,7 @@ namespace BelleVan.Classes.LoaderFws
             }
 
             // Images the server no longer lists are outdated.
-            foreach (var stored in result.List.Where(s => !serverList.Any(i => s.Equals(i))).ToList())
+            foreach (var stored in result.List.Where(s => !wanted.Any(i => s.Equals(i))).ToList())
             {
                 ResultTareSave delete = await stored.DeleteFile();
                 if (delete.IsError) { result.Error = delete.Message; }
