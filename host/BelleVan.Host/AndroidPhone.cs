@@ -26,6 +26,7 @@ public static class AndroidPhone
         AndroidHost.InvokeOnMainThreadAsync(() =>
         {
             AndroidHost.CreateApplication(() => new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            CarouselViews.Attach(Microsoft.Maui.Controls.Application.Current!);
             Activity = AndroidHost.LaunchActivity(new MainActivity());
             Show(Activity);
         }).Wait();

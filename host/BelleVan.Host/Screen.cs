@@ -19,8 +19,8 @@ public sealed record Screen(string Title, IReadOnlyList<string> Texts, IReadOnly
     {
         if (element is VisualElement { IsVisible: false })
             return;
-        if (element is Label { Text.Length: > 0 } label)
-            texts.Add(label.Text);
+        if (element is Label label && (label.FormattedText?.ToString() ?? label.Text) is { Length: > 0 } text)
+            texts.Add(text);
         if (element is ListView list)
         {
             foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)

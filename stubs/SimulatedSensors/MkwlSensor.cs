@@ -25,6 +25,7 @@ public class MkwlSensor : SimSensor
         Set(DeviceBaseParam.deviceMarkerParam.PARAM_PITCH16, U16(0));
         Set(TKMKConfigConst.PARAM_LAT, BitConverter.GetBytes(0.0));
         Set(TKMKConfigConst.PARAM_LNG, BitConverter.GetBytes(0.0));
+        Set((byte)ETypeGosPassword.LEVEL_ZERO, new byte[] { 0 });
     }
 
     protected override ushort ServiceShortUuid => 0x0004;

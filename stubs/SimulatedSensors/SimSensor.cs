@@ -48,7 +48,7 @@ public abstract class SimSensor
 
     public SimPeripheral Peripheral { get; }
     public int Serial { get; }
-    public string Password { get; private set; } = "testtest";
+    public string Password { get; set; } = "testtest";
     /// <summary>Event log records, 32 bytes each, oldest first.</summary>
     public List<byte[]> Logs { get; } = new();
 
