@@ -1,12 +1,12 @@
+using Acr.UserDialogs;
 using Android.App;
 using BelleVan.Host;
 using BelleVan.MyElements.CarouselViews;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Resources.Strings;
 using CommunityToolkit.Maui.Alerts;
-using JalroLio.Devices;
-using Acr.UserDialogs;
 using JalroLio;
+using JalroLio.Devices;
 using JalroLioPages;
 using MauiLibrary;
 using Plugin.BLE.Simulation;
@@ -76,7 +76,7 @@ public class DeviceTests
         var sensor = Place(new SensorSpec(family, "DEV01", serial, Level: 1234, Roll: 7, Pitch: -4, Group: 3));
         try
         {
-            var page = Open(sensor);
+            Open(sensor);
 
             var screen = AndroidPhone.WaitForScreen(s => values.Split('|').All(s.Texts.Contains), Drive.Timeout);
             Assert.Equal($"{family} {serial}", screen.Title);
