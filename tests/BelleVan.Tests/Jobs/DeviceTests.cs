@@ -115,6 +115,28 @@ public class DeviceTests
         }
     }
 
+    [Theory]
+    [InlineData("short", 12077711, nameof(AGResources.StringShortPassword))]
+    [InlineData("12077712", 12077712, nameof(AGResources.StringSerialNumberCannotUsedPassword))]
+    public void Settings_ARefusedNewPassword_IsNotWritten_AndTheAlertSaysWhy(string password, int serial, string message)
+    {
+        var sensor = Place(new SensorSpec("LSWL", "DEV11", serial));
+        try
+        {
+            PressSettings(Open(sensor));
+            Drive.AnswerPassword(AGResources.StringChangePassword, password);
+
+            var alert = Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(), "the alert");
+            Assert.Equal(AGResources.ResourceManager.GetString(message), alert.Message);
+            Assert.Equal("testtest", sensor.Password);
+            Assert.IsType<ItemBleDevicesPage>(AndroidPhone.CurrentPage);
+        }
+        finally
+        {
+            Remove(sensor);
+        }
+    }
+
     [Fact]
     public void Settings_WithAWrongSavedPassword_ToastsAndAsks_AndTheRightOneOpensTheMenu()
     {
