@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Android.App;
 using Android.Content;
 using Android.Nfc;
-using Android.Widget;
 using BelleVan.Classes;
 using BelleVan.Host;
 using BelleVan.Pages.PopupPages;
@@ -23,30 +22,10 @@ namespace BelleVan.Tests.Jobs;
 [Collection("Android host")]
 public class NfcTests
 {
-    static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
     static byte _nextUid = 0x80;
 
     static SimulatedSt25dvTag NewTag() =>
         new(new byte[] { 0xE0, 0x02, 0x26, 0x00, 0x44, 0x55, 0x66, ++_nextUid });
-
-    static T Main<T>(Func<T> function) => AndroidPhone.OnMainThread(function);
-
-    static void Main(Action action) => Main(() => { action(); return 0; });
-
-    /// <summary>Polls on the main thread until the probe gives a value (not null or false).</summary>
-    static T WaitFor<T>(Func<T?> probe, string what)
-    {
-        var end = DateTime.UtcNow + Timeout;
-        while (true)
-        {
-            var value = Main(probe);
-            if (value is not null && value is not false)
-                return value;
-            if (DateTime.UtcNow > end)
-                throw new TimeoutException($"waited for {what}; the screen shows:{Environment.NewLine}{AndroidPhone.ReadScreen()}");
-            Thread.Sleep(50);
-        }
-    }
 
     static AppShell StartApp()
     {
@@ -54,49 +33,32 @@ public class NfcTests
             AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
         Radio.BluetoothOn = true;
         AndroidPhone.Start();
-        return Main(() => (AppShell)Shell.Current);
+        return Drive.Main(() => (AppShell)Shell.Current);
     }
 
-    static MainMenuItem NfcItem(AppShell shell) => Main(() => shell.MainMenuItems[0]);
+    static MainMenuItem NfcItem(AppShell shell) => Drive.Main(() => shell.MainMenuItems[0]);
 
     /// <summary>Taps "Sensor activation NFC" in the flyout.</summary>
-    static void TapNfcItem(AppShell shell) => Main(() =>
+    static void TapNfcItem(AppShell shell) => Drive.Main(() =>
         ((CollectionView)shell.FlyoutContent).SelectedItem = shell.MainMenuItems[0]);
 
     /// <summary>Holds the tag to the phone once the app listens (its NFC item is grey).</summary>
     static void Hold(AppShell shell, SimulatedSt25dvTag tag)
     {
-        WaitFor(() => !shell.MainMenuItems[0].Enable, "the app listening for a tag");
+        Drive.WaitUntil(() => !shell.MainMenuItems[0].Enable, "the app listening for a tag");
         Assert.True(NfcAdapter.GetDefaultAdapter(null)!.TapTag(tag.CreateTag()));
     }
 
-    static IEnumerable<T> Find<T>(IVisualTreeElement root)
-    {
-        foreach (var child in root.GetVisualChildren())
-        {
-            if (child is T found)
-                yield return found;
-            foreach (var inner in Find<T>(child))
-                yield return inner;
-        }
-    }
-
-    static void Press(Popup popup, string text) => Main(() =>
-        Find<AnimatedButton>(popup.Content!).Single(b => b.TextButton == text).callback!());
+    static void Press(Popup popup, string text) =>
+        Drive.Press(Drive.Main(() => Drive.Find<AnimatedButton>(popup.Content!).Single(b => b.TextButton == text)));
 
     static T WaitForPopup<T>(Func<T, bool> shows) where T : Popup =>
-        WaitFor(() => Popup.Open.OfType<T>().LastOrDefault(shows), typeof(T).Name);
+        Drive.WaitUntil(() => Popup.Open.OfType<T>().LastOrDefault(shows), typeof(T).Name);
 
-    static bool HasText(Popup popup, string text) => Find<Label>(popup.Content!).Any(l => l.Text == text);
+    static bool HasText(Popup popup, string text) => Drive.Find<Label>(popup.Content!).Any(l => l.Text == text);
 
     static AlertDialog WaitForDialog(string title) =>
-        WaitFor(() => AlertDialog.ShownDialogs.LastOrDefault(d => d.IsShowing && d.Title == title), "dialog " + title);
-
-    static void TypePassword(AlertDialog dialog, string password) => Main(() =>
-    {
-        ((EditText)dialog.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_edittext)!).Text = password;
-        dialog.Press(DialogButtonType.Positive);
-    });
+        Drive.WaitUntil(() => AlertDialog.Showing is { } d && d.Title == title ? d : null, "dialog " + title);
 
     static string SavedPassword(string name) => SettingsClass.GetIndividualSensorSettings(name).password;
 
@@ -107,40 +69,36 @@ public class NfcTests
         SettingsClass.SaveIndividualSensorSettings(name, settings);
     }
 
-    /// <summary>Closes what a test left open and goes back to the home list.</summary>
-    static void Home() => Main(() =>
+    /// <summary>Stops listening (Cancel on its dialog), closes the popups and goes back to the home list.</summary>
+    static void Home()
     {
-        // Cancel on the listening dialog also stops the listening.
-        foreach (var dialog in AlertDialog.ShownDialogs.Where(d => d.IsShowing))
+        Drive.Main(() =>
         {
-            if (dialog.ButtonText(DialogButtonType.Negative) != null)
+            foreach (var dialog in AlertDialog.ShownDialogs.Where(d => d.IsShowing && d.ButtonText(DialogButtonType.Negative) != null))
                 dialog.Press(DialogButtonType.Negative);
-            else
-                dialog.Cancel();
-        }
-        foreach (var popup in Popup.Open)
-            popup.Close();
-        UserDialogs.Reset();
-        Shell.Current.Navigation.PopToRootAsync(false);
-    });
+            foreach (var popup in Popup.Open)
+                popup.Close();
+        });
+        Drive.Home();
+    }
 
     [Fact]
     public void TheNfcItemListensAndStaysGreyUntilTheListeningStops()
     {
         var shell = StartApp();
-        var colors = Main(() => (Active: (Color)Microsoft.Maui.Controls.Application.Current!.Resources["TextColor"], Grey: (Color)Microsoft.Maui.Controls.Application.Current.Resources["NfcDisable"]));
+        var colors = Drive.Main(() => (Active: (Color)Microsoft.Maui.Controls.Application.Current!.Resources["TextColor"], Grey: (Color)Microsoft.Maui.Controls.Application.Current.Resources["NfcDisable"]));
         try
         {
-            Main(() => shell.FlyoutIsPresented = true);
+            Drive.Main(() => shell.FlyoutIsPresented = true);
             TapNfcItem(shell);
 
             var listening = NfcItem(shell);
             Assert.Equal((false, colors.Grey), (listening.Enable, listening.TextColor));
-            Assert.False(Main(() => shell.FlyoutIsPresented));
+            Assert.False(Drive.Main(() => shell.FlyoutIsPresented));
             TapNfcItem(shell);
             Assert.Same(listening, NfcItem(shell));
 
-            Main(() => AlertDialog.Showing!.Press(DialogButtonType.Negative));
+            Drive.Main(() => AlertDialog.Showing!.Press(DialogButtonType.Negative));
 
             var idle = NfcItem(shell);
             Assert.Equal((true, colors.Active), (idle.Enable, idle.TextColor));
@@ -165,7 +123,7 @@ public class NfcTests
 
             Assert.Equal(AGResources.StringActivateNFC, CommunityToolkit.Maui.Alerts.Toast.Shown.LastOrDefault());
             Assert.True(NfcItem(shell).Enable);
-            WaitFor(() => AndroidHost.StartedActivities.Skip(started).Any(i => i.Action == Android.Provider.Settings.ActionNfcSettings), "the NFC settings");
+            Drive.WaitUntil(() => AndroidHost.StartedActivities.Skip(started).Any(i => i.Action == Android.Provider.Settings.ActionNfcSettings), "the NFC settings");
         }
         finally
         {
@@ -190,16 +148,16 @@ public class NfcTests
 
             var prompt = WaitForDialog($"{name}. {AGResources.StringChangePassword}");
             Assert.Equal(SimulatedNfcSensor.DefaultPassword, SavedPassword(name));
-            TypePassword(prompt, "newpass1");
+            Drive.AnswerPassword(prompt.Title!, "newpass1");
             Hold(shell, tag);
 
-            WaitFor(() => SavedPassword(name) == "newpass1", "the new password saved");
+            Drive.WaitUntil(() => SavedPassword(name) == "newpass1", "the new password saved");
             Assert.Equal(("newpass1", StatusWirelessSensor.DstConfigure), (sensor.Password, sensor.Mode));
 
             // The sensor in config mode advertises: the home list opens it.
             ble.Place();
-            var page = WaitFor(() => AndroidPhone.CurrentPage as ItemBleDevicesPage, "the sensor's page");
-            Assert.Equal(name, Main(() => page.Title));
+            var page = Drive.WaitUntil(() => AndroidPhone.CurrentPage as ItemBleDevicesPage, "the sensor's page");
+            Assert.Equal(name, Drive.Main(() => page.Title));
         }
         finally
         {
@@ -222,13 +180,13 @@ public class NfcTests
             TapNfcItem(shell);
             Hold(shell, tag);
 
-            var confirm = WaitFor(() => UserDialogs.Current<ConfirmConfig>() is { } c && c.Title == name ? c : null, "the connect question");
+            var confirm = Drive.WaitUntil(() => UserDialogs.Current<ConfirmConfig>() is { } c && c.Title == name ? c : null, "the connect question");
             Assert.Equal(AGResources.StringDeviceIsActivatedConnect, confirm.Message);
-            Main(() => UserDialogs.Answer(confirm, true));
+            Drive.Main(() => UserDialogs.Answer(confirm, true));
 
             ble.Place();
-            var page = WaitFor(() => AndroidPhone.CurrentPage as ItemBleDevicesPage, "the sensor's page");
-            Assert.Equal(name, Main(() => page.Title));
+            var page = Drive.WaitUntil(() => AndroidPhone.CurrentPage as ItemBleDevicesPage, "the sensor's page");
+            Assert.Equal(name, Drive.Main(() => page.Title));
         }
         finally
         {
@@ -262,7 +220,7 @@ public class NfcTests
             var sheet = PickStorageMode(shell, tag, name);
 
             Assert.False(sheet.IsOpen);
-            WaitFor(() => sensor.Mode == StatusWirelessSensor.DstOff, "the sensor in storage mode");
+            Drive.WaitUntil(() => sensor.Mode == StatusWirelessSensor.DstOff, "the sensor in storage mode");
             Assert.Equal("secret12", sensor.Password);
         }
         finally
@@ -286,11 +244,11 @@ public class NfcTests
 
             var prompt = WaitForDialog(AGResources.StringEnterSensorPassword);
             Assert.Equal(StatusWirelessSensor.DstWork, sensor.Mode);
-            TypePassword(prompt, "secret12");
+            Drive.AnswerPassword(prompt.Title!, "secret12");
             Hold(shell, tag);
 
-            WaitFor(() => sensor.Mode == StatusWirelessSensor.DstOff, "the sensor in storage mode");
-            WaitFor(() => SavedPassword(name) == "secret12", "the right password saved");
+            Drive.WaitUntil(() => sensor.Mode == StatusWirelessSensor.DstOff, "the sensor in storage mode");
+            Drive.WaitUntil(() => SavedPassword(name) == "secret12", "the right password saved");
         }
         finally
         {
@@ -312,10 +270,10 @@ public class NfcTests
 
             var prompt = WaitForDialog(AGResources.StringChangePassword);
             Assert.Equal(StatusWirelessSensor.DstWork, sensor.Mode);
-            TypePassword(prompt, "newpass2");
+            Drive.AnswerPassword(prompt.Title!, "newpass2");
             Hold(shell, tag);
 
-            WaitFor(() => SavedPassword(name) == "newpass2", "the new password saved");
+            Drive.WaitUntil(() => SavedPassword(name) == "newpass2", "the new password saved");
             Assert.Equal(("newpass2", StatusWirelessSensor.DstOff), (sensor.Password, sensor.Mode));
         }
         finally
@@ -337,23 +295,23 @@ public class NfcTests
         {
             PickStorageMode(shell, tag, name);
             var prompt = WaitForDialog(AGResources.StringEnterSensorPassword);
-            Main(() => ((Android.Widget.Button)prompt.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_buttonforgotpassword)!).PerformClick());
+            Drive.Main(() => ((Android.Widget.Button)prompt.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_buttonforgotpassword)!).PerformClick());
 
             var popup = WaitForPopup<ResetPassworNfcPage>(_ => true);
-            var entries = Main(() => Find<Entry>(popup.Content!).ToList());
+            var entries = Drive.Main(() => Drive.Find<Entry>(popup.Content!).ToList());
             Press(popup, AGResources.StringReceiveHash.ToUpper());
             Hold(shell, tag);
-            WaitFor(() => sensor.LastHash is { } hash && entries[0].Text == PRINERAConfigConst.BytesToHexString(hash), "the hash shown");
+            Drive.WaitUntil(() => sensor.LastHash is { } hash && entries[0].Text == PRINERAConfigConst.BytesToHexString(hash), "the hash shown");
 
-            Main(() => entries[1].Text = "0102030405060708090A0B0C0D0E0F10");
+            Drive.Main(() => entries[1].Text = "0102030405060708090A0B0C0D0E0F10");
             Press(popup, AGResources.StringResetPassword.ToUpper());
             Hold(shell, tag);
-            WaitFor(() => UserDialogs.Current<AlertConfig>() is { } a && a.Title == AGResources.StringError && a.Message == nameof(ELoaderCmd.lcVerifyErr), "the refusal shown");
+            Drive.WaitUntil(() => UserDialogs.Current<AlertConfig>() is { } a && a.Title == AGResources.StringError && a.Message == nameof(ELoaderCmd.lcVerifyErr), "the refusal shown");
             Assert.Equal(Enumerable.Range(1, 16).Select(i => (byte)i), Assert.Single(sensor.ResetCodes));
             Assert.Equal("secret12", sensor.Password);
 
             Press(popup, AGResources.StringCancel.ToUpper());
-            Assert.False(popup.IsOpen);
+            Drive.WaitUntil(() => !popup.IsOpen, "the popup closed");
         }
         finally
         {
@@ -375,10 +333,10 @@ public class NfcTests
             TapNfcItem(shell);
             Hold(shell, tag);
 
-            var confirm = WaitFor(() => UserDialogs.Current<ConfirmConfig>() is { } c && c.Title == AGResources.StringFailedAttempt ? c : null, "the repeat question");
+            var confirm = Drive.WaitUntil(() => UserDialogs.Current<ConfirmConfig>() is { } c && c.Title == AGResources.StringFailedAttempt ? c : null, "the repeat question");
             Assert.Equal(AGResources.StringRepeat + "?", confirm.Message);
             tag.InField = true;
-            Main(() => UserDialogs.Answer(confirm, true));
+            Drive.Main(() => UserDialogs.Answer(confirm, true));
             Hold(shell, tag);
 
             WaitForPopup<ActionSheetPopupPage>(p => HasText(p, $"{name}. {AGResources.StringSensorInOperationMode}"));
