@@ -346,4 +346,24 @@ public class NfcTests
             Home();
         }
     }
+
+    [Fact]
+    public void ATagWithABrokenRecordIsReportedByItsStatus()
+    {
+        var shell = StartApp();
+        var tag = NewTag();
+        new SimulatedNfcSensor(tag, 12012818, "LSWL-3.12", StatusWirelessSensor.DstWork);
+        tag.WriteMemory(10, new byte[] { (byte)(tag.ReadMemory(10, 1)[0] ^ 0x01) });
+        try
+        {
+            TapNfcItem(shell);
+            Hold(shell, tag);
+
+            Drive.WaitUntil(() => UserDialogs.Current<AlertConfig>()?.Message == nameof(ELoaderCmd.CMD_INVALID_CRC), "the record's status shown");
+        }
+        finally
+        {
+            Home();
+        }
+    }
 }
