@@ -70,7 +70,7 @@ public class DeviceTests
     [InlineData("LSWL", 12077701, "52%|1234|3600mV", "Max level 2000")]
     [InlineData("AMWL", 13077701, "7|-4|3600mV", "Identifier DEV01")]
     [InlineData("MKWL", 1077701, "1077701|3000mV|-60", "Group markers 3")]
-    [InlineData("RDWL", 14077701, "S/N: 14077701", "Device name DEV01")]
+    [InlineData("RDWL", 14077701, "S/N: 14077701|8", "Device name DEV01")]
     public void OpenedSensorConnects_AndShowsItsFamilysLiveValuesAndDeviceInfo(string family, int serial, string values, string info)
     {
         var sensor = Place(new SensorSpec(family, "DEV01", serial, Level: 1234, Roll: 7, Pitch: -4, Group: 3));
