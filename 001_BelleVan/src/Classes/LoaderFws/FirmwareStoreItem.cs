@@ -138,12 +138,14 @@ namespace BelleVan.Classes.LoaderFws
         }
 
         /// <summary>
-        /// Any command other than the two checks listed maps to Hub.
+        /// Any command other than those listed maps to Hub.
         /// </summary>
         internal static TypeVersionFw TypeVersionFromCommand(TypeComand command)
         {
             switch (command)
             {
+                case TypeComand.CmdLoadReleaseFw: return TypeVersionFw.Release;
+                case TypeComand.CmdLoadBetaFw: return TypeVersionFw.Beta;
                 case TypeComand.FwControl_CheckFwV: return TypeVersionFw.Control;
                 case TypeComand.FwHubMom1dol_CheckFwW: return TypeVersionFw.HubMom1dol;
                 default: return TypeVersionFw.Hub;

@@ -1,0 +1,301 @@
+using System.Net;
+using Android.App;
+using System.Net.Sockets;
+using Acr.UserDialogs;
+using Android.Content;
+using BelleVan.Host;
+using BelleVan.MainMenu;
+using BelleVan.Resources.Strings;
+using FrimwareTools.Server;
+using JalroLio;
+using MauiCustomRenderers;
+using Plugin.BLE.Simulation;
+using SimulatedSensors;
+
+namespace BelleVan.Tests.Jobs;
+
+// The flyout menu (type of devices, firmware store, settings, support, about) and the firmware
+// update of a sensor, from the app's start on the stand-ins, with the firmware server stand-in
+// serving a folder the test writes.
+[Collection("Android host")]
+public class FirmwareAndMenuTests : IDisposable
+{
+    private static int _next;
+
+    private readonly string _folder = Directory.CreateTempSubdirectory("fw").FullName;
+    private readonly FirmwareServer.FirmwareServer _server;
+    private readonly List<SimSensor> _sensors = new();
+
+    public FirmwareAndMenuTests()
+    {
+        _server = new FirmwareServer.FirmwareServer(_folder);
+        LoaderFw.ServerAddress = _server.BaseAddress;
+        Drive.Start();
+    }
+
+    public void Dispose()
+    {
+        Drive.Home();
+        foreach (var sensor in _sensors)
+            Radio.Remove(sensor.Peripheral);
+        _server.Dispose();
+    }
+
+    /// <summary>A sensor of its own for the test, in range.</summary>
+    private SimSensor Sensor(string family, int serialBase, string? version = null)
+    {
+        int n = Interlocked.Increment(ref _next);
+        var sensor = new SensorSpec(family, $"FW{family[0]}{n:D3}", serialBase + 5000 + n, Version: version).Create();
+        _sensors.Add(sensor);
+        sensor.Place();
+        return sensor;
+    }
+
+    /// <summary>Puts an image "&lt;version&gt;_&lt;type&gt;.bin" of the length on the server.</summary>
+    private byte[] Image(string version, string type, int length = 1000)
+    {
+        var data = new byte[length];
+        new Random(version.GetHashCode() ^ type.GetHashCode()).NextBytes(data);
+        File.WriteAllBytes(Path.Combine(_folder, $"{version}_{type}.bin"), data);
+        return data;
+    }
+
+    private static string FreeAddress()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return $"http://127.0.0.1:{port}/";
+    }
+
+    [Fact]
+    public void TypeOfDevicesFiltersTheHomeList()
+    {
+        var lswl = Sensor("LSWL", 12000000);
+        var amwl = Sensor("AMWL", 13000000);
+        string lswlRow = $"S/N {lswl.Serial}", amwlRow = $"S/N {amwl.Serial}";
+        AndroidPhone.WaitForScreen(s => s.Rows.Any(r => r.Contains(amwlRow)), Drive.Timeout);
+        try
+        {
+            PickType(PRINERAStringConst.ArrayTypeDevices[2].Name);
+
+            var screen = AndroidPhone.WaitForScreen(s => s.Rows.Any(r => r.Contains(amwlRow)) && !s.Rows.Any(r => r.Contains(lswlRow)), Drive.Timeout);
+            Assert.Contains(screen.Rows, r => r.Contains(amwlRow));
+            Assert.DoesNotContain(screen.Rows, r => r.Contains(lswlRow));
+        }
+        finally
+        {
+            PickType(PRINERAStringConst.ArrayTypeDevices[0].Name);
+        }
+        Assert.Contains(AndroidPhone.WaitForScreen(s => s.Rows.Any(r => r.Contains(lswlRow)), Drive.Timeout).Rows, r => r.Contains(lswlRow));
+    }
+
+    // Opens "Type of devices", taps the type and goes back to the list.
+    private static void PickType(string type)
+    {
+        Drive.Menu(AGResources.StringTypeOfDevices.ToUpper());
+        var page = Drive.WaitPage<global::JalroLioPages.EditCheckListPage>();
+        var radio = Drive.Main(() => Drive.Descendants(page).OfType<RadioButton>().Single(r => ((NameCheck)r.Value).Name == type));
+        Drive.Tap(Drive.Main(() => Drive.Descendants(radio).OfType<Frame>().First()));
+        Drive.Home();
+    }
+
+    [Fact]
+    public void DownloadFirmwareFillsTheStoreFromTheServer()
+    {
+        Image("LSWL-07.01", "Release");
+        Image("AMWL-07.02", "Beta");
+
+        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.WaitPage<LoaderFwPage>();
+        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+
+        var screen = AndroidPhone.ReadScreen();
+        Assert.Contains("LSWL-07.01 Release", screen.Rows);
+        Assert.Contains("AMWL-07.02 Beta", screen.Rows);
+    }
+
+    [Fact]
+    public void DownloadFirmwareWithTheServerDownOffersToRepeat()
+    {
+        LoaderFw.ServerAddress = FreeAddress();
+
+        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.WaitPage<LoaderFwPage>();
+        var first = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
+        Assert.Equal(AGResources.StringRepeat, first.CancelText);
+        Drive.Answer(first, false);
+
+        var second = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != first);
+        Drive.Answer(second, true);
+        Drive.Until(() => !AndroidPhone.CurrentPage!.FindByName<View>("vwLoading").IsVisible, "the loading overlay to go");
+    }
+
+    [Fact]
+    public void SettingsSavesTheScreenAutoLock()
+    {
+        bool before = Classes.SettingsClass.GetScreenBrightControl();
+        string wanted = before ? AGResources.StringNo : AGResources.StringYes;
+
+        Drive.Menu(AGResources.StringSettings.ToUpper());
+        var settings = Drive.WaitPage<SettingsPage>();
+        Drive.TapRow(i => i is global::JalroLioPages.ConfigurationCellItem c && c.configurationCellType == global::JalroLioPages.ConfigurationCellType.PARAM_ST_SCREEN_AUTO_BLOCK);
+        var page = Drive.WaitPage<global::JalroLioPages.EditCheckListPage>();
+        var radio = Drive.Main(() => Drive.Descendants(page).OfType<RadioButton>().Single(r => ((NameCheck)r.Value).Name == wanted));
+        Drive.Tap(Drive.Main(() => Drive.Descendants(radio).OfType<Frame>().First()));
+        Drive.Main(() => settings.Navigation.PopAsync(false)).Wait(Drive.Timeout);
+
+        Assert.Equal(!before, Classes.SettingsClass.GetScreenBrightControl());
+        Assert.Contains(AndroidPhone.ReadScreen().Rows, r => r.StartsWith(AGResources.StringScreenAutoLock) && r.EndsWith(wanted));
+    }
+
+    [Fact]
+    public void SupportSendsTheLogsWithoutAnError()
+    {
+        Drive.Menu(AGResources.StringSupport.ToUpper());
+        Drive.WaitPage<SupportPage>();
+
+        Drive.Press(AGResources.StringSendLogs.ToUpper());
+
+        Assert.DoesNotContain(UserDialogs.Open, d => d is AlertConfig);
+    }
+
+    [Fact]
+    public void AboutShowsTheVersionAndTheSkypeRowCallsSkype()
+    {
+        var activity = AndroidHost.CurrentActivity!;
+        activity.PackageManager.SetInstalled("com.skype.raider", true);
+
+        Drive.Menu(AGResources.StringAbout.ToUpper());
+        var about = Drive.WaitPage<AboutPage>();
+        var cells = Drive.Main(() => ((TableView)about.Content).Root.SelectMany(s => s).ToList());
+        Assert.Contains(cells, c => c is ViewCell { View: Label l } && l.Text == AndroidHost.VersionName);
+
+        int started = AndroidHost.StartedActivities.Count;
+        var skype = cells.OfType<ViewCellTapped>().Last();
+        Drive.Main(() => ((ITableViewController)about.Content).Model.RowSelected(skype));
+
+        var intent = AndroidHost.StartedActivities.Skip(started).Single();
+        Assert.Equal("skype:app.vendor.support?call", intent.Data!.ToString());
+    }
+
+    /// <summary>
+    /// Opens the sensor from the home list, enters its settings (the default password must be
+    /// replaced first), and from its settings menu "Updating firmware" and the source.
+    /// </summary>
+    private static UpdateFwPage OpenUpdateFw(SimSensor sensor, bool fromServer)
+    {
+        Drive.Until(() => ListedDevice(sensor) != null, $"sensor {sensor.Serial} in the list");
+        Drive.TapRow(i => i == ListedDevice(sensor));
+        var item = Drive.WaitPage<ItemBleDevicesPage>();
+        Drive.Until(() => !item.FindByName<View>("vwLoading").IsVisible, "the sensor to connect");
+        Drive.Press(AGResources.StringSettings.ToUpper());
+
+        AlertDialog? dialog = null;
+        Drive.Until(() => (dialog = AlertDialog.ShownDialogs.LastOrDefault(d => d.IsShowing && d.Title == AGResources.StringChangePassword)) != null, "the new password dialog");
+        Drive.Main(() =>
+        {
+            ((Android.Widget.EditText)dialog!.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_edittext)!).Text = "qwerty12";
+            dialog.Press(DialogButtonType.Positive);
+        });
+
+        Drive.Until(() => AndroidPhone.CurrentPage is not ItemBleDevicesPage, "the settings menu");
+        Drive.Press(AGResources.StringUpdatingFirmware.ToUpper());
+        Drive.WaitPage<UpdateFwSelectorPage>();
+        Drive.Press((fromServer ? AGResources.StringUpdateFwFromServer : AGResources.StringUpdateFwFromLocal).ToUpper());
+        return Drive.WaitPage<UpdateFwPage>();
+    }
+
+    private static global::JalroLio.Devices.BaseDeviceBle? ListedDevice(SimSensor sensor) =>
+        Drive.Descendants(AndroidPhone.CurrentPage!).OfType<ListView>().FirstOrDefault()?.ItemsSource?
+            .OfType<global::JalroLio.Devices.BaseDeviceBle>().FirstOrDefault(d => d.SerialNumberLLS == sensor.Serial);
+
+    private static bool Shown(Page page, string name) => Drive.IsShown(page.FindByName<View>(name));
+
+    private static string Text(Page page, string name) => page.FindByName<Label>(name).Text;
+
+    [Theory]
+    [InlineData("LSWL", 12000000, "LSWL-3.12", "LSWL-03.14")]
+    [InlineData("AMWL", 13000000, "AMWL-1.05", "AMWL-01.07")]
+    [InlineData("MKWL", 1000000, "MKWL-2.01", "MKWL-02.02")]
+    [InlineData("RDWL", 14000000, "RDWL-1.00", "RDWL-01.03")]
+    public void UpdateFromTheServerInstallsTheNewerRelease(string family, int serialBase, string version, string release)
+    {
+        Image(release, "Release", 3000);
+        Image(release.Replace(".0", ".9"), "Beta", 500);
+        var sensor = Sensor(family, serialBase, version);
+
+        var page = OpenUpdateFw(sensor, fromServer: true);
+        Drive.Until(() => Shown(page, "gReleaseFw") && Shown(page, "gBetaFw"), "the release and beta offered");
+        Assert.Equal(release, Drive.Main(() => Text(page, "lVersionReleaseFw")));
+        Assert.Equal(release.Replace(".0", ".9"), Drive.Main(() => Text(page, "lVersionBetaFw")));
+
+        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+
+        Drive.Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal(release, sensor.Version);
+    }
+
+    [Fact]
+    public void UpdateFromTheStoreInstallsAnImageDownloadedBefore()
+    {
+        Image("LSWL-03.20", "Release");
+        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+        Drive.Home();
+        _server.Dispose();
+        var sensor = Sensor("LSWL", 12000000);
+
+        var page = OpenUpdateFw(sensor, fromServer: false);
+        Drive.Until(() => Shown(page, "gReleaseFw"), "the stored release offered");
+        Assert.Equal("LSWL-03.20", Drive.Main(() => Text(page, "lVersionReleaseFw")));
+        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+
+        Drive.Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal("LSWL-03.20", sensor.Version);
+    }
+
+    [Fact]
+    public void AnImageOfAnotherDeviceIsRefusedAsIncompatible()
+    {
+        // Its name starts as the sensor's prefix does, so the store offers it to the sensor.
+        Image("LSWLX-09.00", "Release");
+        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+        Drive.Home();
+        var sensor = Sensor("LSWL", 12000000);
+
+        var page = OpenUpdateFw(sensor, fromServer: false);
+        Drive.Until(() => Shown(page, "gReleaseFw"), "the stored image offered");
+        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+
+        Drive.Alert(AGResources.StringIncompatibleFirmware);
+        Assert.Equal("LSWL-3.12", sensor.Version);
+    }
+
+    [Fact]
+    public void WithNothingNewerOnTheServerTheStoreIsOffered()
+    {
+        Image("LSWL-03.10", "Release");
+        var sensor = Sensor("LSWL", 12000000);
+
+        var page = OpenUpdateFw(sensor, fromServer: true);
+
+        Drive.Until(() => Shown(page, "gLoadFromHdd"), "install from the store offered");
+        Assert.False(Drive.Main(() => Shown(page, "gReleaseFw") || Shown(page, "gBetaFw")));
+    }
+
+    [Fact]
+    public void UpdateWithTheServerDownOffersToRepeat()
+    {
+        LoaderFw.ServerAddress = FreeAddress();
+        var sensor = Sensor("LSWL", 12000000);
+
+        OpenUpdateFw(sensor, fromServer: true);
+
+        var dialog = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
+        Drive.Answer(dialog, false);
+        Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != dialog);
+    }
+}
