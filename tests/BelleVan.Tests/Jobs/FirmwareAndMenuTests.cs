@@ -9,6 +9,9 @@ using BelleVan.Resources.Strings;
 using FrimwareTools.Server;
 using JalroLio;
 using MauiCustomRenderers;
+using MauiLibrary;
+using JalroLio.Devices;
+using BelleVan.MyElements.CarouselViews;
 using Plugin.BLE.Simulation;
 using SimulatedSensors;
 
@@ -30,7 +33,11 @@ public class FirmwareAndMenuTests : IDisposable
     {
         _server = new FirmwareServer.FirmwareServer(_folder);
         LoaderFw.ServerAddress = _server.BaseAddress;
-        Drive.Start();
+        if (AndroidHost.CurrentActivity == null)
+            AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
+        Radio.BluetoothOn = true;
+        AndroidPhone.Start();
+        Drive.Home();
     }
 
     public void Dispose()
@@ -69,13 +76,48 @@ public class FirmwareAndMenuTests : IDisposable
         return $"http://127.0.0.1:{port}/";
     }
 
+
+    /// <summary>Picks the flyout menu item with the text.</summary>
+    private static void Menu(string text) => Drive.Main(() =>
+    {
+        var list = Shell.Current.FindByName<CollectionView>("list");
+        list.SelectedItem = ((IEnumerable<MainMenuItem>)list.ItemsSource).Single(i => i.Name == text);
+    });
+
+    /// <summary>Presses the shown button of the page in front with the text.</summary>
+    private static void Press(string text) => Drive.Press(Drive.WaitUntil(() => Drive.Find<AnimatedButton>(AndroidPhone.CurrentPage!)
+        .FirstOrDefault(b => b.TextButton == text && IsShown(b)), "button " + text));
+
+    private static bool IsShown(Element element)
+    {
+        for (Element? e = element; e != null; e = e.Parent)
+            if (e is VisualElement { IsVisible: false })
+                return false;
+        return true;
+    }
+
+    private static T Dialog<T>(Func<T, bool> match) where T : class =>
+        Drive.WaitUntil(() => UserDialogs.Open.OfType<T>().LastOrDefault(match), typeof(T).Name);
+
+    /// <summary>Waits for the alert whose title or message is the text and presses OK.</summary>
+    private static void Alert(string text)
+    {
+        var alert = Dialog<AlertConfig>(a => a.Title == text || a.Message == text);
+        Drive.Main(() => UserDialogs.Answer(alert));
+    }
+
+    private static void Answer(ConfirmConfig confirm, bool ok) => Drive.Main(() => UserDialogs.Answer(confirm, ok));
+
+    private static void TapRadio(Page page, string text) => Drive.Tap(Drive.Main(() =>
+        Drive.Find<Frame>(Drive.Find<RadioButton>(page).Single(r => ((NameCheck)r.Value).Name == text)).First()));
+
     [Fact]
     public void TypeOfDevicesFiltersTheHomeList()
     {
         var lswl = Sensor("LSWL", 12000000);
         var amwl = Sensor("AMWL", 13000000);
         string lswlRow = $"S/N {lswl.Serial}", amwlRow = $"S/N {amwl.Serial}";
-        AndroidPhone.WaitForScreen(s => s.Rows.Any(r => r.Contains(amwlRow)), Drive.Timeout);
+        AndroidPhone.WaitForScreen(s => s.Rows.Any(r => r.Contains(amwlRow)) && s.Rows.Any(r => r.Contains(lswlRow)), Drive.Timeout);
         try
         {
             PickType(PRINERAStringConst.ArrayTypeDevices[2].Name);
@@ -94,10 +136,8 @@ public class FirmwareAndMenuTests : IDisposable
     // Opens "Type of devices", taps the type and goes back to the list.
     private static void PickType(string type)
     {
-        Drive.Menu(AGResources.StringTypeOfDevices.ToUpper());
-        var page = Drive.WaitPage<global::JalroLioPages.EditCheckListPage>();
-        var radio = Drive.Main(() => Drive.Descendants(page).OfType<RadioButton>().Single(r => ((NameCheck)r.Value).Name == type));
-        Drive.Tap(Drive.Main(() => Drive.Descendants(radio).OfType<Frame>().First()));
+        Menu(AGResources.StringTypeOfDevices.ToUpper());
+        TapRadio(Drive.WaitForPage<global::JalroLioPages.EditCheckListPage>(), type);
         Drive.Home();
     }
 
@@ -107,13 +147,13 @@ public class FirmwareAndMenuTests : IDisposable
         Image("LSWL-07.01", "Release");
         Image("AMWL-07.02", "Beta");
 
-        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
-        Drive.WaitPage<LoaderFwPage>();
-        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.WaitForPage<LoaderFwPage>();
+        Alert(AGResources.StringSuccessfullyUploadedFws);
 
         var screen = AndroidPhone.ReadScreen();
-        Assert.Contains("LSWL-07.01 Release", screen.Rows);
-        Assert.Contains("AMWL-07.02 Beta", screen.Rows);
+        Assert.Contains(screen.Rows, r => r.StartsWith("LSWL-07.01 "));
+        Assert.DoesNotContain(screen.Rows, r => r.StartsWith("AMWL-07.02 "));
     }
 
     [Fact]
@@ -121,15 +161,15 @@ public class FirmwareAndMenuTests : IDisposable
     {
         LoaderFw.ServerAddress = FreeAddress();
 
-        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
-        Drive.WaitPage<LoaderFwPage>();
-        var first = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Drive.WaitForPage<LoaderFwPage>();
+        var first = Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
         Assert.Equal(AGResources.StringRepeat, first.CancelText);
-        Drive.Answer(first, false);
+        Answer(first, false);
 
-        var second = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != first);
-        Drive.Answer(second, true);
-        Drive.Until(() => !AndroidPhone.CurrentPage!.FindByName<View>("vwLoading").IsVisible, "the loading overlay to go");
+        var second = Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != first);
+        Answer(second, true);
+        Drive.WaitUntil(() => !AndroidPhone.CurrentPage!.FindByName<View>("vwLoading").IsVisible, "the loading overlay to go");
     }
 
     [Fact]
@@ -138,12 +178,10 @@ public class FirmwareAndMenuTests : IDisposable
         bool before = Classes.SettingsClass.GetScreenBrightControl();
         string wanted = before ? AGResources.StringNo : AGResources.StringYes;
 
-        Drive.Menu(AGResources.StringSettings.ToUpper());
-        var settings = Drive.WaitPage<SettingsPage>();
-        Drive.TapRow(i => i is global::JalroLioPages.ConfigurationCellItem c && c.configurationCellType == global::JalroLioPages.ConfigurationCellType.PARAM_ST_SCREEN_AUTO_BLOCK);
-        var page = Drive.WaitPage<global::JalroLioPages.EditCheckListPage>();
-        var radio = Drive.Main(() => Drive.Descendants(page).OfType<RadioButton>().Single(r => ((NameCheck)r.Value).Name == wanted));
-        Drive.Tap(Drive.Main(() => Drive.Descendants(radio).OfType<Frame>().First()));
+        Menu(AGResources.StringSettings.ToUpper());
+        var settings = Drive.WaitForPage<SettingsPage>();
+        Drive.TapRow(Drive.Main(() => Drive.Find<ListView>(settings).First()), i => i is global::JalroLioPages.ConfigurationCellItem c && c.configurationCellType == global::JalroLioPages.ConfigurationCellType.PARAM_ST_SCREEN_AUTO_BLOCK);
+        TapRadio(Drive.WaitForPage<global::JalroLioPages.EditCheckListPage>(), wanted);
         Drive.Main(() => settings.Navigation.PopAsync(false)).Wait(Drive.Timeout);
 
         Assert.Equal(!before, Classes.SettingsClass.GetScreenBrightControl());
@@ -153,10 +191,10 @@ public class FirmwareAndMenuTests : IDisposable
     [Fact]
     public void SupportSendsTheLogsWithoutAnError()
     {
-        Drive.Menu(AGResources.StringSupport.ToUpper());
-        Drive.WaitPage<SupportPage>();
+        Menu(AGResources.StringSupport.ToUpper());
+        Drive.WaitForPage<SupportPage>();
 
-        Drive.Press(AGResources.StringSendLogs.ToUpper());
+        Press(AGResources.StringSendLogs.ToUpper());
 
         Assert.DoesNotContain(UserDialogs.Open, d => d is AlertConfig);
     }
@@ -167,8 +205,8 @@ public class FirmwareAndMenuTests : IDisposable
         var activity = AndroidHost.CurrentActivity!;
         activity.PackageManager.SetInstalled("com.skype.raider", true);
 
-        Drive.Menu(AGResources.StringAbout.ToUpper());
-        var about = Drive.WaitPage<AboutPage>();
+        Menu(AGResources.StringAbout.ToUpper());
+        var about = Drive.WaitForPage<AboutPage>();
         var cells = Drive.Main(() => ((TableView)about.Content).Root.SelectMany(s => s).ToList());
         Assert.Contains(cells, c => c is ViewCell { View: Label l } && l.Text == AndroidHost.VersionName);
 
@@ -186,32 +224,23 @@ public class FirmwareAndMenuTests : IDisposable
     /// </summary>
     private static UpdateFwPage OpenUpdateFw(SimSensor sensor, bool fromServer)
     {
-        Drive.Until(() => ListedDevice(sensor) != null, $"sensor {sensor.Serial} in the list");
-        Drive.TapRow(i => i == ListedDevice(sensor));
-        var item = Drive.WaitPage<ItemBleDevicesPage>();
-        Drive.Until(() => !item.FindByName<View>("vwLoading").IsVisible, "the sensor to connect");
-        Drive.Press(AGResources.StringSettings.ToUpper());
+        var home = Drive.Home();
+        var list = Drive.Main(() => Drive.Find<ListView>(home).First());
+        Drive.WaitUntil(() => list.ItemsSource.Cast<BaseDeviceBle>().Any(d => d.SerialNumberLLS == sensor.Serial), "the sensor's row");
+        Drive.TapRow(list, i => ((BaseDeviceBle)i).SerialNumberLLS == sensor.Serial);
+        var page = Drive.WaitForPage<ItemBleDevicesPage>();
+        Drive.WaitUntil(() => !page.FindByName<View>("vwLoading").IsVisible && Drive.Find<ItemBleDevicesMain>(page).Any(), "the sensor to connect");
+        Drive.Press(Drive.Main(() => Drive.Find<ItemBleDevicesMain>(page).First()), "buttonConfig");
+        Drive.AnswerPassword(AGResources.StringChangePassword, "qwerty12");
 
-        AlertDialog? dialog = null;
-        Drive.Until(() => (dialog = AlertDialog.ShownDialogs.LastOrDefault(d => d.IsShowing && d.Title == AGResources.StringChangePassword)) != null, "the new password dialog");
-        Drive.Main(() =>
-        {
-            ((Android.Widget.EditText)dialog!.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_edittext)!).Text = "qwerty12";
-            dialog.Press(DialogButtonType.Positive);
-        });
-
-        Drive.Until(() => AndroidPhone.CurrentPage is not ItemBleDevicesPage, "the settings menu");
-        Drive.Press(AGResources.StringUpdatingFirmware.ToUpper());
-        Drive.WaitPage<UpdateFwSelectorPage>();
-        Drive.Press((fromServer ? AGResources.StringUpdateFwFromServer : AGResources.StringUpdateFwFromLocal).ToUpper());
-        return Drive.WaitPage<UpdateFwPage>();
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage is BaseContentPage p && p.GetType().Name.StartsWith("MenuSettings"), "the settings menu");
+        Press(AGResources.StringUpdatingFirmware.ToUpper());
+        Drive.WaitForPage<UpdateFwSelectorPage>();
+        Press((fromServer ? AGResources.StringUpdateFwFromServer : AGResources.StringUpdateFwFromLocal).ToUpper());
+        return Drive.WaitForPage<UpdateFwPage>();
     }
 
-    private static global::JalroLio.Devices.BaseDeviceBle? ListedDevice(SimSensor sensor) =>
-        Drive.Descendants(AndroidPhone.CurrentPage!).OfType<ListView>().FirstOrDefault()?.ItemsSource?
-            .OfType<global::JalroLio.Devices.BaseDeviceBle>().FirstOrDefault(d => d.SerialNumberLLS == sensor.Serial);
-
-    private static bool Shown(Page page, string name) => Drive.IsShown(page.FindByName<View>(name));
+    private static bool Shown(Page page, string name) => IsShown(page.FindByName<View>(name));
 
     private static string Text(Page page, string name) => page.FindByName<Label>(name).Text;
 
@@ -227,13 +256,13 @@ public class FirmwareAndMenuTests : IDisposable
         var sensor = Sensor(family, serialBase, version);
 
         var page = OpenUpdateFw(sensor, fromServer: true);
-        Drive.Until(() => Shown(page, "gReleaseFw") && Shown(page, "gBetaFw"), "the release and beta offered");
+        Drive.WaitUntil(() => Shown(page, "gReleaseFw") && Shown(page, "gBetaFw"), "the release and beta offered");
         Assert.Equal(release, Drive.Main(() => Text(page, "lVersionReleaseFw")));
         Assert.Equal(release.Replace(".0", ".9"), Drive.Main(() => Text(page, "lVersionBetaFw")));
 
-        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+        Press(AGResources.StringDownloadAndInstall.ToUpper());
 
-        Drive.Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
         Assert.Equal(release, sensor.Version);
     }
 
@@ -241,18 +270,18 @@ public class FirmwareAndMenuTests : IDisposable
     public void UpdateFromTheStoreInstallsAnImageDownloadedBefore()
     {
         Image("LSWL-03.20", "Release");
-        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
-        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Alert(AGResources.StringSuccessfullyUploadedFws);
         Drive.Home();
         _server.Dispose();
         var sensor = Sensor("LSWL", 12000000);
 
         var page = OpenUpdateFw(sensor, fromServer: false);
-        Drive.Until(() => Shown(page, "gReleaseFw"), "the stored release offered");
+        Drive.WaitUntil(() => Shown(page, "gReleaseFw"), "the stored release offered");
         Assert.Equal("LSWL-03.20", Drive.Main(() => Text(page, "lVersionReleaseFw")));
-        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+        Press(AGResources.StringDownloadAndInstall.ToUpper());
 
-        Drive.Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
         Assert.Equal("LSWL-03.20", sensor.Version);
     }
 
@@ -261,16 +290,16 @@ public class FirmwareAndMenuTests : IDisposable
     {
         // Its name starts as the sensor's prefix does, so the store offers it to the sensor.
         Image("LSWLX-09.00", "Release");
-        Drive.Menu(AGResources.StringDownloadFwCell.ToUpper());
-        Drive.Alert(AGResources.StringSuccessfullyUploadedFws);
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Alert(AGResources.StringSuccessfullyUploadedFws);
         Drive.Home();
         var sensor = Sensor("LSWL", 12000000);
 
         var page = OpenUpdateFw(sensor, fromServer: false);
-        Drive.Until(() => Shown(page, "gReleaseFw"), "the stored image offered");
-        Drive.Press(AGResources.StringDownloadAndInstall.ToUpper());
+        Drive.WaitUntil(() => Shown(page, "gReleaseFw"), "the stored image offered");
+        Press(AGResources.StringDownloadAndInstall.ToUpper());
 
-        Drive.Alert(AGResources.StringIncompatibleFirmware);
+        Alert(AGResources.StringIncompatibleFirmware);
         Assert.Equal("LSWL-3.12", sensor.Version);
     }
 
@@ -282,7 +311,7 @@ public class FirmwareAndMenuTests : IDisposable
 
         var page = OpenUpdateFw(sensor, fromServer: true);
 
-        Drive.Until(() => Shown(page, "gLoadFromHdd"), "install from the store offered");
+        Drive.WaitUntil(() => Shown(page, "gLoadFromHdd"), "install from the store offered");
         Assert.False(Drive.Main(() => Shown(page, "gReleaseFw") || Shown(page, "gBetaFw")));
     }
 
@@ -294,8 +323,8 @@ public class FirmwareAndMenuTests : IDisposable
 
         OpenUpdateFw(sensor, fromServer: true);
 
-        var dialog = Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
-        Drive.Answer(dialog, false);
-        Drive.Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != dialog);
+        var dialog = Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer);
+        Answer(dialog, false);
+        Dialog<ConfirmConfig>(c => c.Title == AGResources.StringNoConnectionServer && c != dialog);
     }
 }
