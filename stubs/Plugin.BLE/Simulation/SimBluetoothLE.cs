@@ -25,8 +25,16 @@ namespace Plugin.BLE.Simulation
 
         IAdapter IBluetoothLE.Adapter => Adapter;
 
-        internal void RaiseStateChanged(BluetoothState oldState, BluetoothState newState) =>
-            Callbacks.Post(() => StateChanged?.Invoke(this, new BluetoothStateChangedArgs(oldState, newState)));
+        // Android delivers Bluetooth's state broadcast on the main thread.
+        internal void RaiseStateChanged(BluetoothState oldState, BluetoothState newState)
+        {
+            void Raise() => StateChanged?.Invoke(this, new BluetoothStateChangedArgs(oldState, newState));
+            var dispatcher = Microsoft.Maui.Controls.Application.Current?.Dispatcher;
+            if (dispatcher != null)
+                dispatcher.Dispatch(Raise);
+            else
+                Callbacks.Post(Raise);
+        }
     }
 
     sealed class SimAdapter(SimBluetoothLE ble) : IAdapter

@@ -75,8 +75,6 @@ public class StartTests
     {
         try
         {
-            // No sensor in range: the stand-in raises Bluetooth's state change off the main
-            // thread, and the app clears its list there, which must not meet a scan result.
             StartApp();
             Radio.BluetoothOn = false;
 
