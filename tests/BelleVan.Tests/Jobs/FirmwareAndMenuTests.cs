@@ -1,17 +1,16 @@
 using System.Net;
-using Android.App;
 using System.Net.Sockets;
 using Acr.UserDialogs;
-using Android.Content;
+using Android.App;
 using BelleVan.Host;
 using BelleVan.MainMenu;
+using BelleVan.MyElements.CarouselViews;
 using BelleVan.Resources.Strings;
 using FrimwareTools.Server;
 using JalroLio;
+using JalroLio.Devices;
 using MauiCustomRenderers;
 using MauiLibrary;
-using JalroLio.Devices;
-using BelleVan.MyElements.CarouselViews;
 using Plugin.BLE.Simulation;
 using SimulatedSensors;
 
@@ -59,12 +58,11 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     /// <summary>Puts an image "&lt;version&gt;_&lt;type&gt;.bin" of the length on the server.</summary>
-    private byte[] Image(string version, string type, int length = 1000)
+    private void Image(string version, string type, int length = 1000)
     {
         var data = new byte[length];
-        new Random(version.GetHashCode() ^ type.GetHashCode()).NextBytes(data);
+        new Random(length).NextBytes(data);
         File.WriteAllBytes(Path.Combine(_folder, $"{version}_{type}.bin"), data);
-        return data;
     }
 
     private static string FreeAddress()
@@ -75,7 +73,6 @@ public class FirmwareAndMenuTests : IDisposable
         probe.Stop();
         return $"http://127.0.0.1:{port}/";
     }
-
 
     /// <summary>Picks the flyout menu item with the text.</summary>
     private static void Menu(string text) => Drive.Main(() =>
@@ -245,20 +242,20 @@ public class FirmwareAndMenuTests : IDisposable
     private static string Text(Page page, string name) => page.FindByName<Label>(name).Text;
 
     [Theory]
-    [InlineData("LSWL", 12000000, "LSWL-3.12", "LSWL-03.14")]
-    [InlineData("AMWL", 13000000, "AMWL-1.05", "AMWL-01.07")]
-    [InlineData("MKWL", 1000000, "MKWL-2.01", "MKWL-02.02")]
-    [InlineData("RDWL", 14000000, "RDWL-1.00", "RDWL-01.03")]
-    public void UpdateFromTheServerInstallsTheNewerRelease(string family, int serialBase, string version, string release)
+    [InlineData("LSWL", 12000000, "LSWL-3.12", "LSWL-03.14", "LSWL-03.15")]
+    [InlineData("AMWL", 13000000, "AMWL-1.05", "AMWL-01.07", "AMWL-02.00")]
+    [InlineData("MKWL", 1000000, "MKWL-2.01", "MKWL-02.02", "MKWL-02.03")]
+    [InlineData("RDWL", 14000000, "RDWL-1.00", "RDWL-01.03", "RDWL-01.10")]
+    public void UpdateFromTheServerInstallsTheNewerRelease(string family, int serialBase, string version, string release, string beta)
     {
         Image(release, "Release", 3000);
-        Image(release.Replace(".0", ".9"), "Beta", 500);
+        Image(beta, "Beta", 500);
         var sensor = Sensor(family, serialBase, version);
 
         var page = OpenUpdateFw(sensor, fromServer: true);
         Drive.WaitUntil(() => Shown(page, "gReleaseFw") && Shown(page, "gBetaFw"), "the release and beta offered");
         Assert.Equal(release, Drive.Main(() => Text(page, "lVersionReleaseFw")));
-        Assert.Equal(release.Replace(".0", ".9"), Drive.Main(() => Text(page, "lVersionBetaFw")));
+        Assert.Equal(beta, Drive.Main(() => Text(page, "lVersionBetaFw")));
 
         Press(AGResources.StringDownloadAndInstall.ToUpper());
 
