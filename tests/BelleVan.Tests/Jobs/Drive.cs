@@ -1,5 +1,11 @@
+using Android.App;
 using BelleVan.Host;
+using BelleVan.MyElements.CarouselViews;
+using BelleVan.Resources.Strings;
+using JalroLio.Devices;
 using MauiLibrary;
+using Plugin.BLE.Simulation;
+using SimulatedSensors;
 
 namespace BelleVan.Tests.Jobs;
 
@@ -11,8 +17,9 @@ public static class Drive
 {
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
-    /// <summary>Runs a function on the main thread.</summary>
-    public static T Main<T>(Func<T> function) => AndroidPhone.OnMainThread(function);
+    /// <summary>Runs a function on the main thread (at once when called there).</summary>
+    public static T Main<T>(Func<T> function) =>
+        Android.OS.Looper.MainLooper?.IsCurrentThread == true ? function() : AndroidPhone.OnMainThread(function);
 
     public static void Main(Action action) => AndroidPhone.OnMainThread(() => { action(); return 0; });
 
@@ -96,5 +103,54 @@ public static class Drive
             ((Android.Widget.EditText)dialog.View!.FindViewById(global::MauiLibrary.Resource.Id.dialog_edittext)!).Text = password;
             dialog.Press(Android.Content.DialogButtonType.Positive);
         });
+    }
+
+    /// <summary>Waits for the open confirmation with that title and answers it: OK (true) or Cancel.</summary>
+    public static void Confirm(string title, bool ok)
+    {
+        var confirm = WaitUntil(() => Acr.UserDialogs.UserDialogs.Open.OfType<Acr.UserDialogs.ConfirmConfig>().LastOrDefault(c => c.Title == title), "confirmation " + title);
+        Main(() => Acr.UserDialogs.UserDialogs.Answer(confirm, ok));
+    }
+
+    /// <summary>Waits for an open alert, presses its OK, and returns its message.</summary>
+    public static string Alert()
+    {
+        var alert = WaitUntil(() => Acr.UserDialogs.UserDialogs.Open.OfType<Acr.UserDialogs.AlertConfig>().LastOrDefault(), "an alert");
+        Main(() => Acr.UserDialogs.UserDialogs.Answer(alert));
+        return alert.Message;
+    }
+
+    /// <summary>Starts the app if needed and puts the sensor in radio range.</summary>
+    public static T Place<T>(T sensor) where T : SimSensor
+    {
+        if (AndroidHost.CurrentActivity == null)
+            AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
+        Radio.BluetoothOn = true;
+        sensor.Place();
+        AndroidPhone.Start();
+        return sensor;
+    }
+
+    /// <summary>
+    /// From the home list: taps the sensor's row, waits until its page is connected, presses
+    /// "Settings" (a sensor still on "testtest" is given the new password, one whose password the
+    /// app does not know gets it typed) and returns the menu.
+    /// </summary>
+    public static TMenu OpenSettings<TMenu>(SimSensor sensor, string newPassword = "pass1234") where TMenu : Page
+    {
+        var home = Home();
+        var list = Main(() => Find<ListView>(home).First());
+        WaitUntil(() => list.ItemsSource.Cast<BaseDeviceBle>().Any(d => d.SerialNumberLLS == sensor.Serial), "the sensor's row");
+        TapRow(list, i => ((BaseDeviceBle)i).SerialNumberLLS == sensor.Serial);
+        var page = WaitForPage<ItemBleDevicesPage>();
+        WaitUntil(() => AndroidPhone.CurrentPage == page && Screen.Read(page) is { Rows.Count: > 0 } s && !s.Texts.Contains(AGResources.StringConnectToPRINERA), "the device info");
+        Press(Main(() => Find<ItemBleDevicesMain>(page).First()), "buttonConfig");
+        // The saved password opens the menu; the default one must be changed; another is asked for.
+        var asked = WaitUntil(() => AndroidPhone.CurrentPage is TMenu ? "" : Android.App.AlertDialog.Showing?.Title, "the settings menu or a password dialog");
+        if (asked == AGResources.StringChangePassword)
+            AnswerPassword(asked, newPassword);
+        else if (asked == AGResources.StringEnterSensorPassword)
+            AnswerPassword(asked, sensor.Password);
+        return WaitForPage<TMenu>();
     }
 }
