@@ -17,6 +17,12 @@ foreach (var sensor in sensors)
 
 AndroidPhone.Start();
 var screen = AndroidPhone.WaitForScreen(s => s.Rows.Count >= (Radio.BluetoothOn ? sensors.Count : 0), TimeSpan.FromSeconds(30));
+// A sensor may send its values in turns (an LSWL its level, then its battery): wait until the list holds still.
+for (var shown = ""; shown != screen.ToString(); screen = AndroidPhone.ReadScreen())
+{
+    shown = screen.ToString();
+    Thread.Sleep(1000);
+}
 Console.WriteLine(screen);
 
 if (args.Contains("--keep"))

@@ -128,10 +128,24 @@ public static class AndroidHost
     /// <summary>Takes a permission from the app (all are granted otherwise), or gives it back.</summary>
     public static void SetPermissionGranted(string permission, bool granted)
     {
+        Action[] answers;
         lock (_revoked)
         {
             if (granted) _revoked.Remove(permission); else _revoked.Add(permission);
+            answers = _permissionRequests.Where(r => !r.Permissions.Any(_revoked.Contains)).Select(r => r.Answer).ToArray();
+            _permissionRequests.RemoveAll(r => answers.Contains(r.Answer));
         }
+        foreach (var answer in answers)
+            answer();
+    }
+
+    static readonly List<(string[] Permissions, Action Answer)> _permissionRequests = new();
+
+    /// <summary>A permission request the user answers once all its permissions are granted.</summary>
+    internal static void WaitForPermissions(string[] permissions, Action answer)
+    {
+        lock (_revoked)
+            _permissionRequests.Add((permissions, answer));
     }
 
     internal static Content.PM.Permission CheckPermission(string? permission)

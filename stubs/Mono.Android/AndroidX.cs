@@ -22,15 +22,24 @@ namespace AndroidX.Core.App
         /// <summary>False: the user never refused a permission here.</summary>
         public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
 
-        /// <summary>The user answers on the main thread; the answer is what the host granted (all, unless it took one).</summary>
+        /// <summary>
+        /// The user answers on the main thread with what the host granted (all, unless it took one);
+        /// while one is taken the request waits for the user to grant it (AndroidHost.SetPermissionGranted).
+        /// </summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
-            var results = permissions.Select(AndroidHost.CheckPermission).ToArray();
-            void Answer() => activity.OnRequestPermissionsResult(requestCode, permissions, results);
-            if (Looper.MainLooper is { } main)
-                main.Post(Answer);
+            void Answer() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(AndroidHost.CheckPermission).ToArray());
+            void Post()
+            {
+                if (Looper.MainLooper is { } main)
+                    main.Post(Answer);
+                else
+                    Answer();
+            }
+            if (permissions.All(p => AndroidHost.CheckPermission(p) == Permission.Granted))
+                Post();
             else
-                Answer();
+                AndroidHost.WaitForPermissions(permissions, Post);
         }
     }
 }

@@ -82,7 +82,7 @@ public abstract class LlsSensor : SimSensor
     /// <summary>The old advert encrypts only record bytes 10..12 and their CRC (seed 0x54), as the first 4 bytes of a block.</summary>
     protected override void Encrypt(byte[] record, string pin)
     {
-        if (IsNewAdvert)
+        if (IsNewAdvert || Subtype == 1)
         {
             base.Encrypt(record, pin);
             return;
@@ -160,11 +160,38 @@ public class PrineraSensor : LlsSensor
     }
 }
 
-/// <summary>LSWL sensor (serials 12xxxxxx).</summary>
+/// <summary>
+/// LSWL sensor (serials 12xxxxxx): a level packet (subtype 0) when its values change, between them
+/// the extended packet (subtype 1) with its angles and battery.
+/// </summary>
 public class LswlSensor : LlsSensor
 {
+    private bool _ext;
+    private byte[] _levelSent;
+
     public LswlSensor(string name, int serial, string version = "LSWL-3.12", string pin = null, int level = 1000)
         : base(name, serial, version, pin, level)
     {
+        Peripheral.Advertising += () =>
+        {
+            _ext = false;
+            byte[] level = AdvertPayload();
+            _ext = _levelSent != null && level.SequenceEqual(_levelSent);
+            _levelSent = level;
+            Advertise();
+        };
+    }
+
+    protected override int Subtype => _ext ? 1 : 0;
+
+    /// <summary>Extended packet: [0] roll, [1] pitch, [2..3] battery mV, [4] temperature, [5] vertical angle, [6] hardware info.</summary>
+    protected override byte[] AdvertPayload()
+    {
+        if (!_ext)
+            return base.AdvertPayload();
+        return new[] { (byte)GetInt(Consts.CMD_RD_ROLL), (byte)GetInt(Consts.CMD_RD_TANGAGE) }
+            .Concat(U16(GetInt(Consts.CMD_RD_VOLTAGE)))
+            .Append((byte)GetInt((byte)EParamCommonRespons.Temperature))
+            .Append((byte)GetInt(Consts.CMD_RD_ANGLE_VERT)).Concat(new byte[2]).ToArray();
     }
 }

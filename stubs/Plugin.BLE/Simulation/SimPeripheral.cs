@@ -57,7 +57,14 @@ namespace Plugin.BLE.Simulation
                 throw new InvalidOperationException($"{Name} is not connected");
         }
 
-        internal void Advertise() => _advertised = AdvertisementRecords;
+        /// <summary>Raised before each advertisement, so the peripheral can change what it sends in turn.</summary>
+        public event Action Advertising;
+
+        internal void Advertise()
+        {
+            Advertising?.Invoke();
+            _advertised = AdvertisementRecords;
+        }
 
         /// <summary>Whether the last advertisement carries service data of this 16-bit Bluetooth base UUID.</summary>
         internal bool AdvertisesService(Guid uuid)

@@ -1,6 +1,7 @@
 using Android.App;
 using BelleVan.Host;
 using BelleVan.Resources.Strings;
+using JalroLio.Platforms.Android;
 using Plugin.BLE.Simulation;
 using SimulatedSensors;
 
@@ -45,8 +46,8 @@ public class StartTests
     {
         (string sensor, string values)[] expected =
         [
-            ("PRINERA A123BC S/N 10012345", $"{AGResources.StringFuelLevel} 1500"),
-            ("PRINERA-Air B456DE S/N 12012673", $"{AGResources.StringFuelLevel} 800"),
+            ("PRINERA-Air A123BC S/N 10012345", $"{AGResources.StringFuelLevel} 1500 {AGResources.StringChargeMv} 3600"),
+            ("PRINERA-Air B456DE S/N 12012673", $"{AGResources.StringFuelLevel} 800 {AGResources.StringChargeMv} 3600"),
             ("TKAM-Air C789FG S/N 13000042", $"{AGResources.StringAngle} 5 {AGResources.StringChargeMv} 3600"),
             ("TK-Marker-Air MARK1 S/N 01000042", $"{AGResources.StringChargeMv} 3000"),
             ("TK-Receiver-Air RCV1 S/N 14000007", $"{AGResources.StringMarkers} 0 {AGResources.StringSensors} 0"),
@@ -67,6 +68,39 @@ public class StartTests
         finally
         {
             TakeSensorsOutOfRange();
+        }
+    }
+
+    // The scan waits for the BLE permission (a denial at start); the user's grant reaches it through the activity.
+    [Fact]
+    public void ScanWaitingForBlePermissionStartsOnceTheUserGrantsIt()
+    {
+        const string scan = Android.Manifest.Permission.BluetoothScan;
+        bool started = false;
+        void Flush() => AndroidPhone.OnMainThread(() => 0);
+        try
+        {
+            StartApp();
+            AndroidHost.SetPermissionGranted(scan, false);
+            AndroidPhone.OnMainThread(() =>
+            {
+                PlatformDroidPrinera.StartScan = () => started = true;
+                PlatformDroidPrinera.CheckPermissionsForBle(false, null);
+                return 0;
+            });
+            Flush();
+            Flush();
+            Assert.False(started);
+
+            AndroidHost.SetPermissionGranted(scan, true);
+            Flush();
+
+            Assert.True(started);
+        }
+        finally
+        {
+            AndroidHost.SetPermissionGranted(scan, true);
+            PlatformDroidPrinera.StartScan = null;
         }
     }
 

@@ -33,11 +33,13 @@ public class LlsItemCellTemplateSelector : DataTemplateSelector
 		BindableObject container)
 	{
 		// Never returns null: items that are not BaseDeviceBle, and device types without their own
-		// case, all get the plain LLS cell.
+		// case, all get the plain LLS cell. A PRINERA advert carries battery, not frequency, so its
+		// row is the cell with the battery.
 		return item is BaseDeviceBle bdb
 			? bdb.TypeDeviceBle switch
 			{
 				PrineraConsts.TypePrefixFw.LSWL => DtLlsItemLswlCell,
+				PrineraConsts.TypePrefixFw.PRINERA => DtLlsItemLswlCell,
 				PrineraConsts.TypePrefixFw.AMWL => DtAngleItemCell,
 				PrineraConsts.TypePrefixFw.MKWL => DtMarkerItemCell,
 				PrineraConsts.TypePrefixFw.RDWL => DtReceiverItemCell,

@@ -4,6 +4,7 @@ using Android.OS;
 using Android.Views;
 using BelleVan.Dependency;
 using BelleVan.Platforms;
+using JalroLio.Platforms.Android;
 using MauiLibrary.Platforms.Android.Dependency;
 using MauiLibraryNfc.Platforms.Android;
 
@@ -11,7 +12,7 @@ namespace BelleVan;
 
 /// <summary>
 /// The activity that shows the app. It registers the platform services, and hands new intents
-/// (a tapped NFC tag), its lifecycle, configuration changes and the volume keys on to the app.
+/// (a tapped NFC tag), the user's answer to a permission request, its lifecycle, configuration changes and the volume keys on to the app.
 /// </summary>
 public class MainActivity : MauiAppCompatActivity
 {
@@ -53,6 +54,12 @@ public class MainActivity : MauiAppCompatActivity
     {
         PlatformDroidNfc.Destroy();
         base.OnDestroy();
+    }
+
+    public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+    {
+        base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        PlatformDroidPrinera.OnRequestPermissionsResult(requestCode, permissions, grantResults);
     }
 
     public override void OnConfigurationChanged(Configuration newConfig)

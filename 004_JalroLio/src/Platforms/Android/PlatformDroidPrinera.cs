@@ -9,7 +9,7 @@ namespace JalroLio.Platforms.Android;
 /// Android side of the BLE start: the scan waits in StartScan until the runtime permissions are
 /// granted, then runs once.
 /// </summary>
-internal static class PlatformDroidPrinera
+public static class PlatformDroidPrinera
 {
     internal const int REQUEST_CODE_PERMISSIONS_BLE = 1100;
 
