@@ -93,9 +93,8 @@ public class StartTests
             Assert.False(started);
 
             AndroidHost.SetPermissionGranted(scan, true);
-            Flush();
 
-            Assert.True(started);
+            Jobs.Drive.WaitUntil(() => started, "the scan starts once the permission is granted");
         }
         finally
         {
