@@ -45,8 +45,8 @@ public class StartTests
     {
         (string sensor, string values)[] expected =
         [
-            ("PRINERA A123BC S/N 10012345", $"{AGResources.StringFuelLevel} 1500"),
-            ("PRINERA-Air B456DE S/N 12012673", $"{AGResources.StringFuelLevel} 800"),
+            ("PRINERA-Air A123BC S/N 10012345", $"{AGResources.StringFuelLevel} 1500 {AGResources.StringChargeMv} 3600"),
+            ("PRINERA-Air B456DE S/N 12012673", $"{AGResources.StringFuelLevel} 800 {AGResources.StringChargeMv} 3600"),
             ("TKAM-Air C789FG S/N 13000042", $"{AGResources.StringAngle} 5 {AGResources.StringChargeMv} 3600"),
             ("TK-Marker-Air MARK1 S/N 01000042", $"{AGResources.StringChargeMv} 3000"),
             ("TK-Receiver-Air RCV1 S/N 14000007", $"{AGResources.StringMarkers} 0 {AGResources.StringSensors} 0"),
