@@ -33,6 +33,9 @@ public abstract class LlsSensor : SimSensor
         Set(Consts.CMD_RD_WR_RANGE_MA, U16(2000).Concat(U16(400)).ToArray());
         Set(Consts.CMD_RD_WR_BM_ACTIVATE, new byte[] { 0 });
         Set(Consts.CMD_RD_WR_OUT_FREQ_MODE, new byte[] { 0 });
+        Set(Consts.CMD_RD_WR_FLOAT_FULLTANK, U16(1500));
+        Set(Consts.CMD_RD_WR_FLOAT_EMPTY, U16(500));
+        Set(Consts.CMD_RD_WR_AUTO_ISSUE, new byte[4]);
         Set(Consts.CMD_RD_WR_RANGE_OUT, new byte[] { 0 });
         Set(Consts.CMD_RD_WR_AS_SEND_INTERVAL, U16(60));
         Set(Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL, U16(10));
