@@ -42,28 +42,22 @@ public class ConfigurationTests
     /// <summary>Taps the sensor's row on the home list and waits for its page to connect.</summary>
     private static ItemBleDevicesPage OpenSensor(SimSensor sensor)
     {
-        var home = Page<ListBleDevicesPage>();
-        var list = Find<ListView>(home, "listView");
-        Until(() => list.ItemsSource?.Cast<object>().Any(d => d is BaseDeviceBle b && b.SerialNumber == sensor.Serial.ToString("D8")) == true, "row of the sensor");
-        TapRow(list, d => d is BaseDeviceBle b && b.SerialNumber == sensor.Serial.ToString("D8"));
-        var page = Page<ItemBleDevicesPage>();
-        var loading = Find<View>(page, "vwLoading");
-        Until(() => ((ItemBleMain)page.CarouselViewPages[0]).PrefixFw != TypePrefixFw.IUnknown && !loading.IsVisible, "connected sensor");
+        var home = Home();
+        var list = Main(() => Find<ListView>(home).First());
+        WaitUntil(() => list.ItemsSource.Cast<BaseDeviceBle>().Any(d => d.SerialNumberLLS == sensor.Serial), "the sensor's row");
+        TapRow(list, d => ((BaseDeviceBle)d).SerialNumberLLS == sensor.Serial);
+        var page = WaitForPage<ItemBleDevicesPage>();
+        var loading = Main(() => (View)page.FindByName("vwLoading"));
+        WaitUntil(() => ((ItemBleMain)page.CarouselViewPages[0]).PrefixFw != TypePrefixFw.IUnknown && !loading.IsVisible, "the connected sensor");
         return page;
     }
 
     /// <summary>Settings button, then the new password the default one must be replaced by: the settings menu opens.</summary>
     private static Page OpenMenu(ItemBleDevicesPage page)
     {
-        var carousel = Find<CarouselView>(page, "carouselView");
-        var main = Show<ItemBleDevicesMain>(carousel, page.CarouselViewPages[0]);
-        OnMain(() => { Console.WriteLine("pre loading="+((View)page.FindByName("vwLoading")).IsVisible + " bc=" + main.BindingContext + " btn=" + main.FindByName("buttonConfig")); });
-        Press(Find<AnimatedButton>(main, "buttonConfig"));
-        Thread.Sleep(2000);
-        OnMain(() => { foreach (var f in new[]{"_isAppearing","_isConnect"}) Console.WriteLine(f+"="+typeof(BaseContentPage).GetField(f, System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance)!.GetValue(page)); Console.WriteLine("loading="+((View)page.FindByName("vwLoading")).IsVisible); });
-        Console.WriteLine(string.Join("|", AlertDialog.ShownDialogs.Select(d => d.Title + "/" + d.IsShowing)));
-        EnterPassword(AGResources.StringChangePassword, NewPassword);
-        return Until(() => AndroidPhone.CurrentPage is { } p && p != page ? p : null, "settings menu");
+        Press(Main(() => Find<ItemBleDevicesMain>(page).First()), "buttonConfig");
+        AnswerPassword(AGResources.StringChangePassword, NewPassword);
+        return WaitUntil(() => AndroidPhone.CurrentPage is { } p && p != page ? p : null, "the settings menu");
     }
 
     private static SimSensor Sensor(string family, int serial) => family switch
@@ -81,31 +75,31 @@ public class ConfigurationTests
     {
         Start(sensor);
         var menu = OpenMenu(OpenSensor(sensor));
-        Press(Find<AnimatedButton>(menu, "bConfiguration"));
-        var page = Page<ConfigurationPage>();
-        var loading = Find<View>(page, "vwLoading");
-        Until(() => !loading.IsVisible, "configuration read");
+        Press(menu, "bConfiguration");
+        var page = WaitForPage<ConfigurationPage>();
+        var loading = Main(() => (View)page.FindByName("vwLoading"));
+        WaitUntil(() => !loading.IsVisible, "the configuration read");
         return page;
     }
 
     private static ConfigurationCellItem Cell(ConfigurationPage page, string name) =>
-        OnMain(() => ((ListView)page.FindByName("listView")).ItemsSource.OfType<ConfigurationCellItem>().Single(c => c.NameCell == name));
+        Main(() => ((ListView)page.FindByName("listView")).ItemsSource.OfType<ConfigurationCellItem>().Single(c => c.NameCell == name));
 
     /// <summary>Taps a cell and gives the edit page it opens.</summary>
     private static T Edit<T>(ConfigurationPage page, string name) where T : Page
     {
-        TapRow(Find<ListView>(page, "listView"), i => i is ConfigurationCellItem c && c.NameCell == name);
-        return Page<T>();
+        TapRow(Main(() => (ListView)page.FindByName("listView")), i => i is ConfigurationCellItem c && c.NameCell == name);
+        return WaitForPage<T>();
     }
 
-    private static void Back() => OnMain(() => AndroidPhone.CurrentPage!.Navigation.PopAsync(false));
+    private static void Back() => Main(() => AndroidPhone.CurrentPage!.Navigation.PopAsync(false));
 
     /// <summary>Presses "Write settings" and gives the alert that follows.</summary>
     private static AlertConfig Write(ConfigurationPage page)
     {
         int shown = UserDialogs.Shown.Count;
-        Press(Find<AnimatedButton>(page, "abWriteSettings"));
-        return Alert(shown);
+        Press(page, "abWriteSettings");
+        return WaitUntil(() => UserDialogs.Shown.Skip(shown).OfType<AlertConfig>().LastOrDefault(), "an alert");
     }
 
     [Theory]
@@ -125,7 +119,7 @@ public class ConfigurationTests
             Assert.Equal("CFG" + family switch { "AGLS" => "A", "PRINERA" => "P", "LSWL" => "L", "AMWL" => "M", "MKWL" => "K", _ => "R" }, Cell(page, cell).ValueCell);
 
             var edit = Edit<EditEntryPage>(page, cell);
-            OnMain(() => ((Entry)edit.FindByName("entry")).Text = "NEWID");
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "NEWID");
             Back();
             Assert.Equal("NEWID", Cell(page, cell).ValueCell);
 
