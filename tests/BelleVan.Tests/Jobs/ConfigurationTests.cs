@@ -1,9 +1,11 @@
 using Acr.UserDialogs;
 using Android.App;
 using BelleVan.Host;
+using BelleVan.MyElements;
 using BelleVan.MyElements.CarouselViews;
 using BelleVan.Resources.Strings;
 using BelleVan.ViewModels.CarouselView;
+using JalroLio;
 using JalroLio.Devices;
 using JalroLioPages;
 using MauiLibrary;
@@ -127,6 +129,139 @@ public class ConfigurationTests
 
             Assert.Equal(AGResources.StringSettingsHaveBeenSaved, alert.Message);
             Assert.Equal(SimSensor.Text("NEWID", 7), sensor.Get((byte)EParamCommonWrite.GetSetBtId));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    private static void TapRadio(Page page, string text) => Tap(Main(() =>
+        Find<Frame>(Find<RadioButton>(page).Single(r => ((NameCheck)r.Value).Name == text)).First()));
+
+    [Fact]
+    public void StepperAndCheckListEditsAreWritten()
+    {
+        var sensor = Sensor("AGLS", 77002);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+
+            var stepper = Edit<EditStepperPage>(page, AGResources.StringNetworkAddress);
+            Main(() => ((Entry)stepper.FindByName("entry")).Text = "5");
+            Back();
+            var list = Edit<EditCheckListPage>(page, AGResources.StringBaudRate);
+            TapRadio(list, "9600");
+            Back();
+            Assert.Equal(("5", "9600"), (Cell(page, AGResources.StringNetworkAddress).ValueCell, Cell(page, AGResources.StringBaudRate).ValueCell));
+
+            Assert.Equal(AGResources.StringSettingsHaveBeenSaved, Write(page).Message);
+            Assert.Equal(new byte[] { 5 }, sensor.Get(Consts.CMD_RD_WR_ADDR));
+            Assert.Equal(SimSensor.U32(9600), sensor.Get(Consts.CMD_RD_WR_SPEED_BYTE));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Theory]
+    [InlineData("AGLS")]
+    [InlineData("LSWL")]
+    [InlineData("PRINERA")]
+    public void TheFullTankEditorShowsTheLiveLevelAndItsValueIsWritten(string family)
+    {
+        var sensor = Sensor(family, 77003);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+
+            var edit = Edit<EditEntryPage>(page, AGResources.StringFullTank);
+            Main(() => Find<EmptyFullTankView>(edit).Single());
+            var shown = AndroidPhone.WaitForScreen(s => s.Texts.Contains(AGResources.StringNotStable.ToUpper()) && s.Texts.Contains("1500"), Drive.Timeout);
+            Assert.Contains("1500", shown.Texts);
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "3000");
+            Back();
+
+            Assert.Equal(AGResources.StringSettingsHaveBeenSaved, Write(page).Message);
+            Assert.Equal(SimSensor.U32(3000), sensor.Get(Consts.CMD_RD_WR_FULLTANK));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
+    public void ACalibrationTheRuleRejectsIsNotWritten()
+    {
+        var sensor = Sensor("AGLS", 77004);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+            var edit = Edit<EditEntryPage>(page, AGResources.StringEmptyTank);
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "4095");
+            Back();
+
+            var alert = Write(page);
+
+            Assert.Equal((AGResources.StringIncorretEmptyFullTankCalibration, AGResources.StringError), (alert.Message, alert.Title));
+            Assert.Equal(SimSensor.U32(0), sensor.Get(Consts.CMD_RD_WR_EMPTY));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
+    public void APasswordChangedMeanwhileGivesInvalidPassword()
+    {
+        var sensor = Sensor("LSWL", 77005);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+            var edit = Edit<EditEntryPage>(page, AGResources.StringIdentifier);
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "NEWID");
+            Back();
+            // Another phone sets another password.
+            sensor.Password = "other123";
+
+            var alert = Write(page);
+
+            Assert.Equal(AGResources.StringInvalidPassword, alert.Message);
+            Assert.Equal(SimSensor.Text("CFGL", 7), sensor.Get((byte)EParamCommonWrite.GetSetBtId));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
+    public void ResetPasswordGivesTheHashAndShowsWhyTheSensorRefusesTheCode()
+    {
+        var sensor = Sensor("LSWL", 77006);
+        try
+        {
+            Start(sensor);
+            var page = OpenSensor(sensor);
+            Press(Main(() => Find<ItemBleDevicesConfiguration>(page).First()), "buttonResetPassword");
+            var resetPage = WaitForPage<ResetPassworSettingsPage>();
+            var reset = Main(() => Find<ResetPassworView>(resetPage).Single());
+
+            Press(reset, "bGetHash");
+            var hash = Main(() => (Entry)reset.FindByName("entryHash"));
+            string expected = PRINERAConfigConst.BytesToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes($"{sensor.Serial}:testtest")));
+            WaitUntil(() => hash.Text == expected, "the hash");
+
+            int shown = UserDialogs.Shown.Count;
+            Main(() => ((Entry)reset.FindByName("entryResetText")).Text = "00112233445566778899AABBCCDDEEFF");
+            Press(reset, "bResetPassword");
+            var alert = WaitUntil(() => UserDialogs.Shown.Skip(shown).OfType<AlertConfig>().LastOrDefault(), "an alert");
+
+            Assert.Equal((ELoaderCmd.lcCmdErr.ToString(), AGResources.StringError), (alert.Message, alert.Title));
+            Assert.Equal("testtest", sensor.Password);
         }
         finally
         {
