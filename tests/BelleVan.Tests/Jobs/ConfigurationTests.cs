@@ -193,6 +193,39 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void AnOutputsThresholdsOutOfOrderAreRefused()
+    {
+        var sensor = Sensor("AMWL", 77008);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+            TapRadio(Edit<EditCheckListPage>(page, AGResourcesTkam.StringOperationMode), PRINERAStringConst.ArrayOutputsModeAmwl[1].Name);
+            Back();
+            var sub = Edit<ConfigurationSubPage>(page, AGResourcesTkam.StringOperationModeSettings);
+            var rows = Main(() => (ListView)sub.FindByName("listView"));
+            foreach (var (cell, value) in new[] { (AGResourcesTkam.StringUpperThreshold, "10"), (AGResourcesTkam.StringLowerThreshold, "20") })
+            {
+                TapRow(rows, i => i is ConfigurationCellItem c && c.NameCell == cell);
+                var edit = WaitForPage<EditEntryPage>();
+                Main(() => ((Entry)edit.FindByName("entry")).Text = value);
+                Back();
+                WaitForPage<ConfigurationSubPage>();
+            }
+            Back();
+            WaitForPage<ConfigurationPage>();
+
+            var alert = Write(page);
+
+            Assert.Equal($"{AGResourcesTkam.StringIncorrectSettingsOutput1} {AGResourcesTkam.StringLowerThresholdMustNotExceedUpperThreshold}", alert.Message);
+            Assert.Equal(new byte[] { 0 }, sensor.Get(32));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
     public void ACalibrationTheRuleRejectsIsNotWritten()
     {
         var sensor = Sensor("AGLS", 77004);
@@ -207,6 +240,32 @@ public class ConfigurationTests
 
             Assert.Equal((AGResources.StringIncorretEmptyFullTankCalibration, AGResources.StringError), (alert.Message, alert.Title));
             Assert.Equal(SimSensor.U32(0), sensor.Get(Consts.CMD_RD_WR_EMPTY));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
+    public void ANewPasswordIsWrittenAndTheNextWriteUsesIt()
+    {
+        var sensor = Sensor("LSWL", 77007);
+        try
+        {
+            var page = OpenConfiguration(sensor);
+            var edit = Edit<EditEntryPage>(page, AGResources.StringPassword);
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "newpass9");
+            Back();
+            Assert.Equal(AGResources.StringSettingsHaveBeenSaved, Write(page).Message);
+            Assert.Equal("newpass9", sensor.Password);
+
+            edit = Edit<EditEntryPage>(page, AGResources.StringIdentifier);
+            Main(() => ((Entry)edit.FindByName("entry")).Text = "NEWID");
+            Back();
+
+            Assert.Equal(AGResources.StringSettingsHaveBeenSaved, Write(page).Message);
+            Assert.Equal(SimSensor.Text("NEWID", 7), sensor.Get((byte)EParamCommonWrite.GetSetBtId));
         }
         finally
         {
