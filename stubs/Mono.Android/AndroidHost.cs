@@ -106,7 +106,12 @@ public static class AndroidHost
     {
         CurrentActivity = activity;
         if (activity != null)
+        {
+            // An activity that comes to the front is the one waited for from then on.
+            if (_activityReady.Task.IsCompleted)
+                _activityReady = new(TaskCreationOptions.RunContinuationsAsynchronously);
             _activityReady.TrySetResult(activity);
+        }
         else if (_activityReady.Task.IsCompleted)
             _activityReady = new(TaskCreationOptions.RunContinuationsAsynchronously);
     }
