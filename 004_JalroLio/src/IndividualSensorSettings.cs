@@ -26,7 +26,6 @@ namespace JalroLio
                 // stays at 31.
                 if (dictionarySettings.Count > 30)
                 {
-                    // The first entry in keyDictionarys is the oldest name added.
                     String oldestKey = keyDictionarys[0];
                     keyDictionarys.RemoveAt(0);
                     dictionarySettings.Remove(oldestKey);
