@@ -4,7 +4,8 @@ using PrineraConsts;
 namespace SimulatedSensors;
 
 /// <summary>
-/// Fuel level sensor: level parameters and the tare table (0xF8 read, 0xF3 write, 0xEF point).
+/// Fuel level sensor: level parameters, auto calibration state and the tare table (0xF8 read,
+/// 0xF3 write, 0xEF point).
 /// </summary>
 public abstract class LlsSensor : SimSensor
 {
@@ -36,7 +37,9 @@ public abstract class LlsSensor : SimSensor
         Set(Consts.CMD_RD_WR_RANGE_OUT, new byte[] { 0 });
         Set(Consts.CMD_RD_WR_AS_SEND_INTERVAL, U16(60));
         Set(Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL, U16(10));
+        Set(Consts.CMD_RD_WR_AUTO_TARE_PARAMS, new byte[33]);
         Set(Consts.CMD_RD_WR_AUTO_TARE_START, new byte[4]);
+        Set(Consts.CMD_RD_AUTO_TARE_PARAM_IMP, U32(0));
         Set(Consts.CMD_RD_WR_ERR, U32(0));
         Set(Consts.CMD_RD_FREQ, U32((uint)(500 + level)));
         Set(Consts.CMD_RD_OUT_FREQ, U16(500 + level));
@@ -108,8 +111,21 @@ public abstract class LlsSensor : SimSensor
                 var point = TareTable[data[0]];
                 return new[] { data[0] }.Concat(U32(point.Litres100 * 10)).Concat(U16((int)point.Value)).Concat(U16(GetInt(Consts.CMD_RD_OUT_FREQ))).ToArray();
             default:
-                return base.Answer(cmd, data);
+                SyncTaring();
+                byte[] reply = base.Answer(cmd, data);
+                SyncTaring();
+                return reply;
         }
+    }
+
+    /// <summary>Status bit 1 (taring process started) is set while an auto calibration state is set.</summary>
+    private void SyncTaring()
+    {
+        uint status = (uint)GetInt((byte)EParamCommonRespons.Status) & ~2u;
+        if ((GetInt(Consts.CMD_RD_WR_AUTO_TARE_START) & 0xFF) != 0)
+            status |= 2;
+        if (status != (uint)GetInt((byte)EParamCommonRespons.Status))
+            Set((byte)EParamCommonRespons.Status, U32(status));
     }
 
     /// <summary>Count: [0] -> [status][approximation][count 24-bit]; block: [1][start u32] -> [status][N x {litres x 100 u32, value u32}].</summary>

@@ -1,10 +1,13 @@
 using BelleVan.Classes;
+using BelleVan.MyElements.CarouselViews;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Pages.PopupPages;
 using BelleVan.Pages.TareTable;
 using BelleVan.Resources.Strings;
 using BelleVan.Host;
 using JalroLio;
+using JalroLio.DevicesParam;
+using PrineraConsts;
 using JalroLioPages;
 using CommunityToolkit.Maui.Views;
 using MauiLibrary;
@@ -190,6 +193,46 @@ public class TareAndLogsTests
 
             Assert.Equal(AGResources.StringNotSupportedCurrentFirmware, Drive.Alert());
             Assert.Same(menu, AndroidPhone.CurrentPage);
+        });
+    }
+
+    [Fact]
+    public void AutoCalibration_OptionsAndStartAreWrittenToTheSensor_ItsPointsAreRead_AndStopEndsIt()
+    {
+        var sensor = new PrineraSensor("AUTO01", 11077806);
+        sensor.Set(Consts.CMD_RD_WR_OUT_FREQ_MODE, [3]); // the frequency output set to auto calibration
+        byte State() => sensor.Get(Consts.CMD_RD_WR_AUTO_TARE_START)[0];
+        OnMenu<MenuSettingsPage>(sensor, menu =>
+        {
+            Drive.Press(menu, "bAutoCalibration");
+            var page = Drive.WaitForPage<AutoCalibrationPage>();
+            var loading = Drive.Main(() => (View)page.FindByName("vwLoading"));
+            Drive.WaitUntil(() => !loading.IsVisible, "the sensor's settings");
+            var main = Drive.Main(() => Drive.Find<AutoCalibrationMain>(page).First());
+
+            Drive.Press(main, "bAutoCalibrationOptions");
+            var options = Drive.WaitForPage<AutoCalibrationParamPage>();
+            Drive.TapRow(List(options, "listView"), c => ((ConfigurationCellItem)c).configurationCellType == ConfigurationCellType.PARAM_AT_CAPACITY_TARE_TANK);
+            var editor = Drive.WaitForPage<EditEntryPage>();
+            Drive.Main(() => ((Entry)editor.FindByName("entry")).Text = "800");
+            Drive.Main(() => { Shell.Current.Navigation.PopAsync(false); });
+            Drive.WaitForPage<AutoCalibrationParamPage>();
+            Drive.Main(() => { Shell.Current.Navigation.PopAsync(false); });
+            Drive.WaitUntil(() => AndroidPhone.CurrentPage == page, "the auto calibration");
+
+            Drive.Press(main, "bAutoCalibrationStart");
+            Drive.WaitUntil(() => State() == (byte)StateAutotareEnum.MOVE_TO_ZERO, "the start written");
+            Assert.Equal(800u, BitConverter.ToUInt32(sensor.Get(Consts.CMD_RD_WR_AUTO_TARE_PARAMS), 1));
+
+            // The sensor calibrates: pumping, two points passed.
+            sensor.TareTable.AddRange([(0, 300), (10000, 900)]);
+            sensor.Set(Consts.CMD_RD_WR_AUTO_TARE_START, [(byte)StateAutotareEnum.IN_PROGRESS, 2, 1, 0]);
+            var table = Drive.Main(() => (Element)Drive.Find<AutoCalibrationTable>(page).First().FindByName("tareTableView"));
+            var list = List(table, "listViewTare");
+            Drive.WaitUntil(() => Rows(list).Select(p => p.Value).SequenceEqual(new ushort[] { 300, 900 }), "the points read");
+
+            Drive.Press(main, "bAutoCalibrationStop");
+            Drive.WaitUntil(() => State() == (byte)StateAutotareEnum.NONE, "the stop written");
         });
     }
 }
