@@ -1,17 +1,18 @@
+using Acr.UserDialogs;
 using BelleVan.Classes;
+using BelleVan.Host;
 using BelleVan.MyElements.CarouselViews;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Pages.PopupPages;
 using BelleVan.Pages.TareTable;
 using BelleVan.Resources.Strings;
-using BelleVan.Host;
+using CommunityToolkit.Maui.Views;
 using JalroLio;
 using JalroLio.DevicesParam;
-using PrineraConsts;
 using JalroLioPages;
-using CommunityToolkit.Maui.Views;
 using MauiLibrary;
 using Plugin.BLE.Simulation;
+using PrineraConsts;
 using SimulatedSensors;
 
 namespace BelleVan.Tests.Jobs;
@@ -183,15 +184,17 @@ public class TareAndLogsTests
         });
     }
 
-    [Fact]
-    public void EventLog_IsRefusedOnFirmwareWithoutIt()
+    [Theory]
+    [InlineData("bEventLog", 10077805, nameof(AGResources.StringNotSupportedCurrentFirmware))]
+    [InlineData("bAutoCalibration", 10077807, nameof(AGResources.StringSwitchFrequencyOutputToAutoCalibrationMode))]
+    public void Menu_RefusesTheEventLogOnOldFirmware_AndAutoCalibrationOutsideItsOutputMode(string button, int serial, string message)
     {
-        var sensor = new PrineraSensor("LOG03", 10077805, "PRINERA-1.51");
+        var sensor = new PrineraSensor("REF" + serial % 100, serial, "PRINERA-1.51"); // frequency output mode 0
         OnMenu<MenuSettingsPage>(sensor, menu =>
         {
-            Drive.Press(menu, "bEventLog");
+            Drive.Press(menu, button);
 
-            Assert.Equal(AGResources.StringNotSupportedCurrentFirmware, Drive.Alert());
+            Assert.Equal(AGResources.ResourceManager.GetString(message), Drive.Alert());
             Assert.Same(menu, AndroidPhone.CurrentPage);
         });
     }
@@ -233,6 +236,49 @@ public class TareAndLogsTests
 
             Drive.Press(main, "bAutoCalibrationStop");
             Drive.WaitUntil(() => State() == (byte)StateAutotareEnum.NONE, "the stop written");
+        });
+    }
+
+    [Fact]
+    public void TareTableByMail_AsksForTheAddress_ZipsTheTable_AndOffersTheAddressAgain()
+    {
+        var sensor = new PrineraSensor("TARE03", 11077803);
+        PromptConfig Prompt() => Drive.WaitUntil(() => UserDialogs.Open.OfType<PromptConfig>().LastOrDefault(p => p.Title == AGResources.StringEnterEmail), "the e-mail prompt");
+        OnMenu<MenuSettingsPage>(sensor, menu =>
+        {
+            Drive.Press(menu, "bManualCalibration");
+            var manual = Drive.WaitForPage<ManualCalibrationPage>();
+            var table = Drive.Main(() => (Element)manual.FindByName("tareTableView"));
+            int rows = Rows(List(table, "listViewTare")).Length;
+            Drive.Press(table, "abAddRow");
+            Drive.WaitUntil(() => Rows(List(table, "listViewTare")).Length == rows + 1, "a row");
+            Drive.Press(manual, "bActionsWithCalibration");
+            var actions = Drive.WaitForPage<ActionTareTablePage>();
+
+            Drive.Press(actions, "bWriteToMail");
+            var prompt = Prompt();
+            Drive.Main(() => UserDialogs.Answer(prompt, "fleet@example.com"));
+
+            string folder = Path.Combine(CrossPlatformWorker.CurrentManagerFileSystem.LocalStoragePath, "PRINERATool", "CalibrationTables");
+            string? Zipped()
+            {
+                try
+                {
+                    using var archive = System.IO.Compression.ZipFile.OpenRead(Directory.GetFiles(folder, "*.zip").Single());
+                    return archive.Entries.Single().Name;
+                }
+                catch (Exception e) when (e is IOException or InvalidDataException or InvalidOperationException)
+                {
+                    return null; // not written yet
+                }
+            }
+            var zipped = Drive.WaitUntil(Zipped, "the zipped table");
+            Assert.EndsWith(" 11077803_ADC.txt", zipped);
+            Drive.Home(); // the stand-ins have no e-mail app: the app says so
+            Drive.Press(Drive.OpenSettings<MenuSettingsPage>(sensor), "bManualCalibration");
+            Drive.Press(Drive.WaitForPage<ManualCalibrationPage>(), "bActionsWithCalibration");
+            Drive.Press(Drive.WaitForPage<ActionTareTablePage>(), "bWriteToMail");
+            Assert.Equal("fleet@example.com", Prompt().Text);
         });
     }
 }
