@@ -264,6 +264,25 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
+    public void ALoadBrokenOffContinuesAfterTheReconnect()
+    {
+        Image("LSWL-03.30", "Release", 8000);
+        var sensor = Sensor("LSWL", 12000000);
+        var page = OpenUpdateFw(sensor, fromServer: true);
+        Drive.WaitUntil(() => Shown(page, "gReleaseFw"), "the release offered");
+        Press(AGResources.StringDownloadAndInstall.ToUpper());
+        Drive.WaitUntil(() => Drive.Find<ProgressBar>(page).Single().Progress >= 0.1, "a tenth of the image loaded");
+
+        Radio.Remove(sensor.Peripheral);
+        Drive.WaitUntil(() => Screen.Read(page).Texts.Contains(AGResources.StringConnectToPRINERA), "the lost connection shown");
+        sensor.Place();
+
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringConnectionWithDeviceLost), true);
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal("LSWL-03.30", sensor.Version);
+    }
+
+    [Fact]
     public void UpdateFromTheStoreInstallsAnImageDownloadedBefore()
     {
         Image("LSWL-03.20", "Release");
