@@ -264,6 +264,25 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
+    public void TheBetaIsInstalledOnlyAfterTheUserConfirms()
+    {
+        Image("LSWL-03.40", "Release");
+        Image("LSWL-03.41", "Beta", 1500);
+        var sensor = Sensor("LSWL", 12000000);
+        var page = OpenUpdateFw(sensor, fromServer: true);
+        Drive.WaitUntil(() => Shown(page, "gBetaFw"), "the beta offered");
+
+        Drive.Press(page, "bUpdateBeta");
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringAreYouSure), false);
+        Assert.False(Drive.Main(() => Shown(page, "vwLoading")), "a load started without the confirmation");
+        Drive.Press(page, "bUpdateBeta");
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringAreYouSure), true);
+
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal("LSWL-03.41", sensor.Version);
+    }
+
+    [Fact]
     public void ALoadBrokenOffContinuesAfterTheReconnect()
     {
         Image("LSWL-03.30", "Release", 8000);
