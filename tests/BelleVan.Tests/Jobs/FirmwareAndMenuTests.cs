@@ -339,15 +339,22 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
-    public void WithNothingNewerOnTheServerTheStoreIsOffered()
+    public void WithNothingNewerOnTheServerTheStoreIsOfferedAndSaysWhenItIsEmpty()
     {
-        Image("LSWL-03.10", "Release");
-        var sensor = Sensor("LSWL", 12000000);
+        // The store holds only what the server has: no image for the angle sensor.
+        Image("LSWL-03.50", "Release");
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Alert(AGResources.StringSuccessfullyUploadedFws);
+        Drive.Home();
+        var sensor = Sensor("AMWL", 13000000);
 
         var page = OpenUpdateFw(sensor, fromServer: true);
-
         Drive.WaitUntil(() => Shown(page, "gLoadFromHdd"), "install from the store offered");
         Assert.False(Drive.Main(() => Shown(page, "gReleaseFw") || Shown(page, "gBetaFw")));
+        Drive.Press(page, "bLoadFromHdd");
+
+        var store = Drive.WaitUntil(() => AndroidPhone.CurrentPage is UpdateFwPage p && p != page ? p : null, "the store's update page");
+        Drive.WaitUntil(() => Text(store, "lLoadFw") == AGResources.StringNoDownloadedFwInMobileDevice, "no downloaded firmware");
     }
 
     [Fact]
