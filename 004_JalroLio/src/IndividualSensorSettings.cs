@@ -26,10 +26,8 @@ namespace JalroLio
                 // stays at 31.
                 if (dictionarySettings.Count > 30)
                 {
-                    // This takes the last entry in keyDictionarys, which is the most recently
-                    // added new name.
-                    String oldestKey = keyDictionarys[keyDictionarys.Count - 1];
-                    keyDictionarys.RemoveAt(keyDictionarys.Count - 1);
+                    String oldestKey = keyDictionarys[0];
+                    keyDictionarys.RemoveAt(0);
                     dictionarySettings.Remove(oldestKey);
                 }
 

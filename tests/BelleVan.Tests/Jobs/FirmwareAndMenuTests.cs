@@ -27,6 +27,7 @@ public class FirmwareAndMenuTests : IDisposable
     private readonly string _folder = Directory.CreateTempSubdirectory("fw").FullName;
     private readonly FirmwareServer.FirmwareServer _server;
     private readonly List<SimSensor> _sensors = new();
+    private readonly string _serverAddress = LoaderFw.ServerAddress;
 
     public FirmwareAndMenuTests()
     {
@@ -45,6 +46,7 @@ public class FirmwareAndMenuTests : IDisposable
         foreach (var sensor in _sensors)
             Radio.Remove(sensor.Peripheral);
         _server.Dispose();
+        LoaderFw.ServerAddress = _serverAddress;
     }
 
     /// <summary>A sensor of its own for the test, in range.</summary>
