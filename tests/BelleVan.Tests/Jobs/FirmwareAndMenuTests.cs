@@ -27,6 +27,7 @@ public class FirmwareAndMenuTests : IDisposable
     private readonly string _folder = Directory.CreateTempSubdirectory("fw").FullName;
     private readonly FirmwareServer.FirmwareServer _server;
     private readonly List<SimSensor> _sensors = new();
+    private readonly string _serverAddress = LoaderFw.ServerAddress;
 
     public FirmwareAndMenuTests()
     {
@@ -45,6 +46,7 @@ public class FirmwareAndMenuTests : IDisposable
         foreach (var sensor in _sensors)
             Radio.Remove(sensor.Peripheral);
         _server.Dispose();
+        LoaderFw.ServerAddress = _serverAddress;
     }
 
     /// <summary>A sensor of its own for the test, in range.</summary>
@@ -264,6 +266,44 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
+    public void TheBetaIsInstalledOnlyAfterTheUserConfirms()
+    {
+        Image("LSWL-03.40", "Release");
+        Image("LSWL-03.41", "Beta", 1500);
+        var sensor = Sensor("LSWL", 12000000);
+        var page = OpenUpdateFw(sensor, fromServer: true);
+        Drive.WaitUntil(() => Shown(page, "gBetaFw"), "the beta offered");
+
+        Drive.Press(page, "bUpdateBeta");
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringAreYouSure), false);
+        Assert.False(Drive.Main(() => Shown(page, "vwLoading")), "a load started without the confirmation");
+        Drive.Press(page, "bUpdateBeta");
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringAreYouSure), true);
+
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal("LSWL-03.41", sensor.Version);
+    }
+
+    [Fact]
+    public void ALoadBrokenOffContinuesAfterTheReconnect()
+    {
+        Image("LSWL-03.30", "Release", 8000);
+        var sensor = Sensor("LSWL", 12000000);
+        var page = OpenUpdateFw(sensor, fromServer: true);
+        Drive.WaitUntil(() => Shown(page, "gReleaseFw"), "the release offered");
+        Press(AGResources.StringDownloadAndInstall.ToUpper());
+        Drive.WaitUntil(() => Drive.Find<ProgressBar>(page).Single().Progress >= 0.1, "a tenth of the image loaded");
+
+        Radio.Remove(sensor.Peripheral);
+        Drive.WaitUntil(() => Screen.Read(page).Texts.Contains(AGResources.StringConnectToPRINERA), "the lost connection shown");
+        sensor.Place();
+
+        Answer(Dialog<ConfirmConfig>(c => c.Title == AGResources.StringConnectionWithDeviceLost), true);
+        Alert(AGResources.StringFremwareInstalledSuccessfully);
+        Assert.Equal("LSWL-03.30", sensor.Version);
+    }
+
+    [Fact]
     public void UpdateFromTheStoreInstallsAnImageDownloadedBefore()
     {
         Image("LSWL-03.20", "Release");
@@ -301,15 +341,22 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
-    public void WithNothingNewerOnTheServerTheStoreIsOffered()
+    public void WithNothingNewerOnTheServerTheStoreIsOfferedAndSaysWhenItIsEmpty()
     {
-        Image("LSWL-03.10", "Release");
-        var sensor = Sensor("LSWL", 12000000);
+        // The store holds only what the server has: no image for the angle sensor.
+        Image("LSWL-03.50", "Release");
+        Menu(AGResources.StringDownloadFwCell.ToUpper());
+        Alert(AGResources.StringSuccessfullyUploadedFws);
+        Drive.Home();
+        var sensor = Sensor("AMWL", 13000000);
 
         var page = OpenUpdateFw(sensor, fromServer: true);
-
         Drive.WaitUntil(() => Shown(page, "gLoadFromHdd"), "install from the store offered");
         Assert.False(Drive.Main(() => Shown(page, "gReleaseFw") || Shown(page, "gBetaFw")));
+        Drive.Press(page, "bLoadFromHdd");
+
+        var store = Drive.WaitUntil(() => AndroidPhone.CurrentPage is UpdateFwPage p && p != page ? p : null, "the store's update page");
+        Drive.WaitUntil(() => Text(store, "lLoadFw") == AGResources.StringNoDownloadedFwInMobileDevice, "no downloaded firmware");
     }
 
     [Fact]
