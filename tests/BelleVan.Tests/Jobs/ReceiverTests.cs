@@ -302,4 +302,87 @@ public class ReceiverTests : IDisposable
         Assert.Equal(120, BitConverter.ToUInt16(receiver.Get(TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY)));
         Assert.Equal(new[] { 1000901, 5 }, receiver.Table(0x24).Select(item => BitConverter.ToInt32(item, 0)).ToArray());
     }
+
+    private static void DeleteAll(ReceiverListOfSensorsPage list)
+    {
+        Drive.Press(list, "abDeleteAllRow");
+        Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver);
+        Assert.Empty(Items<DeviceItemInReceiver>(list));
+    }
+
+    [Fact]
+    public void ListIsReadFromTheReceiver_SavedToAFile_AndLoadedBackFromTheSavedFiles()
+    {
+        var receiver = new RdwlSensor("RCV", 14000109);
+        var configuration = OpenSensorsConfiguration(OpenReceiverMenu(receiver), TypePrefixFw.LSWL);
+        var list = OpenSensorList(configuration);
+        AddBySerial(list, 12000901);
+        AddBySerial(list, 12000902);
+        Back();
+        Drive.WaitForPage<ReceiverSensorsConfigurationPage>();
+        Drive.Press(configuration, "abWriteSettings");
+        Confirm(AGResources.StringAreYouSure);
+        Alert(AGResources.StringSettingsHaveBeenSaved);
+        list = OpenSensorList(configuration);
+        var written = Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)).ToList();
+        DeleteAll(list);
+
+        var actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abReadListFromDevice");
+        Confirm($"{AGResourcesTkrd.StringReadListFromDevice}?");
+        Alert(string.Format(AGResourcesTkrd.StringReadListSuccessfully, 2));
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+        Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
+
+        actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abSaveListToFile");
+        Alert(AGResourcesTkrd.StringTableSaveSuccesfully);
+        Back();
+        DeleteAll(Drive.WaitForPage<ReceiverListOfSensorsPage>());
+
+        actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abLoadListFromIntFile");
+        var files = Drive.WaitUntil(() => CommunityToolkit.Maui.Views.Popup.Current is { } p ? Drive.Find<ListView>(p).FirstOrDefault() : null, "the saved files");
+        Drive.TapRow(files, f => f.ToString()!.Length > 0);
+        Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(), "the loaded alert");
+        Drive.Main(() => UserDialogs.Answer(UserDialogs.Open.OfType<AlertConfig>().Last()));
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+        Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
+    }
+
+    [Fact]
+    public void MarkerTimeIsEditedInItsSubPage_AndTickedMarkersAreDeleted()
+    {
+        var receiver = new RdwlSensor("RCV", 14000110);
+        var page = Open<ReceiverMarkersConfigurationPage>(OpenReceiverMenu(receiver), "bListMkwl");
+        WaitLoaded(page);
+        TapCell(page, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
+        var list = Drive.WaitForPage<ReceiverListOfMarkersPage>();
+        AddMarker(list, 0, "1001001");
+        AddMarker(list, 1, "12");
+        AddMarker(list, 0, "1001003");
+
+        Drive.TapRow(Named<ListView>(list, "listViewDevices"), m => ((MarkerItemInReceiver)m).SerialNumberOrGroupNum == 1001003);
+        var sub = Drive.WaitForPage<ConfigurationSubPage>();
+        TapCell(sub, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
+        var time = Drive.WaitForPage<EditEntryPage>();
+        Drive.Main(() => time.FindByName<Entry>("entry").Text = "45");
+        Back();
+        Drive.WaitForPage<ConfigurationSubPage>();
+        Back();
+        Assert.Equal([300, 300, 45], Items<MarkerItemInReceiver>(list).Select(m => m.PollingTime));
+
+        var edit = Open<ReceiverEditListOfMarkersPage>(list, "abEditList");
+        var rows = Named<ListView>(edit, "listViewDevices");
+        foreach (var row in new[] { 0, 1 })
+            Drive.Main(() => Drive.Find<CheckBox>(((ViewCell)((ITemplatedItemsView<Cell>)rows).TemplatedItems[row]).View).Single().IsChecked = true);
+        Drive.Press(edit, "abDeleteMarkers");
+        Confirm(AGResourcesTkrd.StringDialogRemoveSelectObjects);
+        Assert.Equal(["1 ID 1001003"], Rows(edit));
+        Back();
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+
+        var left = Assert.Single(Items<MarkerItemInReceiver>(list));
+        Assert.Equal((1001003, 0, 45), (left.SerialNumberOrGroupNum, left.Idx, left.PollingTime));
+    }
 }
