@@ -26,10 +26,9 @@ namespace JalroLio
                 // stays at 31.
                 if (dictionarySettings.Count > 30)
                 {
-                    // This takes the last entry in keyDictionarys, which is the most recently
-                    // added new name.
-                    String oldestKey = keyDictionarys[keyDictionarys.Count - 1];
-                    keyDictionarys.RemoveAt(keyDictionarys.Count - 1);
+                    // keyDictionarys keeps the names in the order they were added: the first is the oldest.
+                    String oldestKey = keyDictionarys[0];
+                    keyDictionarys.RemoveAt(0);
                     dictionarySettings.Remove(oldestKey);
                 }
 

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using Android.App;
 using BelleVan.Host;
-using BelleVan.MyElements.CarouselViews;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Pages.ReceiverPages;
 using BelleVan.Resources.Strings;
@@ -34,26 +33,9 @@ public class ReceiverTests : IDisposable
     /// <summary>Places the sensors, starts the app, and opens the receiver's settings menu the shortest way.</summary>
     private MenuSettingsRdwlPage OpenReceiverMenu(RdwlSensor receiver, params SimSensor[] others)
     {
-        if (AndroidHost.CurrentActivity == null)
-            AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
-        Radio.BluetoothOn = true;
         foreach (var sensor in others.Prepend(receiver))
-        {
-            sensor.Place();
-            _inRange.Add(sensor);
-        }
-        AndroidPhone.Start();
-
-        var home = Drive.Home();
-        var list = Drive.Main(() => Drive.Find<ListView>(home).First());
-        Drive.WaitUntil(() => list.ItemsSource.Cast<BaseDeviceBle>().Any(d => d.SerialNumberLLS == receiver.Serial), "the receiver's row");
-        Drive.TapRow(list, i => ((BaseDeviceBle)i).SerialNumberLLS == receiver.Serial);
-        var item = Drive.WaitForPage<ItemBleDevicesPage>();
-        WaitLoaded(item);
-        Drive.Press(Drive.Main(() => Drive.Find<ItemBleDevicesMain>(item).First()), "buttonConfig");
-        // The receiver still has the default password: the app asks for a new one first.
-        Drive.AnswerPassword(AGResources.StringChangePassword, "rcvpass1");
-        return Drive.WaitForPage<MenuSettingsRdwlPage>();
+            _inRange.Add(Drive.Place(sensor));
+        return Drive.OpenSettings<MenuSettingsRdwlPage>(receiver, "rcvpass1");
     }
 
     private static T Named<T>(Element page, string name) where T : class => Drive.Main(() => page.FindByName<T>(name));
@@ -78,12 +60,6 @@ public class ReceiverTests : IDisposable
     {
         var alert = Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(a => a.Message == message), "alert " + message);
         Drive.Main(() => UserDialogs.Answer(alert));
-    }
-
-    private static void Confirm(string title)
-    {
-        var confirm = Drive.WaitUntil(() => UserDialogs.Open.OfType<ConfirmConfig>().LastOrDefault(c => c.Title == title), "confirm " + title);
-        Drive.Main(() => UserDialogs.Answer(confirm, true));
     }
 
     private static void Prompt(string text)
@@ -146,17 +122,17 @@ public class ReceiverTests : IDisposable
         Back();
         Drive.WaitUntil(() => RowTexts(configuration.FindByName<ListView>("listView"))[1] == ListCellOf(family, 4), "List 4");
         Drive.Press(configuration, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
         byte table = family == TypePrefixFw.LSWL ? (byte)0x20 : (byte)0x22;
         Assert.Equal(serials, Serials(receiver, table));
 
         list = OpenSensorList(configuration);
         Drive.Press(list, "abDeleteAllRow");
-        Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver);
+        Drive.Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver, true);
         Back();
         Drive.Press(configuration, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
         Assert.Empty(receiver.Table(table));
     }
@@ -245,7 +221,7 @@ public class ReceiverTests : IDisposable
         Assert.Equal((20, "1234"), (stored.Address, stored.Pin));
 
         Drive.Press(sub, "abAction");
-        Confirm(AGResourcesTkrd.StringDialogRemoveDevice);
+        Drive.Confirm(AGResourcesTkrd.StringDialogRemoveDevice, true);
         Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
         Assert.Empty(Items<DeviceItemInReceiver>(list));
     }
@@ -294,7 +270,7 @@ public class ReceiverTests : IDisposable
 
         Drive.WaitForPage<ReceiverMarkersConfigurationPage>();
         Drive.Press(page, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
 
         Assert.Equal((byte)ModeWorkReceiverWithMarkers.All, receiver.Get(TKRDConfigConst.PARAM_MKWL_SETTINGS)[0]);
@@ -306,7 +282,7 @@ public class ReceiverTests : IDisposable
     private static void DeleteAll(ReceiverListOfSensorsPage list)
     {
         Drive.Press(list, "abDeleteAllRow");
-        Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver);
+        Drive.Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver, true);
         Assert.Empty(Items<DeviceItemInReceiver>(list));
     }
 
@@ -321,7 +297,7 @@ public class ReceiverTests : IDisposable
         Back();
         Drive.WaitForPage<ReceiverSensorsConfigurationPage>();
         Drive.Press(configuration, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
         list = OpenSensorList(configuration);
         var written = Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)).ToList();
@@ -329,7 +305,7 @@ public class ReceiverTests : IDisposable
 
         var actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
         Drive.Press(actions, "abReadListFromDevice");
-        Confirm($"{AGResourcesTkrd.StringReadListFromDevice}?");
+        Drive.Confirm($"{AGResourcesTkrd.StringReadListFromDevice}?", true);
         Alert(string.Format(AGResourcesTkrd.StringReadListSuccessfully, 2));
         Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
         Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
@@ -377,7 +353,7 @@ public class ReceiverTests : IDisposable
         foreach (var row in new[] { 0, 1 })
             Drive.Main(() => Drive.Find<CheckBox>(((ViewCell)((ITemplatedItemsView<Cell>)rows).TemplatedItems[row]).View).Single().IsChecked = true);
         Drive.Press(edit, "abDeleteMarkers");
-        Confirm(AGResourcesTkrd.StringDialogRemoveSelectObjects);
+        Drive.Confirm(AGResourcesTkrd.StringDialogRemoveSelectObjects, true);
         Assert.Equal(["1 ID 1001003"], Rows(edit));
         Back();
         Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
