@@ -26,7 +26,6 @@ namespace JalroLio
                 // stays at 31.
                 if (dictionarySettings.Count > 30)
                 {
-                    // keyDictionarys keeps the names in the order they were added: the first is the oldest.
                     String oldestKey = keyDictionarys[0];
                     keyDictionarys.RemoveAt(0);
                     dictionarySettings.Remove(oldestKey);
