@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using Android.App;
 using BelleVan.Host;
-using BelleVan.MyElements.CarouselViews;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Pages.ReceiverPages;
 using BelleVan.Resources.Strings;
@@ -34,26 +33,9 @@ public class ReceiverTests : IDisposable
     /// <summary>Places the sensors, starts the app, and opens the receiver's settings menu the shortest way.</summary>
     private MenuSettingsRdwlPage OpenReceiverMenu(RdwlSensor receiver, params SimSensor[] others)
     {
-        if (AndroidHost.CurrentActivity == null)
-            AndroidHost.FileSystemRoot = Directory.CreateTempSubdirectory("android").FullName;
-        Radio.BluetoothOn = true;
         foreach (var sensor in others.Prepend(receiver))
-        {
-            sensor.Place();
-            _inRange.Add(sensor);
-        }
-        AndroidPhone.Start();
-
-        var home = Drive.Home();
-        var list = Drive.Main(() => Drive.Find<ListView>(home).First());
-        Drive.WaitUntil(() => list.ItemsSource.Cast<BaseDeviceBle>().Any(d => d.SerialNumberLLS == receiver.Serial), "the receiver's row");
-        Drive.TapRow(list, i => ((BaseDeviceBle)i).SerialNumberLLS == receiver.Serial);
-        var item = Drive.WaitForPage<ItemBleDevicesPage>();
-        WaitLoaded(item);
-        Drive.Press(Drive.Main(() => Drive.Find<ItemBleDevicesMain>(item).First()), "buttonConfig");
-        // The receiver still has the default password: the app asks for a new one first.
-        Drive.AnswerPassword(AGResources.StringChangePassword, "rcvpass1");
-        return Drive.WaitForPage<MenuSettingsRdwlPage>();
+            _inRange.Add(Drive.Place(sensor));
+        return Drive.OpenSettings<MenuSettingsRdwlPage>(receiver, "rcvpass1");
     }
 
     private static T Named<T>(Element page, string name) where T : class => Drive.Main(() => page.FindByName<T>(name));
@@ -78,12 +60,6 @@ public class ReceiverTests : IDisposable
     {
         var alert = Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(a => a.Message == message), "alert " + message);
         Drive.Main(() => UserDialogs.Answer(alert));
-    }
-
-    private static void Confirm(string title)
-    {
-        var confirm = Drive.WaitUntil(() => UserDialogs.Open.OfType<ConfirmConfig>().LastOrDefault(c => c.Title == title), "confirm " + title);
-        Drive.Main(() => UserDialogs.Answer(confirm, true));
     }
 
     private static void Prompt(string text)
@@ -146,17 +122,17 @@ public class ReceiverTests : IDisposable
         Back();
         Drive.WaitUntil(() => RowTexts(configuration.FindByName<ListView>("listView"))[1] == ListCellOf(family, 4), "List 4");
         Drive.Press(configuration, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
         byte table = family == TypePrefixFw.LSWL ? (byte)0x20 : (byte)0x22;
         Assert.Equal(serials, Serials(receiver, table));
 
         list = OpenSensorList(configuration);
         Drive.Press(list, "abDeleteAllRow");
-        Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver);
+        Drive.Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver, true);
         Back();
         Drive.Press(configuration, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
         Assert.Empty(receiver.Table(table));
     }
@@ -245,7 +221,7 @@ public class ReceiverTests : IDisposable
         Assert.Equal((20, "1234"), (stored.Address, stored.Pin));
 
         Drive.Press(sub, "abAction");
-        Confirm(AGResourcesTkrd.StringDialogRemoveDevice);
+        Drive.Confirm(AGResourcesTkrd.StringDialogRemoveDevice, true);
         Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
         Assert.Empty(Items<DeviceItemInReceiver>(list));
     }
@@ -294,12 +270,95 @@ public class ReceiverTests : IDisposable
 
         Drive.WaitForPage<ReceiverMarkersConfigurationPage>();
         Drive.Press(page, "abWriteSettings");
-        Confirm(AGResources.StringAreYouSure);
+        Drive.Confirm(AGResources.StringAreYouSure, true);
         Alert(AGResources.StringSettingsHaveBeenSaved);
 
         Assert.Equal((byte)ModeWorkReceiverWithMarkers.All, receiver.Get(TKRDConfigConst.PARAM_MKWL_SETTINGS)[0]);
         Assert.Equal(7, receiver.Get(TKRDConfigConst.PARAM_NET_ADDR_MKWL)[0]);
         Assert.Equal(120, BitConverter.ToUInt16(receiver.Get(TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY)));
         Assert.Equal(new[] { 1000901, 5 }, receiver.Table(0x24).Select(item => BitConverter.ToInt32(item, 0)).ToArray());
+    }
+
+    private static void DeleteAll(ReceiverListOfSensorsPage list)
+    {
+        Drive.Press(list, "abDeleteAllRow");
+        Drive.Confirm(AGResourcesTkrd.StringClearListDevicesInReceiver, true);
+        Assert.Empty(Items<DeviceItemInReceiver>(list));
+    }
+
+    [Fact]
+    public void ListIsReadFromTheReceiver_SavedToAFile_AndLoadedBackFromTheSavedFiles()
+    {
+        var receiver = new RdwlSensor("RCV", 14000109);
+        var configuration = OpenSensorsConfiguration(OpenReceiverMenu(receiver), TypePrefixFw.LSWL);
+        var list = OpenSensorList(configuration);
+        AddBySerial(list, 12000901);
+        AddBySerial(list, 12000902);
+        Back();
+        Drive.WaitForPage<ReceiverSensorsConfigurationPage>();
+        Drive.Press(configuration, "abWriteSettings");
+        Drive.Confirm(AGResources.StringAreYouSure, true);
+        Alert(AGResources.StringSettingsHaveBeenSaved);
+        list = OpenSensorList(configuration);
+        var written = Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)).ToList();
+        DeleteAll(list);
+
+        var actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abReadListFromDevice");
+        Drive.Confirm($"{AGResourcesTkrd.StringReadListFromDevice}?", true);
+        Alert(string.Format(AGResourcesTkrd.StringReadListSuccessfully, 2));
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+        Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
+
+        actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abSaveListToFile");
+        Alert(AGResourcesTkrd.StringTableSaveSuccesfully);
+        Back();
+        DeleteAll(Drive.WaitForPage<ReceiverListOfSensorsPage>());
+
+        actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        Drive.Press(actions, "abLoadListFromIntFile");
+        var files = Drive.WaitUntil(() => CommunityToolkit.Maui.Views.Popup.Current is { } p ? Drive.Find<ListView>(p).FirstOrDefault() : null, "the saved files");
+        Drive.TapRow(files, f => f.ToString()!.Length > 0);
+        Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(), "the loaded alert");
+        Drive.Main(() => UserDialogs.Answer(UserDialogs.Open.OfType<AlertConfig>().Last()));
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+        Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
+    }
+
+    [Fact]
+    public void MarkerTimeIsEditedInItsSubPage_AndTickedMarkersAreDeleted()
+    {
+        var receiver = new RdwlSensor("RCV", 14000110);
+        var page = Open<ReceiverMarkersConfigurationPage>(OpenReceiverMenu(receiver), "bListMkwl");
+        WaitLoaded(page);
+        TapCell(page, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
+        var list = Drive.WaitForPage<ReceiverListOfMarkersPage>();
+        AddMarker(list, 0, "1001001");
+        AddMarker(list, 1, "12");
+        AddMarker(list, 0, "1001003");
+
+        Drive.TapRow(Named<ListView>(list, "listViewDevices"), m => ((MarkerItemInReceiver)m).SerialNumberOrGroupNum == 1001003);
+        var sub = Drive.WaitForPage<ConfigurationSubPage>();
+        TapCell(sub, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
+        var time = Drive.WaitForPage<EditEntryPage>();
+        Drive.Main(() => time.FindByName<Entry>("entry").Text = "45");
+        Back();
+        Drive.WaitForPage<ConfigurationSubPage>();
+        Back();
+        Assert.Equal([300, 300, 45], Items<MarkerItemInReceiver>(list).Select(m => m.PollingTime));
+
+        var edit = Open<ReceiverEditListOfMarkersPage>(list, "abEditList");
+        var rows = Named<ListView>(edit, "listViewDevices");
+        foreach (var row in new[] { 0, 1 })
+            Drive.Main(() => Drive.Find<CheckBox>(((ViewCell)((ITemplatedItemsView<Cell>)rows).TemplatedItems[row]).View).Single().IsChecked = true);
+        Drive.Press(edit, "abDeleteMarkers");
+        Drive.Confirm(AGResourcesTkrd.StringDialogRemoveSelectObjects, true);
+        Assert.Equal(["1 ID 1001003"], Rows(edit));
+        Back();
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+
+        var left = Assert.Single(Items<MarkerItemInReceiver>(list));
+        Assert.Equal((1001003, 0, 45), (left.SerialNumberOrGroupNum, left.Idx, left.PollingTime));
     }
 }
