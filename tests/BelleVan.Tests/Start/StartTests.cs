@@ -1,6 +1,7 @@
 using Android.App;
 using BelleVan.Host;
 using BelleVan.Resources.Strings;
+using JalroLio.Platforms.Android;
 using Plugin.BLE.Simulation;
 using SimulatedSensors;
 
@@ -67,6 +68,38 @@ public class StartTests
         finally
         {
             TakeSensorsOutOfRange();
+        }
+    }
+
+    // The scan waits for the BLE permission (a denial at start); the user's grant reaches it through the activity.
+    [Fact]
+    public void ScanWaitingForBlePermissionStartsOnceTheUserGrantsIt()
+    {
+        const string scan = Android.Manifest.Permission.BluetoothScan;
+        bool started = false;
+        void Flush() => AndroidPhone.OnMainThread(() => 0);
+        try
+        {
+            StartApp();
+            AndroidHost.SetPermissionGranted(scan, false);
+            AndroidPhone.OnMainThread(() =>
+            {
+                PlatformDroidPrinera.StartScan = () => started = true;
+                PlatformDroidPrinera.CheckPermissionsForBle(false, null);
+                return 0;
+            });
+            Flush();
+            Flush();
+            Assert.False(started);
+
+            AndroidHost.SetPermissionGranted(scan, true);
+
+            Jobs.Drive.WaitUntil(() => started, "the scan starts once the permission is granted");
+        }
+        finally
+        {
+            AndroidHost.SetPermissionGranted(scan, true);
+            PlatformDroidPrinera.StartScan = null;
         }
     }
 
