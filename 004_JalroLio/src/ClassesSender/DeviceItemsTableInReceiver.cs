@@ -76,16 +76,7 @@ internal class DeviceItemsTableInReceiver : BaseSender
         else if (_typeOperation == TypeOperationReceiverTable.WriteBlockPoints)
             len += 3 + _points.Length * SizeItem;
 
-        byte[] buff = new byte[len];
-        buff[0] = (byte)(len & 0xFF);
-        buff[1] = (byte)(len >> 8 & 0xFF);
-        long temp_time = PRINERAConfigConst.GetTimeSpan();
-        buff[2] = (byte)(temp_time & 0xFF);
-        buff[3] = (byte)((temp_time >> 8) & 0xFF);
-        buff[4] = (byte)((temp_time >> 16) & 0xFF);
-        buff[5] = (byte)((temp_time >> 24) & 0xFF);
-        buff[6] = 130;
-        buff[7] = _cmd;
+        byte[] buff = NewRequest(len, _cmd);
         int offset = 8;
         if (len > 9)
         {

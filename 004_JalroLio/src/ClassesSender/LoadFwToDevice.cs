@@ -64,16 +64,7 @@ internal class LoadFwToDevice : BaseSender
             countPiece = Math.Max(0, Math.Min(SIZE_PIECE, _arrayFw.Length - _offsetStepFw));
             len = 8 + 4 + countPiece + 1;
         }
-        byte[] buff = new byte[len];
-        buff[0] = (byte)(len & 0xFF);
-        buff[1] = (byte)(len >> 8 & 0xFF);
-        long temp_time = PRINERAConfigConst.GetTimeSpan();
-        buff[2] = (byte)(temp_time & 0xFF);
-        buff[3] = (byte)((temp_time >> 8) & 0xFF);
-        buff[4] = (byte)((temp_time >> 16) & 0xFF);
-        buff[5] = (byte)((temp_time >> 24) & 0xFF);
-        buff[6] = 130;
-        buff[7] = (byte)_cmd;
+        byte[] buff = NewRequest(len, (byte)_cmd);
         int offset = 8;
 
         if (_isInfo)

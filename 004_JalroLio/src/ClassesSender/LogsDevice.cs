@@ -71,16 +71,7 @@ internal class LogsDevice : BaseSender
             len = 21;
             cmd = CMD_CLEAR_LOGS;
         }
-        byte[] buff = new byte[len];
-        buff[0] = (byte)(len & 0xFF);
-        buff[1] = (byte)(len >> 8 & 0xFF);
-        long temp_time = PRINERAConfigConst.GetTimeSpan();
-        buff[2] = (byte)(temp_time & 0xFF);
-        buff[3] = (byte)((temp_time >> 8) & 0xFF);
-        buff[4] = (byte)((temp_time >> 16) & 0xFF);
-        buff[5] = (byte)((temp_time >> 24) & 0xFF);
-        buff[6] = 130;
-        buff[7] = cmd;
+        byte[] buff = NewRequest(len, cmd);
         int offset = 8;
 
         if (_typeOperation == TypeOperationLogsDevice.ReadCountLogs)

@@ -14,16 +14,7 @@ internal class ReloaderDevice : BaseSender
 
     public override byte[] WriteParam()
     {
-        byte[] buff = new byte[9];
-        buff[0] = (byte)buff.Length;
-        buff[1] = 0;
-        long temp_time = PRINERAConfigConst.GetTimeSpan();
-        buff[2] = (byte)(temp_time & 0xFF);
-        buff[3] = (byte)((temp_time >> 8) & 0xFF);
-        buff[4] = (byte)((temp_time >> 16) & 0xFF);
-        buff[5] = (byte)((temp_time >> 24) & 0xFF);
-        buff[6] = 130;
-        buff[7] = CMD_RELOAD;
+        byte[] buff = NewRequest(9, CMD_RELOAD);
         buff[8] = PRINERAConfigConst.CRC_1wire(buff, 0, 8);
         return buff;
     }
