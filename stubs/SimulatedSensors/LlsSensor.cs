@@ -44,19 +44,23 @@ public abstract class LlsSensor : SimSensor
         Set(Consts.CMD_RD_WR_AUTO_TARE_START, new byte[4]);
         Set(Consts.CMD_RD_AUTO_TARE_PARAM_IMP, U32(0));
         Set(Consts.CMD_RD_WR_ERR, U32(0));
-        Set(Consts.CMD_RD_FREQ, U32((uint)(500 + level)));
-        Set(Consts.CMD_RD_OUT_FREQ, U16(500 + level));
         Set(Consts.CMD_RD_VOLTAGE, U16(3600));
         Set(Consts.CMD_RD_ROLL, U16(0));
         Set(Consts.CMD_RD_TANGAGE, U16(0));
         Set(Consts.CMD_RD_ANGLE_VERT, U16(0));
-        Set(Consts.CMD_RD_LEVEL_TANK, U16(level));
+        Level = level;
     }
 
+    /// <summary>Fuel level; the measured frequency follows it.</summary>
     public int Level
     {
         get => GetInt(Consts.CMD_RD_LEVEL_TANK) & 0xFFFF;
-        set => Set(Consts.CMD_RD_LEVEL_TANK, U16(value));
+        set
+        {
+            Set(Consts.CMD_RD_FREQ, U32((uint)(500 + value)));
+            Set(Consts.CMD_RD_OUT_FREQ, U16(500 + value));
+            Set(Consts.CMD_RD_LEVEL_TANK, U16(value));
+        }
     }
 
     /// <summary>Level between empty and full tank in steps of 0.4 %.</summary>
@@ -180,24 +184,20 @@ public class PrineraSensor : LlsSensor
 }
 
 /// <summary>
-/// LSWL sensor (serials 12xxxxxx): a level packet (subtype 0) when its values change, between them
-/// the extended packet (subtype 1) with its angles and battery.
+/// LSWL sensor (serials 12xxxxxx): sends in turn its level packet (subtype 0), first, and the
+/// extended packet (subtype 1) with its angles and battery.
 /// </summary>
 public class LswlSensor : LlsSensor
 {
     private bool _ext;
-    private byte[] _levelSent;
 
     public LswlSensor(string name, int serial, string version = "LSWL-3.12", string pin = null, int level = 1000)
         : base(name, serial, version, pin, level)
     {
         Peripheral.Advertising += () =>
         {
-            _ext = false;
-            byte[] level = AdvertPayload();
-            _ext = _levelSent != null && level.SequenceEqual(_levelSent);
-            _levelSent = level;
             Advertise();
+            _ext = !_ext;
         };
     }
 

@@ -12,7 +12,7 @@ public class MkwlSensor : SimSensor
         Set(DeviceBaseParam.deviceMarkerParam.PARAM_VBAT_MV, U16(3000));
         Set(TKMKConfigConst.PARAM_TURN_ACCELEROMETER, new byte[] { 1 });
         Set(TKMKConfigConst.PARAM_GROUP, new[] { group });
-        Set(TKMKConfigConst.PARAM_POWER, new byte[] { 0 });
+        Set(TKMKConfigConst.PARAM_POWER, new byte[] { 50 });
         Set(TKMKConfigConst.PARAM_SEND_INTERVAL_MOVE, U16(10));
         Set(TKMKConfigConst.PARAM_SEND_INTERVAL_OUT_RANGE, U16(60));
         Set(DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL, U16(30));

@@ -134,7 +134,7 @@ public abstract class SimSensor
 
     /// <summary>
     /// Record: [0..1] service UUID, [2..4] serial, [5..12] payload, [13] CRC (seed 0x54) of the
-    /// plain payload when encrypted, [14] info, [15] CRC (seed 0xFF) of bytes 2..14.
+    /// plain payload when encrypted, [14] info, [15] CRC (seed 0xFF) of bytes 2..14. The name is the stored one.
     /// </summary>
     public void Advertise()
     {
@@ -147,6 +147,7 @@ public abstract class SimSensor
         record[4] = (byte)(serial >> 16);
         lock (_sync)
         {
+            Peripheral.Name = _letter + Encoding.UTF8.GetString(Fields[(byte)EParamCommonWrite.GetSetBtId]).TrimEnd('\0');
             Array.Copy(AdvertPayload(), 0, record, 5, 8);
             record[14] = (byte)(InfoFlags | (Subtype & 0x3) << 3);
             string pin = Pin;
@@ -240,8 +241,8 @@ public abstract class SimSensor
             case CMD_GET_HASH:
                 return MD5.HashData(Encoding.UTF8.GetBytes($"{Serial}:{Password}"));
             case CMD_RESET_PASSWORD:
-                // The rule that turns a hash into a reset code is the maker's: every code is refused.
-                return new[] { (byte)ELoaderCmd.lcCmdErr };
+                // The rule that turns a hash into a reset code is the maker's: every code fails the check.
+                return new[] { (byte)ELoaderCmd.lcVerifyErr };
             case CMD_RELOAD:
                 ApplyFw();
                 return new[] { OK };
@@ -325,6 +326,7 @@ public abstract class SimSensor
             i += 1 + len;
         }
         AddLog(CMD_WRITE, log.ToArray());
+        Advertise();
         return echo.ToArray();
     }
 

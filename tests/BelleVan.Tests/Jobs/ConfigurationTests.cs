@@ -180,6 +180,8 @@ public class ConfigurationTests
             Main(() => Find<EmptyFullTankView>(edit).Single());
             var shown = AndroidPhone.WaitForScreen(s => s.Texts.Contains(AGResources.StringNotStable.ToUpper()) && s.Texts.Contains("1500"), Drive.Timeout);
             Assert.Contains("1500", shown.Texts);
+            ((LlsSensor)sensor).Level = 1200;
+            Assert.Contains("1700", AndroidPhone.WaitForScreen(s => s.Texts.Contains("1700"), Drive.Timeout).Texts);
             Main(() => ((Entry)edit.FindByName("entry")).Text = "3000");
             Back();
 
@@ -319,7 +321,7 @@ public class ConfigurationTests
             Press(reset, "bResetPassword");
             var alert = WaitUntil(() => UserDialogs.Shown.Skip(shown).OfType<AlertConfig>().LastOrDefault(), "an alert");
 
-            Assert.Equal((ELoaderCmd.lcCmdErr.ToString(), AGResources.StringError), (alert.Message, alert.Title));
+            Assert.Equal((ELoaderCmd.lcVerifyErr.ToString(), AGResources.StringError), (alert.Message, alert.Title));
             Assert.Equal("testtest", sensor.Password);
         }
         finally

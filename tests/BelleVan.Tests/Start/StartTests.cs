@@ -64,6 +64,13 @@ public class StartTests
 
             Assert.Equal(AGResources.StringListSesnors, screen.Title);
             Assert.All(expected, row => Assert.True(Shows(screen, row), $"no row {row}: {screen}"));
+
+            // Bluetooth off and on again: the new scan hears the LSWL's level too.
+            Radio.BluetoothOn = false;
+            Assert.Empty(AndroidPhone.WaitForScreen(s => s.Rows.Count == 0, Timeout).Rows);
+            Radio.BluetoothOn = true;
+            var level = (expected[1].sensor, $"{AGResources.StringFuelLevel} 800 ");
+            Assert.True(Shows(AndroidPhone.WaitForScreen(s => Shows(s, level), Timeout), level));
         }
         finally
         {
