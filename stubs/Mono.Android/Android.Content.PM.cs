@@ -39,7 +39,8 @@ public class PackageInfo : Java.Lang.Object
 
 public class PackageManager : Java.Lang.Object
 {
-    readonly HashSet<string> _installed = new();
+    // The phone comes with its maps app.
+    readonly HashSet<string> _installed = new() { "com.google.android.apps.maps" };
 
     /// <summary>Installs (or removes) another app on the phone, so that intents aimed at its package resolve.</summary>
     public void SetInstalled(string packageName, bool installed)

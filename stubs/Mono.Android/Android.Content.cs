@@ -14,6 +14,7 @@ public abstract class Context : Java.Lang.Object
     public const string InputMethodService = "input_method";
     public const string NfcService = "nfc";
     public const string TelephonyService = "phone";
+    public const string VibratorService = "vibrator";
 
     static readonly ContentResolver _contentResolver = new();
     static readonly PackageManager _packageManager = new();
@@ -108,6 +109,16 @@ public class Intent : Java.Lang.Object
 {
     public const string ActionView = "android.intent.action.VIEW";
     public const string ActionMain = "android.intent.action.MAIN";
+    public const string ActionSend = "android.intent.action.SEND";
+    public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
+    public const string ActionSendto = "android.intent.action.SENDTO";
+    public const string ActionDial = "android.intent.action.DIAL";
+    public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
+    public const string ExtraEmail = "android.intent.extra.EMAIL";
+    public const string ExtraSubject = "android.intent.extra.SUBJECT";
+    public const string ExtraText = "android.intent.extra.TEXT";
+    public const string ExtraStream = "android.intent.extra.STREAM";
+    public const string ExtraTitle = "android.intent.extra.TITLE";
 
     readonly Dictionary<string, object?> _extras = new();
 
@@ -153,6 +164,10 @@ public class Intent : Java.Lang.Object
     public bool HasExtra(string? name) => _extras.ContainsKey(name ?? string.Empty);
 
     public string? GetStringExtra(string? name) => _extras.GetValueOrDefault(name ?? string.Empty) as string;
+
+    public string[]? GetStringArrayExtra(string? name) => _extras.GetValueOrDefault(name ?? string.Empty) as string[];
+
+    public System.Collections.IList? GetParcelableArrayListExtra(string? name) => _extras.GetValueOrDefault(name ?? string.Empty) as System.Collections.IList;
 
     public Java.Lang.Object? GetParcelableExtra(string? name) => _extras.GetValueOrDefault(name ?? string.Empty) as Java.Lang.Object;
 

@@ -19,10 +19,14 @@ public static class Build
     /// <summary>Set by a host or test to act as another maker's phone.</summary>
     public static string? Manufacturer { get; set; } = "Generic";
 
+    public static string? Model { get; set; } = "Phone";
+
     public static class VERSION
     {
         /// <summary>Set by a host or test to act as another Android version.</summary>
         public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.UpsideDownCake;
+
+        public static string? Release { get; set; } = "14";
     }
 }
 
@@ -63,6 +67,23 @@ public class PowerManager : Java.Lang.Object
             _count--;
         }
     }
+}
+
+/// <summary>The phone's vibrator (Context.VibratorService): keeps the vibrations it was asked for.</summary>
+public class Vibrator : Java.Lang.Object
+{
+    readonly List<TimeSpan> _vibrations = new();
+
+    public bool HasVibrator => true;
+
+    public IReadOnlyList<TimeSpan> Vibrations { get { lock (_vibrations) return _vibrations.ToArray(); } }
+
+    public void Vibrate(long milliseconds)
+    {
+        lock (_vibrations) _vibrations.Add(TimeSpan.FromMilliseconds(milliseconds));
+    }
+
+    public void Cancel() { }
 }
 
 /// <summary>Android's storage folders, mapped into the stand-in's file system folder.</summary>

@@ -130,6 +130,25 @@ public static class AndroidHost
         lock (_startedActivities) _startedActivities.Add(intent);
     }
 
+    static readonly Dictionary<Intent, TaskCompletionSource<Intent?>> _results = new();
+
+    /// <summary>Starts an activity that gives back a result (the document picker, say): the task ends with its data, or null when the user cancels.</summary>
+    internal static Task<Intent?> StartActivityForResult(Intent intent)
+    {
+        var result = new TaskCompletionSource<Intent?>(TaskCreationOptions.RunContinuationsAsynchronously);
+        lock (_startedActivities) _results[intent] = result;
+        StartActivity(intent);
+        return result.Task;
+    }
+
+    /// <summary>The user ends a started activity that gives back a result: with its data (a picked file's URI in Data), or null to cancel.</summary>
+    public static void SetActivityResult(Intent started, Intent? data)
+    {
+        TaskCompletionSource<Intent?>? result;
+        lock (_startedActivities) _results.Remove(started, out result);
+        result?.TrySetResult(data);
+    }
+
     /// <summary>Takes a permission from the app (all are granted otherwise), or gives it back.</summary>
     public static void SetPermissionGranted(string permission, bool granted)
     {
@@ -174,6 +193,7 @@ public static class AndroidHost
                     Context.WindowService => new Views.WindowManager(),
                     Context.InputMethodService => new Views.InputMethods.InputMethodManager(),
                     Context.TelephonyService => new Telephony.TelephonyManager(),
+                    Context.VibratorService => new Vibrator(),
                     _ => null,
                 };
                 if (service == null)

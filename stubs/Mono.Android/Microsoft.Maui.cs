@@ -1,4 +1,4 @@
-// Stand-in for MAUI's Android-only members: MauiApplication, MauiAppCompatActivity, Platform.CurrentActivity/WaitForActivityAsync, Color.ToAndroid().
+// Stand-in for MAUI's Android-only members: MauiApplication (it sets Essentials' Android defaults), MauiAppCompatActivity, Platform.CurrentActivity/WaitForActivityAsync, Color.ToAndroid().
 using Android.App;
 using Android.OS;
 using Android.Runtime;
@@ -25,6 +25,7 @@ namespace Microsoft.Maui
         {
             // MAUI registers the platform's named font sizes at start on Android.
             Controls.DependencyService.Register<Controls.Internals.IFontNamedSizeService, Controls.FontNamedSizeService>();
+            ApplicationModel.AndroidEssentials.SetDefaults();
             Current = this;
             IPlatformApplication.Current = this;
             var mauiApp = CreateMauiApp();

@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using Android.App;
+using Android.Content;
 using BelleVan.Host;
 using BelleVan.MyElements;
 using BelleVan.MyElements.CarouselViews;
@@ -195,6 +196,29 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void MarkerCoordinatesArePastedFromTheClipboardAndWritten()
+    {
+        var sensor = new MkwlSensor("CFGK", 1077007, "MKWL-1.14");
+        try
+        {
+            var page = OpenConfiguration(sensor);
+            var sub = Edit<ConfigurationSubPage>(page, AGResourcesTklb.StringInputCoordinates);
+            Main(() => Clipboard.SetTextAsync("55.751244, 37.618423"));
+
+            Press(sub, "abAction");
+
+            WaitUntil(() => sub.SubConfigurationCellItems.All(c => c.ValueCell.Contains("751244") || c.ValueCell.Contains("618423")), "the pasted coordinates");
+            Back();
+            Assert.Equal(AGResources.StringSettingsHaveBeenSaved, Write(page).Message);
+            Assert.Equal((55.751244, 37.618423), (BitConverter.ToDouble(sensor.Get(TKMKConfigConst.PARAM_LAT)), BitConverter.ToDouble(sensor.Get(TKMKConfigConst.PARAM_LNG))));
+        }
+        finally
+        {
+            Leave(sensor);
+        }
+    }
+
+    [Fact]
     public void AnOutputsThresholdsOutOfOrderAreRefused()
     {
         var sensor = Sensor("AMWL", 77008);
@@ -300,7 +324,7 @@ public class ConfigurationTests
     }
 
     [Fact]
-    public void ResetPasswordGivesTheHashAndShowsWhyTheSensorRefusesTheCode()
+    public void ResetPasswordMailsTheHashAndShowsWhyTheSensorRefusesTheCode()
     {
         var sensor = Sensor("LSWL", 77006);
         try
@@ -315,6 +339,10 @@ public class ConfigurationTests
             var hash = Main(() => (Entry)reset.FindByName("entryHash"));
             string expected = PRINERAConfigConst.BytesToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes($"{sensor.Serial}:testtest")));
             WaitUntil(() => hash.Text == expected, "the hash");
+            int started = AndroidHost.StartedActivities.Count;
+            Press(reset, "bSendHashToEmail");
+            var mail = Started(started);
+            Assert.Equal((expected, "support@vendor.example"), (mail.GetStringExtra(Intent.ExtraText), mail.GetStringArrayExtra(Intent.ExtraEmail)!.Single()));
 
             int shown = UserDialogs.Shown.Count;
             Main(() => ((Entry)reset.FindByName("entryResetText")).Text = "00112233445566778899AABBCCDDEEFF");

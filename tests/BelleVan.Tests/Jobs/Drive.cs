@@ -120,6 +120,15 @@ public static class Drive
         return alert.Message;
     }
 
+    /// <summary>The last intent the app started after the first `skip` ones (another app, once it gets it).</summary>
+    public static Android.Content.Intent Started(int skip) =>
+        WaitUntil(() => AndroidHost.StartedActivities.Skip(skip).LastOrDefault(), "an app started");
+
+    /// <summary>The files an intent hands on (its stream extra), as real paths.</summary>
+    public static string[] Files(Android.Content.Intent intent) =>
+        (intent.GetParcelableArrayListExtra(Android.Content.Intent.ExtraStream)?.Cast<object>() ?? [intent.GetParcelableExtra(Android.Content.Intent.ExtraStream)!])
+            .Select(uri => Java.IO.File.Map(new Uri(uri.ToString()!).LocalPath)).ToArray();
+
     /// <summary>Starts the app if needed and puts the sensor in radio range.</summary>
     public static T Place<T>(T sensor) where T : SimSensor
     {

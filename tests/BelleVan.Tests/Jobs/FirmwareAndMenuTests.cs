@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using Acr.UserDialogs;
 using Android.App;
+using Android.Content;
 using BelleVan.Host;
 using BelleVan.MainMenu;
 using BelleVan.MyElements.CarouselViews;
@@ -188,18 +189,21 @@ public class FirmwareAndMenuTests : IDisposable
     }
 
     [Fact]
-    public void SupportSendsTheLogsWithoutAnError()
+    public void SupportSendsTheLogFileToTheSupportAddress()
     {
         Menu(AGResources.StringSupport.ToUpper());
         Drive.WaitForPage<SupportPage>();
+        int started = AndroidHost.StartedActivities.Count;
 
         Press(AGResources.StringSendLogs.ToUpper());
 
-        Assert.DoesNotContain(UserDialogs.Open, d => d is AlertConfig);
+        var mail = Drive.Started(started);
+        Assert.Equal(["support@vendor.example"], mail.GetStringArrayExtra(Intent.ExtraEmail));
+        Assert.Contains(Drive.Files(mail), f => f.EndsWith("/logs/tklstlogs.csv") && File.Exists(f));
     }
 
     [Fact]
-    public void AboutShowsTheVersionAndTheSkypeRowCallsSkype()
+    public void AboutShowsTheVersionAndItsRowsCallTheirApps()
     {
         var activity = AndroidHost.CurrentActivity!;
         activity.PackageManager.SetInstalled("com.skype.raider", true);
@@ -209,12 +213,20 @@ public class FirmwareAndMenuTests : IDisposable
         var cells = Drive.Main(() => ((TableView)about.Content).Root.SelectMany(s => s).ToList());
         Assert.Contains(cells, c => c is ViewCell { View: Label l } && l.Text == AndroidHost.VersionName);
 
-        int started = AndroidHost.StartedActivities.Count;
-        var skype = cells.OfType<ViewCellTapped>().Last();
-        Drive.Main(() => ((ITableViewController)about.Content).Model.RowSelected(skype));
+        // Address, the two phones, e-mail, Skype.
+        Intent Tap(int row)
+        {
+            int started = AndroidHost.StartedActivities.Count;
+            Drive.Main(() => ((ITableViewController)about.Content).Model.RowSelected(cells.OfType<ViewCellTapped>().ElementAt(row)));
+            return Drive.Started(started);
+        }
 
-        var intent = AndroidHost.StartedActivities.Skip(started).Single();
-        Assert.Equal("skype:app.vendor.support?call", intent.Data!.ToString());
+        var maps = Tap(0);
+        Assert.Equal(("com.google.android.apps.maps", "geo:55.000000,61.000000"), (maps.Package, maps.Data!.ToString()!.Split('?')[0]));
+        var dial = Tap(2);
+        Assert.Equal((Intent.ActionDial, "tel:+15550100002"), (dial.Action, dial.Data!.ToString()));
+        Assert.Equal(["support@app-vendor.example"], Tap(3).GetStringArrayExtra(Intent.ExtraEmail));
+        Assert.Equal("skype:app.vendor.support?call", Tap(4).Data!.ToString());
     }
 
     /// <summary>

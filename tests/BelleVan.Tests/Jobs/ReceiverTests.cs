@@ -1,5 +1,7 @@
 using Acr.UserDialogs;
 using Android.App;
+using Android.Content;
+using BelleVan.Classes;
 using BelleVan.Host;
 using BelleVan.Pages.CommonConfig;
 using BelleVan.Pages.ReceiverPages;
@@ -319,11 +321,44 @@ public class ReceiverTests : IDisposable
         actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
         Drive.Press(actions, "abLoadListFromIntFile");
         var files = Drive.WaitUntil(() => CommunityToolkit.Maui.Views.Popup.Current is { } p ? Drive.Find<ListView>(p).FirstOrDefault() : null, "the saved files");
-        Drive.TapRow(files, f => f.ToString()!.Length > 0);
+        Drive.TapRow(files, f => ((DataFile)f).Name.Contains(" 14000109_"));
         Drive.WaitUntil(() => UserDialogs.Open.OfType<AlertConfig>().LastOrDefault(), "the loaded alert");
         Drive.Main(() => UserDialogs.Answer(UserDialogs.Open.OfType<AlertConfig>().Last()));
         Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
         Assert.Equal(written, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
+    }
+
+    [Fact]
+    public void ListIsSharedAsAFile_AndLoadedBackFromTheFileTheUserPicks()
+    {
+        var receiver = new RdwlSensor("RCV", 14000111);
+        var list = OpenSensorList(OpenSensorsConfiguration(OpenReceiverMenu(receiver), TypePrefixFw.LSWL));
+        AddBySerial(list, 12000911);
+        var listed = Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)).ToList();
+        int started = AndroidHost.StartedActivities.Count;
+
+        Drive.Press(Open<ReceiverActionWithListPage>(list, "abActionWithList"), "abSendList");
+        var file = Assert.Single(Drive.Files(Drive.Started(started)));
+        Back();
+        DeleteAll(Drive.WaitForPage<ReceiverListOfSensorsPage>());
+        var actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
+        int shown = UserDialogs.Shown.Count;
+        Intent Picker()
+        {
+            int before = AndroidHost.StartedActivities.Count;
+            Drive.Press(actions, "abLoadListFromExtFile");
+            return Drive.Started(before);
+        }
+
+        AndroidHost.SetActivityResult(Picker(), null); // the user cancels: nothing is loaded
+        var picker = Picker();
+        Assert.Equal(Intent.ActionOpenDocument, picker.Action);
+        AndroidHost.SetActivityResult(picker, new Intent().SetData(Android.Net.Uri.Parse(new Uri(file).AbsoluteUri)));
+
+        Alert(string.Format(AGResourcesTkrd.StringReadListSuccessfully, 1));
+        Assert.Single(UserDialogs.Shown.Skip(shown).OfType<AlertConfig>());
+        Drive.WaitUntil(() => AndroidPhone.CurrentPage == list, "back on the list");
+        Assert.Equal(listed, Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)));
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 using Acr.UserDialogs;
+using Android.App;
+using Android.Content;
 using BelleVan.Classes;
 using BelleVan.Host;
 using BelleVan.MyElements.CarouselViews;
@@ -239,46 +241,57 @@ public class TareAndLogsTests
         });
     }
 
+    /// <summary>Manual calibration with a row added, then the table's actions.</summary>
+    private static ActionTareTablePage TareActions(Page menu)
+    {
+        Drive.Press(menu, "bManualCalibration");
+        var manual = Drive.WaitForPage<ManualCalibrationPage>();
+        var table = Drive.Main(() => (Element)manual.FindByName("tareTableView"));
+        int rows = Rows(List(table, "listViewTare")).Length;
+        Drive.Press(table, "abAddRow");
+        Drive.WaitUntil(() => Rows(List(table, "listViewTare")).Length == rows + 1, "a row");
+        Drive.Press(manual, "bActionsWithCalibration");
+        return Drive.WaitForPage<ActionTareTablePage>();
+    }
+
     [Fact]
-    public void TareTableByMail_AsksForTheAddress_ZipsTheTable_AndOffersTheAddressAgain()
+    public void TareTableByMail_AsksForTheAddress_SendsTheZippedTable_AndOffersTheAddressAgain()
     {
         var sensor = new PrineraSensor("TARE03", 11077803);
         PromptConfig Prompt() => Drive.WaitUntil(() => UserDialogs.Open.OfType<PromptConfig>().LastOrDefault(p => p.Title == AGResources.StringEnterEmail), "the e-mail prompt");
         OnMenu<MenuSettingsPage>(sensor, menu =>
         {
-            Drive.Press(menu, "bManualCalibration");
-            var manual = Drive.WaitForPage<ManualCalibrationPage>();
-            var table = Drive.Main(() => (Element)manual.FindByName("tareTableView"));
-            int rows = Rows(List(table, "listViewTare")).Length;
-            Drive.Press(table, "abAddRow");
-            Drive.WaitUntil(() => Rows(List(table, "listViewTare")).Length == rows + 1, "a row");
-            Drive.Press(manual, "bActionsWithCalibration");
-            var actions = Drive.WaitForPage<ActionTareTablePage>();
+            var actions = TareActions(menu);
+            int started = AndroidHost.StartedActivities.Count;
 
             Drive.Press(actions, "bWriteToMail");
             var prompt = Prompt();
             Drive.Main(() => UserDialogs.Answer(prompt, "fleet@example.com"));
 
-            string folder = Path.Combine(CrossPlatformWorker.CurrentManagerFileSystem.LocalStoragePath, "PRINERATool", "CalibrationTables");
-            string? Zipped()
-            {
-                try
-                {
-                    using var archive = System.IO.Compression.ZipFile.OpenRead(Directory.GetFiles(folder, "*.zip").Single());
-                    return archive.Entries.Single().Name;
-                }
-                catch (Exception e) when (e is IOException or InvalidDataException or InvalidOperationException)
-                {
-                    return null; // not written yet
-                }
-            }
-            var zipped = Drive.WaitUntil(Zipped, "the zipped table");
-            Assert.EndsWith(" 11077803_ADC.txt", zipped);
-            Drive.Home(); // the stand-ins have no e-mail app: the app says so
-            Drive.Press(Drive.OpenSettings<MenuSettingsPage>(sensor), "bManualCalibration");
-            Drive.Press(Drive.WaitForPage<ManualCalibrationPage>(), "bActionsWithCalibration");
-            Drive.Press(Drive.WaitForPage<ActionTareTablePage>(), "bWriteToMail");
+            var mail = Drive.Started(started);
+            Assert.Equal(["fleet@example.com"], mail.GetStringArrayExtra(Intent.ExtraEmail));
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(Assert.Single(Drive.Files(mail))))
+                Assert.EndsWith(" 11077803_ADC.txt", archive.Entries.Single().Name);
+            Drive.Home();
+            Drive.Press(TareActions(Drive.OpenSettings<MenuSettingsPage>(sensor)), "bWriteToMail");
             Assert.Equal("fleet@example.com", Prompt().Text);
+        });
+    }
+
+    [Fact]
+    public void TareTableShare_HandsTheTableFileToTheShareSheet()
+    {
+        OnMenu<MenuSettingsPage>(new PrineraSensor("TARE04", 11077804), menu =>
+        {
+            var actions = TareActions(menu);
+            int started = AndroidHost.StartedActivities.Count;
+
+            Drive.Press(actions, "bWriteToShareFile");
+
+            var share = Drive.Started(started);
+            Assert.Equal((Intent.ActionSend, AGResources.StringCalibrationTable), (share.Action, share.GetStringExtra(Intent.ExtraTitle)));
+            Assert.EndsWith(" 11077804_ADC.txt", Assert.Single(Drive.Files(share)));
+            Assert.True(File.Exists(Drive.Files(share)[0]));
         });
     }
 }
