@@ -339,9 +339,7 @@ public class ConfigurationTests
             var hash = Main(() => (Entry)reset.FindByName("entryHash"));
             string expected = PRINERAConfigConst.BytesToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes($"{sensor.Serial}:testtest")));
             WaitUntil(() => hash.Text == expected, "the hash");
-            int started = AndroidHost.StartedActivities.Count;
-            Press(reset, "bSendHashToEmail");
-            var mail = Started(started);
+            var mail = Starts(() => Press(reset, "bSendHashToEmail"));
             Assert.Equal((expected, "support@vendor.example"), (mail.GetStringExtra(Intent.ExtraText), mail.GetStringArrayExtra(Intent.ExtraEmail)!.Single()));
 
             int shown = UserDialogs.Shown.Count;

@@ -120,9 +120,13 @@ public static class Drive
         return alert.Message;
     }
 
-    /// <summary>The last intent the app started after the first `skip` ones (another app, once it gets it).</summary>
-    public static Android.Content.Intent Started(int skip) =>
-        WaitUntil(() => AndroidHost.StartedActivities.Skip(skip).LastOrDefault(), "an app started");
+    /// <summary>Does what the user does, then gives the last intent the app started since (another app, once it gets it).</summary>
+    public static Android.Content.Intent Starts(Action user)
+    {
+        int before = AndroidHost.StartedActivities.Count;
+        user();
+        return WaitUntil(() => AndroidHost.StartedActivities.Skip(before).LastOrDefault(), "an app started");
+    }
 
     /// <summary>The files an intent hands on (its stream extra), as real paths.</summary>
     public static string[] Files(Android.Content.Intent intent) =>

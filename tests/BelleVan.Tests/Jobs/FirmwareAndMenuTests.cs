@@ -193,11 +193,9 @@ public class FirmwareAndMenuTests : IDisposable
     {
         Menu(AGResources.StringSupport.ToUpper());
         Drive.WaitForPage<SupportPage>();
-        int started = AndroidHost.StartedActivities.Count;
 
-        Press(AGResources.StringSendLogs.ToUpper());
+        var mail = Drive.Starts(() => Press(AGResources.StringSendLogs.ToUpper()));
 
-        var mail = Drive.Started(started);
         Assert.Equal(["support@vendor.example"], mail.GetStringArrayExtra(Intent.ExtraEmail));
         Assert.Contains(Drive.Files(mail), f => f.EndsWith("/logs/tklstlogs.csv") && File.Exists(f));
     }
@@ -214,12 +212,8 @@ public class FirmwareAndMenuTests : IDisposable
         Assert.Contains(cells, c => c is ViewCell { View: Label l } && l.Text == AndroidHost.VersionName);
 
         // Address, the two phones, e-mail, Skype.
-        Intent Tap(int row)
-        {
-            int started = AndroidHost.StartedActivities.Count;
-            Drive.Main(() => ((ITableViewController)about.Content).Model.RowSelected(cells.OfType<ViewCellTapped>().ElementAt(row)));
-            return Drive.Started(started);
-        }
+        Intent Tap(int row) =>
+            Drive.Starts(() => Drive.Main(() => ((ITableViewController)about.Content).Model.RowSelected(cells.OfType<ViewCellTapped>().ElementAt(row))));
 
         var maps = Tap(0);
         Assert.Equal(("com.google.android.apps.maps", "geo:55.000000,61.000000"), (maps.Package, maps.Data!.ToString()!.Split('?')[0]));

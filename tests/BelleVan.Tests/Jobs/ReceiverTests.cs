@@ -335,20 +335,13 @@ public class ReceiverTests : IDisposable
         var list = OpenSensorList(OpenSensorsConfiguration(OpenReceiverMenu(receiver), TypePrefixFw.LSWL));
         AddBySerial(list, 12000911);
         var listed = Items<DeviceItemInReceiver>(list).Select(d => (d.SerialNumberNum, d.Address, d.Pin)).ToList();
-        int started = AndroidHost.StartedActivities.Count;
 
-        Drive.Press(Open<ReceiverActionWithListPage>(list, "abActionWithList"), "abSendList");
-        var file = Assert.Single(Drive.Files(Drive.Started(started)));
+        var file = Assert.Single(Drive.Files(Drive.Starts(() => Drive.Press(Open<ReceiverActionWithListPage>(list, "abActionWithList"), "abSendList"))));
         Back();
         DeleteAll(Drive.WaitForPage<ReceiverListOfSensorsPage>());
         var actions = Open<ReceiverActionWithListPage>(list, "abActionWithList");
         int shown = UserDialogs.Shown.Count;
-        Intent Picker()
-        {
-            int before = AndroidHost.StartedActivities.Count;
-            Drive.Press(actions, "abLoadListFromExtFile");
-            return Drive.Started(before);
-        }
+        Intent Picker() => Drive.Starts(() => Drive.Press(actions, "abLoadListFromExtFile"));
 
         AndroidHost.SetActivityResult(Picker(), null); // the user cancels: nothing is loaded
         var picker = Picker();

@@ -262,13 +262,14 @@ public class TareAndLogsTests
         OnMenu<MenuSettingsPage>(sensor, menu =>
         {
             var actions = TareActions(menu);
-            int started = AndroidHost.StartedActivities.Count;
 
-            Drive.Press(actions, "bWriteToMail");
-            var prompt = Prompt();
-            Drive.Main(() => UserDialogs.Answer(prompt, "fleet@example.com"));
+            var mail = Drive.Starts(() =>
+            {
+                Drive.Press(actions, "bWriteToMail");
+                var prompt = Prompt();
+                Drive.Main(() => UserDialogs.Answer(prompt, "fleet@example.com"));
+            });
 
-            var mail = Drive.Started(started);
             Assert.Equal(["fleet@example.com"], mail.GetStringArrayExtra(Intent.ExtraEmail));
             using (var archive = System.IO.Compression.ZipFile.OpenRead(Assert.Single(Drive.Files(mail))))
                 Assert.EndsWith(" 11077803_ADC.txt", archive.Entries.Single().Name);
@@ -284,14 +285,13 @@ public class TareAndLogsTests
         OnMenu<MenuSettingsPage>(new PrineraSensor("TARE04", 11077804), menu =>
         {
             var actions = TareActions(menu);
-            int started = AndroidHost.StartedActivities.Count;
 
-            Drive.Press(actions, "bWriteToShareFile");
+            var share = Drive.Starts(() => Drive.Press(actions, "bWriteToShareFile"));
 
-            var share = Drive.Started(started);
             Assert.Equal((Intent.ActionSend, AGResources.StringCalibrationTable), (share.Action, share.GetStringExtra(Intent.ExtraTitle)));
-            Assert.EndsWith(" 11077804_ADC.txt", Assert.Single(Drive.Files(share)));
-            Assert.True(File.Exists(Drive.Files(share)[0]));
+            var file = Assert.Single(Drive.Files(share));
+            Assert.EndsWith(" 11077804_ADC.txt", file);
+            Assert.True(File.Exists(file));
         });
     }
 }
