@@ -56,9 +56,10 @@ namespace BelleVan.SKControls
 
         internal void Init(TypePrefixFw prefixFw)
         {
-            // The old bitmap is disposed right away. Until the new load finishes, the field still
-            // points at the disposed bitmap.
+            // The old bitmap is disposed and cleared right away. Until the new load finishes,
+            // nothing is drawn.
             bitmapAngle?.Dispose();
+            bitmapAngle = null;
             ContentManager contentManager = new ContentManager();
 
             contentManager.GetAngleImage(prefixFw).ContinueWith(r => {
