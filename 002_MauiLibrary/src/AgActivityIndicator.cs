@@ -82,10 +82,14 @@ public class AgActivityIndicator : RelativeLayout
 			}
 		};
 
-		// The indexer throws if "TextColor" or "Roboto_Condensed" is not a resource key; a value
-		// of another type only yields null, keeping the defaults.
-		Color labelTextColor = Microsoft.Maui.Controls.Application.Current?.Resources["TextColor"] as Color;
-		string fontFamily = Microsoft.Maui.Controls.Application.Current?.Resources["Roboto_Condensed"] as string;
+		// A missing "TextColor" or "Roboto_Condensed" key, or a value of another type, only
+		// yields null, keeping the defaults.
+		var resources = Microsoft.Maui.Controls.Application.Current?.Resources;
+		object? textColorValue = null, fontFamilyValue = null;
+		resources?.TryGetValue("TextColor", out textColorValue);
+		resources?.TryGetValue("Roboto_Condensed", out fontFamilyValue);
+		Color labelTextColor = textColorValue as Color;
+		string fontFamily = fontFamilyValue as string;
 
 		if (fontFamily != null) { label.FontFamily = fontFamily; }
 
