@@ -181,10 +181,10 @@ namespace MauiLibrary.Platforms.Android.Dependency
                 var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
                 if (activity != null)
                 {
-                    // The arguments are passed as lon, lat for each point, in that order.
+                    // The arguments are passed as lat, lon for each point, in that order.
                     var uri = global::Android.Net.Uri.Parse(string.Format(CultureInfo.InvariantCulture,
                         "yandextaxi://route?start-lat={0:f6}&start-lon={1:f6}&end-lat={2:f6}&end-lon={3:f6}&level=50&ref=JalvoNor",
-                        lonFrom, latFrom, lonTo, latTo));
+                        latFrom, lonFrom, latTo, lonTo));
                     var intent = new Intent(Intent.ActionView, uri);
                     intent.SetPackage("ru.yandex.taxi");
 
