@@ -148,14 +148,14 @@ internal class DialogMultiplyEntryDroid : DialogPasswordBase
 		return type switch
 		{
 			DialogsInputType.Number => InputTypes.ClassNumber, 
-			DialogsInputType.NumericPassword => InputTypes.NumberVariationPassword, 
-			DialogsInputType.Password => InputTypes.TextVariationPassword, 
+			DialogsInputType.NumericPassword => InputTypes.ClassNumber | InputTypes.NumberVariationPassword, 
+			DialogsInputType.Password => InputTypes.ClassText | InputTypes.TextVariationPassword, 
 			DialogsInputType.Default => InputTypes.ClassText, 
-			DialogsInputType.Email => InputTypes.TextVariationWebEmailAddress, 
-			DialogsInputType.Name => InputTypes.TextVariationPersonName, 
-			DialogsInputType.DecimalNumber => InputTypes.NumberFlagDecimal, 
+			DialogsInputType.Email => InputTypes.ClassText | InputTypes.TextVariationWebEmailAddress, 
+			DialogsInputType.Name => InputTypes.ClassText | InputTypes.TextVariationPersonName, 
+			DialogsInputType.DecimalNumber => InputTypes.ClassNumber | InputTypes.NumberFlagDecimal, 
 			DialogsInputType.Phone => InputTypes.ClassPhone,
-			DialogsInputType.Url => InputTypes.TextVariationUri,
+			DialogsInputType.Url => InputTypes.ClassText | InputTypes.TextVariationUri,
 			_ => InputTypes.ClassText,
 		};
 	}
