@@ -255,6 +255,7 @@ internal class Type5MemoryCommand : Iso15693Protocol, Type5MemoryCommandInterfac
                         {
                             // This exception is caught just below, so it leads to a retry with a
                             // smaller chunk or to single-block writes.
+                            nbBlocks = 1;
                             throw new STException(TAG, STExceptionCode.RFREADER_FAILURE);
                         }
                     }
