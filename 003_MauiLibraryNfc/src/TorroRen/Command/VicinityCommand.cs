@@ -214,9 +214,9 @@ internal class VicinityCommand : Iso15693Protocol, VicinityCommandInterface
 
     public byte[] FastReadSingleBlock(byte blockOffset)
     {
-        // The one-byte offset is placed in element 0. Given the byte swap in the frame builder, it
-        // goes out as the high address byte.
-        byte[] blockAddress = { blockOffset, 0x00 };
+        // The one-byte offset is placed in element 1. Given the byte swap in the frame builder, it
+        // goes out as the low address byte.
+        byte[] blockAddress = { 0x00, blockOffset };
         return FastReadSingleBlock(blockAddress);
     }
 
@@ -253,7 +253,7 @@ internal class VicinityCommand : Iso15693Protocol, VicinityCommandInterface
 
     public byte[] FastReadMultipleBlock(byte blockOffset, byte nbrOfBlocks)
     {
-        byte[] blockAddress = { blockOffset, 0x00 };
+        byte[] blockAddress = { 0x00, blockOffset };
         return FastReadMultipleBlock(blockAddress, nbrOfBlocks);
     }
 
