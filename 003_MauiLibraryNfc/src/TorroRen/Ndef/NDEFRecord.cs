@@ -652,11 +652,17 @@ namespace MauiLibraryNfc.TorroRen.Ndef
                         Tnf == that.Tnf &&
                         TypeLength == that.TypeLength &&
                         IDLength == that.IDLength &&
-                        Type.SequenceEqual(that.Type) &&
-                        ID.SequenceEqual(that.ID) &&
-                        myPayload.SequenceEqual(thatPayload));
+                        BytesEqual(Type, that.Type) &&
+                        BytesEqual(ID, that.ID) &&
+                        BytesEqual(myPayload, thatPayload));
             }
             return false;
+        }
+
+        private static bool BytesEqual(byte[] a, byte[] b)
+        {
+            if (a == null || b == null) return a == b;
+            return a.SequenceEqual(b);
         }
 
         /// <summary>
