@@ -19,7 +19,7 @@ namespace MauiLibraryNfc.TorroRen.Ndef
 		private bool mUtf8;
 
 		private CultureInfo _Root = CultureInfo.CurrentCulture;
-		private CultureInfo _Default = CultureInfo.DefaultThreadCurrentCulture;
+		private CultureInfo _Default = CultureInfo.DefaultThreadCurrentCulture ?? CultureInfo.CurrentCulture;
 		public TextRecord() : base()
 		{
 			Init(string.Empty, _Default, true);
@@ -100,9 +100,9 @@ namespace MauiLibraryNfc.TorroRen.Ndef
 			}
 			else
             {
-                text = Encoding.Unicode.GetString(info);
+                text = Encoding.Unicode.GetString(info, ltext + 1, info.Length - ltext - 1);
 			}
-			int ptr = ltext + 1;
+			int ptr = mUtf8 ? ltext + 1 : 0;
 
 			if (ptr < text.Length)
 			{
