@@ -163,7 +163,7 @@ namespace PrineraConsts
             byte[] Pass;
             try
             {
-                Pass = Encoding.UTF8.GetBytes(_currentPass);
+                Pass = Encoding.UTF8.GetBytes(_currentPass.PadRight(8, '\0'));
             }
             catch (Exception ex)
             {
@@ -490,7 +490,7 @@ namespace PrineraConsts
             byte[] Pass;
             try
             {
-                Pass = Encoding.UTF8.GetBytes(_currentPass);
+                Pass = Encoding.UTF8.GetBytes(_currentPass.PadRight(8, '\0'));
             }
             catch (Exception ex)
             {

@@ -97,10 +97,11 @@ internal class LogsDevice : BaseSender
             {
                 return null;
             }
-            // As in TareTableDevice, the first 8 bytes of the password are sent.
+            // As in TareTableDevice, the first 8 bytes of the password are sent, a shorter one
+            // followed by zero bytes.
             for (int i = 0; i < 8; i++)
             {
-                buff[offset++] = pass[i];
+                buff[offset++] = i < pass.Length ? pass[i] : (byte)0;
             }
             buff[offset++] = (byte)(numberDevice & 0xFF);
             buff[offset++] = (byte)((numberDevice >> 8) & 0xFF);
