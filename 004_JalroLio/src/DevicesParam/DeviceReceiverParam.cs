@@ -186,6 +186,16 @@ namespace JalroLio.DevicesParam
                                 bn.Remove(80);
                             offset += (1 + 2);
                             break;
+                        case deviceReceiverParam.COUNT_LSWL:
+                        case deviceReceiverParam.CURRENT_COUNT_LSWL:
+                        case deviceReceiverParam.COUNT_AMWL:
+                        case deviceReceiverParam.CURRENT_COUNT_AMWL:
+                            offset += (1 + 1);
+                            break;
+                        case deviceReceiverParam.COUNT_MKWL:
+                        case deviceReceiverParam.CURRENT_COUNT_MKWL:
+                            offset += (1 + 2);
+                            break;
                         // An unknown code ends the scan of this block, so later codes stay
                         // unmatched.
                         default:
