@@ -79,7 +79,7 @@ namespace JalroLio.ReadAdvertisement
         {
             string deviceName = device.Name;
             List<byte[]> advertisements = GetAdvertisementRecords(device);
-            if (advertisements != null)
+            if (advertisements != null && deviceName != null)
             {
                 // The order of the checks matters: "prinera" and "tklb" must be tested before the
                 // single letters "t" and "r" they would also match.
