@@ -71,9 +71,17 @@ public class ConfigurationCellItem
     public override bool Equals(object obj)
     {
         // Two items are equal whenever their configurationCellType matches, even if their names
-        // and values differ. IndexOf in the update helpers therefore returns the first item in the
-        // list with the same type.
+        // and values differ. IndexOf therefore returns the first item in the list with the same
+        // type, so the update helpers look for the same instance first.
         return (obj is ConfigurationCellItem ccobj) && ccobj.configurationCellType == this.configurationCellType;
+    }
+
+    private static int IndexOfItem(ObservableCollection<ConfigurationCellItem> list, ConfigurationCellItem item)
+    {
+        for (int i = 0; i < list.Count; i++)
+            if (ReferenceEquals(list[i], item))
+                return i;
+        return list.IndexOf(item);
     }
 
     public static ConfigurationCellItem UpdateValueCell(ObservableCollection<ConfigurationCellItem> listConfigurationCellItem,
@@ -83,7 +91,7 @@ public class ConfigurationCellItem
 
         // If no item in the list has the same type, idx is -1 and the indexer assignment throws
         // ArgumentOutOfRangeException.
-        int idx = listConfigurationCellItem.IndexOf(configurationCell);
+        int idx = IndexOfItem(listConfigurationCellItem, configurationCell);
         // A new instance is put into the list so that the ObservableCollection raises a Replace
         // notification and the bound cell redraws. Changing the old object's properties alone
         // raises no change event.
@@ -100,7 +108,7 @@ public class ConfigurationCellItem
         // new colour.
         configurationCell.SetTextColor(IsValid);
 
-        int idx = listConfigurationCellItem.IndexOf(configurationCell);
+        int idx = IndexOfItem(listConfigurationCellItem, configurationCell);
         ConfigurationCellItem newConfigurationCell = new ConfigurationCellItem(configurationCell);
         listConfigurationCellItem[idx] = newConfigurationCell;
         return newConfigurationCell;
@@ -111,7 +119,7 @@ public class ConfigurationCellItem
     {
         configurationCell.NameCell = nameCell;
 
-        int idx = listConfigurationCellItem.IndexOf(configurationCell);
+        int idx = IndexOfItem(listConfigurationCellItem, configurationCell);
         ConfigurationCellItem newConfigurationCell = new ConfigurationCellItem(configurationCell);
         listConfigurationCellItem[idx] = newConfigurationCell;
         return newConfigurationCell;
