@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using MauiLibraryNfc.TorroRen;
+using MauiLibraryNfc.St25Sdk;
 
 namespace MauiLibraryNfc;
 

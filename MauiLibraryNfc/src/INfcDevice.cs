@@ -1,5 +1,5 @@
-using MauiLibraryNfc.TorroRen;
-using MauiLibraryNfc.TorroRen.Reader;
+using MauiLibraryNfc.St25Sdk;
+using MauiLibraryNfc.St25Sdk.Reader;
 
 namespace MauiLibraryNfc;
 

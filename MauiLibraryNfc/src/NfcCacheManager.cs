@@ -1,4 +1,4 @@
-using MauiLibraryNfc.TorroRen.Utils;
+using MauiLibraryNfc.St25Sdk.Utils;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,9 +1,9 @@
-using MauiLibraryNfc.TorroRen.Reader;
-using MauiLibraryNfc.TorroRen.Tags;
+using MauiLibraryNfc.St25Sdk.Reader;
+using MauiLibraryNfc.St25Sdk.Tags;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using MauiLibraryNfc.TorroRen;
+using MauiLibraryNfc.St25Sdk;
 using MauiLibraryNfc.Resources.Strings;
 
 namespace MauiLibraryNfc

@@ -1,5 +1,5 @@
 using Android.OS;
-using MauiLibraryNfc.TorroRen;
+using MauiLibraryNfc.St25Sdk;
 
 namespace MauiLibraryNfc
 {

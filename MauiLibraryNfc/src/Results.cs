@@ -1,4 +1,4 @@
-using MauiLibraryNfc.TorroRen;
+using MauiLibraryNfc.St25Sdk;
 using MauiLibraryNfc.CoreGaltevio;
 using System;
 using PrineraConsts;

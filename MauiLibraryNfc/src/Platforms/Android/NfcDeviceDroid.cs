@@ -1,6 +1,6 @@
 using Android.Nfc;
-using MauiLibraryNfc.TorroRen.Reader;
-using MauiLibraryNfc.Platforms.Android.TorroRen.Reader;
+using MauiLibraryNfc.St25Sdk.Reader;
+using MauiLibraryNfc.Platforms.Android.St25Sdk.Reader;
 
 namespace MauiLibraryNfc.Platforms.Android
 {

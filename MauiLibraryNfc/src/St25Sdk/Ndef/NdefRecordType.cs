@@ -1,0 +1,36 @@
+namespace MauiLibraryNfc.St25Sdk.Ndef;
+
+/**
+	 * The list of NDEF Record Types.
+	 */
+
+enum NdefRecordType
+{
+    /// <summary>
+    /// Numbering is fixed; UNKNOWN_TYPE marks a record not parsed, UNCHANGED_TYPE one left as it
+    /// was.
+    /// </summary>
+    EMPTY_RECORD_TYPE = 0,
+    SMS_RECORD_TYPE = 1,
+    EMAIL_RECORD_TYPE = 2,
+    TEXT_RECORD_TYPE = 3,
+    URI_RECORD_TYPE = 4,
+    VCARD_RECORD_TYPE = 5,
+    WIFI_RECORD_TYPE = 6,
+    BT_RECORD_TYPE = 7,
+    BTLE_RECORD_TYPE = 8,
+    AAR_RECORD_TYPE = 9,
+    MIME_RECORD_TYPE = 10,
+    EXTERNAL_RECORD_TYPE = 11,
+    TNEP_SERVICE_PARAMETER_RECORD_TYPE = 12,
+    TNEP_SERVICE_SELECT_RECORD_TYPE = 13,
+    TNEP_STATUS_RECORD_TYPE = 14,
+    HANDOVER_REQUEST_RECORD = 15,
+    COLLISION_RESOLUTION_RECORD = 16,
+    ALTERNATIVE_CARRIER_RECORD = 17,
+    HANDOVER_CARRIER_RECORD = 18,
+    HANDOVER_MEDIATION_RECORD = 19,
+    HANDOVER_INITIATE_RECORD = 20,
+    UNKNOWN_TYPE = 21,
+    UNCHANGED_TYPE = 22
+}

@@ -1,0 +1,10 @@
+namespace MauiLibraryNfc.St25Sdk;
+
+/// <summary>
+/// Each value is a bit index.
+/// </summary>
+internal enum ST25DVRegisterMailboxWatchdogControl
+{
+    MB_WDG = 0x00,
+    RFU = 0x01
+}

@@ -1,9 +1,0 @@
-namespace MauiLibraryNfc.TorroRen.SysFile;
-
-/// <summary>
-/// Called when a register value changes so holders can refresh.
-/// </summary>
-internal interface RegisterListener
-{
-    void RegisterChange();
-}
