@@ -7,8 +7,8 @@ using static PrineraConsts.DeviceBaseParam;
 namespace JalroLio.DevicesParam
 {
     /// <summary>
-    /// Receiver settings held as a parameter packet. Several codes are numeric literals here, and
-    /// each must use the same number in check, parse, size and write.
+    /// Receiver settings held as a parameter packet. Each code must be the same in check, parse,
+    /// size and write.
     /// </summary>
     public class DeviceReceiverParam : PrineraConsts.DeviceBaseParam
 	{
@@ -151,39 +151,39 @@ namespace JalroLio.DevicesParam
                                 bn.Remove(deviceReceiverParam.PROTOCOL);
                             offset += (1 + 1);
                             break;
-                        case 55:
+                        case TKRDConfigConst.PARAM_BOOL_PARAM:
                             if (BoolParam == buff[offset + 1])
-                                bn.Remove(55);
+                                bn.Remove(TKRDConfigConst.PARAM_BOOL_PARAM);
                             offset += (1 + 1);
                             break;
-                        case 66:
+                        case TKRDConfigConst.PARAM_LOGIC_IN_SETTING:
                             if (LogicInSetting == buff[offset + 1])
-                                bn.Remove(66);
+                                bn.Remove(TKRDConfigConst.PARAM_LOGIC_IN_SETTING);
                             offset += (1 + 1);
                             break;
-                        case 56:
+                        case TKRDConfigConst.PARAM_LED_SETTINGS:
                             if (LedSettings == buff[offset + 1])
-                                bn.Remove(56);
+                                bn.Remove(TKRDConfigConst.PARAM_LED_SETTINGS);
                             offset += (1 + 1);
                             break;
-                        case 68:
+                        case TKRDConfigConst.PARAM_LOGIC_OUT_SETTING:
                             if (LogicOutSetting == buff[offset + 1])
-                                bn.Remove(68);
+                                bn.Remove(TKRDConfigConst.PARAM_LOGIC_OUT_SETTING);
                             offset += (1 + 1);
                             break;
-                        case 65:
+                        case TKRDConfigConst.PARAM_NET_ADDR_MKWL:
                             if (AddressMarkers == buff[offset + 1])
-                                bn.Remove(65);
+                                bn.Remove(TKRDConfigConst.PARAM_NET_ADDR_MKWL);
                             offset += (1 + 1);
                             break;
-                        case 57:
+                        case TKRDConfigConst.PARAM_MKWL_SETTINGS:
                             if ((byte)MkwlSettings == buff[offset + 1])
-                                bn.Remove(57);
+                                bn.Remove(TKRDConfigConst.PARAM_MKWL_SETTINGS);
                             offset += (1 + 1);
                             break;
-                        case 80:
+                        case TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY:
                             if (MkwlDefFixDelayLogicOut == ToUInt16(buff, offset + 1))
-                                bn.Remove(80);
+                                bn.Remove(TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY);
                             offset += (1 + 2);
                             break;
                         case deviceReceiverParam.COUNT_LSWL:
@@ -265,39 +265,39 @@ namespace JalroLio.DevicesParam
                             NeedUpdateAdd(bytesNeedUpdatePars, deviceReceiverParam.CURRENT_COUNT_MKWL);
                             offset += 3;
                             break;
-                        case 55:
+                        case TKRDConfigConst.PARAM_BOOL_PARAM:
                             par.BoolParam = buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 55);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_BOOL_PARAM);
                             offset += 2;
                             break;
-                        case 56:
+                        case TKRDConfigConst.PARAM_LED_SETTINGS:
                             par.LedSettings = buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 56);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_LED_SETTINGS);
                             offset += 2;
                             break;
-                        case 66:
+                        case TKRDConfigConst.PARAM_LOGIC_IN_SETTING:
                             par.LogicInSetting = buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 66);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_LOGIC_IN_SETTING);
                             offset += 2;
                             break;
-                        case 65:
+                        case TKRDConfigConst.PARAM_NET_ADDR_MKWL:
                             par.AddressMarkers = buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 65);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_NET_ADDR_MKWL);
                             offset += 2;
                             break;
-                        case 68:
+                        case TKRDConfigConst.PARAM_LOGIC_OUT_SETTING:
                             par.LogicOutSetting = buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 68);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_LOGIC_OUT_SETTING);
                             offset += 2;
                             break;
-                        case 57:
+                        case TKRDConfigConst.PARAM_MKWL_SETTINGS:
                             par.MkwlSettings = (ModeWorkReceiverWithMarkers)buff[offset + 1];
-                            NeedUpdateAdd(bytesNeedUpdatePars, 57);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_MKWL_SETTINGS);
                             offset += 2;
                             break;
-                        case 80:
+                        case TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY:
                             par.MkwlDefFixDelayLogicOut = ToUInt16(buff, offset + 1);
-                            NeedUpdateAdd(bytesNeedUpdatePars, 80);
+                            NeedUpdateAdd(bytesNeedUpdatePars, TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY);
                             offset += 3;
                             break;
                         // An unknown code ends parsing, as in CheckPacket.
@@ -375,19 +375,19 @@ namespace JalroLio.DevicesParam
 				blockSize += (5 + 0);
 			if (_bytesNeedUpdate.Contains(deviceReceiverParam.PROTOCOL))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(55))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_BOOL_PARAM))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(65))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_NET_ADDR_MKWL))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(66))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_IN_SETTING))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(56))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LED_SETTINGS))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(68))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_OUT_SETTING))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(57))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_MKWL_SETTINGS))
 				blockSize += (2 + 0);
-			if (_bytesNeedUpdate.Contains(80))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY))
 				blockSize += (3 + 0);
 		}
 
@@ -410,45 +410,45 @@ namespace JalroLio.DevicesParam
                 wr[offsetWr + 1] = (byte)((Protocol) & 0xff);
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(55))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_BOOL_PARAM))
 			{
-				wr[offsetWr] = 55;
+				wr[offsetWr] = TKRDConfigConst.PARAM_BOOL_PARAM;
 				wr[offsetWr + 1] = BoolParam;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(65))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_NET_ADDR_MKWL))
 			{
-				wr[offsetWr] = 65;
+				wr[offsetWr] = TKRDConfigConst.PARAM_NET_ADDR_MKWL;
 				wr[offsetWr + 1] = AddressMarkers;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(66))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_IN_SETTING))
 			{
-				wr[offsetWr] = 66;
+				wr[offsetWr] = TKRDConfigConst.PARAM_LOGIC_IN_SETTING;
 				wr[offsetWr + 1] = LogicInSetting;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(56))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LED_SETTINGS))
 			{
-				wr[offsetWr] = 56;
+				wr[offsetWr] = TKRDConfigConst.PARAM_LED_SETTINGS;
 				wr[offsetWr + 1] = LedSettings;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(68))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_OUT_SETTING))
 			{
-				wr[offsetWr] = 68;
+				wr[offsetWr] = TKRDConfigConst.PARAM_LOGIC_OUT_SETTING;
 				wr[offsetWr + 1] = LogicOutSetting;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(57))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_MKWL_SETTINGS))
 			{
-				wr[offsetWr] = 57;
+				wr[offsetWr] = TKRDConfigConst.PARAM_MKWL_SETTINGS;
 				wr[offsetWr + 1] = (byte)MkwlSettings;
 				offsetWr += 2;
 			}
-			if (_bytesNeedUpdate.Contains(80))
+			if (_bytesNeedUpdate.Contains(TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY))
 			{
-				wr[offsetWr] = 80;
+				wr[offsetWr] = TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY;
 				wr[offsetWr + 1] = (byte)((MkwlDefFixDelayLogicOut) & 0xff);
 				wr[offsetWr + 2] = (byte)((MkwlDefFixDelayLogicOut >> 8) & 0xff);
 				offsetWr += 3;
