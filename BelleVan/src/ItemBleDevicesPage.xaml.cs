@@ -142,7 +142,7 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
                 if (deviceBaseParam.IsConfigRequest)
                 {
                     vwLoading.IsVisible = false;
-                    if (deviceBaseParam.NeedUpdateParsContains(47))
+                    if (deviceBaseParam.NeedUpdateParsContains((byte)EParamCommonWrite.GetSetPin))
                     {
                         // A failure while reading the PIN is ignored, and the configuration is
                         // still passed to the configuration page.
@@ -338,9 +338,9 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
             vwLoading.IsVisible = false;
 
             DeviceBaseParam deviceBaseParam = e.LastDeviceBaseParam;
-            // A write that includes item 18 is reported as a password change. On success, the new
+            // A write that includes the password is reported as a password change. On success, the new
             // password is saved.
-            if (deviceBaseParam.NeedUpdateContains(18))
+            if (deviceBaseParam.NeedUpdateContains((byte)EParamCommonWrite.GetSetPass))
             {
                 if (e.IsSuccess)
                 {
@@ -364,8 +364,8 @@ public partial class ItemBleDevicesPage : BaseContentPage, IIBDActionsPage
                 ManagerUserDialogs.UserDialogsInstanceAlert(e.IsSuccess ? BelleVan.Resources.Strings.AGResources.StringSettingsHaveBeenSaved : BelleVan.Resources.Strings.AGResources.StringAnErrorOccuredWhenSavingSettings, BelleVan.Resources.Strings.AGResources.StringSavingParameters);
             }
 
-            // Settings open only after a successful write whose sole pending item was 18.
-            if (deviceBaseParam.NeedUpdateContainsOnly(18) && e.IsSuccess)
+            // Settings open only after a successful write whose sole pending item was the password.
+            if (deviceBaseParam.NeedUpdateContainsOnly((byte)EParamCommonWrite.GetSetPass) && e.IsSuccess)
             {
                 CallConfig();
             }
