@@ -49,7 +49,7 @@ namespace JalroLio.DevicesParam
                     default:
                         offset += len;
                         break;
-                    case 32:
+                    case TKAMConfigConst.PARAM_OUTPUT_MODE_1:
                         byte b32 = buff[offset + 1];
                         // The output byte carries the mode in the low 4 bits and the active state
                         // in bit 7. Bits 4 to 6 are ignored. For example, 0x83 means mode 3,
@@ -57,65 +57,65 @@ namespace JalroLio.DevicesParam
                         DeviceAngleOutputMode outMode32 = (DeviceAngleOutputMode)(byte)(b32 & 0xF);
                         bool active32 = (b32 & 0x80) == 0x80;
                         if (OutputMode1 == outMode32 && ActiveStateOutput1 == active32)
-                            bNU.Remove(32);
+                            bNU.Remove(TKAMConfigConst.PARAM_OUTPUT_MODE_1);
                         offset += 2;
                         break;
-                    case 33:
+                    case TKAMConfigConst.PARAM_OUTPUT_MODE_2:
                         byte b33 = buff[offset + 1];
                         DeviceAngleOutputMode outMode33 = (DeviceAngleOutputMode)(byte)(b33 & 0xF);
                         bool active33 = (b33 & 0x80) == 0x80;
                         if (OutputMode2 == outMode33 && ActiveStateOutput2 == active33)
-                            bNU.Remove(33);
+                            bNU.Remove(TKAMConfigConst.PARAM_OUTPUT_MODE_2);
                         offset += 2;
                         break;
-                    case 34:
+                    case TKAMConfigConst.PARAM_LEVEL_UP_1:
                         // Two bytes, low byte first. For example, 0x2C 0x01 gives 300, and 0xFE
                         // 0xFF cast to short gives -2.
                         short lvlUp1 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (LevelUp1 == lvlUp1)
-                            bNU.Remove(34);
+                            bNU.Remove(TKAMConfigConst.PARAM_LEVEL_UP_1);
                         offset += 3;
                         break;
-                    case 35:
+                    case TKAMConfigConst.PARAM_LEVEL_UP_2:
                         short lvlUp2 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (LevelUp2 == lvlUp2)
-                            bNU.Remove(35);
+                            bNU.Remove(TKAMConfigConst.PARAM_LEVEL_UP_2);
                         offset += 3;
                         break;
-                    case 36:
+                    case TKAMConfigConst.PARAM_LEVEL_DOWN_1:
                         short lvlDn1 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (LevelDown1 == lvlDn1)
-                            bNU.Remove(36);
+                            bNU.Remove(TKAMConfigConst.PARAM_LEVEL_DOWN_1);
                         offset += 3;
                         break;
-                    case 37:
+                    case TKAMConfigConst.PARAM_LEVEL_DOWN_2:
                         short lvlDn2 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (LevelDown2 == lvlDn2)
-                            bNU.Remove(37);
+                            bNU.Remove(TKAMConfigConst.PARAM_LEVEL_DOWN_2);
                         offset += 3;
                         break;
-                    case 38:
+                    case TKAMConfigConst.PARAM_DELAY_BEGIN_1:
                         ushort delayBegin1 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (DelayBegin1 == delayBegin1)
-                            bNU.Remove(38);
+                            bNU.Remove(TKAMConfigConst.PARAM_DELAY_BEGIN_1);
                         offset += 3;
                         break;
-                    case 39:
+                    case TKAMConfigConst.PARAM_DELAY_BEGIN_2:
                         ushort delayBegin2 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (DelayBegin2 == delayBegin2)
-                            bNU.Remove(39);
+                            bNU.Remove(TKAMConfigConst.PARAM_DELAY_BEGIN_2);
                         offset += 3;
                         break;
-                    case 40:
+                    case TKAMConfigConst.PARAM_DELAY_END_1:
                         ushort delayEnd1 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (DelayEnd1 == delayEnd1)
-                            bNU.Remove(40);
+                            bNU.Remove(TKAMConfigConst.PARAM_DELAY_END_1);
                         offset += 3;
                         break;
-                    case 41:
+                    case TKAMConfigConst.PARAM_DELAY_END_2:
                         ushort delayEnd2 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         if (DelayEnd2 == delayEnd2)
-                            bNU.Remove(41);
+                            bNU.Remove(TKAMConfigConst.PARAM_DELAY_END_2);
                         offset += 3;
                         break;
                 }
@@ -164,64 +164,64 @@ namespace JalroLio.DevicesParam
                         offset += 3;
                         NeedUpdateAdd(bytesNeedUpdatePars, 56);
                         break;
-                    case 32:
+                    case TKAMConfigConst.PARAM_OUTPUT_MODE_1:
                         byte b32 = buff[offset + 1];
                         deviceBaseParam.OutputMode1 = (DeviceAngleOutputMode)(byte)(b32 & 0xF);
                         deviceBaseParam.ActiveStateOutput1 = (b32 & 0x80) == 0x80;
                         offset += 2;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 32);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_OUTPUT_MODE_1);
                         break;
-                    case 33:
+                    case TKAMConfigConst.PARAM_OUTPUT_MODE_2:
                         byte b33 = buff[offset + 1];
                         deviceBaseParam.OutputMode2 = (DeviceAngleOutputMode)(byte)(b33 & 0xF);
                         deviceBaseParam.ActiveStateOutput2 = (b33 & 0x80) == 0x80;
                         offset += 2;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 33);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_OUTPUT_MODE_2);
                         break;
-                    case 29:
+                    case TKAMConfigConst.PARAM_VIBRATION:
                         deviceBaseParam.Vibration = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 29);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_VIBRATION);
                         break;
-                    case 34:
+                    case TKAMConfigConst.PARAM_LEVEL_UP_1:
                         deviceBaseParam.LevelUp1 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 34);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_LEVEL_UP_1);
                         break;
-                    case 35:
+                    case TKAMConfigConst.PARAM_LEVEL_UP_2:
                         deviceBaseParam.LevelUp2 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 35);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_LEVEL_UP_2);
                         break;
-                    case 36:
+                    case TKAMConfigConst.PARAM_LEVEL_DOWN_1:
                         deviceBaseParam.LevelDown1 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 36);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_LEVEL_DOWN_1);
                         break;
-                    case 37:
+                    case TKAMConfigConst.PARAM_LEVEL_DOWN_2:
                         deviceBaseParam.LevelDown2 = (short)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 37);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_LEVEL_DOWN_2);
                         break;
-                    case 38:
+                    case TKAMConfigConst.PARAM_DELAY_BEGIN_1:
                         deviceBaseParam.DelayBegin1 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 38);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_DELAY_BEGIN_1);
                         break;
-                    case 39:
+                    case TKAMConfigConst.PARAM_DELAY_BEGIN_2:
                         deviceBaseParam.DelayBegin2 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 39);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_DELAY_BEGIN_2);
                         break;
-                    case 40:
+                    case TKAMConfigConst.PARAM_DELAY_END_1:
                         deviceBaseParam.DelayEnd1 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 40);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_DELAY_END_1);
                         break;
-                    case 41:
+                    case TKAMConfigConst.PARAM_DELAY_END_2:
                         deviceBaseParam.DelayEnd2 = (ushort)((buff[offset + 2] << 8) + buff[offset + 1]);
                         offset += 3;
-                        NeedUpdateAdd(bytesNeedUpdatePars, 41);
+                        NeedUpdateAdd(bytesNeedUpdatePars, TKAMConfigConst.PARAM_DELAY_END_2);
                         break;
                     case 27:
                         // Four bytes, low byte first. For example, 0x05 0x00 0x00 0x00 sets bits 0
@@ -318,25 +318,25 @@ namespace JalroLio.DevicesParam
         protected override void SetBlockSizeExt(ref int blockSize)
         {
             base.SetBlockSizeExt(ref blockSize);
-            if (_bytesNeedUpdate.Contains((byte)32))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_OUTPUT_MODE_1))
                 blockSize += 2;
-            if (_bytesNeedUpdate.Contains((byte)33))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_OUTPUT_MODE_2))
                 blockSize += 2;
-            if (_bytesNeedUpdate.Contains((byte)34))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_UP_1))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)35))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_UP_2))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)36))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_DOWN_1))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)37))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_DOWN_2))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)38))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_BEGIN_1))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)39))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_BEGIN_2))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)40))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_END_1))
                 blockSize += 3;
-            if (_bytesNeedUpdate.Contains((byte)41))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_END_2))
                 blockSize += 3;
         }
 
@@ -346,74 +346,74 @@ namespace JalroLio.DevicesParam
         protected override void WriteParamExt(byte[] wr, ref int offsetWr)
         {
             base.WriteParamExt(wr, ref offsetWr);
-            if (_bytesNeedUpdate.Contains((byte)32))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_OUTPUT_MODE_1))
             {
-                wr[offsetWr] = 32;
+                wr[offsetWr] = TKAMConfigConst.PARAM_OUTPUT_MODE_1;
                 // Mode in the low bits, with 0x80 set when the output is active. This is the same
                 // layout CheckPacket and ParsParam decode.
                 wr[offsetWr + 1] = (byte)((byte)OutputMode1 | (ActiveStateOutput1 ? 0x80 : 0x00));
                 offsetWr += 2;
             }
-            if (_bytesNeedUpdate.Contains((byte)33))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_OUTPUT_MODE_2))
             {
-                wr[offsetWr] = 33;
+                wr[offsetWr] = TKAMConfigConst.PARAM_OUTPUT_MODE_2;
                 wr[offsetWr + 1] = (byte)((byte)OutputMode2 | (ActiveStateOutput2 ? 0x80 : 0x00));
                 offsetWr += 2;
             }
-            if (_bytesNeedUpdate.Contains((byte)34))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_UP_1))
             {
-                wr[offsetWr] = 34;
+                wr[offsetWr] = TKAMConfigConst.PARAM_LEVEL_UP_1;
                 wr[offsetWr + 1] = (byte)((LevelUp1 & 0x00FF));
                 // Masking the int-promoted value keeps the sign bits. -2 is written as 0xFE 0xFF,
                 // which reads back as -2.
                 wr[offsetWr + 1 + 1] = (byte)((LevelUp1 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)35))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_UP_2))
             {
-                wr[offsetWr] = 35;
+                wr[offsetWr] = TKAMConfigConst.PARAM_LEVEL_UP_2;
                 wr[offsetWr + 1] = (byte)((LevelUp2 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((LevelUp2 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)36))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_DOWN_1))
             {
-                wr[offsetWr] = 36;
+                wr[offsetWr] = TKAMConfigConst.PARAM_LEVEL_DOWN_1;
                 wr[offsetWr + 1] = (byte)((LevelDown1 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((LevelDown1 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)37))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_LEVEL_DOWN_2))
             {
-                wr[offsetWr] = 37;
+                wr[offsetWr] = TKAMConfigConst.PARAM_LEVEL_DOWN_2;
                 wr[offsetWr + 1] = (byte)((LevelDown2 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((LevelDown2 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)38))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_BEGIN_1))
             {
-                wr[offsetWr] = 38;
+                wr[offsetWr] = TKAMConfigConst.PARAM_DELAY_BEGIN_1;
                 wr[offsetWr + 1] = (byte)((DelayBegin1 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((DelayBegin1 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)39))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_BEGIN_2))
             {
-                wr[offsetWr] = 39;
+                wr[offsetWr] = TKAMConfigConst.PARAM_DELAY_BEGIN_2;
                 wr[offsetWr + 1] = (byte)((DelayBegin2 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((DelayBegin2 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)40))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_END_1))
             {
-                wr[offsetWr] = 40;
+                wr[offsetWr] = TKAMConfigConst.PARAM_DELAY_END_1;
                 wr[offsetWr + 1] = (byte)((DelayEnd1 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((DelayEnd1 & 0xFF00) >> 8);
                 offsetWr += 3;
             }
-            if (_bytesNeedUpdate.Contains((byte)41))
+            if (_bytesNeedUpdate.Contains(TKAMConfigConst.PARAM_DELAY_END_2))
             {
-                wr[offsetWr] = 41;
+                wr[offsetWr] = TKAMConfigConst.PARAM_DELAY_END_2;
                 wr[offsetWr + 1] = (byte)((DelayEnd2 & 0x00FF));
                 wr[offsetWr + 1 + 1] = (byte)((DelayEnd2 & 0xFF00) >> 8);
                 offsetWr += 3;
