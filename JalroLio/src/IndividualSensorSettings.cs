@@ -146,8 +146,8 @@ namespace JalroLio
 
         public bool SetNewPassword(DeviceBaseParam lastDeviceBaseParam)
         {
-            // The password is taken only when the device parameters mark item 18 as updated.
-            if (lastDeviceBaseParam.NeedUpdateContains(18))
+            // The password is taken only when the device parameters mark GetSetPass as updated.
+            if (lastDeviceBaseParam.NeedUpdateContains((byte)EParamCommonWrite.GetSetPass))
             {
                 password = lastDeviceBaseParam.NewPassStr;
                 return true;
@@ -156,9 +156,9 @@ namespace JalroLio
         }
         public bool SetNewPin(DeviceBaseParam lastDeviceBaseParam)
         {
-            // The PIN is taken only when item 47 is marked as updated. A decode failure leaves the
+            // The PIN is taken only when GetSetPin is marked as updated. A decode failure leaves the
             // old PIN and returns false.
-            if (lastDeviceBaseParam.NeedUpdateContains(47))
+            if (lastDeviceBaseParam.NeedUpdateContains((byte)EParamCommonWrite.GetSetPin))
             {
                 try
                 {
