@@ -5,7 +5,7 @@ using JalroLioPages;
 
 namespace BelleVan.Tests.JalroLioPages;
 
-// 005's edit pages: the rules a user meets when editing one setting.
+// JalroLioPages' edit pages: the rules a user meets when editing one setting.
 public class EditPagesTests
 {
     static EditPagesTests()
