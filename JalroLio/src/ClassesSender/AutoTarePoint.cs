@@ -90,13 +90,13 @@ namespace JalroLio.ClassesSender
             //Код команды
             bufWrite[7] = (byte)TypeCMD.REQUEST_MANAGER_TEST_MEASURING;
             //Данные
-            bufWrite[8] = 29;
-            // The data bytes are fixed constants sent as is.
-            bufWrite[9] = 9;
-            bufWrite[10] = 32;
-            bufWrite[11] = 37;
-            bufWrite[12] = 38;
-            bufWrite[13] = 13;
+            bufWrite[8] = Consts.CMD_RD_WR_PERFORMANCE_PULSE;
+            // The data bytes are the codes of the fields to read.
+            bufWrite[9] = Consts.CMD_RD_LEVEL_TANK;
+            bufWrite[10] = Consts.CMD_RD_OUT_FREQ;
+            bufWrite[11] = Consts.CMD_RD_WR_AUTO_TARE_START;
+            bufWrite[12] = Consts.CMD_RD_AUTO_TARE_PARAM_IMP;
+            bufWrite[13] = Consts.CMD_RD_FREQ;
             //CRC8 - 1 байт
             bufWrite[bufWrite.Length - 1] = PRINERAConfigConst.CRC_1wire(bufWrite, 0, bufWrite.Length - 1);
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PrineraConsts;
 
 namespace JalroLio.DevicesParam
 {
@@ -29,7 +30,6 @@ namespace JalroLio.DevicesParam
             ver = 1;
             // Default tank of 5000 litres.
             tank = 5000;//литры
-            // The inline note reads the value 10000 as 1%.
             paramVZO = 10000;//1%
             colPoints = 30;
             timeout = 30;
@@ -48,8 +48,8 @@ namespace JalroLio.DevicesParam
         /// </summary>
         internal void Write(byte[] wr, ref int offsetWr)
         {
-            // Block tag 36; the readers skip it and start at offset + 1.
-            wr[offsetWr++] = 36;//Автотарировка
+            // Block tag; the readers skip it and start at offset + 1.
+            wr[offsetWr++] = Consts.CMD_RD_WR_AUTO_TARE_PARAMS;//Автотарировка
             wr[offsetWr++] = ver;
             // Each field is little-endian, low byte first; for example 5000 is written as 0x88
             // 0x13 0x00 0x00.
@@ -92,7 +92,7 @@ namespace JalroLio.DevicesParam
         /// </summary>
         internal int WriteSize()
         {
-            return 34;
+            return LengthCmd.CMD_RD_WR_AUTO_TARE_PARAMS;
         }
 
         /// <summary>
