@@ -13,11 +13,11 @@ public class AmwlSensor : SimSensor
         Set(31, U16(pitch));
         Set(57, U16(Math.Max(Math.Abs(roll), Math.Abs(pitch))));
         Set(56, U16(3600));
-        Set(29, U16(0));
+        Set(TKAMConfigConst.PARAM_VIBRATION, U16(0));
         Set(27, U32(0));
-        Set(32, new byte[] { 0 });
-        Set(33, new byte[] { 0 });
-        for (byte code = 34; code <= 41; code++)
+        Set(TKAMConfigConst.PARAM_OUTPUT_MODE_1, new byte[] { 0 });
+        Set(TKAMConfigConst.PARAM_OUTPUT_MODE_2, new byte[] { 0 });
+        for (byte code = TKAMConfigConst.PARAM_LEVEL_UP_1; code <= TKAMConfigConst.PARAM_DELAY_END_2; code++)
             Set(code, U16(0));
         Set((byte)ETypeGosPassword.LEVEL_ZERO, new byte[] { 0 });
     }
