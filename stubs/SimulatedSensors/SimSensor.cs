@@ -119,7 +119,7 @@ public abstract class SimSensor
     /// <summary>Subtype, bits 3-4 of the info byte.</summary>
     protected virtual int Subtype => 0;
     /// <summary>Serial as it goes in bytes 2..4: t/a/r adverts carry it less 10 000 000.</summary>
-    protected virtual int AdvertSerial => Serial - 10_000_000;
+    protected virtual int AdvertSerial => Serial - PRINERAConfigConst.SerialSensorBase;
     /// <summary>The 8 plain payload bytes (record bytes 5..12).</summary>
     protected abstract byte[] AdvertPayload();
     /// <summary>Bits 0-1 (stabilization) and 5-7 (hardware errors) of the info byte.</summary>
