@@ -119,7 +119,7 @@ namespace Microsoft.Maui.Controls.Compatibility.Platform.Android
         public static global::Android.Graphics.Color ToAndroid(this Microsoft.Maui.Graphics.Color self)
         {
             self.ToRgba(out var r, out var g, out var b, out var a);
-            return new global::Android.Graphics.Color((byte)r, (byte)g, (byte)b, (byte)a);
+            return new global::Android.Graphics.Color(r, g, b, a);
         }
     }
 }
