@@ -221,7 +221,7 @@ public sealed class Looper : Java.Lang.Object
         {
             if (_quit)
                 return false;
-            var due = Environment64.Now + (long)Math.Max(0, delay.TotalMilliseconds);
+            var due = Clock.Now + (long)Math.Max(0, delay.TotalMilliseconds);
             _queue.Enqueue(action, (due, _seq++));
             Monitor.PulseAll(_lock);
             return true;
@@ -269,7 +269,7 @@ public sealed class Looper : Java.Lang.Object
                         return;
                     if (_queue.TryPeek(out _, out var key))
                     {
-                        var wait = key.due - Environment64.Now;
+                        var wait = key.due - Clock.Now;
                         if (wait <= 0)
                             next = _queue.Dequeue();
                         else
@@ -295,7 +295,7 @@ public sealed class Looper : Java.Lang.Object
     /// <summary>Raised for an exception that an action posted to the loop did not catch.</summary>
     public static event EventHandler<Exception>? UncaughtException;
 
-    static class Environment64
+    static class Clock
     {
         public static long Now => System.Environment.TickCount64;
     }
