@@ -63,14 +63,14 @@ public class ConfigurationTests
         return WaitUntil(() => AndroidPhone.CurrentPage is { } p && p != page ? p : null, "the settings menu");
     }
 
-    private static SimSensor Sensor(string family, int serial) => family switch
+    private static SimSensor Sensor(string family, int serialSuffix) => family switch
     {
-        "AGLS" => new PrineraSensor("CFGA", 11000000 + serial),
-        "PRINERA" => new PrineraSensor("CFGP", 10000000 + serial, "PRINERA-1.52"),
-        "LSWL" => new LswlSensor("CFGL", 12000000 + serial),
-        "AMWL" => new AmwlSensor("CFGM", 13000000 + serial),
-        "MKWL" => new MkwlSensor("CFGK", 1000000 + serial),
-        _ => new RdwlSensor("CFGR", 14000000 + serial),
+        "AGLS" => new PrineraSensor("CFGA", 11000000 + serialSuffix),
+        "PRINERA" => new PrineraSensor("CFGP", 10000000 + serialSuffix, "PRINERA-1.52"),
+        "LSWL" => new LswlSensor("CFGL", 12000000 + serialSuffix),
+        "AMWL" => new AmwlSensor("CFGM", 13000000 + serialSuffix),
+        "MKWL" => new MkwlSensor("CFGK", 1000000 + serialSuffix),
+        _ => new RdwlSensor("CFGR", 14000000 + serialSuffix),
     };
 
     /// <summary>From the start to the sensor's configuration page, its cells filled from the sensor.</summary>
