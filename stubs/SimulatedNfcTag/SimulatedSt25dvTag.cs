@@ -128,7 +128,7 @@ public sealed class SimulatedSt25dvTag
     /// and the UID when addressed; returns the offset of the parameters, or -1 when the frame is
     /// not for this tag.
     /// </summary>
-    int Parameters(byte[] frame, int uidOffset)
+    int ParametersOffset(byte[] frame, int uidOffset)
     {
         bool addressed = (frame[0] & 0x20) != 0;
         if (!addressed)
@@ -153,7 +153,7 @@ public sealed class SimulatedSt25dvTag
         bool custom = command >= 0xA0;
         if (custom && (frame.Length < 3 || frame[2] != ST_MANUFACTURER_CODE))
             return null;
-        int p = command == 0x3B ? Parameters(frame, 3) : Parameters(frame, custom ? 3 : 2);
+        int p = command == 0x3B ? ParametersOffset(frame, 3) : ParametersOffset(frame, custom ? 3 : 2);
         if (p < 0)
             return null;
         int n = frame.Length - p;
