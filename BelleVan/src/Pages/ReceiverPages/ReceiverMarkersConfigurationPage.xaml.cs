@@ -21,10 +21,10 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
     private List<MarkerItemInReceiver> _itemsInReceiver = new();
     private List<MarkerItemInReceiver> _witeItemsInReceiver = new();
 
-    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", 57, ConfigurationCellType.PARAM_RD_MKWL_SETTINGS);
-    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", 65, ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL);
+    private ConfigurationCellItem _configurationCellMkwlSettings = new(AGResourcesTkrd.StringWorkWithMarkers, "-", TKRDConfigConst.PARAM_MKWL_SETTINGS, ConfigurationCellType.PARAM_RD_MKWL_SETTINGS);
+    private ConfigurationCellItem _configurationCellAddressMarkers = new(AGResources.StringNetworkAddress, "0", TKRDConfigConst.PARAM_NET_ADDR_MKWL, ConfigurationCellType.PARAM_RD_NET_ADDR_MKWL);
     private ConfigurationCellItem _configurationCellList = new(string.Format("{0} {1}", AGResources.StringList, DeviceBaseParam.TypeDeviceFromPrefix(TypePrefixFw.MKWL)), string.Empty, 0, ConfigurationCellType.PARAM_RD_LIST_SENSORS);
-    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", 80, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
+    private ConfigurationCellItem _configurationCellTimeActiveState = new(AGResourcesTkrd.StringTimeActiveState, "0", TKRDConfigConst.PARAM_LOGIC_OUT_MKWL_DEF_FIX_DELAY, ConfigurationCellType.PARAM_RD_TIME_ACTIVE_STATE_MKWL);
 
     public ReceiverMarkersConfigurationPage() : base()
     {

@@ -32,12 +32,12 @@ internal class AMWLConfiguration : LsConfigurationBase
     /// The placeholder is seven dashes because the identifier is stored as a fixed 7-byte array.
     /// The same text is shown when the device reports an empty identifier.
     /// </summary>
-    ConfigurationCellItem configurationCellBtId = new(AGResources.StringIdentifier, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
-    ConfigurationCellItem configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
-    ConfigurationCellItem configurationCellPinEnabled = new(AGResources.StringPINActivation, "0", 48, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
-    ConfigurationCellItem configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.PARAM_PIN_BT_PIN);
-    ConfigurationCellItem configurationCellOutputMode1 = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
-    ConfigurationCellItem configurationCellOutputMode2 = new(AGResourcesTkam.StringOperationMode, "0", 33, ConfigurationCellType.PARAM_OUTPUT_MODE_2);
+    ConfigurationCellItem configurationCellBtId = new(AGResources.StringIdentifier, "-------", (byte)EParamCommonWrite.GetSetBtId, ConfigurationCellType.PARAM_BT_ID);
+    ConfigurationCellItem configurationCellPassword = new(AGResources.StringPassword, string.Empty, (byte)EParamCommonWrite.GetSetPass, ConfigurationCellType.PARAM_PASS_BT);
+    ConfigurationCellItem configurationCellPinEnabled = new(AGResources.StringPINActivation, "0", (byte)EParamCommonWrite.OptionPRINERAMonitor, ConfigurationCellType.PARAM_PIN_BT_ENABLED);
+    ConfigurationCellItem configurationCellPin = new(AGResources.StringPIN, "0", (byte)EParamCommonWrite.GetSetPin, ConfigurationCellType.PARAM_PIN_BT_PIN);
+    ConfigurationCellItem configurationCellOutputMode1 = new(AGResourcesTkam.StringOperationMode, "0", TKAMConfigConst.PARAM_OUTPUT_MODE_1, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+    ConfigurationCellItem configurationCellOutputMode2 = new(AGResourcesTkam.StringOperationMode, "0", TKAMConfigConst.PARAM_OUTPUT_MODE_2, ConfigurationCellType.PARAM_OUTPUT_MODE_2);
     ConfigurationCellItem configurationCellSettingsOutputMode1 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1);
     ConfigurationCellItem configurationCellSettingsOutputMode2 = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_2);
     /// <summary>
@@ -45,11 +45,11 @@ internal class AMWLConfiguration : LsConfigurationBase
     /// their bUpdate codes and rebuilds them each time a sub-page opens, so the initial codes here
     /// are the Output1 codes.
     /// </summary>
-    ConfigurationCellItem configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
-    ConfigurationCellItem configurationCellOutRangeLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
-    ConfigurationCellItem configurationCellOutRangeLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
-    ConfigurationCellItem configurationCellDipperDelayBegin = new(AGResourcesTkam.StringPowerOnDelay, "0", 38, ConfigurationCellType.PARAM_DIPPER_DELAY_BEGIN);
-    ConfigurationCellItem configurationCellDipperDelayEnd = new(AGResourcesTkam.StringPowerOffDelay, "0", 40, ConfigurationCellType.PARAM_DIPPER_DELAY_END);
+    ConfigurationCellItem configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", TKAMConfigConst.PARAM_OUTPUT_MODE_1, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
+    ConfigurationCellItem configurationCellOutRangeLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", TKAMConfigConst.PARAM_LEVEL_UP_1, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
+    ConfigurationCellItem configurationCellOutRangeLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", TKAMConfigConst.PARAM_LEVEL_DOWN_1, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
+    ConfigurationCellItem configurationCellDipperDelayBegin = new(AGResourcesTkam.StringPowerOnDelay, "0", TKAMConfigConst.PARAM_DELAY_BEGIN_1, ConfigurationCellType.PARAM_DIPPER_DELAY_BEGIN);
+    ConfigurationCellItem configurationCellDipperDelayEnd = new(AGResourcesTkam.StringPowerOffDelay, "0", TKAMConfigConst.PARAM_DELAY_END_1, ConfigurationCellType.PARAM_DIPPER_DELAY_END);
 
     #endregion items
 
@@ -390,26 +390,26 @@ internal class AMWLConfiguration : LsConfigurationBase
                 return GetDelayEnd(numderOutput);
             });
 
-        // Output1 cells use the even codes 32 to 40 and Output2 cells use the odd codes 33 to 41.
+        // Output1 cells use the TKAMConfigConst _1 codes and Output2 cells use the _2 codes.
         // This has to run before any edit, because the cells are shared between outputs and an
         // edit flags whichever code was set last.
         if (numderOutput == NumderOutputSensor.Output1)
         {
             /// Устанавливаем обновления
-            configurationCellActiveStateOutput.bUpdate = 32;
-            configurationCellOutRangeLevelUp.bUpdate = 34;
-            configurationCellOutRangeLevelDown.bUpdate = 36;
-            configurationCellDipperDelayBegin.bUpdate = 38;
-            configurationCellDipperDelayEnd.bUpdate = 40;
+            configurationCellActiveStateOutput.bUpdate = TKAMConfigConst.PARAM_OUTPUT_MODE_1;
+            configurationCellOutRangeLevelUp.bUpdate = TKAMConfigConst.PARAM_LEVEL_UP_1;
+            configurationCellOutRangeLevelDown.bUpdate = TKAMConfigConst.PARAM_LEVEL_DOWN_1;
+            configurationCellDipperDelayBegin.bUpdate = TKAMConfigConst.PARAM_DELAY_BEGIN_1;
+            configurationCellDipperDelayEnd.bUpdate = TKAMConfigConst.PARAM_DELAY_END_1;
         }
         else
         {
             /// Устанавливаем обновления
-            configurationCellActiveStateOutput.bUpdate = 33;
-            configurationCellOutRangeLevelUp.bUpdate = 35;
-            configurationCellOutRangeLevelDown.bUpdate = 37;
-            configurationCellDipperDelayBegin.bUpdate = 39;
-            configurationCellDipperDelayEnd.bUpdate = 41;
+            configurationCellActiveStateOutput.bUpdate = TKAMConfigConst.PARAM_OUTPUT_MODE_2;
+            configurationCellOutRangeLevelUp.bUpdate = TKAMConfigConst.PARAM_LEVEL_UP_2;
+            configurationCellOutRangeLevelDown.bUpdate = TKAMConfigConst.PARAM_LEVEL_DOWN_2;
+            configurationCellDipperDelayBegin.bUpdate = TKAMConfigConst.PARAM_DELAY_BEGIN_2;
+            configurationCellDipperDelayEnd.bUpdate = TKAMConfigConst.PARAM_DELAY_END_2;
         }
 
         configurationSubPage.ItemTapped = 

@@ -15,26 +15,26 @@ namespace BelleVan.ViewModels.Configurations
     {        
 		private DeviceMarkerParam _deviceMarkerParam;   
 
-		private ConfigurationCell configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
-        private ConfigurationCell configurationCellPassword = new(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
-        private ConfigurationCell configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", 54, ConfigurationCellType.PARAM_SEND_INTERVAL);
-        private ConfigurationCell configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", 60, ConfigurationCellType.PARAM_POWER);
-        private ConfigurationCell configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, 59, ConfigurationCellType.PARAM_GROUP);
-        private ConfigurationCell configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, 62, ConfigurationCellType.PARAM_LEGACY_COMPATIBILITY_MODE);
-        private ConfigurationCell configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 58, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
-        private ConfigurationCell configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 63, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
-        private ConfigurationCell configurationCellIntervalAveraging = new(AGResources.StringAveragingInterval, "0", 5, ConfigurationCellType.PARAM_TIME_AVERAGING);
-        private ConfigurationCell configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 32, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+		private ConfigurationCell configurationCellBtId = new(AGResourcesTklb.StringDeviceName, "-------", (byte)EParamCommonWrite.GetSetBtId, ConfigurationCellType.PARAM_BT_ID);
+        private ConfigurationCell configurationCellPassword = new(AGResources.StringPassword, string.Empty, (byte)EParamCommonWrite.GetSetPass, ConfigurationCellType.PARAM_PASS_BT);
+        private ConfigurationCell configurationCellDistributionInterval = new(AGResourcesTklb.StringDistributionInterval, "0", DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL, ConfigurationCellType.PARAM_SEND_INTERVAL);
+        private ConfigurationCell configurationCellSignalPower = new(AGResourcesTklb.StringSignalPower, "0", DeviceBaseParam.deviceMarkerParam.POWER, ConfigurationCellType.PARAM_POWER);
+        private ConfigurationCell configurationCellGroupMarkers = new(AGResourcesTklb.StringGroupMarkers, AGResourcesTklb.StringWithoutGroup, DeviceBaseParam.deviceMarkerParam.GROUP, ConfigurationCellType.PARAM_GROUP);
+        private ConfigurationCell configurationCellLegacyMode = new(AGResourcesTklb.StringWorkingWithJalvonorGsm, AGResources.StringNo, DeviceBaseParam.deviceMarkerParam.LEGACY_MODE, ConfigurationCellType.PARAM_LEGACY_COMPATIBILITY_MODE);
+        private ConfigurationCell configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, DeviceBaseParam.deviceMarkerParam.TURN_ACCELEROMETR, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
+        private ConfigurationCell configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL_MOVE, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
+        private ConfigurationCell configurationCellIntervalAveraging = new(AGResources.StringAveragingInterval, "0", DeviceBaseParam.deviceMarkerParam.AVERAGING_TIME, ConfigurationCellType.PARAM_TIME_AVERAGING);
+        private ConfigurationCell configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", DeviceBaseParam.deviceMarkerParam.OUT_MODE, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
         private ConfigurationCell configurationCellSettingsOutputMode = new(AGResourcesTkam.StringOperationModeSettings, string.Empty, 0, ConfigurationCellType.PARAM_SETTINGS_OUTPUT_MODE_1);
-        private ConfigurationCell configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", 61, ConfigurationCellType.PARAM_ADV_FORMAT);
-        private ConfigurationCell configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", 32, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
-        private ConfigurationCell configurationCellLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", 34, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
-        private ConfigurationCell configurationCellLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", 36, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
-        private ConfigurationCell configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 64, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
+        private ConfigurationCell configurationCellAdvertisingBroadcastMode = new(AGResourcesTkam.StringOperationMode, "-", DeviceBaseParam.deviceMarkerParam.ADV_FORMAT, ConfigurationCellType.PARAM_ADV_FORMAT);
+        private ConfigurationCell configurationCellActiveStateOutput = new(AGResourcesTkam.StringActiveStateOutput, "0", DeviceBaseParam.deviceMarkerParam.OUT_MODE, ConfigurationCellType.PARAM_ACTIVE_STATE_OUTPUT);
+        private ConfigurationCell configurationCellLevelUp = new(AGResourcesTkam.StringUpperThreshold, "0", DeviceBaseParam.deviceMarkerParam.LEVEL_UP, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_UP);
+        private ConfigurationCell configurationCellLevelDown = new(AGResourcesTkam.StringLowerThreshold, "0", DeviceBaseParam.deviceMarkerParam.LEVEL_DOWN, ConfigurationCellType.PARAM_OUT_RANGE_LEVEL_DOWN);
+        private ConfigurationCell configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL_OUTRANGE, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
         private ConfigurationCell configurationCellInputCoordinates = new(AGResourcesTklb.StringInputCoordinates, string.Empty, 0, ConfigurationCellType.PARAM_MARKER_INPUT_COORDINATES);
-        private ConfigurationCell configurationCellLat = new(AGResourcesTklb.StringLatitude, "0", 65, ConfigurationCellType.PARAM_LAT);
-        private ConfigurationCell configurationCellLng = new(AGResourcesTklb.StringLongitude, "0", 66, ConfigurationCellType.PARAM_LNG);
-		private ConfigurationCell configurationCellPin = new(AGResources.StringPIN, "0", 47, ConfigurationCellType.PARAM_PIN_BT_PIN);
+        private ConfigurationCell configurationCellLat = new(AGResourcesTklb.StringLatitude, "0", DeviceBaseParam.deviceMarkerParam.PARAM_LATITUDE, ConfigurationCellType.PARAM_LAT);
+        private ConfigurationCell configurationCellLng = new(AGResourcesTklb.StringLongitude, "0", DeviceBaseParam.deviceMarkerParam.PARAM_LONGITUDE, ConfigurationCellType.PARAM_LNG);
+		private ConfigurationCell configurationCellPin = new(AGResources.StringPIN, "0", (byte)EParamCommonWrite.GetSetPin, ConfigurationCellType.PARAM_PIN_BT_PIN);
 
         internal MKWLConfiguration(IndividualSensorSettings individualSensorSettings) : base(individualSensorSettings)
         {

@@ -106,8 +106,8 @@ namespace BelleVan.ViewModels.Configurations
         /// <summary>
         /// The min and max level cells share the same numeric position value.
         /// </summary>
-        ConfigurationCellItem configurationCellMinLevel = new(Resources.Strings.AGResources.StringMinLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
-        ConfigurationCellItem configurationCellMaxLevel = new(Resources.Strings.AGResources.StringMaxLevel, "0", 46, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
+        ConfigurationCellItem configurationCellMinLevel = new(Resources.Strings.AGResources.StringMinLevel, "0", Consts.CMD_RD_WR_RANGE_MA, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MIN);
+        ConfigurationCellItem configurationCellMaxLevel = new(Resources.Strings.AGResources.StringMaxLevel, "0", Consts.CMD_RD_WR_RANGE_MA, ConfigurationCellType.PARAM_RANGE_OUT_FULL_MAX);
         /// <summary>
         /// The PIN activation and data format cells share (byte)EParamCommonWrite.OptionPRINERAMonitor.
         /// </summary>

@@ -24,18 +24,18 @@ namespace BelleVan.ViewModels.Configurations
         /// </summary>
         DeviceReceiverParam? _deviceReceiverParam;
 
-        ConfigurationCellItem configurationCellBtId = new ConfigurationCellItem(AGResourcesTklb.StringDeviceName, "-------", 44, ConfigurationCellType.PARAM_BT_ID);
-        ConfigurationCellItem configurationCellPassword = new ConfigurationCellItem(AGResources.StringPassword, string.Empty, 18, ConfigurationCellType.PARAM_PASS_BT);
-        ConfigurationCellItem configurationCellBaudRate = new ConfigurationCellItem(AGResources.StringBaudRate, "0", 2, ConfigurationCellType.PARAM_BAUDRATE);
-        ConfigurationCellItem configurationCellProtocol = new ConfigurationCellItem(AGResources.StringFormatModbus, "0", 1, ConfigurationCellType.PARAM_PROTOCOL);
+        ConfigurationCellItem configurationCellBtId = new ConfigurationCellItem(AGResourcesTklb.StringDeviceName, "-------", (byte)EParamCommonWrite.GetSetBtId, ConfigurationCellType.PARAM_BT_ID);
+        ConfigurationCellItem configurationCellPassword = new ConfigurationCellItem(AGResources.StringPassword, string.Empty, (byte)EParamCommonWrite.GetSetPass, ConfigurationCellType.PARAM_PASS_BT);
+        ConfigurationCellItem configurationCellBaudRate = new ConfigurationCellItem(AGResources.StringBaudRate, "0", DeviceBaseParam.deviceReceiverParam.PARAM_BAUD, ConfigurationCellType.PARAM_BAUDRATE);
+        ConfigurationCellItem configurationCellProtocol = new ConfigurationCellItem(AGResources.StringFormatModbus, "0", DeviceBaseParam.deviceReceiverParam.PROTOCOL, ConfigurationCellType.PARAM_PROTOCOL);
 
-        ConfigurationCellItem _configurationCellLed = new ConfigurationCellItem(AGResourcesTkrd.StringIndication, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED);
-        ConfigurationCellItem _configurationCellActiveStateLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 66, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_IN);
-        ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, 66, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_IN);
-        ConfigurationCellItem _configurationCellLedStat0 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat1, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED_STAT0);
-        ConfigurationCellItem _configurationCellLedStat1 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat2, AGResources.StringNo, 56, ConfigurationCellType.PARAM_RD_LED_STAT1);
-        ConfigurationCellItem _configurationCellActiveStateLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", 68, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_OUT);
-        ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, 68, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_OUT);
+        ConfigurationCellItem _configurationCellLed = new ConfigurationCellItem(AGResourcesTkrd.StringIndication, AGResources.StringNo, TKRDConfigConst.PARAM_LED_SETTINGS, ConfigurationCellType.PARAM_RD_LED);
+        ConfigurationCellItem _configurationCellActiveStateLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", TKRDConfigConst.PARAM_LOGIC_IN_SETTING, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_IN);
+        ConfigurationCellItem _configurationCellTypeDeviceLogicIn = new ConfigurationCellItem(AGResourcesTkrd.StringInputUsing, AGResources.StringNo, TKRDConfigConst.PARAM_LOGIC_IN_SETTING, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_IN);
+        ConfigurationCellItem _configurationCellLedStat0 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat1, AGResources.StringNo, TKRDConfigConst.PARAM_LED_SETTINGS, ConfigurationCellType.PARAM_RD_LED_STAT0);
+        ConfigurationCellItem _configurationCellLedStat1 = new ConfigurationCellItem(AGResourcesTkrd.StringIndicationStat2, AGResources.StringNo, TKRDConfigConst.PARAM_LED_SETTINGS, ConfigurationCellType.PARAM_RD_LED_STAT1);
+        ConfigurationCellItem _configurationCellActiveStateLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringActiveState, "-", TKRDConfigConst.PARAM_LOGIC_OUT_SETTING, ConfigurationCellType.PARAM_RD_ACTIVE_STATE_LOGIC_OUT);
+        ConfigurationCellItem _configurationCellTypeDeviceLogicOut = new ConfigurationCellItem(AGResourcesTkrd.StringOutputControl, AGResources.StringNo, TKRDConfigConst.PARAM_LOGIC_OUT_SETTING, ConfigurationCellType.PARAM_RD_TYPE_DEVICE_LOGIC_OUT);
 
         /// <summary>
         /// Rows are added in display order: section headers built with a single title, then the

@@ -28,10 +28,10 @@ namespace BelleVan.ViewModels.ItemBleDevices
         /// <summary>
         /// These cells carry a numeric prefix, unlike the others, which use the empty prefix.
         /// </summary>
-        private ConfigurationCellItem configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, 0X3A, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
-        private ConfigurationCellItem configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", 0x20, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
-        private ConfigurationCellItem configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", 0X3F, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
-        private ConfigurationCellItem configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", 0x40, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
+        private ConfigurationCellItem configurationCellTurnAccelerometer = new(AGResourcesTklb.StringTurnOnAccelerometer, AGResources.StringNo, DeviceBaseParam.deviceMarkerParam.TURN_ACCELEROMETR, ConfigurationCellType.PARAM_TURN_ACCELEROMETER);
+        private ConfigurationCellItem configurationCellOutputMode = new(AGResourcesTkam.StringOperationMode, "0", DeviceBaseParam.deviceMarkerParam.OUT_MODE, ConfigurationCellType.PARAM_OUTPUT_MODE_1);
+        private ConfigurationCellItem configurationCellSendIntervalMove = new(AGResourcesTklb.StringSendIntervalInMotion, "0", DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL_MOVE, ConfigurationCellType.PARAM_SEND_INTERVAL_MOVE);
+        private ConfigurationCellItem configurationCellSendIntervalOutRange = new(AGResourcesTklb.StringSendInternvalInOutOfRange, "0", DeviceBaseParam.deviceMarkerParam.SEND_INTERVAL_OUTRANGE, ConfigurationCellType.PARAM_SEND_INTERVAL_OUT_RANGE);
 
         /// <summary>
         /// This cell is not added in the constructor; Init inserts it only for firmware that
