@@ -305,8 +305,8 @@ public partial class ReceiverListOfSensorsPage : ReceiverListOfBasePage
                             {
                                 var editStepperPage = new EditStepperPage();
                                 newEditPage = editStepperPage;
-                                // Network addresses are edited in the range 1..254.
-                                editStepperPage.Init(deviceItemInReceiver.Address, configurationCell.NameCell, 1, 254,
+                                // Network addresses are edited in the range AdressMin..AdressMax.
+                                editStepperPage.Init(deviceItemInReceiver.Address, configurationCell.NameCell, PRINERAConfigConst.AdressMin, PRINERAConfigConst.AdressMax,
                                     AGResources.StringDescNetworkAddress);
                                 editStepperPage.changeStepperItemWithValidate = (newTag) =>
                                 {

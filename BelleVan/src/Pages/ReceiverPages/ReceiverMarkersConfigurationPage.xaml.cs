@@ -375,9 +375,9 @@ public partial class ReceiverMarkersConfigurationPage : ReceiverBaseConfiguratio
 
                             arrayInfo = [AGResourcesTkrd.StringAddressMarkersInfoLine0, AGResourcesTkrd.StringAddressMarkersInfoLine1];
 
-                            // The network address is limited to 1 through 254 by the stepper.
+                            // The network address is limited to AdressMin through AdressMax by the stepper.
                             editStepperPage.Init(_deviceReceiverParam.AddressMarkers, configurationCell.NameCell,
-                                1, 254, arrayInfo, true);
+                                PRINERAConfigConst.AdressMin, PRINERAConfigConst.AdressMax, arrayInfo, true);
 
                             editStepperPage.changeStepperItemWithValidate = (int newTag) =>
                             {

@@ -376,8 +376,8 @@ namespace BelleVan.ViewModels.Configurations
                     break;
                 case ConfigurationCellType.PARAM_ADDRESS_LLS:
                     editStepperPage = new();
-                    // The 1..254 bounds keep the byte cast below in range.
-                    editStepperPage.Init((int)deviceLlsParam!.addr, configurationCell.NameCell, 1, 254,
+                    // The AdressMin..AdressMax bounds keep the byte cast below in range.
+                    editStepperPage.Init((int)deviceLlsParam!.addr, configurationCell.NameCell, PRINERAConfigConst.AdressMin, PRINERAConfigConst.AdressMax,
                         Strings.AGResources.StringDescNetworkAddress);
                     editStepperPage.changeStepperItem = (newTag) =>
                     {
