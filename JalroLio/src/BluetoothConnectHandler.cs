@@ -292,7 +292,7 @@ namespace JalroLio
                     // this flag is still false at its next tick.
                     IsCheckConnectBle = true;
                     byte type = listBuff[3];
-                    if (type == 0xf5 || type == 0xfb)
+                    if (type == 0xf5 || type == LsRequestBase.CMD_READ_PARAM)
                     {
                         DeviceBaseParam devLlsParam = _lsRequest.ParsParam(listBuff, 4, LenPacket - 5);
                         // numberFW of -1 means the request object is still the generic one created

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using JalroLio.InterfacesConnectHandler;
 using System.Threading.Tasks;
 using System.Threading;
+using PrineraConsts.Interfaces;
 
 namespace JalroLio.DevicesConnectHandler
 {
@@ -21,7 +22,8 @@ namespace JalroLio.DevicesConnectHandler
         }
 
         /// <summary>
-        /// Dropping the request means a later reply with code 239 is used up but not reported.
+        /// Dropping the request means a later REQUEST_READ_POINT_AUTO_TARE reply is used up but not
+        /// reported.
         /// </summary>
         internal override void Reset()
         {
@@ -37,9 +39,9 @@ namespace JalroLio.DevicesConnectHandler
         }
         internal override bool ParseListAndCallEvents(byte cmdCode, List<byte> listBuff, int len, CancellationToken cancellationToken)
         {
-            // Returns true for code 239 even when no request is pending, so the reply is treated
-            // as handled and not passed on.
-            if (cmdCode == 239)
+            // Returns true for this reply code even when no request is pending, so the reply is
+            // treated as handled and not passed on.
+            if (cmdCode == (byte)TypeCMD.REQUEST_READ_POINT_AUTO_TARE)
             {
                 if (_atpWriteParam != null)
                 {

@@ -61,7 +61,7 @@ namespace JalroLio.DevicesConnectHandler
         {
             switch (cmdCode)
             {
-                case 0xF2:
+                case ClassesSender.LogsDevice.CMD_CLEAR_LOGS:
                     if (_ldWriteParam != null)
                     {
                         // Payload parsing starts at offset 4, past the packet header. Both reply
@@ -78,7 +78,7 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                case 0xFA:
+                case ClassesSender.LogsDevice.CMD_READ_LOGS:
                     if (_ldWriteParam != null)
                     {
                         var szW = _ldWriteParam.parseLogs(listBuff, 4, cmdCode, len);

@@ -6,8 +6,8 @@ using PrineraConsts.Interfaces;
 namespace JalroLio.DevicesConnectHandler
 {
     /// <summary>
-    /// Reads the full receiver device table using code 0x64. It has only read methods and no write
-    /// or clear.
+    /// Reads the full receiver device table using CMD_READ_ALL. It has only read methods and no
+    /// write or clear.
     /// </summary>
     internal class ReceiverTablesAllConnectHandler(JalroLio.Events.ManagerConnectEvent managerConnectEvent, TaskScheduler uiTaskScheduler)
         : BaseDevicesConnectHandler(managerConnectEvent, uiTaskScheduler), JalroLio.InterfacesConnectHandler.IReceiverTablesAllConnectHandler
@@ -36,27 +36,27 @@ namespace JalroLio.DevicesConnectHandler
         public void ReadCountTableReceiver()
         {
             // With no index or count, this form asks only for the number of entries.
-            _ditirWriteParam = new ClassesSender.DeviceItemsTableInReceiver((byte)0x64);
+            _ditirWriteParam = new ClassesSender.DeviceItemsTableInReceiver(ClassesSender.DeviceItemsTableInReceiver.CMD_READ_ALL);
         }
 
         public void ReadPointTableReceiver(int indexPoint, int countPoints)
         {
             // Reads countPoints entries starting at indexPoint. The range is passed on unchecked
             // here.
-            _ditirWriteParam = new ClassesSender.DeviceItemsTableInReceiver((byte)0x64, indexPoint, countPoints);
+            _ditirWriteParam = new ClassesSender.DeviceItemsTableInReceiver(ClassesSender.DeviceItemsTableInReceiver.CMD_READ_ALL, indexPoint, countPoints);
         }
         #endregion
 
 
         /// <summary>
-        /// Code 0x64 is consumed even with no pending request, but an event is raised only when a
-        /// request exists to parse it.
+        /// CMD_READ_ALL is consumed even with no pending request, but an event is raised only when
+        /// a request exists to parse it.
         /// </summary>
         internal override bool ParseListAndCallEvents(byte cmdCode, List<byte> listBuff, int len, CancellationToken cancellationToken)
         {
             switch (cmdCode)
             {
-                case 0x64:
+                case ClassesSender.DeviceItemsTableInReceiver.CMD_READ_ALL:
                     if (_ditirWriteParam != null)
                     {
                         var szW = _ditirWriteParam.parsePoint(listBuff, 4, cmdCode, len);

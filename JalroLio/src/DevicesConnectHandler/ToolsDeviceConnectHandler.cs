@@ -36,14 +36,14 @@ namespace JalroLio.DevicesConnectHandler
 
 
         /// <summary>
-        /// Only code 0xFE is handled. The parser takes no cmdCode or len, just the offset 4 payload
-        /// start.
+        /// Only CMD_RELOAD is handled. The parser takes no cmdCode or len, just the offset 4
+        /// payload start.
         /// </summary>
         internal override bool ParseListAndCallEvents(byte cmdCode, List<byte> listBuff, int len, CancellationToken cancellationToken)
         {
             switch (cmdCode)
             {
-                case 0xFE:
+                case ClassesSender.ReloaderDevice.CMD_RELOAD:
                     if (_rdWriteParam != null)
                     {
                         // Parsing happens on the receive thread. Only the event is marshalled to

@@ -74,16 +74,16 @@ namespace JalroLio.DevicesConnectHandler
 
 
         /// <summary>
-        /// Six codes form three pairs sharing an operation type: 0x02/0x06, 0x03/0x07 and
-        /// 0x16/0x1A. Within each pair the first passes true and the second false to parseLoadFw.
+        /// Six codes form three pairs sharing an operation type: Info/Piece of Release, Beta and
+        /// Alfa. Within each pair the Info code passes true and the Piece code false to parseLoadFw.
         /// </summary>
         internal override bool ParseListAndCallEvents(byte cmdCode, List<byte> listBuff, int len, CancellationToken cancellationToken)
         {
             switch (cmdCode)
             {
-                // Mapped to InfoReleaseFw with true. 0x06 uses the same type with
+                // Mapped to InfoReleaseFw with true. PieceReleaseFw uses the same type with
                 // false.
-                case 0x02:
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw, true);
@@ -96,8 +96,8 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Mapped to InfoBetaFw with true. 0x07 is its false counterpart.
-                case 0x03:
+                // Mapped to InfoBetaFw with true. PieceBetaFw is its false counterpart.
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw, true);
@@ -110,8 +110,8 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Mapped to InfoAlfaFw with true. 0x1A is its false counterpart.
-                case 0x16:
+                // Mapped to InfoAlfaFw with true. PieceAlfaFw is its false counterpart.
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw, true);
@@ -124,9 +124,9 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Same type as 0x02 but false. Swapping the flag between paired codes changes what
-                // the app is told.
-                case 0x06:
+                // Same type as InfoReleaseFw but false. Swapping the flag between paired codes
+                // changes what the app is told.
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.PieceReleaseFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoReleaseFw, false);
@@ -139,7 +139,7 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                case 0x07:
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.PieceBetaFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoBetaFw, false);
@@ -152,8 +152,8 @@ namespace JalroLio.DevicesConnectHandler
                     }
                     return true;
 
-                // Same type as 0x16 but false.
-                case 0x1A:
+                // Same type as InfoAlfaFw but false.
+                case (byte)PrineraConsts.TypeCmdOperationWithFw.PieceAlfaFw:
                     if (_lftdWriteParam != null)
                     {
                         var szW = _lftdWriteParam.parseLoadFw(listBuff, 4, PrineraConsts.TypeCmdOperationWithFw.InfoAlfaFw, false);
