@@ -178,7 +178,7 @@ namespace JalroLio
                     throw new ArgumentException(AGResources.StringInvalidSerialNumber);
                 }
                 byte address = byte.Parse(values[1]);
-                if ((address < 1) || (address > 254))
+                if ((address < PRINERAConfigConst.AdressMin) || (address > PRINERAConfigConst.AdressMax))
                 {
                     throw new ArgumentException(AGResources.StringInvalidAddress);
                 }

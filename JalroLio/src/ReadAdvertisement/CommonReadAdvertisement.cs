@@ -29,7 +29,7 @@ namespace JalroLio.ReadAdvertisement
             int serialNumberLLS = advertisementData[2] + (advertisementData[3] << 8) + (advertisementData[4] << 16);
 
             if (isAddFirstOne)
-                serialNumberLLS += 10000000;
+                serialNumberLLS += PrineraConsts.PRINERAConfigConst.SerialSensorBase;
 
             byte info = advertisementData[14];
 
