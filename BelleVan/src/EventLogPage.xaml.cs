@@ -167,9 +167,9 @@ public partial class EventLogPage : BaseContentPage
                         // Codes not listed here keep whatever strCommand the item already has.
                         switch (item.command)
                         {
-                            case 2:
-                            case 3:
-                            case 22:
+                            case (byte)TypeCmdOperationWithFw.InfoReleaseFw:
+                            case (byte)TypeCmdOperationWithFw.InfoBetaFw:
+                            case (byte)TypeCmdOperationWithFw.InfoAlfaFw:
                                 item.strCommand = AGResources.StringUpdatingFirmware;
                                 break;
                             case 242:

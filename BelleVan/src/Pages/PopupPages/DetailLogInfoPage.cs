@@ -221,9 +221,9 @@ public class DetailLogInfoPage : Popup
 
         listLogsDeviceItemParams.Clear();
 
-        // Command 244 holds settings changes with several parameters. Commands 2, 3 and 22 are
-        // firmware updates to a release, beta or alpha version. Any other command shows its
-        // strCommand text as a single row.
+        // Command 244 holds settings changes with several parameters. The InfoReleaseFw,
+        // InfoBetaFw and InfoAlfaFw commands are firmware updates to a release, beta or alpha
+        // version. Any other command shows its strCommand text as a single row.
         switch (logsDeviceItem.command)
         {
             case 244:
@@ -391,7 +391,7 @@ public class DetailLogInfoPage : Popup
 
                 break;
             }
-            case 2:
+            case (byte)TypeCmdOperationWithFw.InfoReleaseFw:
             {
                 // The firmware version from ParseFW is appended after the localized text,
                 // separated by a single space.
@@ -400,14 +400,14 @@ public class DetailLogInfoPage : Popup
                     .StringUpdatingFirmwareTillReleaseVersion + " " + params1.verFW));
                 break;
             }
-            case 3:
+            case (byte)TypeCmdOperationWithFw.InfoBetaFw:
             {
                 var params1 = logsDeviceItem.ParseFW();
                 listLogsDeviceItemParams.Add(new LogsDeviceItemParam(AGResources
                     .StringUpdatingFirmwareTillBetaVersion + " " + params1.verFW));
                 break;
             }
-            case 22:
+            case (byte)TypeCmdOperationWithFw.InfoAlfaFw:
             {
                 var params1 = logsDeviceItem.ParseFW();
                 listLogsDeviceItemParams.Add(new LogsDeviceItemParam(AGResources
