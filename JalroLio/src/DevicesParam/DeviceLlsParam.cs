@@ -130,7 +130,7 @@ namespace JalroLio.DevicesParam
                 {
                     case Consts.CMD_RD_WR_ADDR:
                         if (addr == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_ADDR); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_ADDR;
                         break;
 
                     // full tank, Полный бак
@@ -141,7 +141,7 @@ namespace JalroLio.DevicesParam
                         // field. Such a value never passes this check.
                         if (fullTank == (buff[current + 4] << 24) + (buff[current + 3] << 16) + (buff[current + 2] << 8) + buff[current + 1])
                             verifiedParam.Remove(Consts.CMD_RD_WR_FULLTANK);
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_FULLTANK;
                         break;
 
                     // Empty tank, Пустой бак
@@ -150,7 +150,7 @@ namespace JalroLio.DevicesParam
                         // at current+1..current+4, and the whole record is 5 bytes.
                         if (emptyTank == (buff[current + 4] << 24) + (buff[current + 3] << 16) + (buff[current + 2] << 8) + buff[current + 1])
                             verifiedParam.Remove(Consts.CMD_RD_WR_EMPTY);
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_EMPTY;
                         break;
 
                     // Скорость RS
@@ -159,19 +159,19 @@ namespace JalroLio.DevicesParam
                         // same way as the tank frequencies.
                         if (baudRate == (buff[current + 4] << 24) + (buff[current + 3] << 16) + (buff[current + 2] << 8) + buff[current + 1])
                             verifiedParam.Remove(Consts.CMD_RD_WR_SPEED_BYTE);
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_SPEED_BYTE;
                         break;
 
                     // protocol
                     case Consts.CMD_RD_WR_PROTOCOL:
                         if (protocol == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_PROTOCOL); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_PROTOCOL;
                         break;
 
                     // type averaging
                     case Consts.CMD_RD_WR_TYPE_AVERAGING:
                         if (typeAveraging == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_TYPE_AVERAGING); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_TYPE_AVERAGING;
                         break;
 
                     // average time
@@ -181,28 +181,28 @@ namespace JalroLio.DevicesParam
 
                     case Consts.CMD_RD_WR_OUT_FORMAT:
                         if (outFormat == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_OUT_FORMAT); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_OUT_FORMAT;
                         break;
 
                     case Consts.CMD_RD_WR_OUT_FREQ_MODE:
                         if (outFreqMode == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_OUT_FREQ_MODE); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_OUT_FREQ_MODE;
                         break;
 
                     case Consts.CMD_RD_WR_RANGE_OUT:
                         if (rangeOut == buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_RANGE_OUT); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_RANGE_OUT;
                         break;
 
                     // Параметрвы NormFreqFloat 
                     case Consts.CMD_RD_WR_FLOAT_FULLTANK:
                         if (freqFullTank == (buff[current + 2] << 8) + buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_FLOAT_FULLTANK); }
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_FLOAT_FULLTANK;
                         break;
 
                     case Consts.CMD_RD_WR_FLOAT_EMPTY:
                         if (freqEmptyTank == (buff[current + 2] << 8) + buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_FLOAT_EMPTY); }
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_FLOAT_EMPTY;
                         break;
 
                     case Consts.CMD_RD_WR_AUTO_TARE_PARAMS:
@@ -241,19 +241,19 @@ namespace JalroLio.DevicesParam
 
                     case Consts.CMD_RD_WR_AS_SEND_INTERVAL:
                         if (SendIntervalGaltevio == (buff[current + 2] << 8) + buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_AS_SEND_INTERVAL); }
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_AS_SEND_INTERVAL;
                         break;
 
                     case Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL:
                         if (MeasureIntervalGaltevio == (buff[current + 2] << 8) + buff[current + 1]) { verifiedParam.Remove(Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL); }
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_AS_MEASUREMENT_INTERVAL;
                         break;
 
                     case Consts.CMD_RD_WR_BM_ACTIVATE:
                         // Any nonzero byte reads as true, so an echo of 2 still matches
                         // AccActivate == true.
                         if (AccActivate == Convert.ToBoolean(buff[current + 1])) { verifiedParam.Remove(Consts.CMD_RD_WR_BM_ACTIVATE); }
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_BM_ACTIVATE;
                         break;
 
                     default:
@@ -296,7 +296,7 @@ namespace JalroLio.DevicesParam
                     // format vivoda
                     case Consts.CMD_RD_WR_OUT_FORMAT:
                         deviceLlsParam.outFormat = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_OUT_FORMAT;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_OUT_FORMAT);
                         break;
 
@@ -310,42 +310,42 @@ namespace JalroLio.DevicesParam
                     // address
                     case Consts.CMD_RD_WR_ADDR:
                         deviceLlsParam.addr = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_ADDR;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_ADDR);
                         break;
 
                     // protocol
                     case Consts.CMD_RD_WR_PROTOCOL:
                         deviceLlsParam.protocol = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_PROTOCOL;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_PROTOCOL);
                         break;
 
                     // Режим формирования выходного сигнала
                     case Consts.CMD_RD_WR_OUT_FREQ_MODE:
                         deviceLlsParam.outFreqMode = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_OUT_FREQ_MODE;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_OUT_FREQ_MODE);
                         break;
 
                     // speed RS
                     case Consts.CMD_RD_WR_SPEED_BYTE:
                         deviceLlsParam.baudRate = (uint)(buff[current + 4] << 24) + (uint)(buff[current + 3] << 16) + (uint)(buff[current + 2] << 8) + buff[current + 1];
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_SPEED_BYTE;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_SPEED_BYTE);
                         break;
 
                     // full tank
                     case Consts.CMD_RD_WR_FULLTANK:
                         deviceLlsParam.fullTank = (uint)(buff[current + 4] << 24) + (uint)(buff[current + 3] << 16) + (uint)(buff[current + 2] << 8) + buff[current + 1];
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_FULLTANK;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_FULLTANK);
                         break;
 
                     // Empty tank, Пустой бак
                     case Consts.CMD_RD_WR_EMPTY:
                         deviceLlsParam.emptyTank = (uint)(buff[current + 4] << 24) + (uint)(buff[current + 3] << 16) + (uint)(buff[current + 2] << 8) + buff[current + 1];
-                        current += 5;
+                        current += LengthCmd.CMD_RD_WR_EMPTY;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_EMPTY);
                         break;
 
@@ -379,7 +379,7 @@ namespace JalroLio.DevicesParam
                     // Диапазон выходного сигнала
                     case Consts.CMD_RD_WR_RANGE_OUT:
                         deviceLlsParam.rangeOut = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_RANGE_OUT;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_RANGE_OUT);
                         break;
 
@@ -409,7 +409,7 @@ namespace JalroLio.DevicesParam
                     // Тип частотного усреднения
                     case Consts.CMD_RD_WR_TYPE_AVERAGING:
                         deviceLlsParam.typeAveraging = buff[current + 1];
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_TYPE_AVERAGING;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_TYPE_AVERAGING);
                         break;
 
@@ -430,13 +430,13 @@ namespace JalroLio.DevicesParam
                     // Параметры NormFreqFloat
                     case Consts.CMD_RD_WR_FLOAT_FULLTANK:
                         deviceLlsParam.freqFullTank = (buff[current + 2] << 8) + buff[current + 1];
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_FLOAT_FULLTANK;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_FLOAT_FULLTANK);
                         break;
 
                     case Consts.CMD_RD_WR_FLOAT_EMPTY:
                         deviceLlsParam.freqEmptyTank = (buff[current + 2] << 8) + buff[current + 1];
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_FLOAT_EMPTY;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_FLOAT_EMPTY);
                         break;
 
@@ -507,13 +507,13 @@ namespace JalroLio.DevicesParam
 
                     case Consts.CMD_RD_WR_AS_SEND_INTERVAL:
                         deviceLlsParam.SendIntervalGaltevio = (ushort)((buff[current + 2] << 8) + buff[current + 1]);
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_AS_SEND_INTERVAL;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_AS_SEND_INTERVAL);
                         break;
 
                     case Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL:
                         deviceLlsParam.MeasureIntervalGaltevio = (ushort)((buff[current + 2] << 8) + buff[current + 1]);
-                        current += 3;
+                        current += LengthCmd.CMD_RD_WR_AS_MEASUREMENT_INTERVAL;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_AS_MEASUREMENT_INTERVAL);
                         break;
 
@@ -525,7 +525,7 @@ namespace JalroLio.DevicesParam
 
                     case Consts.CMD_RD_WR_BM_ACTIVATE:
                         deviceLlsParam.AccActivate = Convert.ToBoolean(buff[current + 1]);
-                        current += 2;
+                        current += LengthCmd.CMD_RD_WR_BM_ACTIVATE;
                         NeedUpdateAdd(bytesNeedUpdate, Consts.CMD_RD_WR_BM_ACTIVATE);
                         break;
 
