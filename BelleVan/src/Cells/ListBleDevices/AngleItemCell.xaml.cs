@@ -29,8 +29,8 @@ namespace BelleVan.Cells.ListBleDevices
             var context = BindingContext as DeviceAngle;
             if (context != null)
             {
-                // Any nonzero Error value counts as an error.
-                if (context.Error == 0)
+                // Any Error value other than Correct counts as an error.
+                if (context.Error == (int)BaseDeviceBle.Errors.Correct)
                 {
                     image.Source = (Microsoft.Maui.Controls.ImageSource)Application.Current.Resources["AmwlOk"];
                 }

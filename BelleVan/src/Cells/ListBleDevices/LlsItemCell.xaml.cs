@@ -21,10 +21,10 @@ namespace BelleVan.Cells.ListBleDevices
             DeviceLls device = this.BindingContext as DeviceLls;
             if (device != null)
             {
-                // Only a device with Error equal to zero gets the OK icon and a stabilization
+                // Only a device with Error equal to Correct gets the OK icon and a stabilization
                 // indicator; any other error value, or a context that is not a DeviceLls, shows
                 // PrineraError with the indicator hidden.
-                if (device.Error == 0)
+                if (device.Error == (int)BaseDeviceBle.Errors.Correct)
                 {
                     image.Source = Application.Current.Resources["PrineraOk"] as ImageSource;
                     if (device.LevelStabilization != JalroLio.StatusStabilization.NOT_SUPPORT)

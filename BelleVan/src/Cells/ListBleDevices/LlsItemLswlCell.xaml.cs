@@ -21,7 +21,7 @@ public partial class LlsItemLswlCell : ViewCell
     {
         if (BindingContext is DeviceLls devicells)
         {
-            if (devicells.Error == 0)
+            if (devicells.Error == (int)BaseDeviceBle.Errors.Correct)
             {
                 image.Source = (ImageSource)Application.Current.Resources["LswlOk"];
                 if (devicells.LevelStabilization != JalroLio.StatusStabilization.NOT_SUPPORT)

@@ -27,7 +27,7 @@ public partial class MarkerItemCell : ViewCell {
     /// </summary>
     private void ViewCell_BindingContextChanged(object sender, EventArgs e) {
         if (BindingContext is DeviceMarker dm) {
-            if (dm.Error == 0) {
+            if (dm.Error == (int)BaseDeviceBle.Errors.Correct) {
                 image.Source = (ImageSource)Application.Current.Resources["MkwlOk"];
             }
             else {

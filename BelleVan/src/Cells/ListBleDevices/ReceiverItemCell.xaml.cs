@@ -34,7 +34,7 @@ public partial class ReceiverItemCell : ViewCell
             {
                 image.Source = (ImageSource)App.Current.Resources["RdwlOk"];
             }
-            else if (device.Error != 0 && device.Error < 50)
+            else if (device.Error != (int)JalroLio.Devices.BaseDeviceBle.Errors.Correct && device.Error < 50)
             {
                 image.Source = (ImageSource)App.Current.Resources["RdwlError"];
             }
