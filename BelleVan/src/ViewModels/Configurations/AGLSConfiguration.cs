@@ -351,10 +351,10 @@ namespace BelleVan.ViewModels.Configurations
                                 {
                                     byte[] bytes = Encoding.UTF8.GetBytes(newTag);
                                     // The UTF-8 byte count, not the character count, must be
-                                    // exactly 8. Characters that encode to more than one byte
-                                    // therefore shorten the allowed text: "пароль12" has 8
-                                    // characters but 14 bytes and is turned down here.
-                                    if (bytes.Length == 8)
+                                    // exactly LSConst.SIZE_PASSWORD. Characters that encode to more
+                                    // than one byte therefore shorten the allowed text: "пароль12"
+                                    // has 8 characters but 14 bytes and is turned down here.
+                                    if (bytes.Length == LSConst.SIZE_PASSWORD)
                                     {
                                         deviceLlsParam.NeedUpdateAdd(configurationCell.bUpdate);
                                         deviceLlsParam.NewPassArray = bytes;
@@ -372,7 +372,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     editEntryPage.Init(string.Empty, Keyboard.Text, backgrounColor,
                         Strings.AGResources.StringPassword, configurationCell.NameCell, string.Empty, string.Empty,
-                        Strings.AGResources.StringPasswordDesc, false, 8);
+                        Strings.AGResources.StringPasswordDesc, false, LSConst.SIZE_PASSWORD);
                     break;
                 case ConfigurationCellType.PARAM_ADDRESS_LLS:
                     editStepperPage = new();
@@ -527,13 +527,13 @@ namespace BelleVan.ViewModels.Configurations
                             if (PRINERAConfigConst.CheckPin(tag))
                             {
                                 byte[] bytes = Encoding.UTF8.GetBytes(tag);
-                                // Requires exactly four characters, each encoded in one byte. The
-                                // pin array is replaced with a new one rather than edited in
-                                // place.
-                                if (bytes.Length == tag.Length && bytes.Length == 4)
+                                // Requires exactly LSConst.SIZE_PIN characters, each encoded in
+                                // one byte. The pin array is replaced with a new one rather than
+                                // edited in place.
+                                if (bytes.Length == tag.Length && bytes.Length == LSConst.SIZE_PIN)
                                 {
                                     deviceLlsParam.NeedUpdateAdd(configurationCell.bUpdate);
-                                    deviceLlsParam.pin = new byte[4];
+                                    deviceLlsParam.pin = new byte[LSConst.SIZE_PIN];
                                     Array.Copy(bytes, deviceLlsParam.pin, bytes.Length);
                                     configurationCellPin = ConfigurationCellItem.UpdateValueCell(
                                         listConfigurationCellItem, configurationCell, tag);
@@ -545,7 +545,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
                     editEntryPage.Init(deviceLlsParam!.GetStringBtPin(), Keyboard.Text, backgrounColor,
                         Strings.AGResources.StringPIN, configurationCell.NameCell, string.Empty, string.Empty,
-                        string.Empty, false, 4);
+                        string.Empty, false, LSConst.SIZE_PIN);
                     break;
                 case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                     editCheckListPage = new();

@@ -397,13 +397,13 @@ namespace BelleVan.ViewModels.Configurations
                         {
                             byte[] arrayBytes = Encoding.UTF8.GetBytes(newTag);
 
-                            // Besides the pin rule, the PIN must be exactly 4 single-byte
-                            // characters so it fills the 4-byte field completely.
-                            if (arrayBytes.Length == newTag.Length && arrayBytes.Length == 4)
+                            // Besides the pin rule, the PIN must be exactly LSConst.SIZE_PIN
+                            // single-byte characters so it fills the PIN field completely.
+                            if (arrayBytes.Length == newTag.Length && arrayBytes.Length == LSConst.SIZE_PIN)
                             {
                                 deviceLlsParam.NeedUpdateAdd(configurationCell.bUpdate);
 
-                                deviceLlsParam.pin = new byte[4];
+                                deviceLlsParam.pin = new byte[LSConst.SIZE_PIN];
 
                                 Array.Copy(arrayBytes, deviceLlsParam.pin, arrayBytes.Length);
 
@@ -446,10 +446,10 @@ namespace BelleVan.ViewModels.Configurations
                             {
                                 byte[] arrayBytes = Encoding.UTF8.GetBytes(newTag);
 
-                                // The password must encode to exactly 8 bytes, which matches the
-                                // 8-character entry limit only when every character is
-                                // single-byte; multi-byte input is rejected here.
-                                if (arrayBytes.Length == 8)
+                                // The password must encode to exactly LSConst.SIZE_PASSWORD
+                                // bytes, which matches the 8-character entry limit only when every
+                                // character is single-byte; multi-byte input is rejected here.
+                                if (arrayBytes.Length == LSConst.SIZE_PASSWORD)
                                 {
                                     deviceLlsParam.NeedUpdateAdd(configurationCell.bUpdate);
 
