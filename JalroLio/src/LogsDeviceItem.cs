@@ -59,17 +59,15 @@ public class LogsDeviceItem
 						break;
 
 					case DeviceBaseParam.IdProtocol:    //0x01
-						byte tmpB01 = arrayLogs[ptr + 1];
 						// The same protocol byte maps to a different name table depending on the
 						// device family.
-						strValue = SearchByTag(_isLswl ? ArrayProtocolLswl : ArrayFormatModbus_1_60, tmpB01);
+						strValue = SearchByTag(_isLswl ? ArrayProtocolLswl : ArrayFormatModbus_1_60, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
 
 					case DeviceBaseParam.IdBaudrate://0x23
-						byte tmpB02 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayRange, tmpB02);
+						strValue = SearchByTag(ArrayRange, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
@@ -112,22 +110,19 @@ public class LogsDeviceItem
 						break;
 
 					case DeviceBaseParam.IdTypeAveraging:   //0x0E
-						byte tmpB03 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayTypeAveraging, tmpB03);
+						strValue = SearchByTag(ArrayTypeAveraging, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
 
 					case DeviceBaseParam.IdBtPower:	//23
-						byte tmpB04 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayBtPower, tmpB04);
+						strValue = SearchByTag(ArrayBtPower, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
 
 					case DeviceBaseParam.IdTemperatureCompensation: //24
-						byte tmpB041 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayTemperatureCompensation, tmpB041);
+						strValue = SearchByTag(ArrayTemperatureCompensation, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
@@ -145,8 +140,7 @@ public class LogsDeviceItem
 						break;
 
 					case DeviceBaseParam.IdManalTransmissionData:	//0x22 34
-						byte tmpB05 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayTypeOutputSignal, tmpB05);
+						strValue = SearchByTag(ArrayTypeOutputSignal, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
@@ -162,9 +156,9 @@ public class LogsDeviceItem
 						// is appended only when the mode is not Off.
 						byte tmpB06 = arrayLogs[ptr + 4];
 						strValue = SearchByTag(ArrayModeAutoIssue, tmpB06);
-						int tmpI07 = (arrayLogs[ptr + 3] << 16) + (arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1];
+						int interval = (arrayLogs[ptr + 3] << 16) + (arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1];
 						if (tmpB06 != (byte)ModeAutoIssue.Off)
-							strValue += " " + tmpI07.ToString();
+							strValue += " " + interval.ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 5;
 						break;
@@ -172,9 +166,9 @@ public class LogsDeviceItem
 					case DeviceBaseParam.IdSetSerialNumber: //0x2E
 						// Two little-endian 16-bit halves are shown as high-low. For example,
 						// bytes 01 00 02 00 give "2-1".
-						ushort tmpI08 = (ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1]);
-						ushort tmpI09 = (ushort)((arrayLogs[ptr + 4] << 8) + arrayLogs[ptr + 3]);
-						strValue = tmpI09.ToString() + "-" + tmpI08.ToString();
+						ushort low = (ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1]);
+						ushort high = (ushort)((arrayLogs[ptr + 4] << 8) + arrayLogs[ptr + 3]);
+						strValue = high.ToString() + "-" + low.ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 5;
 						break;
@@ -199,22 +193,19 @@ public class LogsDeviceItem
 						break;
 
 					case DeviceBaseParam.IdParamsSendingAdvertising2://0x35
-						byte tmpB10 = arrayLogs[ptr + 1];
-						strValue = tmpB10.ToString();
+						strValue = arrayLogs[ptr + 1].ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
 
 					case DeviceBaseParam.IdPeriodicSendingAdvertising: //0x36
-						ushort tmpI11 = (ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1]);
-						strValue = tmpI11.ToString();
+						strValue = ((ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1])).ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 3;
 						break;
 
 					case DeviceBaseParam.IdTimePeriodSendingAdvertising:	//0x37
-						ushort tmpI12 = (ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1]);
-						strValue = tmpI12.ToString();
+						strValue = ((ushort)((arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1])).ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 3;
 						break;
@@ -227,8 +218,7 @@ public class LogsDeviceItem
 
 
 					case DeviceBaseParam.IdFormatIndications: //0x1A
-						byte tmpB13 = arrayLogs[ptr + 1];
-						strValue = SearchByTag(ArrayFormatIndications, tmpB13);
+						strValue = SearchByTag(ArrayFormatIndications, arrayLogs[ptr + 1]);
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 2;
 						break;
@@ -271,12 +261,12 @@ public class LogsDeviceItem
 		{
 			LogsDeviceItemParamFW logsDeviceItemParamFW = new LogsDeviceItemParamFW();
 
-			int tmpI00 = 6;
-			while (tmpI00 < 22 && arrayLogs[tmpI00] != 0)
-				tmpI00++;
+			int end = 6;
+			while (end < 22 && arrayLogs[end] != 0)
+				end++;
 
-			if (tmpI00 > 6)
-				logsDeviceItemParamFW.verFW = System.Text.Encoding.UTF8.GetString(arrayLogs, 6, tmpI00 - 6);
+			if (end > 6)
+				logsDeviceItemParamFW.verFW = System.Text.Encoding.UTF8.GetString(arrayLogs, 6, end - 6);
 
 			return logsDeviceItemParamFW;
 		}

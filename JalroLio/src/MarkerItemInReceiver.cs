@@ -66,7 +66,7 @@ public class MarkerItemInReceiver : BaseItemInReceiver
 
 	public MarkerItemInReceiver()
 	{
-		Init(0, (int)8600015, 10, 0);
+		Init(0, 8600015, 10, 0);
 	}
 
 	public MarkerItemInReceiver(int number, int serialNumberOrGroup, int pollingTime, bool activatingOutput)

@@ -22,8 +22,7 @@ namespace JalroLio.DeviceFlags
         {
             if (prefixFW == PrineraConsts.TypePrefixFw.MKWL)
             {
-                DeviceFlagsMarker dfw = new DeviceFlagsMarker(devFlags);
-                return dfw;
+                return new DeviceFlagsMarker(devFlags);
             }
             else
             {
