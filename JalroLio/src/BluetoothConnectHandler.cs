@@ -219,9 +219,9 @@ namespace JalroLio
                     if (resultConnectToDevice.IsError)
                     {
                         timeout = TIME_SPAN_TIMER_ERROR;
-                        string sss = string.Format("Ble error connect: {0}", resultConnectToDevice.strError!);
-                        logErrorEvent?.Invoke(false, sss);
-                        Trace.WriteLine(sss);
+                        string errorText = string.Format("Ble error connect: {0}", resultConnectToDevice.strError!);
+                        logErrorEvent?.Invoke(false, errorText);
+                        Trace.WriteLine(errorText);
                     }
                     else
                     {

@@ -49,20 +49,20 @@ internal class TareTableDevice : BaseSender
 
     public override byte[] WriteParam()
     {
-        byte crcCount;
+        byte cmd;
         int len;
         if(_typeOperation == TypeOperationTareTableDevice.ReadCountPoints)
         {
             // 8-byte header, 1 selector byte, 1 checksum byte.
             len = 10;
-            crcCount = 0xF8;
+            cmd = 0xF8;
                
         }
         else if(_typeOperation == TypeOperationTareTableDevice.ReadBlockPoints)
         {
             // Header, selector, 4-byte start index and checksum.
             len = 14;
-            crcCount = 0xF8;
+            cmd = 0xF8;
 
         }
         else
@@ -71,7 +71,7 @@ internal class TareTableDevice : BaseSender
             // bytes are the 8-byte header, the 8-byte password and the checksum, so 3 points give
             // 17 + 27 = 44.
             len = 17 + (int)countPoint*9;
-            crcCount = 0xF3;
+            cmd = 0xF3;
         }
         byte[] buff = new byte[len];
         // The total length, little-endian, including the checksum byte.
@@ -83,7 +83,7 @@ internal class TareTableDevice : BaseSender
         buff[4] = (byte)((temp_time >> 16) & 0xFF);
         buff[5] = (byte)((temp_time >> 24) & 0xFF);
         buff[6] = 130;
-        buff[7] = crcCount;
+        buff[7] = cmd;
         int offset = 8;
 
         if(_typeOperation == TypeOperationTareTableDevice.ReadCountPoints)

@@ -10,7 +10,7 @@ namespace JalroLio.Devices
     /// </summary>
     public class DeviceReceiver : BaseDeviceBle
     {
-        private ReceiverReadAdvertisement _oldAdvertisement;
+        private ReceiverReadAdvertisement _receiverAdvertisement;
 
         internal DeviceReceiver(IDevice device, Action<BaseDeviceBle> actionUpList) : this(device, actionUpList,
             Stopwatch.StartNew())
@@ -43,7 +43,7 @@ namespace JalroLio.Devices
 
         private void FromReceiverReadAdvertisement(ReceiverReadAdvertisement receiverReadAdvertisement)
         {
-            _oldAdvertisement = receiverReadAdvertisement;
+            _receiverAdvertisement = receiverReadAdvertisement;
             _advertisementDataReaded = receiverReadAdvertisement.AdvertisementData;
             _strVehicleNumber = receiverReadAdvertisement.StrVehicleNumber;
             SerialNumberLLS = receiverReadAdvertisement.SerialNumberLLS;

@@ -37,7 +37,7 @@ namespace JalroLio.ReadAdvertisement
             byte[] devBuff = common.AdvertisementData;
             string nameLLS = common.NameLLS;
             AdvErrorHardwareFlags errorHardwareFlags = common.Info.GetErrorHardwareFlags();
-            bool encryption = false;
+            bool isValid = false;
             sbyte RollAngle = 0;
             sbyte TangageAngle = 0;
             byte Angle = 0;
@@ -61,7 +61,7 @@ namespace JalroLio.ReadAdvertisement
                     Temperature = (sbyte)decodedAdvertisement[4];
                     Angle = decodedAdvertisement[5];
                     Vibration = decodedAdvertisement[6];
-                    encryption = true;
+                    isValid = true;
                 }
             }
             else
@@ -74,12 +74,12 @@ namespace JalroLio.ReadAdvertisement
                 Temperature = (sbyte)devBuff[9];
                 Angle = devBuff[10];
                 Vibration = devBuff[11];
-                encryption = true;
+                isValid = true;
             }
 
             string BatteryLevelString;
             string AngleString;
-            if (encryption)
+            if (isValid)
             {
                 BatteryLevelString = BatteryLevel.ToString();
                 AngleString = Angle.ToString();
@@ -108,7 +108,7 @@ namespace JalroLio.ReadAdvertisement
                 StrVehicleNumber = common.StrVehicleNumber,
                 SerialNumberLLS = common.SerialNumberLLS,
                 NameLLS = nameLLS,
-                IsValidLevel = encryption,
+                IsValidLevel = isValid,
                 BatteryLevel = BatteryLevel,
                 BatteryLevelString = BatteryLevelString,
                 Temperature = Temperature,

@@ -33,17 +33,17 @@ namespace JalroLio.ReadAdvertisement
 
                 // Bytes 7..10 hold the battery as ASCII digits in tenths of the unit; for example
                 // "0330" gives 3300. Non-numeric text makes the result null.
-                if (int.TryParse(Encoding.UTF8.GetString(advertisementData, 7, 4), out int pseudoLevel))
+                if (int.TryParse(Encoding.UTF8.GetString(advertisementData, 7, 4), out int batteryLevel))
                 {
-                    pseudoLevel *= 10;
+                    batteryLevel *= 10;
                     return new OldMarkerReadAdvertisement(device, advertisementData)
                     {
                         NameLLS = PrineraConsts.PRINERAConfigConst.NameDeviceFromSerial(serialNumberLLS),
                         SerialNumberLLS = serialNumberLLS,
                         Temperature = temperature,
                         Group = group,
-                        BatteryLevel = pseudoLevel,
-                        BatteryLevelString = pseudoLevel.ToString()
+                        BatteryLevel = batteryLevel,
+                        BatteryLevelString = batteryLevel.ToString()
                     };
                 }
             }
