@@ -549,8 +549,7 @@ public partial class UpdateFwPage : BaseContentPage
             _toolsDeviceConnectHandler?.ResetDevice();
             _isResetDevice = true;
             var time = _timeLoadFw?.ElapsedMilliseconds ?? 0;
-            var log = $"[UpdateFwPage] Loaded fw: 100% ({time:d} ms). ResetDevice.";
-            App.LoggingService.Info(log);
+            App.LoggingService.Info($"[UpdateFwPage] Loaded fw: 100% ({time:d} ms). ResetDevice.");
             return;
         }
         else
@@ -571,8 +570,7 @@ public partial class UpdateFwPage : BaseContentPage
             {
                 loadingFw.OldPercent = percentEnd;
                 vwLoading.SetProgressBar(percentEnd);
-                var log = $"[UpdateFwPage] Loaded fw: {percentEnd:d}%";
-                App.LoggingService.Info(log);
+                App.LoggingService.Info($"[UpdateFwPage] Loaded fw: {percentEnd:d}%");
             }
         }
 

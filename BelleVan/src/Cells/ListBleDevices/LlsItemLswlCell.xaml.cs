@@ -69,7 +69,6 @@ public partial class LlsItemLswlCell : ViewCell
     private void upList()
     {
         // A context that is not a BaseDeviceBle makes the press do nothing.
-        BaseDeviceBle deviceLlsBle = BindingContext as BaseDeviceBle;
-        deviceLlsBle?.ActionUpList();
+        (BindingContext as BaseDeviceBle)?.ActionUpList();
     }
 }

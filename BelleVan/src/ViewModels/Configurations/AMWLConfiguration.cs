@@ -240,8 +240,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
             case ConfigurationCellType.PARAM_OUTPUT_MODE_1:
                 editCheckListPage = new EditCheckListPage();
-                int tag11 = (int)_deviceAngleParam!.OutputMode1;
-                editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, tag11, configurationCell.NameCell, string.Empty);
+                editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, (int)_deviceAngleParam!.OutputMode1, configurationCell.NameCell, string.Empty);
                 editCheckListPage.changeCheckItem =
                      (nameCheck) =>
                      {
@@ -255,8 +254,7 @@ internal class AMWLConfiguration : LsConfigurationBase
 
             case ConfigurationCellType.PARAM_OUTPUT_MODE_2:
                 editCheckListPage = new EditCheckListPage();
-                int tag12 = (int)_deviceAngleParam!.OutputMode2;
-                editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, tag12, configurationCell.NameCell, string.Empty);
+                editCheckListPage.Init(PRINERAStringConst.ArrayOutputsModeAmwl, (int)_deviceAngleParam!.OutputMode2, configurationCell.NameCell, string.Empty);
                 editCheckListPage.changeCheckItem =
                      (nameCheck) =>
                      {

@@ -326,7 +326,7 @@ namespace BelleVan.ViewModels.Configurations
         {
             if (_deviceReceiverParam is not null)
             {
-                return new BelleVan.Classes.DeviceBaseParamForWrite((DeviceBaseParam)_deviceReceiverParam);
+                return new BelleVan.Classes.DeviceBaseParamForWrite(_deviceReceiverParam);
             }
 
             return new BelleVan.Classes.DeviceBaseParamForWrite("deviceReceiverParam NULL");
