@@ -24,11 +24,11 @@ namespace BelleVan.SKControls
 
         public TankControl()
         {
-            ContentManager parser = new ContentManager();
+            ContentManager contentManager = new ContentManager();
             // The image loads asynchronously, and the continuation runs on the constructing
             // thread's context. Until it finishes the bitmap is null and only a cleared canvas is
             // painted.
-            parser.GetTankImage().ContinueWith((r) =>
+            contentManager.GetTankImage().ContinueWith((r) =>
             {
                 Stream stream = r.Result;
                 if (stream != null)

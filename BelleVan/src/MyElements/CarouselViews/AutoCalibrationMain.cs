@@ -152,8 +152,8 @@ public partial class AutoCalibrationMain : ContentView, IACActionsViewMain
         // Volume is the pulse count divided by (paramVZO × 0.02), shown to two decimals; e.g. 500
         // pulses with paramVZO 250 gives 500 / 5 = 100.00. When paramVZO is zero the float
         // division yields infinity or NaN, not an exception.
-        var volumesenso = ((float)newparam.countImp / ((float)autoTareParam.paramVZO * 0.02f));
-        ltVolumeFilledFuel.Text = volumesenso.ToString("f2");
+        var filledVolume = ((float)newparam.countImp / ((float)autoTareParam.paramVZO * 0.02f));
+        ltVolumeFilledFuel.Text = filledVolume.ToString("f2");
         ltFrequency.Text = newparam.outFreq.ToString();
         ltLevelAdc.Text = newparam.levelTank.ToString();
     }

@@ -506,12 +506,12 @@ namespace BelleVan.ViewModels.Configurations
 
                 configurationCellEmptyTank = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellEmptyTank, deviceLlsParam.emptyTank.ToString());
 
-                string stBs = deviceLlsParam.GetStringBtId();
+                string stringBtId = deviceLlsParam.GetStringBtId();
 
                 // An empty identifier is shown as "-------", matching the placeholder used when
                 // the identifier is cleared.
                 configurationCellBtId = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellBtId,
-                                                        stBs.Length > 0 ? stBs : "-------");
+                                                        stringBtId.Length > 0 ? stringBtId : "-------");
 
                 configurationCellIntervalAveraging = ConfigurationCellItem.UpdateValueCell(listConfigurationCellItem, configurationCellIntervalAveraging, deviceLlsParam.AveragingTime.ToString());
 
