@@ -154,10 +154,10 @@ public class LogsDeviceItem
 					case DeviceBaseParam.IdModeAutoIssue:    //0x29
 						// The value is 3 bytes little-endian followed by a mode byte. The number
 						// is appended only when the mode is not Off.
-						byte tmpB06 = arrayLogs[ptr + 4];
-						strValue = SearchByTag(ArrayModeAutoIssue, tmpB06);
+						byte mode = arrayLogs[ptr + 4];
+						strValue = SearchByTag(ArrayModeAutoIssue, mode);
 						int interval = (arrayLogs[ptr + 3] << 16) + (arrayLogs[ptr + 2] << 8) + arrayLogs[ptr + 1];
-						if (tmpB06 != (byte)ModeAutoIssue.Off)
+						if (mode != (byte)ModeAutoIssue.Off)
 							strValue += " " + interval.ToString();
 						retList.Add(new LogsDeviceItemParam(arrayLogs[ptr], strValue));
 						ptr += 5;
