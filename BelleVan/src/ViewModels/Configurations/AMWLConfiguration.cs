@@ -195,7 +195,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                     };
                 // The editor opens empty rather than showing the current password, and input is
                 // capped at 8 characters.
-                editEntryPage.Init(string.Empty, Keyboard.Text, cTextPlaceholderColor, AGResources.StringPassword, configurationCell.NameCell, string.Empty, string.Empty, AGResources.StringPasswordDesc, false, 8);
+                editEntryPage.Init(string.Empty, Keyboard.Text, cTextPlaceholderColor, AGResources.StringPassword, configurationCell.NameCell, string.Empty, string.Empty, AGResources.StringPasswordDesc, false, LSConst.SIZE_PASSWORD);
                 break;
 
             case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
@@ -235,7 +235,7 @@ internal class AMWLConfiguration : LsConfigurationBase
                         }
                         return false;
                     };
-                editEntryPage.Init(_deviceAngleParam!.GetStringBtPin(), Keyboard.Text, cTextPlaceholderColor, AGResources.StringPIN, configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, 4);
+                editEntryPage.Init(_deviceAngleParam!.GetStringBtPin(), Keyboard.Text, cTextPlaceholderColor, AGResources.StringPIN, configurationCell.NameCell, string.Empty, string.Empty, string.Empty, false, LSConst.SIZE_PIN);
                 break;
 
             case ConfigurationCellType.PARAM_OUTPUT_MODE_1:

@@ -417,7 +417,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
 
                     editEntryPage.Init(deviceLlsParam.GetStringBtPin(), Keyboard.Text, colorPlaceHolderText,
-                        AG.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, 4, isColonError: true);
+                        AG.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, LSConst.SIZE_PIN, isColonError: true);
                     break;
 
                 case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
@@ -469,7 +469,7 @@ namespace BelleVan.ViewModels.Configurations
                     };
 
                     editEntryPage.Init(string.Empty, Keyboard.Text, colorPlaceHolderText,
-                        AG.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, AG.StringPasswordDesc, false, 8, isColonError: true);
+                        AG.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, AG.StringPasswordDesc, false, LSConst.SIZE_PASSWORD, isColonError: true);
                     break;
                 case ConfigurationCellType.PARAM_ACC_ACTIVATE:
                     editCheckListPage = new EditCheckListPage();

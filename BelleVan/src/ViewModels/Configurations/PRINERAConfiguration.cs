@@ -409,7 +409,7 @@ namespace BelleVan.ViewModels.Configurations
                     });
 
                     // The editor starts empty because the current password is never shown.
-                    editEntryPage.Init(String.Empty, Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringPasswordDesc, false, 8, null, true);
+                    editEntryPage.Init(String.Empty, Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPassword, configurationCell.NameCell, String.Empty, String.Empty, Resources.Strings.AGResources.StringPasswordDesc, false, LSConst.SIZE_PASSWORD, null, true);
                     break;
                 case ConfigurationCellType.PARAM_ADDRESS_LLS:
                     editStepperPage = new();
@@ -566,7 +566,7 @@ namespace BelleVan.ViewModels.Configurations
                         return false;
                     });
 
-                    editEntryPage.Init(deviceLlsParam!.GetStringBtPin(), Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, 4, null, true);
+                    editEntryPage.Init(deviceLlsParam!.GetStringBtPin(), Keyboard.Text, TextHint, Resources.Strings.AGResources.StringPIN, configurationCell.NameCell, String.Empty, String.Empty, String.Empty, false, LSConst.SIZE_PIN, null, true);
                     break;
                 case ConfigurationCellType.PARAM_PIN_BT_ENABLED:
                     editCheckListPage = new();
