@@ -91,7 +91,7 @@ internal class LogsDevice : BaseSender
             byte[] pass;
             try
             {
-                pass = Encoding.UTF8.GetBytes(currentPass);
+                pass = Encoding.UTF8.GetBytes(currentPass.PadRight(8, '\0'));
             }
             catch (Exception)
             {
@@ -101,7 +101,7 @@ internal class LogsDevice : BaseSender
             // followed by zero bytes.
             for (int i = 0; i < 8; i++)
             {
-                buff[offset++] = i < pass.Length ? pass[i] : (byte)0;
+                buff[offset++] = pass[i];
             }
             buff[offset++] = (byte)(numberDevice & 0xFF);
             buff[offset++] = (byte)((numberDevice >> 8) & 0xFF);

@@ -103,7 +103,7 @@ internal class TareTableDevice : BaseSender
             byte[] pass;
             try
             {
-                pass = Encoding.UTF8.GetBytes(currentPass);
+                pass = Encoding.UTF8.GetBytes(currentPass.PadRight(8, '\0'));
             }
             catch(Exception)
             {
@@ -111,10 +111,14 @@ internal class TareTableDevice : BaseSender
             }
             // Only the first 8 bytes of the encoded password are sent. A password that encodes to
             // fewer than 8 bytes is followed by zero bytes.
-            for (int i = 0; i < 8; i++)
-            {
-                buff[offset++] = i < pass.Length ? pass[i] : (byte)0;
-            }
+            buff[offset++] = pass[0];
+            buff[offset++] = pass[1];
+            buff[offset++] = pass[2];
+            buff[offset++] = pass[3];
+            buff[offset++] = pass[4];
+            buff[offset++] = pass[5];
+            buff[offset++] = pass[6];
+            buff[offset++] = pass[7];
             if (arrayPoint != null)
             {
                 // The index counts from startPoint across the whole array, so arrayPoint must hold
