@@ -184,9 +184,9 @@ public partial class EventLogPage : BaseContentPage
                         }
                         logList.Add(item);
                     }
-                    // An empty batch leaves nextStart unchanged, so if it is still below fullCount
-                    // the same start is requested again.
-                    if (nextStart < fullCount)
+                    // An empty batch ends the reading, even below fullCount: asking for the same
+                    // start again would never end.
+                    if (listLogs.Length > 0 && nextStart < fullCount)
                     {
                         _logsDeviceConnectHandler?.ReadLogsDevice(nextStart);
                     }

@@ -186,6 +186,32 @@ public class TareAndLogsTests
         });
     }
 
+    /// <summary>Counts one record more than it holds: the block past its records comes back empty.</summary>
+    private sealed class LogCountingAheadSensor(string name, int serial) : LswlSensor(name, serial)
+    {
+        protected override byte[] Answer(byte cmd, byte[] data) => cmd != 0xFA ? base.Answer(cmd, data)
+            : data[0] == 0 ? [(byte)ELoaderCmd.lcOk, .. BitConverter.GetBytes(Logs.Count + 1)]
+            : BitConverter.ToUInt32(data, 1) >= Logs.Count ? [(byte)ELoaderCmd.lcOk] : base.Answer(cmd, data);
+    }
+
+    [Fact]
+    public void EventLog_EndsAtAnEmptyBatch_WithTheRecordsRead()
+    {
+        var sensor = new LogCountingAheadSensor("LOG03", 12077808);
+        sensor.Logs.Add(LogRecord(new DateTime(2025, 1, 1), 243));
+        OnMenu<MenuSettingsLswlPage>(sensor, menu =>
+        {
+            int count = sensor.Logs.Count;
+            Drive.Press(menu, "bEventLog");
+            var page = Drive.WaitForPage<EventLogPage>();
+
+            Drive.Press(page, "buttonReadLog");
+
+            Assert.Equal(AGResources.StringLogsReadSuccessfully, Drive.Alert());
+            Assert.Equal(count, Drive.Main(() => Screen.Read(page).Rows).Count);
+        });
+    }
+
     [Theory]
     [InlineData("bEventLog", 10077805, nameof(AGResources.StringNotSupportedCurrentFirmware))]
     [InlineData("bAutoCalibration", 10077807, nameof(AGResources.StringSwitchFrequencyOutputToAutoCalibrationMode))]
