@@ -93,7 +93,7 @@ public partial class ItemBleDevicesMain : ContentView, IIBDActionsViewMain
         }
 
         // While there is no binding context, the panel is added without Init. It receives its data
-        // once a context with a different prefix triggers another ChangeView.
+        // once a context is bound.
         if (_itemBleMain != null)
         {
             _itemBleLsView.Init(prefixFw, _itemBleMain.SavingIndicatorVisible, _itemBleMain.DeviceBle, _itemBleMain.IndividualSettings);
@@ -111,10 +111,15 @@ public partial class ItemBleDevicesMain : ContentView, IIBDActionsViewMain
         if (_itemBleMain != null)
         {
             // A view reused for a different item with the same firmware prefix keeps its panel and
-            // skips Init. Only an item with a different prefix gets a new panel.
+            // passes it the new item's device and settings. Only an item with a different prefix
+            // gets a new panel.
             if (_prefixFw != _itemBleMain.PrefixFw)
             {
                 ChangeView(_itemBleMain.PrefixFw);
+            }
+            else
+            {
+                _itemBleLsView?.Init(_prefixFw, _itemBleMain.SavingIndicatorVisible, _itemBleMain.DeviceBle, _itemBleMain.IndividualSettings);
             }
 
             // This registers the page so the item can push RSSI, version and measurement updates
