@@ -22,7 +22,7 @@ public sealed record SensorSpec(string Family, string Name, int Serial, string? 
         "PRINERA" or "AGLS" => Version == null ? new PrineraSensor(Name, Serial, pin: Pin, level: Level) : new PrineraSensor(Name, Serial, Version, Pin, Level),
         "LSWL" => Version == null ? new LswlSensor(Name, Serial, pin: Pin, level: Level) : new LswlSensor(Name, Serial, Version, Pin, Level),
         "AMWL" => Version == null ? new AmwlSensor(Name, Serial, pin: Pin, roll: Roll, pitch: Pitch) : new AmwlSensor(Name, Serial, Version, Pin, Roll, Pitch),
-        "MKWL" => Version == null ? new MkwlSensor(Name, Serial, group: Group) : new MkwlSensor(Name, Serial, Version, Group),
+        "MKWL" => Version == null ? new MkwlSensor(Name, Serial, group: Group, pin: Pin) : new MkwlSensor(Name, Serial, Version, Group, Pin),
         "RDWL" => Version == null ? new RdwlSensor(Name, Serial) : new RdwlSensor(Name, Serial, Version),
         _ => throw new ArgumentException($"Unknown sensor family '{Family}'"),
     };

@@ -3,11 +3,11 @@ using PrineraConsts;
 
 namespace SimulatedSensors;
 
-/// <summary>Marker: battery, group, power and send intervals; advertises in the clear ("b", subtype 0).</summary>
+/// <summary>Marker: battery, group, power and send intervals; advertises as "b", subtype 0.</summary>
 public class MkwlSensor : SimSensor
 {
-    public MkwlSensor(string name, int serial, string version = "MKWL-1.02", byte group = 1)
-        : base('b', name, serial, version, null)
+    public MkwlSensor(string name, int serial, string version = "MKWL-1.02", byte group = 1, string pin = null)
+        : base('b', name, serial, version, pin)
     {
         Set(DeviceBaseParam.deviceMarkerParam.PARAM_VBAT_MV, U16(3000));
         Set(TKMKConfigConst.PARAM_TURN_ACCELEROMETER, new byte[] { 1 });

@@ -101,4 +101,17 @@ public class AdvertisementTests
         Assert.Equal(readable, lls.IsValidLevel);
         Assert.Equal(readable ? "1234" : "Locked", lls.StrLevel);
     }
+
+    [Fact]
+    public void EncryptedMarkerAdvert_ReadsOnlyWithRightPin()
+    {
+        var sensor = new MkwlSensor("D004", 8_600_015, group: 3, pin: "4k2Z");
+        var name = PRINERAConfigConst.NameDeviceFromSerial(sensor.Serial);
+
+        var locked = Assert.IsType<DeviceMarker>(Parse(Device(sensor), Pins(name, null)));
+        var read = Assert.IsType<DeviceMarker>(Parse(Device(sensor), Pins(name, "4k2Z")));
+
+        Assert.Equal(("Locked", 0), (locked.StrBatteryLevel, locked.Group));
+        Assert.Equal(("3000", 3), (read.StrBatteryLevel, read.Group));
+    }
 }
