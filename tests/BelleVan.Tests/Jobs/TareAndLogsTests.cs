@@ -189,9 +189,9 @@ public class TareAndLogsTests
     /// <summary>Counts one record more than it holds: the block past its records comes back empty.</summary>
     private sealed class LogCountingAheadSensor(string name, int serial) : LswlSensor(name, serial)
     {
-        protected override byte[] Answer(byte cmd, byte[] data) => cmd != 0xFA ? base.Answer(cmd, data)
-            : data[0] == 0 ? [(byte)ELoaderCmd.lcOk, .. BitConverter.GetBytes(Logs.Count + 1)]
-            : BitConverter.ToUInt32(data, 1) >= Logs.Count ? [(byte)ELoaderCmd.lcOk] : base.Answer(cmd, data);
+        protected override byte[] Answer(byte cmd, byte[] data) => cmd != CMD_READ_LOGS ? base.Answer(cmd, data)
+            : data[0] == 0 ? [OK, .. BitConverter.GetBytes(Logs.Count + 1)]
+            : BitConverter.ToUInt32(data, 1) >= Logs.Count ? [OK] : base.Answer(cmd, data);
     }
 
     [Fact]

@@ -119,7 +119,7 @@ public partial class ItemBleDevicesMain : ContentView, IIBDActionsViewMain
             }
             else
             {
-                _itemBleLsView?.Init(_prefixFw, _itemBleMain.SavingIndicatorVisible, _itemBleMain.DeviceBle, _itemBleMain.IndividualSettings);
+                _itemBleLsView.Init(_prefixFw, _itemBleMain.SavingIndicatorVisible, _itemBleMain.DeviceBle, _itemBleMain.IndividualSettings);
             }
 
             // This registers the page so the item can push RSSI, version and measurement updates
